@@ -1,0 +1,127 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using SuperPowerXML.Model;
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace CalraTo.PresentationConvertor
+{
+    public class Convertor
+    {
+        private Action<string> m_LogAction { get; set; }
+
+        public Convertor(Action<string> logAction)
+        {
+            m_LogAction = logAction;
+        }
+
+        public async Task SplitFileAsync(string path)
+        {
+            try
+            {
+                var folderPath = new FileInfo(path).Directory.FullName;
+
+                using (StreamReader sr = new StreamReader(path))
+                {
+                    string json = await sr.ReadToEndAsync();
+                    if (!string.IsNullOrEmpty(json))
+                    {
+
+
+
+                        var settings = new JsonSerializerSettings()
+                        {
+                            TypeNameHandling = TypeNameHandling.Auto,
+                            DateFormatHandling = DateFormatHandling.MicrosoftDateFormat
+                        };
+
+                        SuperPowerXML.Model.PPresentation presentation = null;
+
+                        await Task.Run(() =>
+                        {
+                            EnsureModelTypeNames(json);
+                            presentation = JsonConvert.DeserializeObject<SuperPowerXML.Model.PPresentation>(json, settings);
+                        });
+
+
+                        var slides = presentation.Slides;
+                        var newPresentation = presentation;
+                        newPresentation.SlidesCount = presentation.Slides.Count;
+                        newPresentation.Slides = null;
+
+                        var serializationSettings = new JsonSerializerSettings()
+                        {
+                            TypeNameHandling = TypeNameHandling.Auto,
+                            DateFormatHandling = DateFormatHandling.MicrosoftDateFormat
+                        };
+
+                        using (var sw = new StreamWriter(Path.Combine(folderPath, "NewPresentation.json")))
+                        {
+                            string pJson = string.Empty;
+                            await Task.Run(() => pJson = JsonConvert.SerializeObject(newPresentation, serializationSettings));
+
+                            await sw.WriteAsync(pJson);
+                        }
+
+                        foreach (var slide in slides)
+                        {
+                            using (var sw = new StreamWriter(Path.Combine(folderPath, $"NewPresentation-{slide.SlideNumber}.json")))
+                            {
+                                // needed for removing Unity component when writing 3DModelViewer 
+                                _ = FixToolboxes(slide);
+
+                                string sJson = string.Empty;
+                                await Task.Run(() => sJson = JsonConvert.SerializeObject(slide, serializationSettings));
+
+                                await sw.WriteAsync(sJson);
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                m_LogAction?.Invoke($"Cannot procees conversion ({ex.Message}).");
+            }
+        }
+
+        private static void EnsureModelTypeNames(string json)
+        {
+            if (!(JToken.Parse(json) is JContainer root))
+                return;
+
+            foreach (var property in root.Descendants().OfType<JProperty>().Where(p => p.Name == "$type"))
+            {
+                var typeName = property.Value.Type == JTokenType.String ? (string)property.Value : null;
+                if (typeName == null || !IsModelType(Type.GetType(typeName, false)))
+                    throw new JsonSerializationException($"Type '{typeName}' is not allowed in presentation files.");
+            }
+        }
+
+        private static bool IsModelType(Type type)
+        {
+            if (type == null)
+                return false;
+            if (type.IsArray)
+                return IsModelType(type.GetElementType());
+            if (type.IsGenericType && type.Namespace != typeof(PPresentation).Namespace)
+                return type.GetGenericArguments().All(a => a.IsPrimitive || a == typeof(string) || IsModelType(a));
+            return type.Namespace == typeof(PPresentation).Namespace;
+        }
+
+        private static PSlide FixToolboxes(PSlide slide) 
+        {
+            foreach (var shape in slide.ShapeTree.Shapes)
+            {
+                if (shape.ToolBox?.Type == PDefaultToolBox.ToolBoxType.ModelViewer3D)
+                {
+                    shape.ToolBox = (shape.ToolBox as P3DViewerToolBox);
+                }
+            }
+
+            return slide;
+        }
+    }
+}

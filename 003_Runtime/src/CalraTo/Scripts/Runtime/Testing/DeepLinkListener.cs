@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace CalraTo.AR.Testing
+{
+    public class DeepLinkListener : MonoBehaviour
+    {
+    }
+}

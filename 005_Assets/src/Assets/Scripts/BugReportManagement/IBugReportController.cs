@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace CalraTo.BugReportManagement
+{
+    public interface IBugReportController
+    {
+        Task SendBugReportAsync(string description);
+    }
+}

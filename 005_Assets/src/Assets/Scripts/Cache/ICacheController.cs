@@ -1,0 +1,7 @@
+namespace CalraTo.Assets.Scripts.Cache
+{
+    public interface ICacheController
+    {
+        void ClearCache();
+    }
+}

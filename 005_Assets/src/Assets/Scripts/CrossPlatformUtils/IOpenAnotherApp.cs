@@ -1,0 +1,8 @@
+namespace CalraTo.CrossPlatformUtils
+{
+    public interface IOpenAnotherApp
+    {
+        string Path { get; }
+        void OpenAnotherApp();
+    }
+}

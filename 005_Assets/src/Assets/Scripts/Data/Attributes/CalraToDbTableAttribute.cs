@@ -1,0 +1,17 @@
+using System;
+using SQLite4Unity3d;
+
+namespace CalraTo.Data.Attributes
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class CalraToDbTableAttribute : TableAttribute
+    {
+        public CalraToDbTableAttribute(string name) : base(name)
+        {
+        }
+
+        public CalraToDbTableAttribute() : base("")
+        {
+        }
+    }
+}

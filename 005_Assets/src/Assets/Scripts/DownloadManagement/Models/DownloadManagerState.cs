@@ -1,0 +1,10 @@
+namespace CalraTo.DownloadManagement.Models
+{
+    public enum DownloadManagerState
+    {
+        IDLE,
+        DOWNLOADING_THUMBNAIL,
+        DOWNLOADING_BACKGROUND,
+        DOWNLOADING_FILE,        
+    }
+}

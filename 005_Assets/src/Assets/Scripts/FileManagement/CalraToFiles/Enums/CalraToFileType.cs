@@ -1,0 +1,7 @@
+namespace CalraTo.FileManagement.CalraToFiles.Enums
+{
+    public enum CalraToFileType
+    {
+        AR, VR, CASUAL
+    }
+}

@@ -1,0 +1,7 @@
+namespace CalraTo.FileManagement.CalraToFiles.Enums
+{
+    public enum DownloadFileType
+    {
+        THUMBNAIL, BACKGROUND, FILE
+    }
+}

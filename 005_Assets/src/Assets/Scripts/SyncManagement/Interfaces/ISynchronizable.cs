@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace CalraTo.SyncManagement.Interfaces
+{
+    public interface ISynchronizable 
+    {
+        bool IsSyncing();
+		Task SyncDataAsync();
+        
+    }
+}

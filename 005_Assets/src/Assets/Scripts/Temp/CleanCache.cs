@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace CalraTo.Assets.Scripts.Temp
+{
+    public class CleanCache : MonoBehaviour
+    {
+    }
+}

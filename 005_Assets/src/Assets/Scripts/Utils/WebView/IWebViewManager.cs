@@ -1,0 +1,9 @@
+using System;
+
+namespace CalraTo.Utils.WebView
+{
+    public interface IWebViewController : IDisposable
+    {
+        void LoadPage(string url);
+    }
+}

@@ -1,0 +1,7 @@
+namespace CalraTo.XR
+{
+    public enum XRAssetType
+    {
+        AR, VR, NONE
+    }
+}

@@ -1,0 +1,7 @@
+namespace CalraTo.Serializers
+{
+    public class BasicPngMetadataSerializer : PngcsPngMetadataSerializer
+    {
+
+    }
+}

@@ -1,0 +1,8 @@
+namespace CalraTo.Transports
+{
+    public interface ITransport
+    {
+        void Save(byte[] data);
+        byte[] Load();
+    }
+}

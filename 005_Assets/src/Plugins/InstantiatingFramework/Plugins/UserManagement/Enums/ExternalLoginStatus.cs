@@ -1,0 +1,8 @@
+namespace CalraTo.UserManagement.Enums
+{
+	public enum ExternalLoginStatus
+	{		
+		SUCCESS,		
+		FAILED	
+	}
+}

@@ -1,0 +1,8 @@
+namespace CalraTo.UserManagement.Enums
+{
+	public enum ProviderTypes
+	{
+		SALESFORCE,		
+		PIPEDRIVE
+	}
+}

@@ -1,0 +1,8 @@
+namespace CalraTo.UserManagement.Models
+{
+    public class CompanyModel
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace CalraTo.DownloadManagement.Models
+{
+    public class DownloadProgressModel
+    {
+        public float Progress { get; set; }
+        public long DownloadedSize { get; set; }
+        public long TotalSize { get; set; }
+    }
+}

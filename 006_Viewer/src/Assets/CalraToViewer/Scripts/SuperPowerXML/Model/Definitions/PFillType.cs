@@ -1,0 +1,7 @@
+namespace SuperPowerXML.Model
+{
+    public enum PFillType
+    {
+        Empty, Solid, Image, Gradient
+    }
+}

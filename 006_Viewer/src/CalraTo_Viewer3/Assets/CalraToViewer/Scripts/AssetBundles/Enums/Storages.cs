@@ -1,0 +1,4 @@
+public enum Storages
+{
+    Private = 0, Company = 2,
+}

@@ -1,0 +1,9 @@
+namespace CalraTo.Gestures
+{
+    public enum GestureTypes
+    {
+        SWIPE
+        , TWIST
+    }
+
+}

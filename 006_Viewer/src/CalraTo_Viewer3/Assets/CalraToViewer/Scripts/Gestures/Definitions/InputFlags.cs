@@ -1,0 +1,41 @@
+using System;
+
+[Flags]
+public enum InputFlags : long
+{
+    FingerDown = 1 << 0,
+    FingerUp = 1 << 1,
+    FingerStationaryBegin = 1 << 2,
+    FingerStationary = 1 << 3,
+    FingerStationaryEnd = 1 << 4,
+    FingerMoveBegin = 1 << 5,
+    FingerMove = 1 << 6,
+    FingerMoveEnd = 1 << 7,
+    FingerLongPress = 1 << 8,
+    FingerDragBegin = 1 << 9,
+    FingerDragMove = 1 << 10,
+    FingerDragEnd = 1 << 11,
+    FingerTap = 1 << 12,
+    FingerDoubleTap = 1 << 13,
+    FingerSwipe = 16348,
+    TwoFingerDragBegin = 1 << 15,
+    TwoFingerDragMove = 1 << 16,
+    TwoFingerDragEnd = 1 << 17,
+    TwoFingerTap = 1 << 18,
+    TwoFingerSwipe = 1 << 19,
+    TwoFingerLongPress = 1 << 20,
+
+    LongPress = 1 << 21,
+    DragBegin = 1 << 22,
+    DragMove = 1 << 23,
+    DragEnd = 1 << 24,
+    Tap = 1 << 25,
+    DoubleTap = 1 << 26,
+    Swipe = 1 << 27,
+    PinchBegin = 1 << 28,
+    PinchMove = 536870930L,
+    PinchEnd = 1073741860L,
+    RotationBegin = 2147483720L,
+    RotationMove = 4294967440L,
+    RotationEnd = 8589934880L,
+}

@@ -1,0 +1,16 @@
+public enum PublishTypes
+{
+    DEV,
+    CM,
+    BETA,
+    TEST,
+    RELEASE
+}
+
+public enum ResolutionType
+{
+    ldpi,
+    mdpi,
+    hdpi,
+    xhdpi
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace CalraTo.Viewer.Cameras
+{
+    public interface ICameraRaycaster
+    {
+        RaycastHit LastHit { get; }
+        RaycastHit LastMouseHit { get; }
+    }
+}

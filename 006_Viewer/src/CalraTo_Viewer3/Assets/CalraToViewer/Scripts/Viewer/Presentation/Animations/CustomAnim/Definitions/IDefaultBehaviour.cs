@@ -1,0 +1,8 @@
+namespace CalraTo.Viewer.Presentation.Animations
+{
+    public interface IDefaultBehaviour
+    {
+        void SetDefault();
+        void SetDefaultReverse();
+    }
+}

@@ -1,0 +1,7 @@
+namespace CalraTo.Viewer.Presentation.Animations
+{
+    public interface IDirectionAnimation
+    {
+        EnDirection Direction { get; set; }
+    }
+}

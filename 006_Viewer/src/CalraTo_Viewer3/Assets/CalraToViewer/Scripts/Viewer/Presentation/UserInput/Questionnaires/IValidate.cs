@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
+{
+    public interface IValidate
+    {
+        IEnumerable<ValidationResult> Validate();
+    }
+}

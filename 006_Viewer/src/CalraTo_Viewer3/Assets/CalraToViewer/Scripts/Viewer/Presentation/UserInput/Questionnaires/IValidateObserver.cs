@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
+{
+    public interface IValidateObserver
+    {
+        void Validated(IEnumerable<ValidationResult> result);
+    }
+}

@@ -1,0 +1,11 @@
+using CalraTo.Viewer.Presentation.Behaviours.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class NotificationViewModel : MonoBehaviour {
+	public Text Message_Text;
+	public Animator Notificator;
+
+	public void Awake() { }
+	public void OnDestroy() { }
+}

@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace CalraTo.Viewer.Presentation.Animations.Behaviours
+{
+    public abstract class BaseFade<T> : BaseBehaviourAnimation<float> where T : Component
+    {
+        private List<T> _components;
+
+        protected List<T> Components
+        {
+            get
+            {
+                if (_components == null)
+                {
+                    T[] tc = Target.GetComponentsInChildren<T>(true);
+                    if (tc != null && tc.Length != 0)
+                    {
+                        _components = new List<T>();
+                        _components.AddRange(Target.GetComponents<T>());
+
+                        for (int i = 0; i < tc.Length; i++)
+                        {
+                            if (HasProperty(tc[i]))
+                            {
+                                _components.Add(tc[i]);
+                            }
+                        }
+                    }
+                }
+                return _components;
+            }
+        }
+
+        protected override void Tween(float a)
+        {
+            if (HasComponent())
+            {
+                for (int i = 0; i < Components.Count; i++)
+                {
+                    SetAlpha(a, Components[i]);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Return the alhpa value of the current color of the substitution component.
+        /// </summary>
+        public abstract override float GetInitial();
+
+        protected abstract void SetAlpha(float alpha, T p);
+
+        public virtual bool HasProperty(T component)
+        {
+            return true;
+        }
+
+        protected bool HasComponent()
+        {
+            if (Components != null && Components.Count > 0)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace CalraTo.Viewer.Settings
+{
+	public abstract class DefaultAssetSettings : ScriptableObject
+	{
+	}
+}

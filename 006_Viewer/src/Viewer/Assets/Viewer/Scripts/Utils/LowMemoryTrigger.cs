@@ -1,0 +1,36 @@
+using System.Collections;
+using UnityEngine;
+
+namespace CalraTo.Assets.Viewer.CalraTo_Viewer_2._0.Scripts.Utils
+{
+    /// <summary>
+    /// Classe que resetea la memoria automaticamente en problemas de Low memory
+    /// </summary>
+    public class LowMemoryTrigger : MonoBehaviour
+    {
+        #region Fields
+
+        [SerializeField]
+        GameObject m_MemoryWarning;
+        #endregion
+
+
+        void Start()
+        {
+            Application.lowMemory += OnLowMemory;
+        }
+
+        void OnLowMemory()
+        {
+            Resources.UnloadUnusedAssets();
+        }
+
+        IEnumerator ShowWarning()
+        {
+            m_MemoryWarning.SetActive(true);
+            yield return new WaitForSeconds(3);
+            m_MemoryWarning.SetActive(false);
+
+        }
+    }
+}

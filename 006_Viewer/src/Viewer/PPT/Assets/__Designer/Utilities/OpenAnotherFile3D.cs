@@ -1,0 +1,143 @@
+using DependencyInjectionFramework;
+using CalraTo.FileManagement.CalraToFiles.Interfaces;
+using CalraTo.FileManagement.CalraToFiles.Models;
+using CalraTo.SceneManagement;
+using CalraTo.Shared;
+using CalraTo.Utilities;
+using CalraTo.Viewer.Presentation;
+using CalraTo.Viewer.Presentation.Behaviours;
+using CalraTo.Viewer.Systems;
+using LORVALIN.Unity.Loggers;
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace CalraTo.Utilities
+{
+    /// <summary>
+    /// Class that controll change presentation.
+    /// 1. Close current presentation statistic and meeting
+    /// 2. Open new presentation and create statistic, meeting
+    /// </summary>
+    public class OpenAnotherFile3D
+    {
+        public string PresentationName { get; }
+
+        public ISceneManager m_SceneManager { get; private set; }
+
+        public ICalraToFileManager m_CalraToFileManager { get; private set; }
+
+        public OpenAnotherFile3D(string presentationName)
+        {
+            PresentationName = presentationName;
+        }
+
+        public async void OpenFileAsync()
+        {
+            if (m_SceneManager == null)
+            {
+                m_SceneManager = DependencyInjectionService.GetService<ISceneManager>();
+            }
+
+            if (m_CalraToFileManager == null)
+            {
+                m_CalraToFileManager = DependencyInjectionService.GetService<ICalraToFileManager>();
+            }
+
+            if (string.IsNullOrEmpty(PresentationName))
+            {
+                return;
+            }
+
+            int id = 0; // 3D presentation id
+            int version = 0; // 3D presentation version
+
+            string presentationsPath = Path.Combine(Common.PresentationsFolderPath, ViewerData.CompanyID); // Get company root presentations folder path
+
+            // Get selected presentation folder name
+            string[] subpaths = Common.CurrentPresentationPath
+                .Substring(presentationsPath.Length + 1, Common.CurrentPresentationPath.Length - (presentationsPath.Length + 1))
+                .Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+
+            var folderConstructor = new System.Text.StringBuilder();
+            for (int i = 0; i < subpaths.Length - 2; i++)
+            {
+                folderConstructor.Append(subpaths[i]);
+                if (i < (subpaths.Length - 3))
+                    folderConstructor.Append("/");
+            }
+            string folder = folderConstructor.ToString();
+
+            FileInfoModel result = await m_CalraToFileManager.GetFileInfoAsync(folder, PresentationName);
+            if (result != null)
+            {
+                id = result.PresentationId;
+                version = result.PresentationVersion;
+                Quality quality = result.Quality;
+
+                // Close current presetation statistic and meeting
+                PresentationStatisticsHandler lastActiveHandler = Singleton<PresentationControlsBehaviour>.Instance.SlideManager.PresentationStatisticsHandler;
+                ViewerData.MeetingStatisticManager.ClosePresentationStatistics(lastActiveHandler.FurtherMostVisitedSlide.ID,
+                        lastActiveHandler.CurrentSlideDuration,
+                        lastActiveHandler.PresentationDuration);
+                await ViewerData.MeetingStatisticManager.ClosePresentationMeeting();
+
+                bool hasPresentation = false;
+                // Set current presentationName and path for open
+                for (int quality1 = 1; quality1 >= 0; quality1--)
+                {
+                    string presentationPath = Path.Combine(Path.Combine(Path.Combine(presentationsPath, folder), id.ToString()), version.ToString() + "_" + quality1.ToString());
+                    Debug.LogWarning(presentationPath);
+                    if (Directory.Exists(presentationPath))
+                    {
+                        hasPresentation = true;
+                        Common.SetCurrentPresentation(presentationPath, PresentationName, id, version);
+                    }
+                }
+
+                // If not exists - return
+                if (!hasPresentation)
+                    return;     
+
+                AnalyticLogger.LogEvent(JalbetoLogger.PRESENTATION_OPEN);
+
+                // Start presentation meeting
+                try
+                {
+                    ViewerData.MeetingStatisticManager?.StartPresentationMeeting(
+                        Common.SelectedPresentationId,
+                        Common.SelectedPresentationVersion,
+                        Common.SelectedPresentationName);
+
+                    ViewerData.MeetingStatisticManager?.CreatePresentationStatictic(
+                            PresentationStatisticsActionsEnum.OpenPresentation,
+                            Common.SelectedPresentationId,
+                            Common.SelectedPresentationVersion,
+                            1);
+                }
+                catch (Exception ex)
+                {
+                    Debug.LogErrorFormat("[OpenAnotherFile]: Cannot open presentation. ({0})", ex.Message);
+                }
+
+                ScreenFader.FadeIn(async () =>
+                {
+                    // Release UnityObject resources
+                    AssetBundle.UnloadAllAssetBundles(true);    // This member releases the memory from AssetBundle image
+                    await Resources.UnloadUnusedAssets();       // This will release remaining cached memory
+
+                    Singleton<PresentationControlsBehaviour>.Instance.PresentationManager.ClearMemory();
+                    await m_SceneManager.LoadSceneAsync("PresentationViewer");
+                }, Color.black, true);
+            }
+            else
+            {
+                ScreenFader.FadeIn(async () =>
+                {
+                    Debug.LogErrorFormat("Presentation {0} does not exists.", PresentationName);
+                    await m_SceneManager.LoadSceneAsync("FilesScreen");
+                }, Color.black, true);
+            }
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using CalraTo.Shared;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+namespace CalraTo.Viewer.Utils
+{
+    /// <summary>
+	/// Component for manage streaming links
+	/// </summary>
+	public class CalraToUrlManager : Singleton<CalraToUrlManager>
+    {
+        public string GetVideoURL(string nameVideo)
+        {
+            var path = Directory.GetFiles(Common.CurrentMediaPath).FirstOrDefault(x => x.Contains(nameVideo));
+            if (!string.IsNullOrEmpty(path))
+            {
+                return path;
+            }
+
+            return "";
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using CalraTo.Viewer.Presentation.Behaviours;
+using PhysicsSimulator;
+using CalraTo.AudioClipUtils;
+using CalraTo.Viewer.Presentation.Animations.Nodes;
+using CalraTo.Viewer.Presentation.Animations.Properties;
+using CalraTo.Viewer.Presentation.Animations.VisualEffects;
+using CalraTo.Viewer.Presentation.Behaviours.Inputs;
+using CalraTo.Viewer.Presentation.Behaviours.SlideVideos;
+using CalraTo.Viewer.Presentation.Cameras.Backgrounds;
+using CalraTo.Viewer.Presentation.Media;
+using CalraTo.Viewer.Presentation.Slides;
+using CalraTo.Viewer.Presentation.Videos.Subtitles;
+using System;
+using SuperPowerXML.Model;
+using UnityEngine;
+using CalraTo.Viewer.Presentation.Behaviours.Textures.Generators;
+using CalraTo.Viewer.Presentation.Videos.Subtitles.SrtExtractor;
+using CalraTo.Viewer.Presentation.Animations.Toolboxes;
+using CalraTo.Viewer.Presentation.Animations.CommonProperties;
+using CalraTo.PoolingSystemNS;
+using CalraTo.Viewer.Presentation.Animations.Properties.Interfaces;
+using CalraTo.Viewer.Presentation.Cameras;
+using CalraTo.Viewer.Presentation.Cameras.RenderTextureCamera;
+using CalraTo.Viewer.Presentation.Animations.CommonProperties.Camera;
+using CalraTo.Viewer.Presentation.Animations.CommonProperties.Actions;
+using CalraTo.Viewer.Presentation.Animations.CommonProperties.Stroke;
+
+namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
+{
+    public class QuestionnaireSliderControlComponent : PresentationBehaviourComponent, IQuestionnaireComponent
+    {
+        public float Min { get; set; }
+        public float Max { get; set; }
+        public float Actual { get; set; }
+        public float Step { get; set; }
+
+
+        public QuestionnaireSliderControlComponent(PShapeBehaviour shapeBehaviour)
+            : base(shapeBehaviour)
+        {
+            Min = 0;
+            Max = 1;
+            Actual = 0;
+            Step = 1;
+
+            float glMin;
+            String csMin;
+            if (shapeBehaviour.Properties.TryGetValue("Min", out csMin))
+            {
+                if (float.TryParse(csMin, out glMin))
+                {
+                    Min = glMin;
+                }
+            }
+
+            float glMax;
+            String csMax;
+            if (shapeBehaviour.Properties.TryGetValue("Max", out csMax))
+            {
+                if (float.TryParse(csMax, out glMax))
+                {
+                    Max = glMax;
+                }
+            }
+
+            float glActual;
+            String csActual;
+            if (shapeBehaviour.Properties.TryGetValue("Actual", out csActual))
+            {
+                if (float.TryParse(csActual, out glActual))
+                {
+                    Actual = glActual;
+                }
+            }
+
+            float glStep;
+            String csStep;
+            if (shapeBehaviour.Properties.TryGetValue("Step", out csStep))
+            {
+                if (float.TryParse(csStep, out glStep))
+                {
+                    Step = glStep;
+                }
+            }
+        }
+
+        public override string ToString()
+        {
+            return "[QuestionnaireSliderControlComponent: Key=" + Key + ", Value=" + Value + ", TextValue=" + TextValue + ", Type=" + Type + ", Min="+Min+", Max="+Max+", Actual="+Actual+", Step="+Step+"]";
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace CalraTo.Gestures
+{
+    public class Gesture
+    {
+        public GestureTypes Type { get; set; }
+        public float GestureDelta { get; set; }
+        public float Speed { get; set; }
+    }
+}
