@@ -28,7 +28,11 @@ namespace SuperPowerXML.Model
             /// <summary>
             /// Movies, recorded narration, or video
             /// </summary>
-            ppMediaTypeMovie = 3
+            ppMediaTypeMovie = 3,
+
+            ppMediaTypeUndefined = 0,
+
+            ppMediaTypeMedia = 4
         }
 
         public int StartPoint { get; set; }

@@ -82,7 +82,7 @@ namespace CalraTo.Viewer.Presentation.Animations
                     }
                     
                     break;
-                case PDefaultToolBox.ToolBoxType.Viewer3D:
+                case PDefaultToolBox.ToolBoxType.ModelViewer3D:
                     if (!(pshape.ToolBox is P3DViewerToolBox))
                     {
                         Debug.LogError("P3DViewer toolbox is null!");

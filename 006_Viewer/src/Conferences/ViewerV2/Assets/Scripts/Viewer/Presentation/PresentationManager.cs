@@ -315,7 +315,7 @@ namespace CalraTo.Viewer.Presentation
             {
                 foreach (var shape in slide.ShapeTree.Shapes)
                 {
-                    if (shape.ToolBox != null && shape.ToolBox.Type == PDefaultToolBox.ToolBoxType._3DVIEWER)
+                    if (shape.ToolBox != null && shape.ToolBox.Type == PDefaultToolBox.ToolBoxType.ModelViewer3D)
                     {
                         var toolbox = shape.ToolBox as P3DViewerToolBox;
                         if (toolbox == null)
