@@ -1,0 +1,17 @@
+using CalraTo.FileManagement.CalraToFiles.Enums;
+using System;
+using System.Collections.Generic;
+
+namespace CalraTo.FileManagement.CalraToFiles.Dto
+{
+    public class FileSystemDto
+    {
+        public int Id { get; set; }
+        public string Path { get; set; }
+        public FileTypes Type { get; set; }
+        public int Version { get; set; }
+        public List<ConversionInfoDto> Convertions { get; set; }
+        public List<FileSystemDto> Items { get; set; }
+        public DateTimeOffset? LastModified { get; set; }
+    }
+}
