@@ -38,8 +38,6 @@ namespace UnityEngine.Networking
         public string method { get; set; } = "GET";
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
         public long responseCode { get; private set; }
@@ -100,8 +98,8 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
             if (m_Operation != null && m_Finished == 0) Abort();
-            if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
-            if (disposeUploadHandlerOnDispose) uploadHandler?.Dispose();
+            downloadHandler?.Dispose();
+            uploadHandler?.Dispose();
         }
 
         private void Finish(Result value, string message)
