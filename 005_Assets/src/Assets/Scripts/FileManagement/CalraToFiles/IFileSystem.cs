@@ -3,7 +3,6 @@ using CalraTo.FileManagement.CalraToFiles.Dto;
 using CalraTo.FileManagement.CalraToFiles.Enums;
 using CalraTo.FileManagement.CalraToFiles.Interfaces;
 using CalraTo.UserManagement.Models;
-using CalraTo.Utils.Extensions;
 using System.Collections.Generic;
 
 namespace CalraTo.FileManagement.CalraToFiles

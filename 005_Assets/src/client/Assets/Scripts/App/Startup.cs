@@ -68,6 +68,7 @@ namespace CalraTo.App
 				DependencyInjectionService.AddService<ICacheController, CacheController>();
 				DependencyInjectionService.AddService<IBugReportController, BugReportController>();
 				DependencyInjectionService.AddService<IPingToServerController, PingToServerController>();
+				DependencyInjectionService.AddService<IWebView, MobileWebView>();
 				DependencyInjectionService.AddService<IWebViewController, WebViewController>();
                 DependencyInjectionService.AddService<ICurrentFolderController, CurrentFolderController>();
 			}

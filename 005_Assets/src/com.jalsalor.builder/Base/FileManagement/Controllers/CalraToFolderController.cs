@@ -62,7 +62,7 @@ namespace CalraTo.FileManagement.CalraToFiles.Controllers
                 
                 Debug.Log($"[{nameof(CalraToFolderController)}]: Adding file {child.Model.Name} into {Model.Name}");
                 
-                if (child.Model.FileType == Enums.FileType.FILE)
+                if (child.Model.FileType == Enums.FileTypes.File)
                 {
                     var file = child as CalraToFileController;
                     file.FileModel.AssetBundles.Value = assetBundles.Where(x => x.IdContentMetadata == file.FileModel.Id).ToList();

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using CalraTo.Services;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Networking;
 using CalraTo.FileManagement.CalraToFiles.Models;
 using CalraTo.UserManagement.Models;
-using CalraTo.Utils.Extensions;
 using CalraTo.FileManagement.CalraToFiles.Dto;
 using CalraTo.FileManagement.CalraToFiles.Enums;
 using CalraTo.DeviceManagement.Models;
@@ -15,9 +13,7 @@ using CalraTo.Utils;
 using CalraTo.ShareFilesManagement.Models;
 using CalraTo.BugReportManagement.Models;
 using CalraTo.Http;
-using CalraTo.Analytics;
 using CalraTo.FileManagement.CalraToFiles;
-using Shared.Dto;
 using ICSharpCode.SharpZipLib.Zip;
 using CalraTo.Exceptions;
 

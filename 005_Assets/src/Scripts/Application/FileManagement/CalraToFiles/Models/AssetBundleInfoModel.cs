@@ -1,7 +1,6 @@
 using DependecyInjectionFramework.Utils;
 using Newtonsoft.Json;
 using CalraTo.FileManagement.CalraToFiles.Interfaces;
-using CalraTo.Shared.Exceptions;
 using System;
 
 namespace CalraTo.FileManagement.CalraToFiles.Models

@@ -56,7 +56,7 @@ namespace CalraTo.FileManagement.CalraToFiles.Models
 
         public string UniqueID
         {
-            get => FileType == FileTypes.SOLVIVIA ? Id.ToString() : StorePath ?? "";
+            get => FileType == FileTypes.File ? Id.ToString() : StorePath ?? "";
         }
 
         public virtual void CalculateDownloadProgress()

@@ -3,9 +3,9 @@ using UnityEngine;
 
 namespace CalraTo.Utils
 {
-    public class ColorUtils
+    public static class ColorUtils
     {
-        public static Color Parse(string hex)
+        public static Color Parse(this string hex)
         {
             Color newCcolor = Color.black;
 

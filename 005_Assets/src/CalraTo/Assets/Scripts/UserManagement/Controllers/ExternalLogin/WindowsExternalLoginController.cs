@@ -155,7 +155,7 @@ namespace CalraTo.UserManagement.Controllers.ExternalLogin
 
             File.Delete(filePath);
 
-            if (loginData.LoginStatus == Enums.ExternalLoginStatus.COMPLETE)
+            if (loginData.LoginStatus == Enums.ExternalLoginStatus.SUCCESS)
             {
                 LoginComplete(loginData);
             }
