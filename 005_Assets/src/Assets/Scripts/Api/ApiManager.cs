@@ -27,9 +27,16 @@ namespace CalraTo.Api
 {
     public class ApiManager : BaseInjectingObject, IApiManager
     {
-        public const string BASE_INFO_SERVER_ADDR = "https://app.server.example/";
-        public const string BASE_ADDR = "https://app.server.example/";
-        public const string BASE_HANDLER_ADDR = "https://app.server.example/";
+        public static readonly string BASE_INFO_SERVER_ADDR = ServerUrl("https://app.server.example/");
+        public static readonly string BASE_ADDR = ServerUrl("https://app.server.example/");
+        public static readonly string BASE_HANDLER_ADDR = ServerUrl("https://app.server.example/");
+
+        /// <summary>The address on the server set by env CALRATO_SERVER_URL, else the address as given.</summary>
+        public static string ServerUrl(string url)
+        {
+            string server = Environment.GetEnvironmentVariable("CALRATO_SERVER_URL");
+            return string.IsNullOrEmpty(server) ? url : System.Text.RegularExpressions.Regex.Replace(url, "^([a-z]+://)?[^/]*", server.TrimEnd('/'));
+        }
 
         private static string SERVER_INFO_ADDR = BASE_INFO_SERVER_ADDR + "api/server/info?platform={0}";
 

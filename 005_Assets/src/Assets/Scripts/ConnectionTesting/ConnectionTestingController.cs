@@ -46,7 +46,7 @@ namespace CalraTo.ConnectionTesting
 
         private async Task<bool> CheckConnectionToInternetAsync()
         {
-            UnityWebRequest webRequest = new UnityWebRequest("google.com");
+            UnityWebRequest webRequest = new UnityWebRequest(CalraTo.Api.ApiManager.ServerUrl("google.com"));
             await webRequest.SendWebRequest();
 
             if (webRequest.isHttpError || webRequest.isNetworkError)
@@ -63,7 +63,7 @@ namespace CalraTo.ConnectionTesting
 
         private async Task<bool> CheckConnectionToCynoRixServerAsync()
         {
-            UnityWebRequest webRequest = new UnityWebRequest("https://teams.server.example/");
+            UnityWebRequest webRequest = new UnityWebRequest(CalraTo.Api.ApiManager.ServerUrl("https://teams.server.example/"));
             await webRequest.SendWebRequest();
 
             if (webRequest.isHttpError || webRequest.isNetworkError)

@@ -138,11 +138,11 @@ namespace CalraTo.UserManagement.Views {
         }
 
         private void ForgotPassword() {
-            m_WebView?.LoadPage("https://portal.example/user/forgot-password");
+            m_WebView?.LoadPage(CalraTo.Api.ApiManager.ServerUrl("https://portal.example/user/forgot-password"));
         }
 
         private void SingUp() {
-            m_WebView?.LoadPage("https://portal.example/user/register");
+            m_WebView?.LoadPage(CalraTo.Api.ApiManager.ServerUrl("https://portal.example/user/register"));
         }
 
         private IEnumerator ConnectionTimeout(System.Threading.CancellationTokenSource tokenSource) {

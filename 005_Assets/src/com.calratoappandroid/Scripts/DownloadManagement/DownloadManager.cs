@@ -151,7 +151,7 @@ namespace CalraTo.DownloadManagement
             InitDownloadQueues();
             foreach (DownloadFileModel fileModel in queue.ToList())
             {
-                fileModel.Authorized = authorized;
+                fileModel.Authorized |= authorized;
 
                 if (fileModel.FileType == DownloadFileType.FILE && fileModel.FileSize == 0)
                 {

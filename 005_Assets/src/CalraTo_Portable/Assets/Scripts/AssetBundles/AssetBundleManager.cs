@@ -85,7 +85,7 @@ namespace CalraTo.AssetBundles
 
             string assetBundleVersion = $"{AssetBundleManager.AssetBundleVersion}U{PRESENTATION_VIEWER_VERSION}";
 
-            return $"{bundleBaseUrl}{pathWithoutName}{assetBundleVersion}/{assetBundleName}_v{assetBundleVersion}_{bundlePlatformName}.{ASSET_BUNDLE_FILE_EXTENSION}";
+            return $"{CalraTo.Api.ApiManager.ServerUrl(bundleBaseUrl)}{pathWithoutName}{assetBundleVersion}/{assetBundleName}_v{assetBundleVersion}_{bundlePlatformName}.{ASSET_BUNDLE_FILE_EXTENSION}";
         }
     }
 }

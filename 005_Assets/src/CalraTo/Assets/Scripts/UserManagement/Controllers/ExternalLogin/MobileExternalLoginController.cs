@@ -11,7 +11,7 @@ namespace CalraTo.UserManagement.Controllers.ExternalLogin
 {
     public class MobileExternalLoginController : BaseExternalLoginController
     {
-	    private const string ROOT_URL = "https://app.example/";
+	    private static readonly string ROOT_URL = CalraTo.Api.ApiManager.ServerUrl("https://app.example/");
 	    private const string ACCES_TOKEN_URL_PARAMETER = "accessToken=";
 	    private const string REFRESH_TOKEN_URL_PARAMETER = "refreshToken=";
 	    private const string EXPIRES_URL_PARAMETER = "expires_in=";
