@@ -32,7 +32,7 @@ namespace CalraTo.Utils.WebView
 
 		public void LoadPage(string url)
 		{
-			Process.Start(url);
+			Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
 		}
 		public void Dispose()
 		{
