@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using System.Threading.Tasks;
-using CalraTo.DeviceUtils;
 using UnityEngine.Networking;
 using System;
 using DependencyInjectionFramework;
