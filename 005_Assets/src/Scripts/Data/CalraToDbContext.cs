@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using DependencyInjectionFramework;
 using Newtonsoft.Json;
 using CalraTo.Data.Attributes;
-using CalraTo.Data.Interfaces;
 using CalraTo.Data.Models.Data;
 using CalraTo.FileManagement;
 using CalraTo.FileManagement.CalraToFiles.Models;
@@ -17,7 +16,7 @@ using CalraTo.SettingsManagement.Models;
 using CalraTo.ShareFilesManagement.Models;
 using CalraTo.UserManagement.Models;
 using CalraTo.Utils;
-using SQLite4Unity3d;
+using SQLite;
 using UnityEngine;
 using Exception = System.Exception;
 using File = System.IO.File;
@@ -119,7 +118,7 @@ namespace CalraTo.Data
                 {
                     if (!CheckCorrectMapping(item))
                     {
-                        Connection.MigrateTable(Connection.GetMapping(item));
+                        Connection.CreateTable(item);
                     }
                 }
             }

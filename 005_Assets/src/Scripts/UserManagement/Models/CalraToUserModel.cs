@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 using CalraTo.Data.Attributes;
 using CalraTo.LocalizationManagement;
 using System;
-using SQLite4Unity3d;
+using SQLite;
 
 namespace CalraTo.UserManagement.Models {
     // MODEL FOR LOCAL DATABASE

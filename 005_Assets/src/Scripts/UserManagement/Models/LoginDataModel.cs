@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 using CalraTo.Data.Attributes;
 using System;
 using System.Collections.Generic;
-using SQLite4Unity3d;
+using SQLite;
 
 namespace CalraTo.UserManagement.Models {
     // MODEL FOR LOCAL DATABASE

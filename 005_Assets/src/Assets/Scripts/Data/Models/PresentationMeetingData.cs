@@ -1,7 +1,7 @@
 using CalraTo.Crm.Pipedrive;
 using CalraTo.Data.Attributes;
 using CalraTo.MeetingsManagement.Models;
-using SQLite4Unity3d;
+using SQLite;
 
 namespace CalraTo.Data.Models.Data
 {

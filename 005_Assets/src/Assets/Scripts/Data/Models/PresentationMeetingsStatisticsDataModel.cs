@@ -2,7 +2,7 @@ using System;
 using CalraTo.Data.Attributes;
 using CalraTo.MeetingsManagement.Models;
 using CalraTo.Shared;
-using SQLite4Unity3d;
+using SQLite;
 
 namespace CalraTo.Data.Models.Data
 {

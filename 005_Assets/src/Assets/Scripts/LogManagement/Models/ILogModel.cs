@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using System;
-using SQLite4Unity3d;
+using SQLite;
 
 namespace CalraTo.LogManagement.Models
 {

@@ -4,7 +4,7 @@ namespace CalraTo.MeetingsManagement.Models
 	using System.Collections.Generic;
 	using Data.Attributes;
 	using Newtonsoft.Json;
-	using SQLite4Unity3d;
+	using SQLite;
 
 	[CalraToDbTable(nameof(CrmExportTable))]
 	public class CrmExportTable

@@ -5,7 +5,7 @@ namespace CalraTo.MeetingsManagement.Models
 	using Data.Attributes;
 	using Newtonsoft.Json;
 	using CalraTo.ShareFilesManagement.Models;
-	using SQLite4Unity3d;
+	using SQLite;
 	using System;
 
 	[CalraToDbTable("Meetings")]

@@ -1,7 +1,7 @@
 namespace CalraTo.MeetingsManagement.Models
 {
     using Data.Attributes;
-    using SQLite4Unity3d;
+    using SQLite;
     using System;
 
     [CalraToDbTable(nameof(MeetingBackup))]

@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using CalraTo.Data.Attributes;
-using SQLite4Unity3d;
+using SQLite;
 
 namespace CalraTo.FileManagement.CalraToFiles.Models
 {

@@ -2,7 +2,7 @@ using System.IO;
 using Newtonsoft.Json;
 using CalraTo.Data;
 using CalraTo.Data.Attributes;
-using SQLite4Unity3d;
+using SQLite;
 
 namespace CalraTo.ShareFilesManagement.Models
 {

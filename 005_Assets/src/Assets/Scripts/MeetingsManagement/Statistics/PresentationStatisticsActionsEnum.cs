@@ -1,0 +1,12 @@
+namespace CalraTo.Shared
+{
+	public enum PresentationStatisticsActionsEnum
+	{
+		Open,
+		Leave,
+		CloseOrLeaveSlide,
+		GoToSlide,
+		CloseAction,
+		OpenPresentation = Open
+	}
+}
