@@ -1,7 +1,6 @@
 using UnityEngine;
 using SQLite;
 
-using CalraTo.Data.Database;
 using CalraTo.Data.Models;
 using CalraTo.Data.Attributes;
 
