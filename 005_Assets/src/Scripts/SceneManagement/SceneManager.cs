@@ -8,6 +8,8 @@ namespace CalraTo.SceneManagement
 {
 	public class SceneManager : BaseInjectableObject, ISceneManager
 	{
+		public enum Scene { HomeScreen, FileLinksScreen }
+
 		public event EventHandler<string> OnSceneChanged;
 		
 		private string m_ActualScene = "LoginScreen";
