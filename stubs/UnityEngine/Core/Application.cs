@@ -1,0 +1,72 @@
+// Stand-in for the Unity engine: Application (paths in the repository and the user's folder, version, platform, quit).
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum SystemLanguage { Czech = 6, English = 10, German = 15, Slovak = 35, Unknown = 42 }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public delegate void LowMemoryCallback();
+        public static event LogCallback logMessageReceived;
+        public static event LogCallback logMessageReceivedThreaded;
+        public static event LowMemoryCallback lowMemory;
+        public static event Action quitting;
+
+        // The app's version; the oldest compatible one the code names (InitApp) is 2.1.31.
+        public static string version => "2.1.31";
+        public static string productName => "CalraTo";
+        public static string companyName => "CalraTo";
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static bool runInBackground { get; set; } = true;
+        public static int targetFrameRate { get; set; } = -1;
+        public static SystemLanguage systemLanguage => SystemLanguage.English;
+        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static RuntimePlatform platform =>
+            RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer :
+            RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+        public static bool isMobilePlatform => false;
+
+        #region Paths
+        private static string s_Root;
+        // The repository holding the six numbered folders, found upwards from the working directory or the program.
+        internal static string ProjectRoot => s_Root ??= FindRoot(Directory.GetCurrentDirectory()) ?? FindRoot(AppContext.BaseDirectory) ?? Directory.GetCurrentDirectory();
+        private static string FindRoot(string dir)
+        {
+            for (var d = new DirectoryInfo(dir); d != null; d = d.Parent)
+                if (Directory.Exists(Path.Combine(d.FullName, "005_Assets"))) return d.FullName;
+            return null;
+        }
+
+        public static string dataPath => Environment.GetEnvironmentVariable("UNITY_DATA_PATH") is { Length: > 0 } p ? p : Path.Combine(ProjectRoot, "005_Assets", "src", "Assets");
+        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
+        public static string persistentDataPath => Folder(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") is { Length: > 0 } p ? p
+            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), companyName, productName));
+        public static string temporaryCachePath => Folder(Path.Combine(Path.GetTempPath(), companyName, productName));
+        private static string Folder(string p) { Directory.CreateDirectory(p); return p; }
+        #endregion
+
+        public static void Quit()
+        {
+            quitting?.Invoke();
+            UnityPlayerLoop.QuitRequested = true;
+        }
+        public static void Quit(int exitCode) => Quit();
+
+        // The player opens no browser: the address is logged.
+        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+
+        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        {
+            logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
+            if (Thread.CurrentThread.ManagedThreadId == UnityPlayerLoop.MainThreadId) logMessageReceived?.Invoke(condition, stackTrace, type);
+        }
+    }
+}

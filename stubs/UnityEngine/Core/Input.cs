@@ -1,0 +1,47 @@
+// Stand-in for the Unity engine: Input (keys pressed by the player's `key` command; no mouse or touches).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Delete = 127,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        Mouse0 = 323, Mouse1, Mouse2
+    }
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> s_Queued = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+
+        public static Vector3 mousePosition => Vector3.zero;
+        public static int touchCount => 0;
+        public static Touch GetTouch(int index) => default;
+        public static bool GetKey(KeyCode key) => s_Down.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
+        public static bool GetMouseButton(int button) => false;
+        public static bool GetMouseButtonDown(int button) => false;
+        public static bool GetMouseButtonUp(int button) => false;
+
+        // A key press from the player: down during the next frame, up the frame after.
+        public static void PressKey(KeyCode key) { lock (s_Queued) s_Queued.Add(key); }
+
+        internal static void NextFrame()
+        {
+            s_Up.Clear(); s_Up.UnionWith(s_Down); s_Down.Clear();
+            lock (s_Queued) { s_Down.UnionWith(s_Queued); s_Queued.Clear(); }
+        }
+    }
+}

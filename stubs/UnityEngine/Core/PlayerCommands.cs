@@ -1,0 +1,74 @@
+// Stand-in for the Unity player's screen and keyboard: find objects by path, click, type, press keys, print the hierarchy.
+using System.Linq;
+using System.Text;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    internal interface IShownValue { string ShownValue { get; } }
+    internal interface ITextInput { void TypeText(string text); }
+
+    public static partial class UnityPlayerLoop
+    {
+        // PATH is a GameObject path from a root, e.g. "LoginView/m_LoginButton"; inactive objects are found too.
+        public static GameObject Find(string path)
+        {
+            var parts = path.Trim('/').Split(new[] { '/' }, 2);
+            foreach (var root in GameObject.s_All.Where(g => g.transform.parent == null && g.name == parts[0]).ToArray())
+            {
+                var t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+                if (t != null) return t.gameObject;
+            }
+            return null;
+        }
+
+        // A click on the object: its pointer-click handlers (Button.onClick, Toggle, the scripts' own handlers).
+        public static bool Click(string path)
+        {
+            var go = Find(path);
+            var handlers = go == null ? new IPointerClickHandler[0] : go.GetComponents<IPointerClickHandler>();
+            if (handlers.Length == 0) { Debug.LogWarning($"Nothing to click at '{path}'."); return false; }
+            EventSystem.Select(go);
+            foreach (var h in handlers) h.OnPointerClick(new PointerEventData(EventSystem.current));
+            return true;
+        }
+
+        // Types into an input field: selects it, sets its text (onValueChanged) and ends the edit (onEndEdit).
+        public static bool TypeText(string path, string text)
+        {
+            var go = Find(path);
+            var field = go == null ? null : go.GetComponent<ITextInput>();
+            if (field == null) { Debug.LogWarning($"No input field at '{path}'."); return false; }
+            EventSystem.Select(go);
+            field.TypeText(text);
+            return true;
+        }
+
+        public static void Key(KeyCode key) => Input.PressKey(key);
+
+        public static string Tree(string path = null)
+        {
+            var sb = new StringBuilder();
+            if (!string.IsNullOrEmpty(path))
+            {
+                var go = Find(path);
+                if (go == null) return $"No object at '{path}'.";
+                Print(go, 0, sb);
+            }
+            else foreach (var root in GameObject.s_All.Where(g => g.transform.parent == null).ToArray()) Print(root, 0, sb);
+            return sb.ToString().TrimEnd();
+        }
+
+        private static void Print(GameObject go, int depth, StringBuilder sb)
+        {
+            sb.Append(' ', depth * 2).Append(go.name);
+            var comps = go.m_Components.Where(c => !(c is Transform)).Select(c => c.GetType().Name).ToArray();
+            if (comps.Length > 0) sb.Append(" [").Append(string.Join(", ", comps)).Append(']');
+            if (go.m_IsAsset) sb.Append(" (prefab)");
+            else if (!go.activeSelf) sb.Append(" (inactive)");
+            foreach (var v in go.m_Components.OfType<IShownValue>()) sb.Append(" \"").Append(v.ShownValue).Append('"');
+            sb.AppendLine();
+            foreach (var child in go.transform.m_Children) Print(child.gameObject, depth + 1, sb);
+        }
+    }
+}

@@ -1,0 +1,75 @@
+// Stand-in for the Unity engine: Resources (files in every `Resources` folder under the six top folders), TextAsset, ScriptableObject.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        private readonly byte[] m_Bytes;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text); }
+        internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
+        public byte[] bytes => m_Bytes;
+        public string text => new StreamReader(new MemoryStream(m_Bytes), true).ReadToEnd();
+        public override string ToString() => text;
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Object.CreateInstance(type);
+    }
+
+    public class ResourceRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+    }
+
+    public static class Resources
+    {
+        private static string[] s_Folders;
+        private static IEnumerable<string> Folders => s_Folders ??= Directory.GetDirectories(Application.ProjectRoot, "00*")
+            .SelectMany(d => Directory.GetDirectories(d, "Resources", SearchOption.AllDirectories)).ToArray();
+
+        private static IEnumerable<string> Files(string path) => Folders
+            .Select(f => Path.Combine(f, Path.GetDirectoryName(path) ?? ""))
+            .Where(Directory.Exists)
+            .SelectMany(d => Directory.GetFiles(d, Path.GetFileName(path) + ".*"))
+            .Where(f => !f.EndsWith(".meta"));
+
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static Object Load(string path, Type type) => Files(path).Select(f => Asset(f, type)).FirstOrDefault(a => a != null);
+
+        public static T[] LoadAll<T>(string path) where T : Object => Folders
+            .Select(f => Path.Combine(f, path)).Where(Directory.Exists)
+            .SelectMany(d => Directory.GetFiles(d)).Where(f => !f.EndsWith(".meta"))
+            .Select(f => Asset(f, typeof(T))).OfType<T>().ToArray();
+
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            var request = new ResourceRequest { asset = Load(path, type) };
+            request.Complete();
+            return request;
+        }
+
+        public static void UnloadAsset(Object assetToUnload) { }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var op = new AsyncOperation();
+            op.Complete();
+            return op;
+        }
+
+        // A file as the asset type asked for: text and binary files are TextAssets.
+        private static Object Asset(string file, Type type)
+        {
+            if (type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+            return null;
+        }
+    }
+}

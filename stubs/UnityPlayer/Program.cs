@@ -1,0 +1,55 @@
+// Stand-in for the Unity player: the first scene from the command line, screen and keyboard from standard input.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        var roots = new List<string>();
+        var scenes = new List<KeyValuePair<string, string[]>>();
+        var with = new Dictionary<string, string[]>();
+        for (int i = 0; i < args.Length; i++)
+        {
+            if ((args[i] == "--scene" || args[i] == "--with") && i + 1 < args.Length)
+            {
+                var pair = args[++i].Split('=', 2);
+                var comps = pair.Length > 1 ? pair[1].Split(',', StringSplitOptions.RemoveEmptyEntries) : new string[0];
+                if (args[i - 1] == "--scene") scenes.Add(new KeyValuePair<string, string[]>(pair[0], comps)); else with[pair[0]] = comps;
+            }
+            else roots.Add(args[i]);
+        }
+
+        var commands = new ConcurrentQueue<string>();
+        new Thread(() => { string line; while ((line = Console.ReadLine()) != null) commands.Enqueue(line); }) { IsBackground = true }.Start();
+        UnityPlayerLoop.Boot(Assembly.Load("Assembly-CSharp"), roots, scenes, with);
+        float waitUntil = 0f;
+        UnityPlayerLoop.Run(() =>
+        {
+            if (Time.realtimeSinceStartup < waitUntil || !commands.TryDequeue(out var line)) return false;
+            var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return false;
+            string arg = parts.Length > 1 ? parts[1] : null;
+            switch (parts[0])
+            {
+                case "click": UnityPlayerLoop.Click(arg); break;
+                case "type": UnityPlayerLoop.TypeText(arg, parts.Length > 2 ? parts[2] : ""); break;
+                case "key":
+                    if (Enum.TryParse<KeyCode>(arg, true, out var key)) UnityPlayerLoop.Key(key);
+                    else Console.WriteLine($"Unknown key '{arg}'.");
+                    break;
+                case "wait": waitUntil = Time.realtimeSinceStartup + float.Parse(arg ?? "0", CultureInfo.InvariantCulture); break;
+                case "tree": Console.WriteLine(UnityPlayerLoop.Tree(arg)); break;
+                case "quit": Application.Quit(); break;
+                default: Console.WriteLine($"Unknown command '{parts[0]}'. Commands: click PATH, type PATH TEXT, key KEYCODE, wait SECONDS, tree [PATH], quit"); break;
+            }
+            return false;
+        });
+        return 0;
+    }
+}
