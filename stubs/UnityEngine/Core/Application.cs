@@ -16,7 +16,7 @@ namespace UnityEngine
         public delegate void LowMemoryCallback();
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
-        public static event LowMemoryCallback lowMemory;
+        public static event LowMemoryCallback lowMemory { add { } remove { } }
         public static event Action quitting;
 
         // The app's version; the oldest compatible one the code names (InitApp) is 2.1.31.

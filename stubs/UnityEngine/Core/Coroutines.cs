@@ -15,6 +15,7 @@ namespace UnityEngine
         internal float m_ResumeAt;
         internal Func<bool> m_Ready;
         internal int m_Frame;
+        internal Action<Exception> m_Finished;
         internal Coroutine(IEnumerator root, MonoBehaviour owner) { m_Root = root; m_Owner = owner; m_Stack.Push(root); }
 
         internal bool CanResume(bool endOfFrame) => !m_Done && m_EndOfFrame == endOfFrame && m_Frame != Time.frameCount && Time.time >= m_ResumeAt && (m_Ready == null || m_Ready());
@@ -28,7 +29,12 @@ namespace UnityEngine
                 var top = m_Stack.Peek();
                 bool moved;
                 try { moved = top.MoveNext(); }
-                catch (Exception ex) { Debug.LogException(ex, m_Owner); m_Done = true; return; }
+                catch (Exception ex)
+                {
+                    m_Done = true;
+                    if (m_Finished != null) m_Finished(ex); else Debug.LogException(ex, m_Owner);
+                    return;
+                }
                 if (!moved) { m_Stack.Pop(); continue; }
                 switch (top.Current)
                 {
@@ -41,6 +47,7 @@ namespace UnityEngine
                 }
             }
             m_Done = true;
+            m_Finished?.Invoke(null);
         }
     }
 

@@ -60,7 +60,7 @@ namespace UnityEngine
             foreach (var r in componentType.GetCustomAttributes<RequireComponent>(true))
                 foreach (var t in r.Types)
                     if (t != null && GetComponent(t) == null) AddComponent(t);
-            var c = (Component)CreateInstance(componentType);
+            var c = (Component)NewInstance(componentType);
             Attach(c);
             if (activeInHierarchy && c is MonoBehaviour mb) mb.Wake();
             return c;
@@ -150,7 +150,7 @@ namespace UnityEngine
             map[transform] = go.transform;
             go.transform.CopyLocal(transform);
             foreach (var c in m_Components)
-                if (!(c is Transform)) { var copy = (Component)CreateInstance(c.GetType()); go.Attach(copy); map[c] = copy; }
+                if (!(c is Transform)) { var copy = (Component)NewInstance(c.GetType()); go.Attach(copy); map[c] = copy; }
             foreach (var child in transform.m_Children)
                 child.gameObject.CloneTree(map).transform.SetParent(go.transform, false);
             s_All.Add(go);

@@ -103,7 +103,7 @@ namespace UnityEngine
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null)
             {
-                var copy = (Object)CreateInstance(original.GetType());
+                var copy = (Object)NewInstance(original.GetType());
                 CopyFields(original, copy, new Dictionary<object, object>());
                 copy.name = original.name + "(Clone)";
                 return copy;
@@ -119,7 +119,7 @@ namespace UnityEngine
             return original is GameObject ? clone : (Object)map[original];
         }
 
-        internal static object CreateInstance(Type t)
+        internal static object NewInstance(Type t)
         {
             if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
                 return RuntimeHelpers.GetUninitializedObject(t);
@@ -131,7 +131,7 @@ namespace UnityEngine
         {
             for (var t = from.GetType(); t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType))
+                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType))
                         f.SetValue(to, CopyValue(f.GetValue(from), map));
         }
 
@@ -139,7 +139,7 @@ namespace UnityEngine
         {
             if (t.IsArray) return Serialized(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(t.GetGenericArguments()[0]);
-            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || (t.IsSerializable && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) && !typeof(IDictionary).IsAssignableFrom(t));
+            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) && !typeof(IDictionary).IsAssignableFrom(t));
         }
 
         private static object CopyValue(object v, Dictionary<object, object> map)
@@ -148,7 +148,7 @@ namespace UnityEngine
             {
                 case null: case string _: case ValueType _: return v;
                 case Object o: return map.TryGetValue(o, out var m) ? m : o;
-                case Events.UnityEventBase e: return CreateInstance(e.GetType());
+                case Events.UnityEventBase e: return NewInstance(e.GetType());
                 case Array a:
                     var arr = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
                     for (int i = 0; i < a.Length; i++) arr.SetValue(CopyValue(a.GetValue(i), map), i);
@@ -158,7 +158,7 @@ namespace UnityEngine
                     foreach (var x in l) list.Add(CopyValue(x, map));
                     return list;
             }
-            var copy = CreateInstance(v.GetType());
+            var copy = NewInstance(v.GetType());
             CopyFields(v, copy, map);
             return copy;
         }

@@ -20,7 +20,7 @@ namespace UnityEngine
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Object.CreateInstance(type);
+        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)NewInstance(type);
     }
 
     public class ResourceRequest : AsyncOperation
