@@ -26,7 +26,10 @@ namespace UnityEngine
         {
             string text = message?.ToString() ?? "Null";
             lock (s_Lock)
+            {
                 Console.WriteLine(type == LogType.Log ? text : $"[{type}] {text}");
+                if (type == LogType.Exception) Console.Error.WriteLine(stackTrace);
+            }
             Application.RaiseLog(text, stackTrace ?? "", type);
         }
     }

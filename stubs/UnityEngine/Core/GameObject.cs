@@ -21,8 +21,7 @@ namespace UnityEngine
         {
             this.name = name;
             m_Scene = SceneManagement.SceneManager.ActiveSceneIndex;
-            bool rect = components.Any(IsUiType);
-            Attach(rect ? new RectTransform() : new Transform());
+            Attach(new RectTransform());
             s_All.Add(this);
             foreach (var t in components) AddComponent(t);
         }
@@ -43,8 +42,6 @@ namespace UnityEngine
             if (c is Transform t) transform = t;
         }
 
-        private static bool IsUiType(Type t) => t != null && (typeof(RectTransform).IsAssignableFrom(t) || typeof(EventSystems.UIBehaviour).IsAssignableFrom(t) || t.GetCustomAttributes<RequireComponent>(true).Any(r => r.Types.Any(x => x == typeof(RectTransform))));
-
         #region Components
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -55,7 +52,6 @@ namespace UnityEngine
                 Debug.LogError($"AddComponent asking for invalid type {componentType}");
                 return null;
             }
-            if (IsUiType(componentType) && !(transform is RectTransform)) UseRectTransform();
             if (componentType == typeof(RectTransform) || componentType == typeof(Transform)) return transform;
             foreach (var r in componentType.GetCustomAttributes<RequireComponent>(true))
                 foreach (var t in r.Types)
@@ -64,17 +60,6 @@ namespace UnityEngine
             Attach(c);
             if (activeInHierarchy && c is MonoBehaviour mb) mb.Wake();
             return c;
-        }
-
-        private void UseRectTransform()
-        {
-            var old = transform;
-            var rt = new RectTransform();
-            rt.TakeOver(old);
-            m_Components[m_Components.IndexOf(old)] = rt;
-            rt.m_GameObject = this;
-            transform = rt;
-            old.m_Destroyed = true;
         }
 
         internal void RemoveComponent(Component c)
@@ -127,7 +112,7 @@ namespace UnityEngine
                 if (child.gameObject.m_Active) child.gameObject.HierarchyActiveChanged(nowActive);
         }
 
-        internal void BringToLife() { if (activeInHierarchy) HierarchyActiveChanged(true); }
+        internal void BringToLife() { m_IsAsset = false; if (activeInHierarchy) HierarchyActiveChanged(true); }
 
         internal void DestroyGameObject()
         {
@@ -141,18 +126,21 @@ namespace UnityEngine
             s_All.Remove(this);
         }
 
+        // Copies the tree's objects and components (their fields are copied after, through the map); it stays asleep till BringToLife.
         internal GameObject CloneTree(Dictionary<object, object> map)
         {
-            var go = new GameObject(name) { m_Active = m_Active, tag = tag, layer = layer, hideFlags = hideFlags };
+            var go = new GameObject(name) { m_Active = m_Active, tag = tag, layer = layer, hideFlags = hideFlags, m_IsAsset = true };
             s_All.Remove(go);
             map[this] = go;
-            if (transform is RectTransform) go.UseRectTransform();
             map[transform] = go.transform;
-            go.transform.CopyLocal(transform);
             foreach (var c in m_Components)
                 if (!(c is Transform)) { var copy = (Component)NewInstance(c.GetType()); go.Attach(copy); map[c] = copy; }
             foreach (var child in transform.m_Children)
-                child.gameObject.CloneTree(map).transform.SetParent(go.transform, false);
+            {
+                var c = child.gameObject.CloneTree(map);
+                c.transform.SetParent(go.transform, false);
+                c.m_IsAsset = child.gameObject.m_IsAsset;
+            }
             s_All.Add(go);
             return go;
         }

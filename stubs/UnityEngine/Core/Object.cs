@@ -83,7 +83,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
                 foreach (var c in go.m_Components.ToArray())
-                    if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled || !(c is MonoBehaviour))) yield return c;
+                    if (type.IsInstanceOfType(c)) yield return c;
             }
         }
         #endregion

@@ -1,4 +1,5 @@
 // Stand-in for the Unity player's screen and keyboard: find objects by path, click, type, press keys, print the hierarchy.
+using System;
 using System.Linq;
 using System.Text;
 using UnityEngine.EventSystems;
@@ -29,7 +30,8 @@ namespace UnityEngine
             var handlers = go == null ? new IPointerClickHandler[0] : go.GetComponents<IPointerClickHandler>();
             if (handlers.Length == 0) { Debug.LogWarning($"Nothing to click at '{path}'."); return false; }
             EventSystem.Select(go);
-            foreach (var h in handlers) h.OnPointerClick(new PointerEventData(EventSystem.current));
+            foreach (var h in handlers)
+                try { h.OnPointerClick(new PointerEventData(EventSystem.current)); } catch (Exception ex) { Debug.LogException(ex); }
             return true;
         }
 
@@ -40,7 +42,7 @@ namespace UnityEngine
             var field = go == null ? null : go.GetComponent<ITextInput>();
             if (field == null) { Debug.LogWarning($"No input field at '{path}'."); return false; }
             EventSystem.Select(go);
-            field.TypeText(text);
+            try { field.TypeText(text); } catch (Exception ex) { Debug.LogException(ex); }
             return true;
         }
 

@@ -114,20 +114,6 @@ namespace UnityEngine
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
         #endregion
-
-        internal void CopyLocal(Transform from)
-        {
-            m_LocalPosition = from.m_LocalPosition; m_LocalRotation = from.m_LocalRotation; m_LocalScale = from.m_LocalScale;
-            if (this is RectTransform r && from is RectTransform f) r.CopyRect(f);
-        }
-
-        internal void TakeOver(Transform old)
-        {
-            CopyLocal(old);
-            m_Parent = old.m_Parent;
-            if (m_Parent != null) m_Parent.m_Children[m_Parent.m_Children.IndexOf(old)] = this;
-            foreach (var c in old.m_Children) { c.m_Parent = this; m_Children.Add(c); }
-        }
     }
 
     public class RectTransform : Transform
@@ -135,10 +121,8 @@ namespace UnityEngine
         [SerializeField] private Vector2 m_SizeDelta = new Vector2(100, 100);
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Rect rect => new Rect(-pivot.x * m_SizeDelta.x, -pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
-        internal void CopyRect(RectTransform f) { m_SizeDelta = f.m_SizeDelta; pivot = f.pivot; anchorMin = f.anchorMin; anchorMax = f.anchorMax; }
+        [SerializeField] private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
+        public Rect rect => new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
     }
 }
