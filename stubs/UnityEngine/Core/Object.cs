@@ -103,8 +103,8 @@ namespace UnityEngine
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null)
             {
-                var copy = (Object)NewInstance(original.GetType());
-                CopyFields(original, copy, new Dictionary<object, object>());
+                var copy = original is Material m ? new Material(m) : (Object)NewInstance(original.GetType());
+                if (!(copy is Material)) CopyFields(original, copy, new Dictionary<object, object>());
                 copy.name = original.name + "(Clone)";
                 return copy;
             }

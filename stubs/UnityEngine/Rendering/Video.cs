@@ -1,0 +1,25 @@
+// Stand-in for the Unity engine: UnityEngine.Video (a player that keeps its state; no frames are decoded).
+namespace UnityEngine.Video
+{
+    public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
+    public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
+
+    public class VideoPlayer : Behaviour
+    {
+        public bool playOnAwake { get; set; } = true;
+        public VideoRenderMode renderMode { get; set; }
+        public RenderTexture targetTexture { get; set; }
+        public string url { get; set; }
+        public VideoAudioOutputMode audioOutputMode { get; set; }
+        public ushort controlledAudioTrackCount { get; set; }
+        public bool isPrepared { get; private set; }
+        public bool isPlaying { get; private set; }
+        public double time { get; set; }
+        public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
+        public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
+        public void Prepare() => isPrepared = true;
+        public void Play() { isPrepared = true; isPlaying = true; }
+        public void Pause() => isPlaying = false;
+        public void Stop() { isPlaying = false; time = 0; }
+    }
+}
