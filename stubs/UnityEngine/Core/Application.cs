@@ -17,14 +17,11 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
         public static event LowMemoryCallback lowMemory { add { } remove { } }
-        public static event Action quitting;
 
         // The app's version; the oldest compatible one the code names (InitApp) is 2.1.31.
         public static string version => "2.1.31";
-        public static string productName => "CalraTo";
-        public static string companyName => "CalraTo";
+        private const string Company = "CalraTo", Product = "CalraTo";
         public static bool isEditor => false;
-        public static bool isPlaying => true;
         public static bool runInBackground { get; set; } = true;
         public static int targetFrameRate { get; set; } = -1;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
@@ -32,7 +29,6 @@ namespace UnityEngine
         public static RuntimePlatform platform =>
             RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer :
             RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-        public static bool isMobilePlatform => false;
 
         #region Paths
         private static string s_Root;
@@ -48,14 +44,13 @@ namespace UnityEngine
         public static string dataPath => Environment.GetEnvironmentVariable("UNITY_DATA_PATH") is { Length: > 0 } p ? p : Path.Combine(ProjectRoot, "005_Assets", "src", "Assets");
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static string persistentDataPath => Folder(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") is { Length: > 0 } p ? p
-            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), companyName, productName));
-        public static string temporaryCachePath => Folder(Path.Combine(Path.GetTempPath(), companyName, productName));
+            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), Company, Product));
+        public static string temporaryCachePath => Folder(Path.Combine(Path.GetTempPath(), Company, Product));
         private static string Folder(string p) { Directory.CreateDirectory(p); return p; }
         #endregion
 
         public static void Quit()
         {
-            quitting?.Invoke();
             UnityPlayerLoop.QuitRequested = true;
         }
         public static void Quit(int exitCode) => Quit();

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Root;
-        internal string m_Method;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Done, m_EndOfFrame;
         internal float m_ResumeAt;

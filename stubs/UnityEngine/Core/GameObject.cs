@@ -33,7 +33,6 @@ namespace UnityEngine
         public bool activeSelf => m_Active;
         public bool activeInHierarchy => m_Active && !m_Destroyed && !m_IsAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public SceneManagement.Scene scene => new SceneManagement.Scene(transform.root.gameObject.m_Scene);
-        public bool CompareTag(string t) => tag == t;
 
         private void Attach(Component c)
         {
@@ -72,17 +71,10 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => m_Components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.m_Destroyed);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
         public Component[] GetComponents(Type type) => m_Components.Where(type.IsInstanceOfType).ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Subtree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent)
-                if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T c && c != null) return c;
-            return default;
-        }
 
         internal IEnumerable<GameObject> Subtree(bool includeInactive)
         {
@@ -159,9 +151,6 @@ namespace UnityEngine
             }
             return s_All.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => s_All.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => s_All.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
@@ -170,11 +159,6 @@ namespace UnityEngine
                 received |= mb.Receive(methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError($"SendMessage {methodName} has no receiver!");
-        }
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var g in Subtree(false).ToArray()) g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
         #endregion
     }

@@ -80,11 +80,8 @@ namespace UnityEngine
             }
             return UnityPlayerLoop.StartCoroutine(routine, this);
         }
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)FindMethod(GetType(), methodName, 0).Invoke(this, null));
         public void StopCoroutine(IEnumerator routine) => UnityPlayerLoop.StopCoroutines(c => c.m_Owner == this && c.m_Root == routine);
         public void StopCoroutine(Coroutine routine) => UnityPlayerLoop.StopCoroutines(c => c == routine);
-        public void StopCoroutine(string methodName) => UnityPlayerLoop.StopCoroutines(c => c.m_Owner == this && c.m_Method == methodName);
-        public void StopAllCoroutines() => UnityPlayerLoop.StopCoroutinesOf(this);
         #endregion
 
         #region Invoke
@@ -95,7 +92,5 @@ namespace UnityEngine
         public bool IsInvoking(string methodName) => UnityPlayerLoop.s_Timers.Exists(t => t.Owner == this && t.Method == methodName);
         public bool IsInvoking() => UnityPlayerLoop.s_Timers.Exists(t => t.Owner == this);
         #endregion
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -26,7 +26,6 @@ namespace UnityEngine
             set { if (this is Component c && c.gameObject != null) c.gameObject.name = value; else m_Name = value; }
         }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => m_InstanceId;
         public override string ToString() => $"{name} ({GetType().FullName})";
 
         public static implicit operator bool(Object o) => !(o is null) && !o.m_Destroyed;

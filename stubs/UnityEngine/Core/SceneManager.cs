@@ -13,9 +13,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(int index) { m_Index = index; }
         public int buildIndex => m_Index;
         public string name => SceneManager.NameOf(m_Index);
-        public bool isLoaded => m_Index == SceneManager.ActiveSceneIndex || m_Index == SceneManager.DontDestroyScene;
-        public bool IsValid() => m_Index == SceneManager.DontDestroyScene || (m_Index >= 0 && m_Index < SceneManager.sceneCountInBuildSettings);
-        public GameObject[] GetRootGameObjects() { int i = m_Index; return GameObject.s_All.Where(g => g.transform.parent == null && !g.m_IsAsset && g.m_Scene == i).ToArray(); }
     }
 
     public static class SceneManager
@@ -26,7 +23,6 @@ namespace UnityEngine.SceneManagement
         private static AsyncOperation s_PendingOp;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCountInBuildSettings => SceneBuilder.Count;
         internal static string NameOf(int index) => index == DontDestroyScene ? "DontDestroyOnLoad" : SceneBuilder.NameOf(index);
 
         public static Scene GetActiveScene() => new Scene(ActiveSceneIndex);

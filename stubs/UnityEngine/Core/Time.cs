@@ -6,19 +6,14 @@ namespace UnityEngine
         private static float s_LevelLoadTime;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float timeScale { get; set; } = 1f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static int frameCount { get; private set; }
+        internal const float maximumDeltaTime = 0.3333333f;
+        internal static int frameCount { get; private set; }
         public static float realtimeSinceStartup => UnityPlayerLoop.RealTime;
         public static float timeSinceLevelLoad => time - s_LevelLoadTime;
 
         internal static void Advance(float realDelta)
         {
-            unscaledDeltaTime = realDelta;
-            unscaledTime += realDelta;
-            deltaTime = realDelta * timeScale;
+            deltaTime = realDelta;
             time += deltaTime;
             frameCount++;
         }

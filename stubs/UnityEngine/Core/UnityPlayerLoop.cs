@@ -127,7 +127,7 @@ namespace UnityEngine
         internal static Coroutine StartCoroutine(IEnumerator routine, MonoBehaviour owner)
         {
             if (routine == null) return null;
-            var c = new Coroutine(routine, owner) { m_Method = routine.GetType().Name.Split('>')[0].TrimStart('<') };
+            var c = new Coroutine(routine, owner);
             s_Coroutines.Add(c);
             c.Step();
             return c;

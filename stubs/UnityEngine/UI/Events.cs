@@ -14,8 +14,6 @@ namespace UnityEngine.Events
         protected readonly List<Delegate> m_Listeners = new List<Delegate>();
         protected void Add(Delegate d) => m_Listeners.Add(d);
         protected void Remove(Delegate d) => m_Listeners.Remove(d);
-        public void RemoveAllListeners() => m_Listeners.Clear();
-        public int GetPersistentEventCount() => 0;
     }
 
     [Serializable]

@@ -60,7 +60,7 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_Interactable = true;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public Image image => GetComponent<Image>();
-        public bool IsInteractable() => m_Interactable && isActiveAndEnabled;
+        internal bool IsInteractable() => m_Interactable && isActiveAndEnabled;
 
         // Navigation down: the next interactable selectable after this one in hierarchy order.
         public Selectable FindSelectableOnDown()
@@ -88,7 +88,6 @@ namespace UnityEngine.UI
             get => m_IsOn;
             set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
         }
-        public void SetIsOnWithoutNotify(bool value) => m_IsOn = value;
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) isOn = !isOn; }
         string IShownValue.ShownValue => m_IsOn ? "on" : "off";
     }
@@ -124,7 +123,6 @@ namespace UnityEngine.UI
         public Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
         public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
         public Color caretColor { get; set; }
-        public bool isFocused => EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject;
         public string text
         {
             get => m_Text;
