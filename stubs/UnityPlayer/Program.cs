@@ -43,10 +43,11 @@ static class Program
                     if (Enum.TryParse<KeyCode>(arg, true, out var key)) UnityPlayerLoop.Key(key);
                     else Console.WriteLine($"Unknown key '{arg}'.");
                     break;
+                case "pause": case "resume": UnityPlayerLoop.Pause(parts[0] == "pause"); break;
                 case "wait": waitUntil = Time.realtimeSinceStartup + float.Parse(arg ?? "0", CultureInfo.InvariantCulture); break;
                 case "tree": Console.WriteLine(UnityPlayerLoop.Tree(arg)); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine($"Unknown command '{parts[0]}'. Commands: click PATH, type PATH TEXT, key KEYCODE, wait SECONDS, tree [PATH], quit"); break;
+                default: Console.WriteLine($"Unknown command '{parts[0]}'. Commands: click PATH, type PATH TEXT, key KEYCODE, wait SECONDS, pause, resume, tree [PATH], quit"); break;
             }
             return false;
         });

@@ -48,6 +48,13 @@ namespace UnityEngine
 
         public static void Key(KeyCode key) => Input.PressKey(key);
 
+        // The app going to the background and back: OnApplicationFocus and OnApplicationPause to the active scripts.
+        public static void Pause(bool paused)
+        {
+            foreach (var mb in s_Live.ToArray()) mb.Call("OnApplicationFocus", !paused);
+            foreach (var mb in s_Live.ToArray()) mb.Call("OnApplicationPause", paused);
+        }
+
         public static string Tree(string path = null)
         {
             var sb = new StringBuilder();

@@ -118,7 +118,7 @@ namespace UnityEngine
         // The player's main loop: frames until Application.Quit (or quitRequested from outside).
         public static void Run(Func<bool> stop = null)
         {
-            while (!QuitRequested && !(stop?.Invoke() ?? false)) { RunFrame(); Thread.Sleep(16); }
+            do { RunFrame(); Thread.Sleep(16); } while (!QuitRequested && !(stop?.Invoke() ?? false));
             if (QuitRequested) Shutdown();
         }
         #endregion
