@@ -101,7 +101,7 @@ namespace UnityEngine
             foreach (var c in m_Components.ToArray())
                 if (c is MonoBehaviour mb) { if (nowActive) mb.Wake(); else mb.Sleep(); }
             foreach (var child in transform.m_Children.ToArray())
-                if (child.gameObject.m_Active) child.gameObject.HierarchyActiveChanged(nowActive);
+                if (child.gameObject.m_Active && !child.gameObject.m_IsAsset) child.gameObject.HierarchyActiveChanged(nowActive);
         }
 
         internal void BringToLife() { m_IsAsset = false; if (activeInHierarchy) HierarchyActiveChanged(true); }

@@ -43,7 +43,7 @@ namespace UnityEngine
 
         internal void Wake()
         {
-            if (m_Destroyed) return;
+            if (m_Destroyed || !gameObject.activeInHierarchy) return;
             if (!m_Awoken) { m_Awoken = true; Call("Awake"); }
             if (m_Destroyed || m_Live || !enabled || !gameObject.activeInHierarchy) return;
             m_Live = true;
