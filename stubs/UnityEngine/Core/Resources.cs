@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -65,11 +67,35 @@ namespace UnityEngine
             return op;
         }
 
-        // A file as the asset type asked for: text and binary files are TextAssets.
+        // A file as the asset type asked for: a PNG is a Texture2D, a script's asset is a JSON file of its serialized fields,
+        // any file is a TextAsset.
         private static Object Asset(string file, Type type)
         {
-            if (type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
-            return null;
+            Object asset = null;
+            if (typeof(Texture2D).IsAssignableFrom(type) && file.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
+            {
+                var tex = new Texture2D(2, 2);
+                if (tex.LoadImage(File.ReadAllBytes(file))) asset = tex;
+            }
+            else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && file.EndsWith(".json", StringComparison.OrdinalIgnoreCase))
+                asset = FromJson(File.ReadAllText(file), type);
+            else if (type.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset(File.ReadAllBytes(file));
+            if (asset != null) asset.name = Path.GetFileNameWithoutExtension(file);
+            return asset;
+        }
+
+        private static Object FromJson(string json, Type type)
+        {
+            var asset = ScriptableObject.CreateInstance(type);
+            var options = new JsonSerializerOptions { IncludeFields = true };
+            foreach (var property in JsonDocument.Parse(json).RootElement.EnumerateObject())
+                for (var t = type; t != null && t != typeof(ScriptableObject); t = t.BaseType)
+                    if (t.GetField(property.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
+                    {
+                        f.SetValue(asset, property.Value.Deserialize(f.FieldType, options));
+                        break;
+                    }
+            return asset;
         }
     }
 }
