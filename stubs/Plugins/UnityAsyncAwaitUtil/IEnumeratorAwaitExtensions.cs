@@ -22,6 +22,13 @@ public static class IEnumeratorAwaitExtensions
         return awaiter;
     }
 
+    public static SimpleCoroutineAwaiter<UnityEngine.Object> GetAwaiter(this AssetBundleRequest request)
+    {
+        var awaiter = new SimpleCoroutineAwaiter<UnityEngine.Object>();
+        request.completed += _ => awaiter.Complete(request.asset, null);
+        return awaiter;
+    }
+
     // The routine runs as a coroutine of the player loop; the await goes on when it ends.
     public static SimpleCoroutineAwaiter GetAwaiter(this IEnumerator coroutine)
     {
