@@ -25,6 +25,7 @@ namespace UnityEngine
         private static readonly List<Object> s_DestroyQueue = new List<Object>();
         private static readonly Stopwatch s_Clock = Stopwatch.StartNew();
         private static double s_LastFrame;
+        private static SynchronizationContext s_PreviousContext;
 
         public static Assembly GameAssembly { get; private set; }
         public static bool QuitRequested { get; internal set; }
@@ -40,6 +41,7 @@ namespace UnityEngine
             GameAssembly = game;
             QuitRequested = false;
             MainThreadId = Thread.CurrentThread.ManagedThreadId;
+            s_PreviousContext = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new UnitySynchronizationContext());
             SceneBuilder.Setup(rootComponents, scenes, with);
             RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
@@ -61,7 +63,8 @@ namespace UnityEngine
             foreach (var mb in s_Live.ToArray()) mb.Call("OnApplicationQuit");
             foreach (var go in GameObject.s_All.Where(g => g.transform.parent == null).ToArray()) go.DestroyGameObject();
             s_Live.Clear(); s_Timers.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear();
-            MainThread.RunPending();
+            if (SynchronizationContext.Current is UnitySynchronizationContext) SynchronizationContext.SetSynchronizationContext(s_PreviousContext);
+            try { MainThread.RunPending(); } catch (Exception ex) { Debug.LogException(ex); }
         }
 
         public static Type FindComponentType(string name) =>
