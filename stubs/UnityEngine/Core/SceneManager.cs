@@ -55,6 +55,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void Load(int index)
         {
+            s_Pending = -1; s_PendingOp = null;
             foreach (var go in GameObject.s_All.Where(g => g.transform.parent == null && g.m_Scene != DontDestroyScene).ToArray())
                 go.DestroyGameObject();
             ActiveSceneIndex = index;
