@@ -16,14 +16,12 @@ namespace UnityEngine
         internal bool m_IsAsset;
         internal int m_Scene;
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             m_Scene = SceneManagement.SceneManager.ActiveSceneIndex;
             Attach(new RectTransform());
             s_All.Add(this);
-            foreach (var t in components) AddComponent(t);
         }
 
         public Transform transform { get; private set; }
@@ -32,7 +30,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool activeSelf => m_Active;
         public bool activeInHierarchy => m_Active && !m_Destroyed && !m_IsAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public SceneManagement.Scene scene => new SceneManagement.Scene(transform.root.gameObject.m_Scene);
 
         private void Attach(Component c)
         {
@@ -72,7 +69,6 @@ namespace UnityEngine
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => m_Components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.m_Destroyed);
         public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
-        public Component[] GetComponents(Type type) => m_Components.Where(type.IsInstanceOfType).ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Subtree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
 

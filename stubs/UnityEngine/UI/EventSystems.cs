@@ -6,6 +6,11 @@ namespace UnityEngine.EventSystems
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+    }
+
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
