@@ -88,15 +88,10 @@ namespace UnityEngine
         #endregion
 
         #region Instantiate
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, (position, rotation));
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, true, (position, rotation));
-        public static Object Instantiate(Object original) => Clone(original, null, false, null);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null);
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
 
-        private static Object Clone(Object original, Transform parent, bool worldStays, (Vector3, Quaternion)? pose)
+        private static Object Clone(Object original, Transform parent)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -111,8 +106,7 @@ namespace UnityEngine
             var clone = srcGo.CloneTree(map);
             clone.name = srcGo.name + "(Clone)";
             foreach (var pair in map) if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
-            if (parent != null) clone.transform.SetParent(parent, worldStays);
-            if (pose.HasValue) { clone.transform.position = pose.Value.Item1; clone.transform.rotation = pose.Value.Item2; }
+            if (parent != null) clone.transform.SetParent(parent, false);
             clone.m_Scene = SceneManagement.SceneManager.ActiveSceneIndex;
             clone.BringToLife();
             return original is GameObject ? clone : (Object)map[original];
