@@ -28,7 +28,7 @@ namespace UnityEngine
         {
             var go = Find(path);
             var handlers = go == null ? new IPointerClickHandler[0] : go.GetComponents<IPointerClickHandler>();
-            if (handlers.Length == 0) { Debug.LogWarning($"Nothing to click at '{path}'."); return false; }
+            if (handlers.Length == 0 || !go.activeInHierarchy) { Debug.LogWarning($"Nothing active to click at '{path}'."); return false; }
             EventSystem.Select(go);
             foreach (var h in handlers)
                 try { h.OnPointerClick(new PointerEventData(EventSystem.current)); } catch (Exception ex) { Debug.LogException(ex); }
