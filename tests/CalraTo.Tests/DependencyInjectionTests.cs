@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CalraTo.Tests
 {
-    [Collection("Player")]
+    [Collection("PlayerLoop")]
     public class DependencyInjectionTests
     {
         public interface IFirst { }
