@@ -110,6 +110,35 @@ namespace CalraTo.Tests
         }
 
         [Fact]
+        public void AnOlderTableGainsTheNewColumnsAndKeepsItsRows()
+        {
+            Directory.CreateDirectory(PathManager.GetOfflineFolderPath());
+            using (var old = new SQLite.SQLiteConnection(Path.Combine(PathManager.GetOfflineFolderPath(), "CalraToDb.db")))
+            {
+                old.Execute("create table Settings (LocalDbId integer primary key autoincrement, SettingId varchar)");
+                old.Execute("insert into Settings (SettingId) values ('kept-row')");
+            }
+            Start();
+            var db = Get<CalraToDbContext>();
+            Assert.Equal(3, db.Connection.GetTableInfo("Settings").Count);
+            Assert.Contains(Wait(db.GetSettingsAsync()), s => s.SettingId == "kept-row");
+        }
+
+        [Fact]
+        public void ADestroyedDatabaseStartsAgainFromTheSeed()
+        {
+            Start();
+            Get<ISettingsController>().UpdateSetting("textures-number", "50");
+            UnityPlayerLoop.RunFrames(5);
+            Wait(Get<CalraToDbContext>().DestroyDatabaseAsync());
+            Assert.False(File.Exists(Path.Combine(PathManager.GetOfflineFolderPath(), "CalraToDb.db")));
+            Stop();
+
+            Start();
+            Assert.Equal("75", Get<ISettingsController>().GetSetting("textures-number").SettingValue);
+        }
+
+        [Fact]
         public void AppSettingsAreSavedAndReadBackAcrossStarts()
         {
             Start();
