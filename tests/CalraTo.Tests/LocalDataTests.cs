@@ -3,10 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CalraTo.App.Controllers;
-using CalraTo.Assets.Scripts.Cache;
 using CalraTo.Data;
 using CalraTo.FileManagement;
-using CalraTo.Http;
 using CalraTo.LocalizationManagement;
 using CalraTo.LogManagement;
 using CalraTo.LogManagement.Models;
@@ -22,11 +20,10 @@ using Xunit;
 namespace CalraTo.Tests
 {
     // The local data services joined as Startup joins them, on a fresh persistent data folder per test.
-    [Collection("PlayerLoop")]
-    public class LocalDataTests : IDisposable
+    public abstract class LocalDataServices : IDisposable
     {
         // The user manager is another job's: here no one is logged in until a test says so.
-        private class NoUserManager : BaseInjectableObject, IUserManager
+        protected class NoUserManager : BaseInjectableObject, IUserManager
         {
             public CalraToUserModel ActiveUser { get; set; }
             public bool IsAuthorized => false;
@@ -44,7 +41,7 @@ namespace CalraTo.Tests
 
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-data-" + Guid.NewGuid().ToString("N"));
 
-        public LocalDataTests()
+        protected LocalDataServices()
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
         }
@@ -57,29 +54,27 @@ namespace CalraTo.Tests
             Directory.Delete(m_Folder, true);
         }
 
-        private static T Get<T>() => DependencyInjectionService.GetService<T>();
+        protected static T Get<T>() => DependencyInjectionService.GetService<T>();
 
         // Boots the player on the test's thread, so the services' awaits resume in its frames.
-        private static void Start()
+        protected virtual void Start()
         {
             UnityPlayerLoop.Boot(typeof(CalraToDbContext).Assembly, new string[0]);
             DependencyInjectionService.DestroyAllServices();
             DependencyInjectionService.AddSingleton<CalraToDbContext>(new CalraToDbContext());
             DependencyInjectionService.AddService<IAppSettingsController, AppSettingsController>();
-            DependencyInjectionService.AddService<IHttpService, HttpService>();
             DependencyInjectionService.AddService<IPathManager, PathManager>();
             DependencyInjectionService.AddService<IFileManager, FileManager>();
             DependencyInjectionService.AddService<IUserManager, NoUserManager>();
-            DependencyInjectionService.AddService<ILocalizationController, LocalizationController>();
             DependencyInjectionService.AddService<ILogController, LogController>();
-            DependencyInjectionService.AddService<ISettingsController, SettingsController>();
-            DependencyInjectionService.AddService<ICacheController, CacheController>();
+            AddServices();
             Get<CalraToDbContext>().InitializeDatabase();
             DependencyInjectionService.CompleteConfiguration();
-            Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>().IsInitialized(), 10));
         }
 
-        private static void Stop()
+        protected virtual void AddServices() { }
+
+        protected static void Stop()
         {
             Get<ILocalizationController>()?.Dispose();
             Get<ISettingsController>()?.Dispose();
@@ -87,14 +82,18 @@ namespace CalraTo.Tests
             DependencyInjectionService.DestroyAllServices();
         }
 
-        private static T Wait<T>(Task<T> task)
+        protected static T Wait<T>(Task<T> task)
         {
             Assert.True(UnityPlayerLoop.RunUntil(() => task.IsCompleted, 10));
             return task.Result;
         }
 
-        private static void Wait(Task task) => Assert.True(UnityPlayerLoop.RunUntil(() => task.IsCompleted, 10));
+        protected static void Wait(Task task) => Assert.True(UnityPlayerLoop.RunUntil(() => task.IsCompleted, 10));
+    }
 
+    [Collection("PlayerLoop")]
+    public class LocalDataTests : LocalDataServices
+    {
         [Fact]
         public void DatabaseIsCreatedOnFirstStartAndReopenedWithItsData()
         {
@@ -128,14 +127,13 @@ namespace CalraTo.Tests
         public void ADestroyedDatabaseStartsAgainFromTheSeed()
         {
             Start();
-            Get<ISettingsController>().UpdateSetting("textures-number", "50");
-            UnityPlayerLoop.RunFrames(5);
+            Wait(Get<CalraToDbContext>().InsertMeetingAsync(new Meeting { IdOwner = 3 }));
             Wait(Get<CalraToDbContext>().DestroyDatabaseAsync());
             Assert.False(File.Exists(Path.Combine(PathManager.GetOfflineFolderPath(), "CalraToDb.db")));
             Stop();
 
             Start();
-            Assert.Equal("75", Get<ISettingsController>().GetSetting("textures-number").SettingValue);
+            Assert.Empty(Wait(Get<CalraToDbContext>().GetMeetingsAsync(3, 10, 0)));
         }
 
         [Fact]
@@ -154,49 +152,6 @@ namespace CalraTo.Tests
             appSettings = Get<IAppSettingsController>();
             Wait(appSettings.LoadAppSettingsAsync());
             Assert.Equal(7, appSettings.AppSettings.KeepUserID);
-        }
-
-        [Fact]
-        public void SettingsStartAtDefaultsKeepAnUpdateAndRaiseTheLanguageChange()
-        {
-            Start();
-            var settings = Get<ISettingsController>();
-            Assert.Equal(75, settings.GetSetting("textures-number").GetInt());
-            Assert.False(settings.GetSetting("kiosk-use-kiosk").GetBool());
-            string changedTo = null;
-            settings.LanguageSettingsChanged += (s, iso) => changedTo = iso;
-            settings.UpdateSetting("textures-number", "50");
-            settings.UpdateSetting("languageIso", "cs-CZ");
-            Assert.Equal("cs-CZ", changedTo);
-            UnityPlayerLoop.RunFrames(5);
-            Stop();
-
-            Start();
-            settings = Get<ISettingsController>();
-            Assert.Equal(50, settings.GetSetting("textures-number").GetInt());
-            Assert.Equal("cs-CZ", settings.GetSetting("languageIso").GetString());
-        }
-
-        [Fact]
-        public void TextsLoadInTheChosenLanguageAndSwitchWithTheLanguageSetting()
-        {
-            Start();
-            var localization = Get<ILocalizationController>();
-            Assert.Equal("Synchronized", localization.GetLocalizationText("txt_sync_completed"));
-            Assert.Equal("", localization.GetLocalizationText("txt_no_such_key"));
-
-            Get<ISettingsController>().UpdateSetting("languageIso", "cs-CZ");
-            Assert.True(UnityPlayerLoop.RunUntil(() => localization.GetLocalizationText("txt_sync_completed") == "Synchronizováno", 10));
-        }
-
-        [Fact]
-        public void AnOlderLocalLanguageFileIsReplacedByTheNewerResource()
-        {
-            Directory.CreateDirectory(PathManager.GetOfflineFolderPath());
-            File.WriteAllText(Path.Combine(PathManager.GetOfflineFolderPath(), "localizations.json"),
-                "[{\"RowKey\":\"languageVersion\",\"Czech\":\"0\",\"English\":\"0\"},{\"RowKey\":\"txt_sync_completed\",\"Czech\":\"x\",\"English\":\"old\"}]");
-            Start();
-            Assert.Equal("Synchronized", Get<ILocalizationController>().GetLocalizationText("txt_sync_completed"));
         }
 
         [Fact]
