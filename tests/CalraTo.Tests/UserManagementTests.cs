@@ -1,0 +1,244 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using CalraTo.Api;
+using CalraTo.App.Controllers;
+using CalraTo.ConnectionTesting;
+using CalraTo.Data;
+using CalraTo.DeviceManagement;
+using CalraTo.FileManagement;
+using CalraTo.Http;
+using CalraTo.LocalizationManagement;
+using CalraTo.SceneManagement;
+using CalraTo.SettingsManagement;
+using CalraTo.SettingsManagement.Models;
+using CalraTo.UserManagement;
+using CalraTo.UserManagement.Models;
+using CalraTo.Utils.WebView;
+using CalraToServer;
+using DependencyInjectionFramework;
+using UnityEngine;
+using Xunit;
+
+namespace CalraTo.Tests
+{
+    // Sign-in, devices and the server connection, through the app's services joined as Startup.Configure joins them,
+    // against the server stand-in (one loopback port for the whole run: the code reads CALRATO_SERVER_URL once).
+    [Collection("PlayerLoop")]
+    public class UserManagementTests : IDisposable
+    {
+        static readonly int s_Port = FreePort();
+        ServerHost m_Server;
+
+        public UserManagementTests()
+        {
+            Environment.SetEnvironmentVariable("CALRATO_SERVER_URL", $"http://127.0.0.1:{s_Port}");
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "calrato-tests", Guid.NewGuid().ToString("N")));
+            StartServer();
+        }
+
+        public void Dispose()
+        {
+            if (m_Server != null) StopServer();
+        }
+
+        // The player loop runs on the test's thread while the test runs; xunit gets its thread back without it.
+        static void InApp(Action test)
+        {
+            try
+            {
+                Boot();
+                test();
+            }
+            finally { UnityPlayerLoop.Shutdown(); }
+        }
+
+        static void Boot()
+        {
+            UnityPlayerLoop.Boot(typeof(UserManagementTests).Assembly, new string[0]);
+            Configure();
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        // Off the main thread: the server's own awaits must not queue behind the player loop.
+        void StartServer() => m_Server = Task.Run(() => ServerHost.StartAsync($"http://127.0.0.1:{s_Port}", ServerHost.DefaultDataFolder)).Result;
+
+        void StopServer() { Task.Run(() => m_Server.DisposeAsync().AsTask()).Wait(); m_Server = null; }
+
+        // Startup.Configure with the services in the build (SettingsController waits for the whole app: see SettingsInMemory).
+        static void Configure()
+        {
+            DependencyInjectionService.DestroyAllServices();
+            DependencyInjectionService.AddSingleton<CalraToDbContext>(new CalraToDbContext());
+            DependencyInjectionService.AddService<IAppSettingsController, AppSettingsController>();
+            DependencyInjectionService.AddService<IHttpService, HttpService>();
+            DependencyInjectionService.AddService<IApiManager, ApiManager>();
+            DependencyInjectionService.AddService<IPathManager, PathManager>();
+            DependencyInjectionService.AddService<IFileManager, FileManager>();
+            DependencyInjectionService.AddService<IUserManager, UserManager>();
+            DependencyInjectionService.AddService<ISceneManager, SceneManager>();
+            DependencyInjectionService.AddService<ILocalizationController, LocalizationController>();
+            DependencyInjectionService.AddService<IConnectionTestingController, ConnectionTestingController>();
+            DependencyInjectionService.AddSingleton<ISettingsController>(new SettingsInMemory());
+            DependencyInjectionService.AddService<IDeviceController, DeviceController>();
+            DependencyInjectionService.AddService<IPingToServerController, PingToServerController>();
+            DependencyInjectionService.AddService<IWebView, MobileWebView>();
+            DependencyInjectionService.AddService<IWebViewController, WebViewController>();
+            Service<CalraToDbContext>().InitializeDatabase();
+            DependencyInjectionService.CompleteConfiguration();
+            Run(() => Service<IAppSettingsController>().LoadAppSettingsAsync());
+            ((SettingsInMemory)Service<ISettingsController>()).Load();
+            Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>().GetLocalizationText("message_login_error_text") != "", 10f));
+        }
+
+        static T Service<T>() => DependencyInjectionService.GetService<T>();
+
+        static T Run<T>(Func<Task<T>> action)
+        {
+            var task = action();
+            Assert.True(UnityPlayerLoop.RunUntil(() => task.IsCompleted, 20f));
+            return task.GetAwaiter().GetResult();
+        }
+
+        static void Run(Func<Task> action) => Run(async () => { await action(); return 0; });
+
+        static LoginResponseArgs Login(string user, string password, bool keepMe = true) =>
+            Run(() => Service<IUserManager>().LoginUserAsync(user, password, keepMe));
+
+        [Fact]
+        public void LoginWithPasswordStoresTheUserAndRegistersTheDevice() => InApp(() =>
+        {
+            var refused = Login("anna@calrato.example", "wrong");
+            Assert.False(refused.SuccesfullyLoggedIn);
+            Assert.Equal(Service<ILocalizationController>().GetLocalizationText("message_login_error_text"), refused.ErrorMessage);
+
+            Assert.True(Login("anna@calrato.example", "Anna-2026").SuccesfullyLoggedIn);
+            var user = Service<IUserManager>().ActiveUser;
+            Assert.Equal(user.LocalUserId, Run(() => Service<CalraToDbContext>().GetUserByUsernameAsync("anna@calrato.example")).LocalUserId);
+            int device = Service<IAppSettingsController>().AppSettings.Device.ID ?? -1;
+            Assert.True(device > 0);
+            Assert.Equal(device, Run(() => Service<IDeviceController>().GetRegisteredDeviceAsync()).ID);
+        });
+
+        [Fact]
+        public void StoredUserLogsInOfflineWhenTheServerCannotBeReached() => InApp(() =>
+        {
+            Assert.True(Login("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
+            StopServer();
+            Assert.True(Login("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
+            Assert.False(Service<IHttpService>().IsOnline);
+            Assert.False(Login("nobody@calrato.example", "x").SuccesfullyLoggedIn);
+        });
+
+        [Fact]
+        public void RememberedUserWithAnExpiredTokenGetsNewTokens() => InApp(() =>
+        {
+            Assert.True(Login("anna@calrato.example", "Anna-2026").SuccesfullyLoggedIn);
+            var user = Service<IUserManager>().ActiveUser;
+            string oldToken = user.AccessToken;
+            user.Expired = DateTime.UtcNow.AddMinutes(-1);
+            Run(() => Service<CalraToDbContext>().UpdateUserAsync(user));
+            int keptId = Service<IAppSettingsController>().AppSettings.KeepUserID;
+
+            UnityPlayerLoop.Shutdown();
+            Boot();
+            Assert.True(Run(() => Service<IUserManager>().TryLoginUserByIdAsync(keptId)).SuccesfullyLoggedIn);
+            var again = Service<IUserManager>().ActiveUser;
+            Assert.NotEqual(oldToken, again.AccessToken);
+            Assert.True(again.IsAuthorized);
+        });
+
+        [Fact]
+        public void LogoutForgetsTheUser() => InApp(() =>
+        {
+            Assert.True(Login("anna@calrato.example", "Anna-2026").SuccesfullyLoggedIn);
+            CalraToUserModel loggedOut = null;
+            Service<IUserManager>().OnUserLoggedOut += (s, u) => loggedOut = u;
+            Service<IUserManager>().LogoutActiveUser(true);
+            Assert.True(UnityPlayerLoop.RunUntil(() => loggedOut != null, 10f));
+            Assert.Null(Service<IUserManager>().ActiveUser);
+            Assert.False(Run(() => Service<CalraToDbContext>().GetUserByUsernameAsync("anna@calrato.example")).LoginData.KeepMe);
+        });
+
+        [Fact]
+        public void ChangePasswordChecksAndStoresTheNewPassword() => InApp(() =>
+        {
+            Assert.True(Login("sarah@calrato.example", "Sarah-2026").SuccesfullyLoggedIn);
+            var users = Service<IUserManager>();
+            Assert.Equal(ChangePasswordResult.WRONG_NEW_PASS, Run(() => users.TryChangePasswordAsync("Sarah-2026", "abc")).Result);
+            Assert.Equal(ChangePasswordResult.WRONG_OLD_PASS, Run(() => users.TryChangePasswordAsync("nope", "Sarah-2027")).Result);
+            Assert.Equal(ChangePasswordResult.SUCESS, Run(() => users.TryChangePasswordAsync("Sarah-2026", "Sarah-2027")).Result);
+            Assert.Equal("Sarah-2027", Run(() => Service<CalraToDbContext>().GetUserByUsernameAsync("sarah@calrato.example")).LoginData.Password);
+            Assert.False(Login("sarah@calrato.example", "Sarah-2026").SuccesfullyLoggedIn);
+            Assert.True(Login("sarah@calrato.example", "Sarah-2027").SuccesfullyLoggedIn);
+        });
+
+        [Fact]
+        public void ForgotPasswordAndSignUpPagesOpenInTheBrowser() => InApp(() =>
+        {
+            string opened = Path.Combine(Application.persistentDataPath, "opened.txt");
+            Environment.SetEnvironmentVariable("CALRATO_OPENED", opened);
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(Application.dataPath, "..", "..", "..", "stubs", "OsOpen") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            string forgot = ApiManager.ServerUrl("https://portal.example/user/forgot-password"), register = ApiManager.ServerUrl("https://portal.example/user/register");
+            Service<IWebViewController>().LoadPage(forgot);
+            Service<IWebViewController>().LoadPage(register);
+            Assert.True(UnityPlayerLoop.RunUntil(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 2, 10f));
+            Assert.Contains(forgot, File.ReadAllLines(opened));
+            Assert.Contains(register, File.ReadAllLines(opened));
+            using (var http = new System.Net.Http.HttpClient())
+                Assert.Equal(HttpStatusCode.OK, http.GetAsync(forgot).Result.StatusCode);
+        });
+
+        [Fact]
+        public void PingFollowsTheServer() => InApp(() =>
+        {
+            var ping = Service<IPingToServerController>();
+            Run(() => ping.PingToServerManually());
+            Assert.True(Service<IHttpService>().IsOnline);
+            StopServer();
+            Run(() => ping.PingToServerManually());
+            Assert.False(Service<IHttpService>().IsOnline);
+            StartServer();
+            Run(() => ping.PingToServerManually());
+            Assert.True(Service<IHttpService>().IsOnline);
+        });
+
+        [Fact]
+        public void ConnectionTestBeforeLogin() => InApp(() =>
+        {
+            var test = Service<IConnectionTestingController>();
+            Assert.True(Run(() => test.CheckConnectionsAsync(CancellationToken.None)));
+            StopServer();
+            Assert.False(Run(() => test.CheckConnectionsAsync(CancellationToken.None)));
+            Assert.False(Service<IHttpService>().IsOnline);
+        });
+
+        // SettingsController needs CalraToApp, whose Startup needs every service of the app: until then the settings
+        // the sign-in reads (language) are kept here; Load raises what SettingsController.OnInitialized raises.
+        class SettingsInMemory : ISettingsController
+        {
+            public event EventHandler<string> LanguageSettingsChanged;
+            public event EventHandler<string> LanguageSettingsLoaded;
+            public void Load() => LanguageSettingsLoaded?.Invoke(this, "en-US");
+            public SettingModel GetSetting(string settingId) => null;
+            public void UpdateSetting(string settingId, string value) => LanguageSettingsChanged?.Invoke(this, value);
+            public Sprite GetUserAvatar() => null;
+            public void CmModChanged(bool value) { }
+            public void ClearCache() { }
+            public void ResetAppData() { }
+            public void LogoutUser() { }
+            public void Dispose() { }
+        }
+    }
+}
