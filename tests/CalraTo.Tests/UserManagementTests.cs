@@ -46,19 +46,19 @@ namespace CalraTo.Tests
         }
 
         // The player loop runs on the test's thread while the test runs; xunit gets its thread back without it.
-        static void InApp(Action test)
+        static void InApp(Action test, params string[] roots)
         {
             try
             {
-                Boot();
+                Boot(roots);
                 test();
             }
             finally { UnityPlayerLoop.Shutdown(); }
         }
 
-        static void Boot()
+        static void Boot(params string[] roots)
         {
-            UnityPlayerLoop.Boot(typeof(UserManagementTests).Assembly, new string[0]);
+            UnityPlayerLoop.Boot(typeof(ApiManager).Assembly, roots);
             Configure();
         }
 
@@ -175,14 +175,25 @@ namespace CalraTo.Tests
         public void ChangePasswordChecksAndStoresTheNewPassword() => InApp(() =>
         {
             Assert.True(Login("sarah@calrato.example", "Sarah-2026").SuccesfullyLoggedIn);
-            var users = Service<IUserManager>();
-            Assert.Equal(ChangePasswordResult.WRONG_NEW_PASS, Run(() => users.TryChangePasswordAsync("Sarah-2026", "abc")).Result);
-            Assert.Equal(ChangePasswordResult.WRONG_OLD_PASS, Run(() => users.TryChangePasswordAsync("nope", "Sarah-2027")).Result);
-            Assert.Equal(ChangePasswordResult.SUCESS, Run(() => users.TryChangePasswordAsync("Sarah-2026", "Sarah-2027")).Result);
+            var box = UnityPlayerLoop.Find("ChangePasswordView/m_MessageBox");
+            string Change(string old, string password)
+            {
+                box.SetActive(false);
+                UnityPlayerLoop.TypeText("ChangePasswordView/m_InputOldPassword", old);
+                UnityPlayerLoop.TypeText("ChangePasswordView/m_InputNewPassword", password);
+                UnityPlayerLoop.TypeText("ChangePasswordView/m_InputConfirmPassword", password);
+                UnityPlayerLoop.Click("ChangePasswordView/m_SaveNewPassword");
+                Assert.True(UnityPlayerLoop.RunUntil(() => box.activeSelf, 20f));
+                return UnityPlayerLoop.Find("ChangePasswordView/m_MessageBox/m_TxtMessage").GetComponent<UnityEngine.UI.Text>().text;
+            }
+            var texts = Service<ILocalizationController>();
+            Assert.Equal(texts.GetLocalizationText("message_worng_new_password"), Change("Sarah-2026", "abc"));
+            Assert.Equal(texts.GetLocalizationText("message_old_password_wrong"), Change("nope", "Sarah-2027"));
+            Assert.Equal(texts.GetLocalizationText("message_new_pwd_changed"), Change("Sarah-2026", "Sarah-2027"));
             Assert.Equal("Sarah-2027", Run(() => Service<CalraToDbContext>().GetUserByUsernameAsync("sarah@calrato.example")).LoginData.Password);
             Assert.False(Login("sarah@calrato.example", "Sarah-2026").SuccesfullyLoggedIn);
             Assert.True(Login("sarah@calrato.example", "Sarah-2027").SuccesfullyLoggedIn);
-        });
+        }, "ChangePasswordView");
 
         [Fact]
         public void ForgotPasswordAndSignUpPagesOpenInTheBrowser() => InApp(() =>

@@ -1,6 +1,5 @@
 using DependencyInjectionFramework;
 using CalraTo.App.Controllers;
-using CalraTo.Assets.Scripts.Api.ApiController;
 using CalraTo.App.Models;
 using System;
 using System.Runtime.CompilerServices;
