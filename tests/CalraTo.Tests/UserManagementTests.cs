@@ -26,23 +26,35 @@ using Xunit;
 namespace CalraTo.Tests
 {
     // Sign-in, devices and the server connection, through the app's services joined as Startup.Configure joins them,
-    // against the server stand-in (one loopback port for the whole run: the code reads CALRATO_SERVER_URL once).
+    // against the server stand-in on one loopback port for the whole run (the code reads CALRATO_SERVER_URL once).
     [Collection("PlayerLoop")]
     public class UserManagementTests : IDisposable
     {
-        static readonly int s_Port = FreePort();
+        static string s_Server;
+        readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-app-" + Guid.NewGuid().ToString("N"));
         ServerHost m_Server;
+
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void SetServerAddress()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            s_Server = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+            listener.Stop();
+            Environment.SetEnvironmentVariable("CALRATO_SERVER_URL", s_Server);
+        }
 
         public UserManagementTests()
         {
-            Environment.SetEnvironmentVariable("CALRATO_SERVER_URL", $"http://127.0.0.1:{s_Port}");
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "calrato-tests", Guid.NewGuid().ToString("N")));
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
             StartServer();
         }
 
         public void Dispose()
         {
             if (m_Server != null) StopServer();
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+            Directory.Delete(m_Folder, true);
         }
 
         // The player loop runs on the test's thread while the test runs; xunit gets its thread back without it.
@@ -62,17 +74,8 @@ namespace CalraTo.Tests
             Configure();
         }
 
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         // Off the main thread: the server's own awaits must not queue behind the player loop.
-        void StartServer() => m_Server = Task.Run(() => ServerHost.StartAsync($"http://127.0.0.1:{s_Port}", ServerHost.DefaultDataFolder)).Result;
+        void StartServer() => m_Server = Task.Run(() => ServerHost.StartAsync(s_Server, ServerHost.DefaultDataFolder)).Result;
 
         void StopServer() { Task.Run(() => m_Server.DisposeAsync().AsTask()).Wait(); m_Server = null; }
 
