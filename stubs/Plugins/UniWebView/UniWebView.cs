@@ -13,7 +13,8 @@ public class UniWebView : MonoBehaviour
     static HttpClient s_Client = new HttpClient();
 
     public event PageFinishedDelegate OnPageFinished;
-    public event ShouldCloseDelegate OnShouldClose;
+    // No native close button here: the page is never closed by the user.
+    public event ShouldCloseDelegate OnShouldClose { add { } remove { } }
 
     public Rect Frame { get; set; }
     public string Url { get; private set; }
