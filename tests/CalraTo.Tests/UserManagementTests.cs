@@ -152,10 +152,11 @@ namespace CalraTo.Tests
             string oldToken = user.AccessToken;
             user.Expired = DateTime.UtcNow.AddMinutes(-1);
             Run(() => Service<CalraToDbContext>().UpdateUserAsync(user));
-            int keptId = Service<IAppSettingsController>().AppSettings.KeepUserID;
 
             UnityPlayerLoop.Shutdown();
             Boot();
+            int keptId = Service<IAppSettingsController>().AppSettings.KeepUserID;
+            Assert.Equal(user.LoginData.ID, keptId);
             Assert.True(Run(() => Service<IUserManager>().TryLoginUserByIdAsync(keptId)).SuccesfullyLoggedIn);
             var again = Service<IUserManager>().ActiveUser;
             Assert.NotEqual(oldToken, again.AccessToken);
