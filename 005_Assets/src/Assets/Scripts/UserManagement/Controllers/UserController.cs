@@ -66,6 +66,7 @@ namespace CalraTo.UserManagement.Controllers
 			if (m_LoginView != null)
 			{
 				m_LoginView.OnLoginButtonPressed -= Handle_View_OnLoginButtonPressedAsync;
+				m_LoginView.OnExternalLogin -= Handle_View_OnExternalLogin;
 				m_LoginView = null;
 			}
 		}
