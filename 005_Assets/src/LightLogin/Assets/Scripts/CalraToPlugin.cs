@@ -30,7 +30,7 @@ namespace CalraTo.Utils
         public async Task<bool> OpenFile(string filePath)
         {
             Process customAppProc = new Process();
-            customAppProc.StartInfo = new ProcessStartInfo { FileName = filePath };
+            customAppProc.StartInfo = new ProcessStartInfo { FileName = filePath, UseShellExecute = true };
             try
             {
                 return customAppProc.Start();
