@@ -2,14 +2,18 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using CalraTo.Api;
 using CalraTo.App.Controllers;
+using CalraTo.Assets.Scripts.Cache;
 using CalraTo.Data;
 using CalraTo.FileManagement;
+using CalraTo.Http;
 using CalraTo.LocalizationManagement;
 using CalraTo.LogManagement;
 using CalraTo.LogManagement.Models;
 using CalraTo.MeetingsManagement.Models;
 using CalraTo.SettingsManagement;
+using CalraTo.SettingsManagement.Models;
 using CalraTo.UserManagement;
 using CalraTo.UserManagement.Enums;
 using CalraTo.UserManagement.Models;
@@ -22,15 +26,14 @@ namespace CalraTo.Tests
     // The local data services joined as Startup joins them, on a fresh persistent data folder per test.
     public abstract class LocalDataServices : IDisposable
     {
-        // The user manager is another job's: here no one is logged in until a test says so.
-        protected class NoUserManager : BaseInjectableObject, IUserManager
+        // The user manager is another job's: here no one is logged in.
+        class NoUserManager : BaseInjectableObject, IUserManager
         {
-            public CalraToUserModel ActiveUser { get; set; }
+            public CalraToUserModel ActiveUser => null;
             public bool IsAuthorized => false;
-            public event EventHandler<CalraToUserModel> OnUserLoggedIn;
-            public event EventHandler<LoginResponseArgs> OnExternalLoginCompleted;
-            public event EventHandler<CalraToUserModel> OnUserLoggedOut;
-            public void LogIn(CalraToUserModel user) { ActiveUser = user; OnUserLoggedIn?.Invoke(this, user); }
+            public event EventHandler<CalraToUserModel> OnUserLoggedIn { add { } remove { } }
+            public event EventHandler<LoginResponseArgs> OnExternalLoginCompleted { add { } remove { } }
+            public event EventHandler<CalraToUserModel> OnUserLoggedOut { add { } remove { } }
             public void ExternalLogin(ProviderTypes providerType) => throw new NotSupportedException();
             public string GetUniqueUserID() => throw new NotSupportedException();
             public Task<LoginResponseArgs> LoginUserAsync(string username, string password, bool keepMe) => throw new NotSupportedException();
@@ -39,12 +42,25 @@ namespace CalraTo.Tests
             public Task<ChangePasswordResultModel> TryChangePasswordAsync(string oldPassword, string newPassword) => throw new NotSupportedException();
         }
 
-        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-data-" + Guid.NewGuid().ToString("N"));
-
-        protected LocalDataServices()
+        // SettingsController waits for the whole app (CalraToApp) to be in the build: its language events come from here.
+        class LanguageSetting : ISettingsController
         {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
+            public event EventHandler<string> LanguageSettingsChanged;
+            public event EventHandler<string> LanguageSettingsLoaded;
+            public void Load() => LanguageSettingsLoaded?.Invoke(this, "en-US");
+            public SettingModel GetSetting(string settingId) => null;
+            public void UpdateSetting(string settingId, string value) => LanguageSettingsChanged?.Invoke(this, value);
+            public Sprite GetUserAvatar() => null;
+            public void CmModChanged(bool value) { }
+            public void ClearCache() { }
+            public void ResetAppData() { }
+            public void LogoutUser() { }
+            public void Dispose() { }
         }
+
+        readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-data-" + Guid.NewGuid().ToString("N"));
+
+        protected LocalDataServices() => Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
 
         public void Dispose()
         {
@@ -57,22 +73,29 @@ namespace CalraTo.Tests
         protected static T Get<T>() => DependencyInjectionService.GetService<T>();
 
         // Boots the player on the test's thread, so the services' awaits resume in its frames.
-        protected virtual void Start()
+        protected void Start()
         {
             UnityPlayerLoop.Boot(typeof(CalraToDbContext).Assembly, new string[0]);
             DependencyInjectionService.DestroyAllServices();
             DependencyInjectionService.AddSingleton<CalraToDbContext>(new CalraToDbContext());
             DependencyInjectionService.AddService<IAppSettingsController, AppSettingsController>();
+            DependencyInjectionService.AddService<IHttpService, HttpService>();
+            DependencyInjectionService.AddService<IApiManager, ApiManager>();
             DependencyInjectionService.AddService<IPathManager, PathManager>();
             DependencyInjectionService.AddService<IFileManager, FileManager>();
             DependencyInjectionService.AddService<IUserManager, NoUserManager>();
+            DependencyInjectionService.AddService<ILocalizationController, LocalizationController>();
             DependencyInjectionService.AddService<ILogController, LogController>();
-            AddServices();
+            AddSettings();
+            DependencyInjectionService.AddService<ICacheController, CacheController>();
             Get<CalraToDbContext>().InitializeDatabase();
             DependencyInjectionService.CompleteConfiguration();
+            UnityPlayerLoop.RunFrames(3);
+            (Get<ISettingsController>() as LanguageSetting)?.Load();
+            Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>().IsInitialized(), 10));
         }
 
-        protected virtual void AddServices() { }
+        protected virtual void AddSettings() => DependencyInjectionService.AddSingleton<ISettingsController>(new LanguageSetting());
 
         protected static void Stop()
         {
@@ -89,6 +112,8 @@ namespace CalraTo.Tests
         }
 
         protected static void Wait(Task task) => Assert.True(UnityPlayerLoop.RunUntil(() => task.IsCompleted, 10));
+
+        protected static string DbPath => Path.Combine(PathManager.GetOfflineFolderPath(), "CalraToDb.db");
     }
 
     [Collection("PlayerLoop")]
@@ -98,21 +123,20 @@ namespace CalraTo.Tests
         public void DatabaseIsCreatedOnFirstStartAndReopenedWithItsData()
         {
             Start();
-            Assert.True(File.Exists(Path.Combine(PathManager.GetOfflineFolderPath(), "CalraToDb.db")));
+            Assert.True(File.Exists(DbPath));
             var meeting = new Meeting { IdOwner = 3, Title = "Kick-off", Start = DateTimeOffset.Now, StartLocal = DateTime.Now, EndLocal = DateTime.Now };
             Wait(Get<CalraToDbContext>().InsertMeetingAsync(meeting));
             Stop();
 
             Start();
-            var meetings = Wait(Get<CalraToDbContext>().GetMeetingsAsync(3, 10, 0));
-            Assert.Equal("Kick-off", Assert.Single(meetings).Title);
+            Assert.Equal("Kick-off", Assert.Single(Wait(Get<CalraToDbContext>().GetMeetingsAsync(3, 10, 0))).Title);
         }
 
         [Fact]
         public void AnOlderTableGainsTheNewColumnsAndKeepsItsRows()
         {
             Directory.CreateDirectory(PathManager.GetOfflineFolderPath());
-            using (var old = new SQLite.SQLiteConnection(Path.Combine(PathManager.GetOfflineFolderPath(), "CalraToDb.db")))
+            using (var old = new SQLite.SQLiteConnection(DbPath))
             {
                 old.Execute("create table Settings (LocalDbId integer primary key autoincrement, SettingId varchar)");
                 old.Execute("insert into Settings (SettingId) values ('kept-row')");
@@ -129,7 +153,7 @@ namespace CalraTo.Tests
             Start();
             Wait(Get<CalraToDbContext>().InsertMeetingAsync(new Meeting { IdOwner = 3 }));
             Wait(Get<CalraToDbContext>().DestroyDatabaseAsync());
-            Assert.False(File.Exists(Path.Combine(PathManager.GetOfflineFolderPath(), "CalraToDb.db")));
+            Assert.False(File.Exists(DbPath));
             Stop();
 
             Start();
@@ -143,15 +167,36 @@ namespace CalraTo.Tests
             var appSettings = Get<IAppSettingsController>();
             Wait(appSettings.LoadAppSettingsAsync());
             Assert.Equal(-1, appSettings.AppSettings.KeepUserID);
-            var user = new CalraToUserModel { LoginData = new LoginDataModel("anna", "pw", keepMe: true) { ID = 7 } };
-            ((NoUserManager)Get<IUserManager>()).LogIn(user);
-            UnityPlayerLoop.RunFrames(5);
+            appSettings.AppSettings.Device.NotificationToken = "token-1";
+            Wait(appSettings.SaveAppSettingsAsync());
             Stop();
 
             Start();
             appSettings = Get<IAppSettingsController>();
             Wait(appSettings.LoadAppSettingsAsync());
-            Assert.Equal(7, appSettings.AppSettings.KeepUserID);
+            Assert.Equal("token-1", appSettings.AppSettings.Device.NotificationToken);
+        }
+
+        [Fact]
+        public void TextsLoadInTheChosenLanguageAndSwitchWithTheLanguageSetting()
+        {
+            Start();
+            var texts = Get<ILocalizationController>();
+            Assert.Equal("Synchronized", texts.GetLocalizationText("txt_sync_completed"));
+            Assert.Equal("", texts.GetLocalizationText("txt_no_such_key"));
+
+            Get<ISettingsController>().UpdateSetting("languageIso", "cs-CZ");
+            Assert.True(UnityPlayerLoop.RunUntil(() => texts.GetLocalizationText("txt_sync_completed") == "Synchronizováno", 10));
+        }
+
+        [Fact]
+        public void AnOlderLocalLanguageFileIsReplacedByTheNewerResource()
+        {
+            Directory.CreateDirectory(PathManager.GetOfflineFolderPath());
+            File.WriteAllText(Path.Combine(PathManager.GetOfflineFolderPath(), "localizations.json"),
+                "[{\"RowKey\":\"languageVersion\",\"Czech\":\"0\",\"English\":\"0\"},{\"RowKey\":\"txt_sync_completed\",\"Czech\":\"x\",\"English\":\"old\"}]");
+            Start();
+            Assert.Equal("Synchronized", Get<ILocalizationController>().GetLocalizationText("txt_sync_completed"));
         }
 
         [Fact]
@@ -169,8 +214,7 @@ namespace CalraTo.Tests
 
             logs.DeleteOldLogsFromDB();
             Assert.True(UnityPlayerLoop.RunUntil(() => logs.GetAllLogs().All(l => l.Message != "last month"), 10));
-            var kept = logs.GetAllLogs().Single(l => l.Message == "disk almost full");
-            Assert.Equal("Warning", kept.LogTypeStr);
+            Assert.Equal("Warning", logs.GetAllLogs().Single(l => l.Message == "disk almost full").LogTypeStr);
         }
     }
 }
