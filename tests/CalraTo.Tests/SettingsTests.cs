@@ -1,0 +1,37 @@
+using CalraTo.LocalizationManagement;
+using CalraTo.SettingsManagement;
+using DependencyInjectionFramework;
+using UnityEngine;
+using Xunit;
+
+namespace CalraTo.Tests
+{
+    // The settings with the rest of the local data services as Startup joins them.
+    [Collection("PlayerLoop")]
+    public class SettingsTests : LocalDataServices
+    {
+        protected override void AddSettings() => DependencyInjectionService.AddService<ISettingsController, SettingsController>();
+
+        [Fact]
+        public void SettingsStartAtDefaultsKeepAnUpdateAndSwitchTheLanguage()
+        {
+            Start();
+            var settings = Get<ISettingsController>();
+            Assert.Equal(75, settings.GetSetting("textures-number").GetInt());
+            Assert.False(settings.GetSetting("kiosk-use-kiosk").GetBool());
+            string changedTo = null;
+            settings.LanguageSettingsChanged += (s, iso) => changedTo = iso;
+            settings.UpdateSetting("textures-number", "50");
+            settings.UpdateSetting("languageIso", "cs-CZ");
+            Assert.Equal("cs-CZ", changedTo);
+            Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>().GetLocalizationText("txt_sync_completed") == "Synchronizováno", 10));
+            Stop();
+
+            Start();
+            settings = Get<ISettingsController>();
+            Assert.Equal(50, settings.GetSetting("textures-number").GetInt());
+            Assert.Equal("cs-CZ", settings.GetSetting("languageIso").GetString());
+            Assert.Equal("Synchronizováno", Get<ILocalizationController>().GetLocalizationText("txt_sync_completed"));
+        }
+    }
+}
