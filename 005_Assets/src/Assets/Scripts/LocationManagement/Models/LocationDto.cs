@@ -1,0 +1,6 @@
+namespace CalraTo.LocationManagement.Models
+{
+	public class LocationDto
+	{
+	}
+}
