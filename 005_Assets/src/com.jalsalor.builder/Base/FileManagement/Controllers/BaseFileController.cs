@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using CalraTo.FileManagement.CalraToFiles.Enums;
 using CalraTo.FileManagement.CalraToFiles.Interfaces;
 using CalraTo.FileManagement.CalraToFiles.Models;
@@ -18,6 +19,15 @@ namespace CalraTo.FileManagement.CalraToFiles.Controllers
 
         public virtual void Initialize()
         {
+            if (Model.Thumbnail != null)
+            {
+                Model.Thumbnail.IsLatestVersionDownloaded = () => File.Exists(Model.Thumbnail.Path);
+            }
+        }
+
+        public async void ThumbnailSynced()
+        {
+            await Model.Thumbnail.LoadThumbnailAsync();
         }
 
         public virtual void Update(BaseFileModel model, List<AssetBundleInfoModel> assetBundles)

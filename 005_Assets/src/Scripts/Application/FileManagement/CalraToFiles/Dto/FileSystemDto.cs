@@ -7,6 +7,9 @@ namespace CalraTo.FileManagement.CalraToFiles.Dto
     public class FileSystemDto
     {
         public int Id { get; set; }
+        public string Name { get; set; }
+        public int Store { get; set; }
+        public string Extension { get; set; }
         public string Path { get; set; }
         public FileTypes Type { get; set; }
         public int Version { get; set; }
