@@ -69,7 +69,7 @@ namespace CalraTo.FileManagement
 
 		public async Task MoveFileAsync(string sourcePath, string destinationPath)
 		{
-			await Task.Run(() => File.Move(sourcePath, destinationPath, true));
+			await Task.Run(() => { Directory.CreateDirectory(Path.GetDirectoryName(destinationPath)); File.Move(sourcePath, destinationPath, true); });
 		}
 
 		public async Task DeleteFileAsync(string path)

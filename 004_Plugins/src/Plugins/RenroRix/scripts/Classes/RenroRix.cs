@@ -4,12 +4,12 @@ using System.IO;
 using UnityEngine;
 
 using LORVALIN.Unity;
-using LORVALIN.Misc.Attributes;
 
 using DependencyInjectionFramework;
 
 using CalraTo.Shared;
 using CalraTo.SceneManagement;
+using CalraTo.FileManagement;
 
 public class RenroRix : BaseInjectingMonoBehaviour
 {
@@ -40,6 +40,7 @@ public class RenroRix : BaseInjectingMonoBehaviour
     #region Injected services
 
     private ISceneManager m_SceneManager { get; set; }
+    private IPathManager m_PathManager { get; set; }
 
     #endregion
 
@@ -47,8 +48,9 @@ public class RenroRix : BaseInjectingMonoBehaviour
 
     public override void InitializeDependencies()
     {
-        InjectDependencies<ISceneManager>();
+        InjectDependencies<ISceneManager, IPathManager>();
         m_SceneManager = Dependencies<ISceneManager>();
+        m_PathManager = Dependencies<IPathManager>();
     }
 
     #endregion
@@ -86,8 +88,7 @@ public class RenroRix : BaseInjectingMonoBehaviour
             return;
         }
 
-        Common.CurrentPresentationPath = presentationViewerData.PresentationPath;
-        Common.SetCurrentPresentation(Common.CurrentPresentationPath, 
+        m_PathManager.SetCurrentPresentation(presentationViewerData.PresentationPath, 
                                       presentationViewerData.PresentationFileName, 
                                       presentationViewerData.PresentationID, 
                                       presentationViewerData.PresentationVersion);

@@ -184,9 +184,10 @@ namespace CalraTo.FileManagement.CalraToFiles
 
             var assetsManuallyLoaded = m_AssetBundles == null;
             
-            UpdateAssetBundles(assetBundles);
+            if (assetBundles != null)
+                UpdateAssetBundles(assetBundles);
             
-            if (m_Store == null || store.LastModified > m_Store.LastModified)
+            if (m_Store == null || store?.LastModified > m_Store.LastModified)
             {
                 if (store != null)
                 {
@@ -281,6 +282,7 @@ namespace CalraTo.FileManagement.CalraToFiles
 
                     if (!await m_CalratoPlugin.OpenFile(path))
                     {
+                        CalraToApp.Instance.OnApplicationPaused -= HandleOnApplicationPaused;
                         Application.runInBackground = true;
                         m_OpenedFileTime = null;
                         m_OpenedFile = null;
@@ -334,7 +336,7 @@ namespace CalraTo.FileManagement.CalraToFiles
 
         private void OrderFolder(CalraToFolderController folder)
         {
-            var result = folder.FolderModel.Children
+            folder.FolderModel.Children = folder.FolderModel.Children
                 .OrderByDescending(x => x.Model.FileType == FileTypes.Folder)
                 .ThenBy(x => x.Model.Name).ToList();
 
@@ -409,6 +411,7 @@ namespace CalraTo.FileManagement.CalraToFiles
             else
             {
                 var fileController = file as CalraToFileController;
+                if (fileController.Model.Thumbnail == null || !fileController.Model.Thumbnail.IsRequestingSynchronization) return;
 
                 var escapedBackgroundStorePath = UnityWebRequest.EscapeURL(fileController.Model.StorePath).Replace(" ", "%20");
 
@@ -610,7 +613,7 @@ namespace CalraTo.FileManagement.CalraToFiles
                 foreach (var asset in fileController.FileModel.AssetBundles?.Value?.Where(x => x.IsRequestingSynchronization) ?? Enumerable.Empty<AssetBundleInfoModel>())
                 {
                     fileController.SetFileState(FileStates.IN_QUEUE);
-                    var fileName = AssetBundleManager.PlatformBundleURL(asset.AssetUrl, CmMode, GetBundlePlatformName(Application.platform), CalraToFileType.CASUAL);
+                    var fileName = AssetBundleManager.PlatformBundleURL(asset.AssetUrl, CmMode, GetBundlePlatformName(Application.platform), fileController.FileModel.XrFileType);
                     var fileUrl = m_ApiManager.GetAssetBundleUrl(fileName);
 
                     var assetDownloadModel = new DownloadFileModel(

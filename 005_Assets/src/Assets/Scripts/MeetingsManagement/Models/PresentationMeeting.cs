@@ -3,6 +3,7 @@ namespace CalraTo.MeetingsManagement.Models
 	using System;
 	using System.Collections.Generic;
 	using Data.Attributes;
+	using LocationManagement.Models;
 	using Newtonsoft.Json;
 	using SQLite;
 
@@ -26,6 +27,7 @@ namespace CalraTo.MeetingsManagement.Models
 		public int DurationInSeconds { get; set; }
 		[Ignore] public Dictionary<string, string> DictionaryData { get; set; }
 		[Ignore] public ContentMetadataInfo ContentMetadata { get; set; }
+		[Ignore] public LocationDto Location { get; set; }
 		[Ignore] public List<PresentationStatistics> PresentationStatistics { get; set; }
 
 		public PresentationMeeting()
