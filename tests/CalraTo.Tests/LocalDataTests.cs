@@ -90,7 +90,7 @@ namespace CalraTo.Tests
             DependencyInjectionService.AddService<ICacheController, CacheController>();
             Get<CalraToDbContext>().InitializeDatabase();
             DependencyInjectionService.CompleteConfiguration();
-            UnityPlayerLoop.RunFrames(3);
+            UnityPlayerLoop.RunFrames(5);
             (Get<ISettingsController>() as LanguageSetting)?.Load();
             Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>().IsInitialized(), 10));
         }
@@ -192,7 +192,8 @@ namespace CalraTo.Tests
         [Fact]
         public void AnOlderLocalLanguageFileIsReplacedByTheNewerResource()
         {
-            Directory.CreateDirectory(PathManager.GetOfflineFolderPath());
+            Start();
+            Stop();
             File.WriteAllText(Path.Combine(PathManager.GetOfflineFolderPath(), "localizations.json"),
                 "[{\"RowKey\":\"languageVersion\",\"Czech\":\"0\",\"English\":\"0\"},{\"RowKey\":\"txt_sync_completed\",\"Czech\":\"x\",\"English\":\"old\"}]");
             Start();
