@@ -239,6 +239,31 @@ namespace CalraTo.Tests
             Assert.False(Service<IHttpService>().IsOnline);
         });
 
+        // The desktop path: the sign-in window (stubs/ExternalProviderLogin) signs in on the server's CRM page.
+        [Fact]
+        public void SignInThroughPipedriveNeedsTheCrmAccount() => InApp(() =>
+        {
+            LoginResponseArgs ExternalLogin(string email, string password)
+            {
+                Environment.SetEnvironmentVariable("CALRATO_CRM_EMAIL", email);
+                Environment.SetEnvironmentVariable("CALRATO_CRM_PASSWORD", password);
+                LoginResponseArgs response = null;
+                Service<IUserManager>().OnExternalLoginCompleted += (s, e) => response = e;
+                Service<IUserManager>().ExternalLogin(CalraTo.UserManagement.Enums.ProviderTypes.PIPEDRIVE);
+                Assert.True(UnityPlayerLoop.RunUntil(() => response != null, 20f));
+                return response;
+            }
+            try
+            {
+                var refused = ExternalLogin("anna@calrato.example", "Anna-2026");
+                Assert.False(refused.SuccesfullyLoggedIn);
+                Assert.Equal(Service<ILocalizationController>().GetLocalizationText("txt_external_login_failed"), refused.ErrorMessage);
+                Assert.True(ExternalLogin("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
+                Assert.Equal("petr@calrato.example", Service<IUserManager>().ActiveUser.LoginData.UserName);
+            }
+            finally { Environment.SetEnvironmentVariable("CALRATO_CRM_EMAIL", null); }
+        });
+
         // SettingsController needs CalraToApp, whose Startup needs every service of the app: until then the settings
         // the sign-in reads (language) are kept here; Load raises what SettingsController.OnInitialized raises.
         class SettingsInMemory : ISettingsController

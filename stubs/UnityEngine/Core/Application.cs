@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: Application (paths in the repository and the user's folder, version, platform, quit).
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace UnityEngine
@@ -26,9 +25,8 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static RuntimePlatform platform =>
-            RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer :
-            RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+        // The player stands in for the app's desktop build, a Windows player.
+        public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
 
         #region Paths
         private static string s_Root;
