@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CalraTo.AssetBundles;
@@ -27,7 +28,7 @@ namespace CalraTo.FileManagement.CalraToFiles.Controllers
             HandleAssetBundlesChanged(this, FileModel.AssetBundles.Value);
         }
 
-        private void HandleAssetBundlesChanged(object sender, System.Collections.Generic.List<AssetBundleInfoModel> assetBundles)
+        private void HandleAssetBundlesChanged(object sender, List<AssetBundleInfoModel> assetBundles)
         {
             foreach (var asset in assetBundles ?? Enumerable.Empty<AssetBundleInfoModel>())
             {
@@ -39,6 +40,16 @@ namespace CalraTo.FileManagement.CalraToFiles.Controllers
         private bool IsCompleted()
         {
             return IsLatestVersionDownloaded() && !(FileModel.AssetBundles.Value?.Any(x => x.IsRequestingSynchronization) ?? false);
+        }
+
+        public override void Update(BaseFileModel model, List<AssetBundleInfoModel> assetBundles)
+        {
+            base.Update(model, assetBundles);
+            var fileModel = model as CalraToFileModel;
+            FileModel.Version = fileModel.Version;
+            FileModel.Conversions = fileModel.Conversions;
+            FileModel.LastModified = fileModel.LastModified;
+            FileModel.AssetBundles.Value = assetBundles?.Where(x => x.IdContentMetadata == FileModel.Id).ToList() ?? FileModel.AssetBundles.Value;
         }
 
         public string GetAivName(bool preferredQuality = true)
