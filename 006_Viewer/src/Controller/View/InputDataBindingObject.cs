@@ -93,7 +93,7 @@ public class InputDataBindingObject:DataBindingObject
 	{
 		IDictionary<string, string> results = null;
 
-		if (ViewerData.MeetingStatisticManager.GetDataFromPresentationMeeting(ref results))
+		if (ViewerData.MeetingStatisticManager.GetDataFromPresentationMeeting(out results))
 		{
 			object findedObject = null;
 			if (results.ContainsKey(Key))
@@ -109,7 +109,7 @@ public class InputDataBindingObject:DataBindingObject
 
 			}
 		}
-		else if (ViewerData.MeetingStatisticManager.GetDataFromSavedMeeting(ref results))
+		else if (ViewerData.MeetingStatisticManager.GetDataFromSavedMeeting(out results))
 		{
 			object findedObject = null;
 			if (results.ContainsKey(Key))

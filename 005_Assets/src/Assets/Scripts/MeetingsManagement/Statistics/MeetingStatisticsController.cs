@@ -9,11 +9,10 @@ namespace CalraTo.MeetingsManagement.Statistics
     using Data;
     using Data.Models.Data;
     using DataBinding;
+    using FileManagement;
     using Shared;
     using MeetingsManagement.Models;
     using Newtonsoft.Json;
-    using Plugins.Data;
-    using Shared.Data;
     using CalraTo.Shared;
     using UnityEngine;
     using Debug = UnityEngine.Debug;
@@ -25,6 +24,8 @@ namespace CalraTo.MeetingsManagement.Statistics
         private CalraToDbContext m_CalraToDbContext { get; set; }
 
         private IMeetingsController m_MeetingsController { get; set; }
+
+        private IPathManager m_PathManager { get; set; }
 
         public ICollection PresentationMeetings => m_PresentationMeetings;
         private List<PresentationMeeting> m_PresentationMeetings { get; set; }
@@ -43,9 +44,10 @@ namespace CalraTo.MeetingsManagement.Statistics
 
         public override void InitializeDependencies()
         {
-            this.InjectDependencies<CalraToDbContext, IMeetingsController>();
+            this.InjectDependencies<CalraToDbContext, IMeetingsController, IPathManager>();
             m_CalraToDbContext = this.Dependencies<CalraToDbContext>();
             m_MeetingsController = this.Dependencies<IMeetingsController>();
+            m_PathManager = this.Dependencies<IPathManager>();
         }
 
         public async Task ClosePresentationMeeting(string forcedEndTime = null)
@@ -77,7 +79,7 @@ namespace CalraTo.MeetingsManagement.Statistics
             var slide = furtherMostVisitedSlide;
             ViewerData.MeetingStatisticManager.CreatePresentationStatictic(
                 PresentationStatisticsActionsEnum.CloseOrLeaveSlide,
-                Common.SelectedPresentationId, Common.SelectedPresentationVersion, slide,
+                m_PathManager.SelectedPresentationId, m_PathManager.SelectedPresentationVersion, slide,
                 Mathf.RoundToInt(currentSlideDuration),
                 Mathf.RoundToInt(presentationDuration));
 

@@ -1,0 +1,9 @@
+using System;
+
+namespace CalraTo.DataBinding
+{
+	public static class DataBindingEvents
+	{
+		public static event Action OnDataBindingManagerCreated;
+	}
+}

@@ -1,0 +1,6 @@
+using CalraTo.DataBinding;
+
+public static class DataBindingSingleton
+{
+	public static IDataBindingManager InstanceManager { get; set; }
+}

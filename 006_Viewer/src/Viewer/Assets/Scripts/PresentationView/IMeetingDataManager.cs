@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace CalraTo.Shared
+{
+    public interface IMeetingDataManager
+    {
+        void AddDictionaryData(Dictionary<string, string> data);
+    }
+}
