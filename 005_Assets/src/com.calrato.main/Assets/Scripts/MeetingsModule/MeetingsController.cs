@@ -22,7 +22,6 @@ using System.Linq;
 using CalraTo.SettingsManagement;
 using CalraTo.UserManagement;
 using DependencyInjectionFramework;
-using Scripts;
 
 namespace CalraTo.MeetingsManagement
 {	public class MeetingsController : BaseInjectingObject, IMeetingsController
