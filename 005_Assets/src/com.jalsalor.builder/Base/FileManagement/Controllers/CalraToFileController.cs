@@ -5,6 +5,7 @@ using CalraTo.AssetBundles;
 using CalraTo.FileManagement.CalraToFiles.Enums;
 using CalraTo.FileManagement.CalraToFiles.Interfaces;
 using CalraTo.FileManagement.CalraToFiles.Models;
+using CalraTo.XR;
 
 namespace CalraTo.FileManagement.CalraToFiles.Controllers
 {
@@ -15,6 +16,9 @@ namespace CalraTo.FileManagement.CalraToFiles.Controllers
         }
 
         public CalraToFileModel FileModel => Model as CalraToFileModel;
+
+        private XRAssetController m_XRAssetController;
+        public XRAssetController XRAssetController => m_XRAssetController ?? (m_XRAssetController = new XRAssetController(this));
 
         public bool IsRequestingSynchronization => !Model.OnDemand && !IsLatestVersionDownloaded();
 
