@@ -141,7 +141,7 @@ namespace UnityEngine.UI
         string IShownValue.ShownValue => m_ContentType == ContentType.Password ? new string('*', m_Text.Length) : m_Text;
     }
 
-    public class Dropdown : Selectable, IShownValue
+    public class Dropdown : Selectable, ITextInput, IShownValue
     {
         [Serializable] public class OptionData { public string text; public OptionData(string text) { this.text = text; } }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
@@ -157,6 +157,7 @@ namespace UnityEngine.UI
         }
         public void AddOptions(List<string> list) => m_Options.AddRange(list.Select(s => new OptionData(s)));
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; }
+        void ITextInput.TypeText(string t) { int i = m_Options.FindIndex(o => o.text == t); if (i >= 0) value = i; }
         string IShownValue.ShownValue => m_Value < m_Options.Count ? m_Options[m_Value].text : "";
     }
 
