@@ -92,7 +92,7 @@ namespace CalraTo.App
 
 		public void Dispose()
 		{
-			ICalraToDbContext dbContext = DependencyInjectionService.GetService<ICalraToDbContext>();
+			ICalraToDbContext dbContext = DependencyInjectionService.GetService<CalraToDbContext>();
 			dbContext?.Dispose();
 
             ICalraToFileManager calraToFileManager = DependencyInjectionService.GetService<ICalraToFileManager>();
