@@ -42,22 +42,6 @@ namespace CalraTo.Tests
             public Task<ChangePasswordResultModel> TryChangePasswordAsync(string oldPassword, string newPassword) => throw new NotSupportedException();
         }
 
-        // SettingsController waits for the whole app (CalraToApp) to be in the build: its language events come from here.
-        class LanguageSetting : ISettingsController
-        {
-            public event EventHandler<string> LanguageSettingsChanged;
-            public event EventHandler<string> LanguageSettingsLoaded;
-            public void Load() => LanguageSettingsLoaded?.Invoke(this, "en-US");
-            public SettingModel GetSetting(string settingId) => null;
-            public void UpdateSetting(string settingId, string value) => LanguageSettingsChanged?.Invoke(this, value);
-            public Sprite GetUserAvatar() => null;
-            public void CmModChanged(bool value) { }
-            public void ClearCache() { }
-            public void ResetAppData() { }
-            public void LogoutUser() { }
-            public void Dispose() { }
-        }
-
         readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-data-" + Guid.NewGuid().ToString("N"));
 
         protected LocalDataServices() => Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
@@ -86,16 +70,13 @@ namespace CalraTo.Tests
             DependencyInjectionService.AddService<IUserManager, NoUserManager>();
             DependencyInjectionService.AddService<ILocalizationController, LocalizationController>();
             DependencyInjectionService.AddService<ILogController, LogController>();
-            AddSettings();
+            DependencyInjectionService.AddService<ISettingsController, SettingsController>();
             DependencyInjectionService.AddService<ICacheController, CacheController>();
             Get<CalraToDbContext>().InitializeDatabase();
             DependencyInjectionService.CompleteConfiguration();
             UnityPlayerLoop.RunFrames(5);
-            (Get<ISettingsController>() as LanguageSetting)?.Load();
             Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>().IsInitialized(), 10));
         }
-
-        protected virtual void AddSettings() => DependencyInjectionService.AddSingleton<ISettingsController>(new LanguageSetting());
 
         protected static void Stop()
         {

@@ -10,8 +10,6 @@ namespace CalraTo.Tests
     [Collection("PlayerLoop")]
     public class SettingsTests : LocalDataServices
     {
-        protected override void AddSettings() => DependencyInjectionService.AddService<ISettingsController, SettingsController>();
-
         [Fact]
         public void SettingsStartAtDefaultsKeepAnUpdateAndSwitchTheLanguage()
         {

@@ -14,7 +14,8 @@ using CalraTo.Http;
 using CalraTo.LocalizationManagement;
 using CalraTo.SceneManagement;
 using CalraTo.SettingsManagement;
-using CalraTo.SettingsManagement.Models;
+using CalraTo.Assets.Scripts.Cache;
+using CalraTo.DownloadManagement;
 using CalraTo.UserManagement;
 using CalraTo.UserManagement.Models;
 using CalraTo.Utils.WebView;
@@ -79,7 +80,7 @@ namespace CalraTo.Tests
 
         void StopServer() { Task.Run(() => m_Server.DisposeAsync().AsTask()).Wait(); m_Server = null; }
 
-        // Startup.Configure with the services in the build (SettingsController waits for the whole app: see SettingsInMemory).
+        // Startup.Configure with the services the sign-in needs.
         static void Configure()
         {
             DependencyInjectionService.DestroyAllServices();
@@ -93,7 +94,9 @@ namespace CalraTo.Tests
             DependencyInjectionService.AddService<ISceneManager, SceneManager>();
             DependencyInjectionService.AddService<ILocalizationController, LocalizationController>();
             DependencyInjectionService.AddService<IConnectionTestingController, ConnectionTestingController>();
-            DependencyInjectionService.AddSingleton<ISettingsController>(new SettingsInMemory());
+            DependencyInjectionService.AddService<ISettingsController, SettingsController>();
+            DependencyInjectionService.AddService<IDownloadManager, DownloadManager>();
+            DependencyInjectionService.AddService<ICacheController, CacheController>();
             DependencyInjectionService.AddService<IDeviceController, DeviceController>();
             DependencyInjectionService.AddService<IPingToServerController, PingToServerController>();
             DependencyInjectionService.AddService<IWebView, MobileWebView>();
@@ -101,7 +104,6 @@ namespace CalraTo.Tests
             Service<CalraToDbContext>().InitializeDatabase();
             DependencyInjectionService.CompleteConfiguration();
             Run(() => Service<IAppSettingsController>().LoadAppSettingsAsync());
-            ((SettingsInMemory)Service<ISettingsController>()).Load();
             Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>().GetLocalizationText("message_login_error_text") != "", 10f));
         }
 
@@ -263,22 +265,5 @@ namespace CalraTo.Tests
             }
             finally { Environment.SetEnvironmentVariable("CALRATO_CRM_EMAIL", null); }
         });
-
-        // SettingsController needs CalraToApp, whose Startup needs every service of the app: until then the settings
-        // the sign-in reads (language) are kept here; Load raises what SettingsController.OnInitialized raises.
-        class SettingsInMemory : ISettingsController
-        {
-            public event EventHandler<string> LanguageSettingsChanged;
-            public event EventHandler<string> LanguageSettingsLoaded;
-            public void Load() => LanguageSettingsLoaded?.Invoke(this, "en-US");
-            public SettingModel GetSetting(string settingId) => null;
-            public void UpdateSetting(string settingId, string value) => LanguageSettingsChanged?.Invoke(this, value);
-            public Sprite GetUserAvatar() => null;
-            public void CmModChanged(bool value) { }
-            public void ClearCache() { }
-            public void ResetAppData() { }
-            public void LogoutUser() { }
-            public void Dispose() { }
-        }
     }
 }

@@ -158,9 +158,12 @@ namespace CalraTo.Data
 
         public void Dispose()
         {
+            lock (m_ThreadLock)
+            {
             m_IsExiting = true;
             m_Connection?.Close();
             m_Connection = null;
+            }
         }
 
         #region Basic db operations (threadsafe)
