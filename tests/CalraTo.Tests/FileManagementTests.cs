@@ -3,22 +3,13 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
-using CalraTo.Api;
-using CalraTo.App.Controllers;
-using CalraTo.Data;
-using CalraTo.DeviceManagement;
+using CalraTo.App;
 using CalraTo.DownloadManagement;
 using CalraTo.FileManagement;
-using CalraTo.FileManagement.CalraToFiles;
 using CalraTo.FileManagement.CalraToFiles.Controllers;
 using CalraTo.FileManagement.CalraToFiles.Enums;
 using CalraTo.FileManagement.CalraToFiles.Interfaces;
-using CalraTo.Http;
 using CalraTo.LocalizationManagement;
-using CalraTo.LocationManagement;
-using CalraTo.SettingsManagement;
-using CalraTo.SettingsManagement.Models;
-using CalraTo.SyncManagement;
 using CalraTo.UserManagement;
 using CalraToServer;
 using DependencyInjectionFramework;
@@ -27,7 +18,7 @@ using Xunit;
 
 namespace CalraTo.Tests
 {
-    // The company store synced after sign-in, through the file services joined as Startup joins them, against the server stand-in.
+    // The company store synced after sign-in in the app as the player starts it, against the server stand-in.
     [Collection("PlayerLoop")]
     public class FileManagementTests : IDisposable
     {
@@ -42,7 +33,7 @@ namespace CalraTo.Tests
 
         public void Dispose()
         {
-            UnityPlayerLoop.Shutdown();
+            if (CalraToApp.Instance) Quit();
             if (m_Server != null) StopServer();
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
             Directory.Delete(m_Folder, true);
@@ -54,37 +45,23 @@ namespace CalraTo.Tests
 
         static T Service<T>() => DependencyInjectionService.GetService<T>();
 
-        static void Boot()
+        // The app as the player starts it (CalraToApp runs Startup), signed in through the user manager.
+        static void Start()
         {
-            UnityPlayerLoop.Boot(typeof(ApiManager).Assembly, new string[0]);
             DependencyInjectionService.DestroyAllServices();
-            DependencyInjectionService.AddSingleton<CalraToDbContext>(new CalraToDbContext());
-            DependencyInjectionService.AddService<IAppSettingsController, AppSettingsController>();
-            DependencyInjectionService.AddService<IHttpService, HttpService>();
-            DependencyInjectionService.AddService<IApiManager, ApiManager>();
-            DependencyInjectionService.AddService<IPathManager, PathManager>();
-            DependencyInjectionService.AddService<IFileManager, FileManager>();
-            DependencyInjectionService.AddService<IUserManager, UserManager>();
-            DependencyInjectionService.AddService<IDownloadManager, DownloadManager>();
-            DependencyInjectionService.AddService<ILocalizationController, LocalizationController>();
-            DependencyInjectionService.AddService<ISyncManager, SyncManager>();
-            DependencyInjectionService.AddService<IFileSystem, FileSystem>();
-            DependencyInjectionService.AddService<ICalraToFileManager, CalraToFileManager>();
-            DependencyInjectionService.AddSingleton<ISettingsController>(new NoSettings());
-            DependencyInjectionService.AddService<ILocationController, LocationController>();
-            DependencyInjectionService.AddService<IDeviceController, DeviceController>();
-            DependencyInjectionService.AddService<ICurrentFolderController, CurrentFolderController>();
-            Service<CalraToDbContext>().InitializeDatabase();
-            DependencyInjectionService.CompleteConfiguration();
-            var settings = Service<IAppSettingsController>().LoadAppSettingsAsync();
-            Assert.True(UnityPlayerLoop.RunUntil(() => settings.IsCompleted, 10f));
-        }
-
-        static void Login()
-        {
+            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp" });
+            Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>()?.IsInitialized() == true, 10f));
             var login = Service<IUserManager>().LoginUserAsync("anna@calrato.example", "Anna-2026", true);
             Assert.True(UnityPlayerLoop.RunUntil(() => login.IsCompleted, 20f));
             Assert.True(login.Result.SuccesfullyLoggedIn);
+        }
+
+        static void Quit()
+        {
+            bool done = false;
+            CalraToApp.Instance.OnDestroyCompleted += () => done = true;
+            UnityPlayerLoop.Shutdown();
+            Assert.True(UnityPlayerLoop.RunUntil(() => done, 10f));
         }
 
         static string Tree(BaseFileController item) => item is CalraToFolderController folder
@@ -99,8 +76,7 @@ namespace CalraTo.Tests
         [Fact]
         public void StoreIsSyncedAfterSignInAndItsFilesDownloaded()
         {
-            Boot();
-            Login();
+            Start();
             var files = Service<ICalraToFileManager>();
             WaitForDownloads();
 
@@ -119,32 +95,16 @@ namespace CalraTo.Tests
         [Fact]
         public void StoreKeptOfflineIsShownWhenTheServerCannotBeReached()
         {
-            Boot();
-            Login();
+            Start();
             WaitForDownloads();
 
-            UnityPlayerLoop.Shutdown();
+            Quit();
             StopServer();
-            Boot();
-            Login();
+            Start();
             var files = Service<ICalraToFileManager>();
             Assert.True(UnityPlayerLoop.RunUntil(() => files.RootFolder != null && !files.IsSyncing(), 20f));
             Assert.Equal("CalraTo Demo s.r.o.(Sales(Product Overview.pptx),Price List.pdf)", Tree(files.RootFolder));
             Assert.Equal(FileStates.COMPLETED, File("Product Overview.pptx").Model.FileState.Value);
-        }
-
-        class NoSettings : ISettingsController
-        {
-            public event EventHandler<string> LanguageSettingsChanged { add { } remove { } }
-            public event EventHandler<string> LanguageSettingsLoaded { add { } remove { } }
-            public SettingModel GetSetting(string settingId) => null;
-            public void UpdateSetting(string settingId, string value) { }
-            public Sprite GetUserAvatar() => null;
-            public void CmModChanged(bool value) { }
-            public void ClearCache() { }
-            public void ResetAppData() { }
-            public void LogoutUser() { }
-            public void Dispose() { }
         }
     }
 }
