@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using CalraTo.Api;
 using CalraTo.App;
 using CalraTo.BugReportManagement;
+using CalraTo.LocalizationManagement;
 using CalraTo.MeetingsManagement;
 using CalraTo.Shared;
 using CalraTo.UserManagement;
@@ -26,14 +27,23 @@ namespace CalraTo.Tests
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
             m_Server = Task.Run(() => ServerHost.StartAsync(Environment.GetEnvironmentVariable("CALRATO_SERVER_URL"), ServerHost.DefaultDataFolder)).Result;
+        }
+
+        // The app as the player starts it, booted on the test's thread (the services' awaits resume in its frames), signed in.
+        static void Start()
+        {
+            DependencyInjectionService.DestroyAllServices();
             UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp" }, new[] { Scene("HomeScreen"), Scene("FilesScreen") });
-            Assert.True(UnityPlayerLoop.RunUntil(() => CalraToApp.AppSettings != null, 10f));
+            Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>()?.IsInitialized() == true, 10f));
             Assert.True(Run(() => Get<IUserManager>().LoginUserAsync("anna@calrato.example", "Anna-2026", false)).SuccesfullyLoggedIn);
         }
 
         public void Dispose()
         {
+            bool done = false;
+            if (CalraToApp.Instance) CalraToApp.Instance.OnDestroyCompleted += () => done = true;
             UnityPlayerLoop.Shutdown();
+            UnityPlayerLoop.RunUntil(() => done, 10f);
             Task.Run(() => m_Server.DisposeAsync().AsTask()).Wait();
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
             Directory.Delete(m_Folder, true);
@@ -55,6 +65,7 @@ namespace CalraTo.Tests
         [Fact]
         public void EndedMeetingIsUploadedWithItsPresentationAndListedInHistory()
         {
+            Start();
             var meetings = Get<IMeetingsController>();
             var statistics = Get<IMeetingStatisticsController>();
             meetings.StartMeeting();
@@ -74,11 +85,13 @@ namespace CalraTo.Tests
             var shown = listed.PresentationMeetings.Single();
             Assert.Equal(101, shown.IdContentMetadata);
             Assert.Equal(new[] { PresentationStatisticsActionsEnum.Open, PresentationStatisticsActionsEnum.GoToSlide }, shown.PresentationStatistics.Select(x => x.Action));
+            Assert.Equal(listed.Id, Run(() => meetings.GetDbMeetings(false, 10, 0)).Single(x => x.Title == "Visit at Acme").Id);
         }
 
         [Fact]
         public void BugReportIsSentWithTheLogsAttached()
         {
+            Start();
             bool completed = false;
             Action done = () => completed = true;
             ApiManager.OnSendBugReportCompleted += done;

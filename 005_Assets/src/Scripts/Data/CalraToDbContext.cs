@@ -75,7 +75,7 @@ namespace CalraTo.Data
                 File.Copy(Path.Combine(Application.streamingAssetsPath, DATABASE_FILE_NAME), dbPath, overwrite: true);
             }
                 
-            m_Connection = new SQLiteConnection(dbPath,SQLiteOpenFlags.Create|SQLiteOpenFlags.ReadWrite|SQLiteOpenFlags.FullMutex, storeDateTimeAsTicks: false);
+            m_Connection = new SQLiteConnection(new SQLiteConnectionString(dbPath,SQLiteOpenFlags.Create|SQLiteOpenFlags.ReadWrite|SQLiteOpenFlags.FullMutex, storeDateTimeAsTicks: false, dateTimeStringFormat: "yyyy-MM-dd HH:mm:ss"));
         }
         
         public void InitializeDatabase()
