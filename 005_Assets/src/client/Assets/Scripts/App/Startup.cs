@@ -59,7 +59,7 @@ namespace CalraTo.App
 				DependencyInjectionService.AddService<IMeetingsController, MeetingsController>();
 				DependencyInjectionService.AddService<ISyncManager, SyncManager>();
 				DependencyInjectionService.AddService<IFileSystem, FileSystem>();
-                //DependencyInjectionService.AddService<ICalraToFileManager, CalraToFileManager>();
+                DependencyInjectionService.AddService<ICalraToFileManager, CalraToFileManager>();
 				DependencyInjectionService.AddService<ISettingsController, SettingsController>();
 				DependencyInjectionService.AddService<ILocationController, LocationController>();
 				DependencyInjectionService.AddService<ICalraToPlugin, CalraToPlugin>();
