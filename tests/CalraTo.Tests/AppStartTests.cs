@@ -52,9 +52,12 @@ namespace CalraTo.Tests
             Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>().IsInitialized(), 10f));
         }
 
-        // Quits and lets CalraToApp finish its OnDestroy (settings saved, services disposed) before the next start.
+        // Quits once the app's downloads are stopped (a finished one is moved in place) and lets CalraToApp finish its OnDestroy (settings saved, services disposed).
         static void Quit()
         {
+            var stopped = CalraToApp.Instance.StopAppActivity();
+            Assert.True(UnityPlayerLoop.RunUntil(() => stopped.IsCompleted, 10f));
+            UnityPlayerLoop.RunFrames(20);
             bool done = false;
             CalraToApp.Instance.OnDestroyCompleted += () => done = true;
             UnityPlayerLoop.Shutdown();

@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Threading.Tasks;
+using CalraTo.Data;
 using CalraTo.LocalizationManagement;
 using CalraTo.SettingsManagement;
 using DependencyInjectionFramework;
@@ -23,6 +26,9 @@ namespace CalraTo.Tests
             settings.UpdateSetting("languageIso", "cs-CZ");
             Assert.Equal("cs-CZ", changedTo);
             Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>().GetLocalizationText("txt_sync_completed") == "Synchronizováno", 10));
+            // The updates are written in the background: both are in the database before the app stops.
+            Assert.True(UnityPlayerLoop.RunUntil(() => Task.Run(Get<CalraToDbContext>().GetSettingsAsync).Result
+                .Count(x => x.SettingId == "languageIso" && x.SettingValue == "cs-CZ" || x.SettingId == "textures-number" && x.SettingValue == "50") == 2, 10));
             Stop();
 
             Start();
