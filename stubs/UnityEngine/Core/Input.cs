@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Input (keys pressed by the player's `key` command; no mouse or touches).
+// Stand-in for the Unity engine: Input (keys pressed by the player's `key` command; the mouse clicked by its `click`
+// command on an object of the world; no touches).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -24,15 +25,20 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> s_Queued = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
 
-        public static Vector3 mousePosition => Vector3.zero;
+        private static Vector3? s_QueuedClick;
+        private static bool s_MouseDown, s_MouseUp;
+        public static Vector3 mousePosition { get; private set; }
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => default;
         public static bool GetKey(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
+        public static bool GetMouseButton(int button) => button == 0 && s_MouseDown;
+        public static bool GetMouseButtonDown(int button) => button == 0 && s_MouseDown;
+        public static bool GetMouseButtonUp(int button) => button == 0 && s_MouseUp;
+
+        // A left click of the player at a screen point: the button is down during the next frame, up the frame after.
+        public static void ClickAt(Vector3 position) { lock (s_Queued) s_QueuedClick = position; }
 
         // A key press from the player: down during the next frame, up the frame after.
         public static void PressKey(KeyCode key) { lock (s_Queued) s_Queued.Add(key); }
@@ -40,7 +46,12 @@ namespace UnityEngine
         internal static void NextFrame()
         {
             s_Up.Clear(); s_Up.UnionWith(s_Down); s_Down.Clear();
-            lock (s_Queued) { s_Down.UnionWith(s_Queued); s_Queued.Clear(); }
+            s_MouseUp = s_MouseDown; s_MouseDown = false;
+            lock (s_Queued)
+            {
+                s_Down.UnionWith(s_Queued); s_Queued.Clear();
+                if (s_QueuedClick is Vector3 p && !s_MouseUp) { mousePosition = p; s_MouseDown = true; s_QueuedClick = null; }
+            }
         }
     }
 }

@@ -23,11 +23,17 @@ namespace UnityEngine
             return null;
         }
 
-        // A click on the object: its pointer-click handlers (Button.onClick, Toggle, the scripts' own handlers).
+        // A click on the object: its pointer-click handlers (Button.onClick, Toggle, the scripts' own handlers); an object of
+        // the world (with a collider and no such handler) gets the mouse clicked at its position.
         public static bool Click(string path)
         {
             var go = Find(path);
             var handlers = go == null ? new IPointerClickHandler[0] : go.GetComponents<IPointerClickHandler>();
+            if (handlers.Length == 0 && go != null && go.activeInHierarchy && go.GetComponent<Collider>() != null)
+            {
+                Input.ClickAt(Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position);
+                return true;
+            }
             if (handlers.Length == 0 || !go.activeInHierarchy) { Debug.LogWarning($"Nothing active to click at '{path}'."); return false; }
             EventSystem.Select(go);
             foreach (var h in handlers)

@@ -16,6 +16,7 @@ namespace UnityEngine
         public void Render() { }
         // No projection is set up: world coordinates stand for screen points.
         public Vector3 WorldToScreenPoint(Vector3 position) => position;
+        public Ray ScreenPointToRay(Vector3 position) => new Ray(new Vector3(position.x, position.y, float.NegativeInfinity), Vector3.forward);
     }
 
     public class Light : Behaviour { }

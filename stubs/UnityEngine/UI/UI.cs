@@ -19,7 +19,9 @@ namespace UnityEngine.UI
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private Material m_Material;
         public Color color { get => m_Color; set => m_Color = value; }
-        public virtual Material material { get => m_Material; set => m_Material = value; }
+        private static Material s_DefaultMaterial;
+        // As Unity: with no material set, the graphic draws with the UI default material.
+        public virtual Material material { get => m_Material ?? (s_DefaultMaterial ??= new Material(Shader.Find("UI/Default"))); set => m_Material = value; }
         public virtual Texture mainTexture => null;
         public RectTransform rectTransform => transform as RectTransform;
     }
@@ -52,7 +54,7 @@ namespace UnityEngine.UI
         [SerializeField] private Rect m_UVRect = new Rect(0, 0, 1, 1);
         public Texture texture { get => m_Texture; set => m_Texture = value; }
         public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
-        public override Texture mainTexture => m_Texture;
+        public override Texture mainTexture => m_Texture ?? material?.mainTexture;
     }
 
     public class Selectable : UIBehaviour

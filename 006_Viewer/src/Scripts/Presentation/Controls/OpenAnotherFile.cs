@@ -57,7 +57,7 @@ namespace CalraTo.Viewer.Presentation.Controls
             {
                 id = model.PresentationId;
                 version = model.PresentationVersion;
-                CalraToFileQuality quality = model.Quality;
+                CalraTo.FileManagement.CalraToFiles.Enums.FileQualities quality = model.Quality;
                 PresentationStatisticsHandler handler = Singleton<PresentationControlsBehaviour>.Instance.SlideManager.PresentationStatisticsHandler;
                 ViewerData.MeetingStatisticManager.ClosePresentationStatistics(handler.FurtherMostVisitedSlide.ID, handler.CurrentSlideDuration, handler.PresentationDuration);
                 await ViewerData.MeetingStatisticManager?.ClosePresentationMeeting();

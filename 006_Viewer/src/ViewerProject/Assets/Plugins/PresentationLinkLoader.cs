@@ -1,5 +1,4 @@
 using CalraTo.Viewer.Interfaces;
-using CalraTo.Viewer.Interfaces._3D;
 using SuperPowerXML.Model;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using CalraTo.Viewer.Presentation.Behaviours;
-using CalraTo.Viewer.Presentation.Utils;
 using UnityEngine;
 
 namespace CalraTo.Viewer.Presentation.Animations.Behaviours

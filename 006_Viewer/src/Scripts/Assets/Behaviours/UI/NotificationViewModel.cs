@@ -1,4 +1,3 @@
-using CalraTo.Viewer.Presentation.Behaviours.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

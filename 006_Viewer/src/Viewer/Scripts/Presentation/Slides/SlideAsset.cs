@@ -3,7 +3,6 @@ using SuperPowerXML.Model;
 using UnityEngine;
 using UnityEngine.UI;
 using CalraTo.Viewer.Presentation.Animations.Toolboxes;
-using CalraTo.Viewer.Presentation.Behaviours.Inputs;
 
 namespace CalraTo.Viewer.Presentation.Slides
 {

@@ -1,6 +1,5 @@
 using CalraTo.Viewer.Presentation.Behaviours;
 using CalraTo.Viewer.Presentation.Slides;
-using CalraTo.Viewer.Slides;
 using UnityEngine;
 
 namespace CalraTo.Viewer.Presentation.Animations.Toolboxes

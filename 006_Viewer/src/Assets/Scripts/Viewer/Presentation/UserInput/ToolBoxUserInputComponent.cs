@@ -1,7 +1,4 @@
 using UnityEngine;
-using DigitalRuby.ThunderAndLightning;
-using CalraTo.Viewer.Animations.SpecialEffect;
-using CalraTo.Viewer.Presentation.Animations.Commands;
 using CalraTo.Viewer.Presentation.Animations.Toolboxes;
 using System.Numerics;
 using CalraTo.Viewer.Presentation.Slides;

@@ -4,7 +4,6 @@ using SuperPowerXML.Model;
 using UnityEngine;
 using CalraTo.Viewer.Presentation.Behaviours;
 using System.Diagnostics.Contracts;
-using CalraTo.Viewer.Presentation.Behaviours.Observers;
 
 namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
 {

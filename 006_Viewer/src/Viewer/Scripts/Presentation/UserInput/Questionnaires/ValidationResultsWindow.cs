@@ -1,4 +1,3 @@
-using Assets.Scripts.Presentation.Behaviours.Communication;
 using CalraTo.Viewer.Presentation.Behaviours;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using CalraTo.Viewer.Presentation;
 using CalraTo.Viewer.Presentation.Behaviours;
 using CalraTo.Viewer.Presentation.UserInput.Questionnaires;
-using CalraTo.Viewer.Presentation.Model;
-using CalraTo.Viewer.Presentation.Configuration;
 using UnityEngine;
 using UnityEngine.UI;
 

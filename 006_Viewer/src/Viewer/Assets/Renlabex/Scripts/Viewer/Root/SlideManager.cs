@@ -1,11 +1,9 @@
 using CalraTo.Shared;
-using CalraTo.Shared.Extensions;
+using LORVALIN.Unity.Loggers;
 using CalraTo.Viewer.Interfaces;
 using CalraTo.Viewer.Presentation;
 using CalraTo.Viewer.Presentation.Animations;
 using CalraTo.Viewer.Presentation.Animations.Behaviours;
-using CalraTo.Viewer.Presentation.Animations.Entrances;
-using CalraTo.Viewer.Presentation.Animations.Exits;
 using CalraTo.Viewer.Presentation.Behaviours;
 using CalraTo.Viewer.Presentation.Slides;
 using CalraTo.Viewer.Presentation.Snapshots;

@@ -1,13 +1,11 @@
 using CalraTo.Viewer.Presentation.Slides;
 using UnityEngine;
-using SuperPowerXML.Model.api;
 using SuperPowerXML.Model;
 using CalraTo.PoolingSystemNS;
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using CalraTo.Viewer.Presentation.Behaviours;
-using CalraTo.Viewer.Connections;
 
 namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires.Data
 {

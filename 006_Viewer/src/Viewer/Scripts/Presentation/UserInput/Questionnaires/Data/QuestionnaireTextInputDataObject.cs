@@ -1,12 +1,10 @@
 using CalraTo.Viewer.Presentation.Slides;
 using UnityEngine;
-using SuperPowerXML.Model.api;
 using SuperPowerXML.Model;
 using CalraTo.PoolingSystemNS;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using CalraTo.Viewer.Presentation.Behaviours;
-using CalraTo.Viewer.Connections;
 using TMPro;
 
 namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires.Data
