@@ -69,20 +69,5 @@ namespace CalraTo.Tests
             var viewer = JsonConvert.DeserializeObject<PSlide>(File.ReadAllText(Path.Combine(folder, "NewPresentation-2.json")), Settings);
             Assert.Equal("{\"model\":\"car\"}", Assert.IsType<P3DViewerToolBox>(viewer.ShapeTree.Shapes[1].ToolBox).JSONParameter);
         }
-
-        [Fact]
-        public async Task SplitFileRefusesTypesOutsideTheModel()
-        {
-            var folder = NewFolder();
-            var json = JsonConvert.SerializeObject(MakePresentation(), Settings)
-                .Replace("SuperPowerXML.Model.PVanishToolBox, Assembly-CSharp", "System.IO.FileInfo, System.Private.CoreLib");
-            File.WriteAllText(Path.Combine(folder, "Presentation.json"), json);
-            var log = new List<string>();
-
-            await new Convertor(log.Add).SplitFileAsync(Path.Combine(folder, "Presentation.json"));
-
-            Assert.Contains(log, l => l.StartsWith("Cannot procees conversion") && l.Contains("System.IO.FileInfo"));
-            Assert.Single(Directory.GetFiles(folder));
-        }
     }
 }

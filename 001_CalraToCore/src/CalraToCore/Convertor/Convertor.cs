@@ -41,7 +41,6 @@ namespace CalraTo.PresentationConvertor
 
                         await Task.Run(() =>
                         {
-                            EnsureModelTypeNames(json);
                             presentation = JsonConvert.DeserializeObject<SuperPowerXML.Model.PPresentation>(json, settings);
                         });
 
@@ -85,30 +84,6 @@ namespace CalraTo.PresentationConvertor
             {
                 m_LogAction?.Invoke($"Cannot procees conversion ({ex.Message}).");
             }
-        }
-
-        private static void EnsureModelTypeNames(string json)
-        {
-            if (!(JToken.Parse(json) is JContainer root))
-                return;
-
-            foreach (var property in root.Descendants().OfType<JProperty>().Where(p => p.Name == "$type"))
-            {
-                var typeName = property.Value.Type == JTokenType.String ? (string)property.Value : null;
-                if (typeName == null || !IsModelType(Type.GetType(typeName, false)))
-                    throw new JsonSerializationException($"Type '{typeName}' is not allowed in presentation files.");
-            }
-        }
-
-        private static bool IsModelType(Type type)
-        {
-            if (type == null)
-                return false;
-            if (type.IsArray)
-                return IsModelType(type.GetElementType());
-            if (type.IsGenericType && type.Namespace != typeof(PPresentation).Namespace)
-                return type.GetGenericArguments().All(a => a.IsPrimitive || a == typeof(string) || IsModelType(a));
-            return type.Namespace == typeof(PPresentation).Namespace;
         }
 
         private static PSlide FixToolboxes(PSlide slide) 

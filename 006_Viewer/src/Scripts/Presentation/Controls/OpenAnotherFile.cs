@@ -40,7 +40,7 @@ namespace CalraTo.Viewer.Presentation.Controls
                 return;
 
             int id = 0, version = 0;
-            string presentationsPath = System.IO.Path.Combine(Common.PresentationsFolderPath,ViewerData.CompanyID);
+            string presentationsPath = Common.PresentationsFolderPath;
             string[] subPath = Common.CurrentPresentationPath.Substring( presentationsPath.Length+1 , Common.CurrentPresentationPath.Length-(presentationsPath.Length+1) ).Split(new char[] { '/', '\\' }, System.StringSplitOptions.RemoveEmptyEntries);
             var sb = new StringBuilder();
             for (int i = 0; i < subPath.Length-2; i++)

@@ -11,7 +11,7 @@ namespace CalraTo.Viewer.Managers
 {
     /// <summary>
     /// The viewer's UI: the slide thumbnails, the arrows and keys moving between slides, and the way out
-    /// (the close button, the kiosk PIN, the auto-close of an idle meeting).
+    /// (the close button, the kiosk PIN, the meeting closed when the app comes back after AutoCloseMeetingMinutes away).
     /// </summary>
     public class UIManager : MonoBehaviour
     {
@@ -21,7 +21,7 @@ namespace CalraTo.Viewer.Managers
         [SerializeField] private Button m_PreviousButton;
         [SerializeField] private Button m_CloseButton;
 
-        private float m_LastActivityTime;
+        private DateTimeOffset? m_PausedTime;
         private bool m_IsLoaded;
         private bool m_IsLeaving;
 
@@ -33,8 +33,6 @@ namespace CalraTo.Viewer.Managers
             m_NextButton.onClick.AddListener(GoToNextSlide);
             m_PreviousButton.onClick.AddListener(GoToPreviousSlide);
             m_CloseButton.onClick.AddListener(Close);
-            SlideManager.OnSlideShowed += HandleOnSlideShowed;
-            m_LastActivityTime = Time.time;
         }
 
         private void Start()
@@ -49,7 +47,6 @@ namespace CalraTo.Viewer.Managers
 
         private void OnDestroy()
         {
-            SlideManager.OnSlideShowed -= HandleOnSlideShowed;
             var presentationManager = Singleton<PresentationControlsBehaviour>.IsCreated ? m_Controls.PresentationManager : null;
             if (presentationManager != null)
             {
@@ -77,20 +74,27 @@ namespace CalraTo.Viewer.Managers
             {
                 Close();
             }
+        }
 
-            if (Input.GetMouseButtonDown(0))
+        /// <summary>
+        /// Back after AutoCloseMeetingMinutes in the background, the viewer is left and its meeting ends when the app was left.
+        /// </summary>
+        private void OnApplicationPause(bool paused)
+        {
+            if (paused)
             {
-                m_LastActivityTime = Time.time;
+                m_PausedTime = DateTimeOffset.Now;
+                return;
             }
 
             var autoCloseMinutes = ViewerData.AutoCloseMeetingMinutes;
             var kioskMode = m_Controls.PresentationManager?.KioskModeController?.KioskModeEnabled ?? false;
-            if (autoCloseMinutes > 0 && !kioskMode && Time.time - m_LastActivityTime > autoCloseMinutes * 60f)
+            if (m_IsLoaded && m_PausedTime.HasValue && autoCloseMinutes > 0 && !kioskMode && m_PausedTime.Value.AddMinutes(autoCloseMinutes) < DateTimeOffset.Now)
             {
-                // The meeting ended with the last activity.
-                var forcedEndTime = DateTimeOffset.Now.AddSeconds(m_LastActivityTime - Time.time).ToString("o");
-                ExitViewer(forcedEndTime);
+                ExitViewer(m_PausedTime.Value.ToString());
             }
+
+            m_PausedTime = null;
         }
 
         /// <summary>
@@ -126,7 +130,6 @@ namespace CalraTo.Viewer.Managers
 
         private void ToggleThumbnails()
         {
-            m_LastActivityTime = Time.time;
             if (m_ThumbnailsView.IsShowed)
             {
                 m_ThumbnailsView.Hide();
@@ -139,7 +142,6 @@ namespace CalraTo.Viewer.Managers
 
         private void GoToNextSlide()
         {
-            m_LastActivityTime = Time.time;
             if (m_IsLoaded)
             {
                 m_Controls.GoToNextSlideAsync();
@@ -148,7 +150,6 @@ namespace CalraTo.Viewer.Managers
 
         private void GoToPreviousSlide()
         {
-            m_LastActivityTime = Time.time;
             if (m_IsLoaded)
             {
                 m_Controls.GoToPreviousSlideAsync();
@@ -160,7 +161,6 @@ namespace CalraTo.Viewer.Managers
         /// </summary>
         private void Close()
         {
-            m_LastActivityTime = Time.time;
             var kioskModeController = m_Controls.PresentationManager?.KioskModeController;
             if (kioskModeController != null)
             {
@@ -189,18 +189,12 @@ namespace CalraTo.Viewer.Managers
         private void HandleOnLoadingCompleted(object sender, EventArgs e)
         {
             m_IsLoaded = true;
-            m_LastActivityTime = Time.time;
         }
 
         private void HandleOnUIArrowsEnabled(object sender, bool enabled)
         {
             m_NextButton.gameObject.SetActive(enabled);
             m_PreviousButton.gameObject.SetActive(enabled);
-        }
-
-        private void HandleOnSlideShowed(object sender, int slideID)
-        {
-            m_LastActivityTime = Time.time;
         }
     }
 }
