@@ -77,6 +77,23 @@ namespace CalraToServer
 
         static IResult SendFile(string path) => path == null ? Error(404, "File not found.") : Results.File(path, "application/octet-stream", enableRangeProcessing: true);
 
+        /// <summary>Sends a file at a rate of bytes a second, as over a slow line, in tenths of a second.</summary>
+        static IResult SendSlowly(HttpContext c, string path, long rate)
+        {
+            c.Response.ContentLength = new FileInfo(path).Length;
+            return Results.Stream(async body =>
+            {
+                using var file = File.OpenRead(path);
+                var buffer = new byte[Math.Max(1, rate / 10)];
+                try
+                {
+                    for (int read; (read = await file.ReadAsync(buffer, c.RequestAborted)) > 0; await Task.Delay(100, c.RequestAborted))
+                        await body.WriteAsync(buffer.AsMemory(0, read), c.RequestAborted);
+                }
+                catch (Exception) when (c.RequestAborted.IsCancellationRequested) { }
+            }, "application/octet-stream");
+        }
+
         static int Int(string text, int fallback) => int.TryParse(text, out int value) ? value : fallback;
 
         static JsonObject Clone(JsonObject node) => JsonNode.Parse(node.ToJsonString()).AsObject();
@@ -210,7 +227,8 @@ namespace CalraToServer
                 if (file == null)
                     return Error(404, "File not found.");
                 string version = r.Q("version") == "" ? file["Version"].ToString() : r.Q("version");
-                return SendFile(s.DataFile("files", id.ToString(), $"{version}_{Int(r.Q("prefferedQuality"), 0)}.aiv") ?? s.DataFile("files", id.ToString(), version + "_0.aiv"));
+                string path = s.DataFile("files", id.ToString(), $"{version}_{Int(r.Q("prefferedQuality"), 0)}.aiv") ?? s.DataFile("files", id.ToString(), version + "_0.aiv");
+                return s.DownloadRate > 0 && path != null && HttpMethods.IsGet(r.C.Request.Method) ? SendSlowly(r.C, path, s.DownloadRate) : SendFile(path);
             });
             Map("GET", "/api/Files/Thumbnail", r => s.StoreItem(x => (string)x["Path"] == r.Q("storePath")) == null
                 ? Error(404, "File not found.") : SendFile(s.DataFile("thumbnails", r.Q("storePath") + ".png")));

@@ -27,6 +27,8 @@ namespace CalraToServer
         public Dictionary<string, JsonObject> Devices { get; } = new Dictionary<string, JsonObject>();
         public Dictionary<string, JsonObject> BugReports { get; } = new Dictionary<string, JsonObject>();
         public HashSet<string> DoneCrmEvents { get; } = new HashSet<string>();
+        /// <summary>Bytes a second the store's files are sent at (0: as fast as the line goes).</summary>
+        public long DownloadRate { get; set; }
 
         public ServerState(string dataFolder)
         {

@@ -14,9 +14,11 @@ static class Program
         var roots = new List<string>();
         var scenes = new List<KeyValuePair<string, string[]>>();
         var with = new Dictionary<string, string[]>();
+        var set = new List<string>();
         for (int i = 0; i < args.Length; i++)
         {
-            if ((args[i] == "--scene" || args[i] == "--with") && i + 1 < args.Length)
+            if (args[i] == "--set" && i + 1 < args.Length) set.Add(args[++i]);
+            else if ((args[i] == "--scene" || args[i] == "--with") && i + 1 < args.Length)
             {
                 var pair = args[++i].Split('=', 2);
                 var comps = pair.Length > 1 ? pair[1].Split(',', StringSplitOptions.RemoveEmptyEntries) : new string[0];
@@ -27,17 +29,17 @@ static class Program
 
         var commands = new ConcurrentQueue<string>();
         new Thread(() => { string line; while ((line = Console.ReadLine()) != null) commands.Enqueue(line); }) { IsBackground = true }.Start();
-        UnityPlayerLoop.Boot(Assembly.Load("Assembly-CSharp"), roots, scenes, with);
+        UnityPlayerLoop.Boot(Assembly.Load("Assembly-CSharp"), roots, scenes, with, set);
         float waitUntil = 0f;
         UnityPlayerLoop.Run(() =>
         {
             if (Time.realtimeSinceStartup < waitUntil || !commands.TryDequeue(out var line)) return false;
             var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) return false;
-            string arg = parts.Length > 1 ? parts[1] : null;
+            string arg = parts.Length > 1 ? parts[1] : null, path = parts.Length > 1 ? line.Trim().Substring(parts[0].Length).Trim() : null;
             switch (parts[0])
             {
-                case "click": UnityPlayerLoop.Click(arg); break;
+                case "click": UnityPlayerLoop.Click(path); break;
                 case "type": UnityPlayerLoop.TypeText(arg, parts.Length > 2 ? parts[2] : ""); break;
                 case "key":
                     if (Enum.TryParse<KeyCode>(arg, true, out var key)) UnityPlayerLoop.Key(key);
@@ -45,7 +47,7 @@ static class Program
                     break;
                 case "pause": case "resume": UnityPlayerLoop.Pause(parts[0] == "pause"); break;
                 case "wait": waitUntil = Time.realtimeSinceStartup + float.Parse(arg ?? "0", CultureInfo.InvariantCulture); break;
-                case "tree": Console.WriteLine(UnityPlayerLoop.Tree(arg)); break;
+                case "tree": Console.WriteLine(UnityPlayerLoop.Tree(path)); break;
                 case "quit": Application.Quit(); break;
                 default: Console.WriteLine($"Unknown command '{parts[0]}'. Commands: click PATH, type PATH TEXT, key KEYCODE, wait SECONDS, pause, resume, tree [PATH], quit"); break;
             }

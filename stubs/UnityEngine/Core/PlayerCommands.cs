@@ -75,7 +75,7 @@ namespace UnityEngine
             if (comps.Length > 0) sb.Append(" [").Append(string.Join(", ", comps)).Append(']');
             if (go.m_IsAsset) sb.Append(" (prefab)");
             else if (!go.activeSelf) sb.Append(" (inactive)");
-            foreach (var v in go.m_Components.OfType<IShownValue>()) sb.Append(" \"").Append(v.ShownValue).Append('"');
+            foreach (var v in go.m_Components.OfType<IShownValue>()) if (v.ShownValue != null) sb.Append(" \"").Append(v.ShownValue).Append('"');
             sb.AppendLine();
             foreach (var child in go.transform.m_Children) Print(child.gameObject, depth + 1, sb);
         }

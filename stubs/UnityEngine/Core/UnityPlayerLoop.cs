@@ -35,15 +35,16 @@ namespace UnityEngine
         #region Boot
         // Installs the main-thread context, runs the game's BeforeSceneLoad methods and loads scene 0 from the given roots.
         // scenes: further scenes by name (build index 1, 2, ... in order), each with its root components;
-        // with: components to add to default objects by path (e.g. "App/m_SlidePrefab" => ["SlideView"]).
-        public static void Boot(Assembly game, IList<string> rootComponents, IList<KeyValuePair<string, string[]>> scenes = null, IDictionary<string, string[]> with = null)
+        // with: components to add to default objects by path (e.g. "App/m_SlidePrefab" => ["SlideView"]);
+        // set: field values the scenes hold (e.g. "App/m_Search.m_Holder=App/m_Content", see SceneBuilder.Set).
+        public static void Boot(Assembly game, IList<string> rootComponents, IList<KeyValuePair<string, string[]>> scenes = null, IDictionary<string, string[]> with = null, IList<string> set = null)
         {
             GameAssembly = game;
             QuitRequested = false;
             MainThreadId = Thread.CurrentThread.ManagedThreadId;
             s_PreviousContext = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new UnitySynchronizationContext());
-            SceneBuilder.Setup(rootComponents, scenes, with);
+            SceneBuilder.Setup(rootComponents, scenes, with, set);
             RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
             s_LastFrame = s_Clock.Elapsed.TotalSeconds;
             SceneManagement.SceneManager.Load(0);

@@ -37,13 +37,26 @@ namespace UnityEngine.UI
         string IShownValue.ShownValue => m_Text;
     }
 
-    public class Image : MaskableGraphic
+    public class Image : MaskableGraphic, IShownValue
     {
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private float m_FillAmount = 1f;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public override Texture mainTexture => m_Sprite?.texture;
+        // What the eye would see: the sprite's picture, a tint other than white, a partial fill.
+        string IShownValue.ShownValue
+        {
+            get
+            {
+                Color32 c = color;
+                var shown = new List<string>();
+                if (m_Sprite?.texture != null) shown.Add($"sprite {m_Sprite.texture.width}x{m_Sprite.texture.height}");
+                if (color != Color.white) shown.Add($"#{c.r:X2}{c.g:X2}{c.b:X2}{c.a:X2}");
+                if (m_FillAmount < 1f) shown.Add($"fill {m_FillAmount:0%}");
+                return shown.Count == 0 ? null : string.Join(", ", shown);
+            }
+        }
     }
 
     public class RawImage : MaskableGraphic

@@ -42,6 +42,7 @@ namespace CalraTo.SearchEngine.Views
 
         public override void OnInitialized()
         {
+            m_FilesView = FindObjectOfType<CurrentFolderView>();
 			base.OnInitialized();
         }
 

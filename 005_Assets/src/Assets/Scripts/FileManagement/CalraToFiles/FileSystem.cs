@@ -62,7 +62,7 @@ namespace CalraTo.FileManagement.CalraToFiles
 			var model = new CalraToFolderModel
 			{
 				Children = new List<BaseFileController>(),
-				Background = new BackgroundModel { Path = Path.Combine(storages, "Backgrounds", (dto.Path == "" ? "_root" : dto.Path) + ".png") },
+				Background = new BackgroundModel { Path = Path.Combine(storages, "Backgrounds", (dto.Path == "" ? "_root" : dto.Path) + ".png"), Checksum = dto.Settings?.Style?.backgroundImageChecksum },
 			};
 			folder.Model = Fill(model, dto, parent, Path.Combine(storages, "Folders", dto.Path ?? ""), storages);
 
@@ -104,6 +104,7 @@ namespace CalraTo.FileManagement.CalraToFiles
 			model.Store = dto.Store;
 			model.Parent = parent;
 			model.FileType = dto.Type;
+			model.Settings = dto.Settings;
 			if (parent != null)
 			{
 				model.Thumbnail = new ThumbnailModel { Name = model.Name, Path = Path.Combine(storages, "Thumbnails", dto.Path + ".png") };

@@ -6,7 +6,6 @@ using DependencyInjectionFramework;
 using UnityEngine;
 using UnityEngine.Networking;
 using CalraTo.Http;
-using CalraTo.Api.ApiResponses.Base.Errors;
 
 namespace CalraTo.Assets.Scripts.Temp
 {

@@ -24,6 +24,8 @@ namespace CalraTo.FileManagement.CalraToFiles.Controllers
             if (FolderModel.Background != null)
             {
                 FolderModel.Background.IsLatestVersionDownloaded = IsBackgroundDownloaded;
+                FolderModel.Background.OnDownloaded += FolderModel.Background.LoadBackgroundAsync;
+                FolderModel.Background.LoadBackgroundAsync();
             }
 
             if (FolderModel.Children == null)

@@ -1,4 +1,5 @@
 using CalraTo.FileManagement.CalraToFiles.Enums;
+using CalraTo.FileManagement.CalraToFiles.Models;
 using System;
 using System.Collections.Generic;
 
@@ -16,5 +17,6 @@ namespace CalraTo.FileManagement.CalraToFiles.Dto
         public List<ConversionInfoDto> Convertions { get; set; }
         public List<FileSystemDto> Items { get; set; }
         public DateTimeOffset? LastModified { get; set; }
+        public FileSettingsModel Settings { get; set; }
     }
 }

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using DependencyInjectionFramework;
 using CalraTo.Http;
-using CalraTo.Http.ApiOperations.Files;
 using CalraTo.Utils;
 using UnityEngine;
 using UnityEngine.UI;
