@@ -45,9 +45,12 @@ static class Program
                     break;
                 case "pause": case "resume": UnityPlayerLoop.Pause(parts[0] == "pause"); break;
                 case "wait": waitUntil = Time.realtimeSinceStartup + float.Parse(arg ?? "0", CultureInfo.InvariantCulture); break;
+                case "send":
+                    if (parts.Length > 2) { var m = parts[2].Split(' ', 2); UnityPlayerLoop.Send(arg, m[0], m.Length > 1 ? m[1] : null); }
+                    break;
                 case "tree": Console.WriteLine(UnityPlayerLoop.Tree(arg)); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine($"Unknown command '{parts[0]}'. Commands: click PATH, type PATH TEXT, key KEYCODE, wait SECONDS, pause, resume, tree [PATH], quit"); break;
+                default: Console.WriteLine($"Unknown command '{parts[0]}'. Commands: click PATH, type PATH TEXT, key KEYCODE, send PATH METHOD [ARG], wait SECONDS, pause, resume, tree [PATH], quit"); break;
             }
             return false;
         });

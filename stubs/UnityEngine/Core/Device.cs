@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Screen, SystemInfo and Caching of this machine.
+// Stand-in for the Unity engine: Screen and SystemInfo of this machine.
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -31,11 +31,5 @@ namespace UnityEngine
         public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
         public static string deviceUniqueIdentifier =>
             BitConverter.ToString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + Environment.UserName))).Replace("-", "").ToLowerInvariant();
-    }
-
-    public static class Caching
-    {
-        // Asset bundles are not cached by the stand-in: there is nothing to clear.
-        public static bool ClearCache() => true;
     }
 }
