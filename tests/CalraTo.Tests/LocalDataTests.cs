@@ -2,88 +2,54 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using CalraTo.Api;
-using CalraTo.App.Controllers;
-using CalraTo.Assets.Scripts.Cache;
+using CalraTo.App;
 using CalraTo.Data;
 using CalraTo.FileManagement;
-using CalraTo.Http;
 using CalraTo.LocalizationManagement;
 using CalraTo.LogManagement;
 using CalraTo.LogManagement.Models;
 using CalraTo.MeetingsManagement.Models;
 using CalraTo.SettingsManagement;
-using CalraTo.SettingsManagement.Models;
-using CalraTo.UserManagement;
-using CalraTo.UserManagement.Enums;
-using CalraTo.UserManagement.Models;
 using DependencyInjectionFramework;
 using UnityEngine;
 using Xunit;
 
 namespace CalraTo.Tests
 {
-    // The local data services joined as Startup joins them, on a fresh persistent data folder per test.
+    // The app as the player starts it (CalraToApp runs Startup), on a fresh persistent data folder per test.
     public abstract class LocalDataServices : IDisposable
     {
-        // The user manager is another job's: here no one is logged in.
-        class NoUserManager : BaseInjectableObject, IUserManager
-        {
-            public CalraToUserModel ActiveUser => null;
-            public bool IsAuthorized => false;
-            public event EventHandler<CalraToUserModel> OnUserLoggedIn { add { } remove { } }
-            public event EventHandler<LoginResponseArgs> OnExternalLoginCompleted { add { } remove { } }
-            public event EventHandler<CalraToUserModel> OnUserLoggedOut { add { } remove { } }
-            public void ExternalLogin(ProviderTypes providerType) => throw new NotSupportedException();
-            public string GetUniqueUserID() => throw new NotSupportedException();
-            public Task<LoginResponseArgs> LoginUserAsync(string username, string password, bool keepMe) => throw new NotSupportedException();
-            public void LogoutActiveUser(bool throwEvent = true) => throw new NotSupportedException();
-            public Task<LoginResponseArgs> TryLoginUserByIdAsync(int userId) => throw new NotSupportedException();
-            public Task<ChangePasswordResultModel> TryChangePasswordAsync(string oldPassword, string newPassword) => throw new NotSupportedException();
-        }
-
         readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-data-" + Guid.NewGuid().ToString("N"));
 
         protected LocalDataServices() => Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Stop();
-            UnityPlayerLoop.Shutdown();
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
             Directory.Delete(m_Folder, true);
         }
 
         protected static T Get<T>() => DependencyInjectionService.GetService<T>();
 
-        // Boots the player on the test's thread, so the services' awaits resume in its frames.
-        protected void Start()
+        // Boots the player on the test's thread, so the services' awaits resume in its frames: CalraToApp and the given roots.
+        protected static void Start(params string[] roots)
         {
-            UnityPlayerLoop.Boot(typeof(CalraToDbContext).Assembly, new string[0]);
             DependencyInjectionService.DestroyAllServices();
-            DependencyInjectionService.AddSingleton<CalraToDbContext>(new CalraToDbContext());
-            DependencyInjectionService.AddService<IAppSettingsController, AppSettingsController>();
-            DependencyInjectionService.AddService<IHttpService, HttpService>();
-            DependencyInjectionService.AddService<IApiManager, ApiManager>();
-            DependencyInjectionService.AddService<IPathManager, PathManager>();
-            DependencyInjectionService.AddService<IFileManager, FileManager>();
-            DependencyInjectionService.AddService<IUserManager, NoUserManager>();
-            DependencyInjectionService.AddService<ILocalizationController, LocalizationController>();
-            DependencyInjectionService.AddService<ILogController, LogController>();
-            DependencyInjectionService.AddService<ISettingsController, SettingsController>();
-            DependencyInjectionService.AddService<ICacheController, CacheController>();
-            Get<CalraToDbContext>().InitializeDatabase();
-            DependencyInjectionService.CompleteConfiguration();
-            UnityPlayerLoop.RunFrames(5);
-            Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>().IsInitialized(), 10));
+            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp" }.Concat(roots).ToArray());
+            Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>()?.IsInitialized() == true && CalraToApp.AppSettings != null, 10));
         }
 
+        // Quits as the app does: its downloads and sync stopped, then CalraToApp's OnDestroy (settings saved, services disposed).
         protected static void Stop()
         {
-            Get<ILocalizationController>()?.Dispose();
-            Get<ISettingsController>()?.Dispose();
-            Get<CalraToDbContext>()?.Dispose();
-            DependencyInjectionService.DestroyAllServices();
+            if (!CalraToApp.Instance) { UnityPlayerLoop.Shutdown(); return; }
+            var stopped = CalraToApp.Instance.StopAppActivity();
+            Assert.True(UnityPlayerLoop.RunUntil(() => stopped.IsCompleted, 10));
+            bool done = false;
+            CalraToApp.Instance.OnDestroyCompleted += () => done = true;
+            UnityPlayerLoop.Shutdown();
+            Assert.True(UnityPlayerLoop.RunUntil(() => done, 10));
         }
 
         protected static T Wait<T>(Task<T> task)
@@ -145,17 +111,12 @@ namespace CalraTo.Tests
         public void AppSettingsAreSavedAndReadBackAcrossStarts()
         {
             Start();
-            var appSettings = Get<IAppSettingsController>();
-            Wait(appSettings.LoadAppSettingsAsync());
-            Assert.Equal(-1, appSettings.AppSettings.KeepUserID);
-            appSettings.AppSettings.Device.NotificationToken = "token-1";
-            Wait(appSettings.SaveAppSettingsAsync());
+            Assert.Equal(-1, CalraToApp.AppSettings.KeepUserID);
+            CalraToApp.AppSettings.Device.NotificationToken = "token-1";
             Stop();
 
             Start();
-            appSettings = Get<IAppSettingsController>();
-            Wait(appSettings.LoadAppSettingsAsync());
-            Assert.Equal("token-1", appSettings.AppSettings.Device.NotificationToken);
+            Assert.Equal("token-1", CalraToApp.AppSettings.Device.NotificationToken);
         }
 
         [Fact]

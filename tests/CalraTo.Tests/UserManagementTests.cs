@@ -9,30 +9,23 @@ using CalraTo.App.Controllers;
 using CalraTo.ConnectionTesting;
 using CalraTo.Data;
 using CalraTo.DeviceManagement;
-using CalraTo.FileManagement;
 using CalraTo.Http;
 using CalraTo.LocalizationManagement;
-using CalraTo.SceneManagement;
-using CalraTo.SettingsManagement;
-using CalraTo.Assets.Scripts.Cache;
-using CalraTo.DownloadManagement;
 using CalraTo.UserManagement;
 using CalraTo.UserManagement.Models;
 using CalraTo.Utils.WebView;
 using CalraToServer;
-using DependencyInjectionFramework;
 using UnityEngine;
 using Xunit;
 
 namespace CalraTo.Tests
 {
-    // Sign-in, devices and the server connection, through the app's services joined as Startup.Configure joins them,
-    // against the server stand-in on one loopback port for the whole run (the code reads CALRATO_SERVER_URL once).
+    // Sign-in, devices and the server connection, through the app as CalraToApp starts it, against the server stand-in
+    // on one loopback port for the whole run (the code reads CALRATO_SERVER_URL once).
     [Collection("PlayerLoop")]
-    public class UserManagementTests : IDisposable
+    public class UserManagementTests : LocalDataServices
     {
         static string s_Server;
-        readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-app-" + Guid.NewGuid().ToString("N"));
         ServerHost m_Server;
 
         [System.Runtime.CompilerServices.ModuleInitializer]
@@ -45,34 +38,19 @@ namespace CalraTo.Tests
             Environment.SetEnvironmentVariable("CALRATO_SERVER_URL", s_Server);
         }
 
-        public UserManagementTests()
-        {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
-            StartServer();
-        }
+        public UserManagementTests() => StartServer();
 
-        public void Dispose()
+        public override void Dispose()
         {
+            base.Dispose();
             if (m_Server != null) StopServer();
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-            Directory.Delete(m_Folder, true);
         }
 
-        // The player loop runs on the test's thread while the test runs; xunit gets its thread back without it.
+        // The app started with the given roots (the player loop on the test's thread); Dispose quits it.
         static void InApp(Action test, params string[] roots)
         {
-            try
-            {
-                Boot(roots);
-                test();
-            }
-            finally { UnityPlayerLoop.Shutdown(); }
-        }
-
-        static void Boot(params string[] roots)
-        {
-            UnityPlayerLoop.Boot(typeof(ApiManager).Assembly, roots);
-            Configure();
+            Start(roots);
+            test();
         }
 
         // Off the main thread: the server's own awaits must not queue behind the player loop.
@@ -80,34 +58,7 @@ namespace CalraTo.Tests
 
         void StopServer() { Task.Run(() => m_Server.DisposeAsync().AsTask()).Wait(); m_Server = null; }
 
-        // Startup.Configure with the services the sign-in needs.
-        static void Configure()
-        {
-            DependencyInjectionService.DestroyAllServices();
-            DependencyInjectionService.AddSingleton<CalraToDbContext>(new CalraToDbContext());
-            DependencyInjectionService.AddService<IAppSettingsController, AppSettingsController>();
-            DependencyInjectionService.AddService<IHttpService, HttpService>();
-            DependencyInjectionService.AddService<IApiManager, ApiManager>();
-            DependencyInjectionService.AddService<IPathManager, PathManager>();
-            DependencyInjectionService.AddService<IFileManager, FileManager>();
-            DependencyInjectionService.AddService<IUserManager, UserManager>();
-            DependencyInjectionService.AddService<ISceneManager, SceneManager>();
-            DependencyInjectionService.AddService<ILocalizationController, LocalizationController>();
-            DependencyInjectionService.AddService<IConnectionTestingController, ConnectionTestingController>();
-            DependencyInjectionService.AddService<ISettingsController, SettingsController>();
-            DependencyInjectionService.AddService<IDownloadManager, DownloadManager>();
-            DependencyInjectionService.AddService<ICacheController, CacheController>();
-            DependencyInjectionService.AddService<IDeviceController, DeviceController>();
-            DependencyInjectionService.AddService<IPingToServerController, PingToServerController>();
-            DependencyInjectionService.AddService<IWebView, MobileWebView>();
-            DependencyInjectionService.AddService<IWebViewController, WebViewController>();
-            Service<CalraToDbContext>().InitializeDatabase();
-            DependencyInjectionService.CompleteConfiguration();
-            Run(() => Service<IAppSettingsController>().LoadAppSettingsAsync());
-            Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>().GetLocalizationText("message_login_error_text") != "", 10f));
-        }
-
-        static T Service<T>() => DependencyInjectionService.GetService<T>();
+        static T Service<T>() => Get<T>();
 
         static T Run<T>(Func<Task<T>> action)
         {
@@ -155,8 +106,8 @@ namespace CalraTo.Tests
             user.Expired = DateTime.UtcNow.AddMinutes(-1);
             Run(() => Service<CalraToDbContext>().UpdateUserAsync(user));
 
-            UnityPlayerLoop.Shutdown();
-            Boot();
+            Stop();
+            Start();
             int keptId = Service<IAppSettingsController>().AppSettings.KeepUserID;
             Assert.Equal(user.LoginData.ID, keptId);
             Assert.True(Run(() => Service<IUserManager>().TryLoginUserByIdAsync(keptId)).SuccesfullyLoggedIn);

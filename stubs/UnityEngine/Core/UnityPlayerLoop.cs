@@ -155,10 +155,16 @@ namespace UnityEngine
         #endregion
     }
 
-    // Unity resumes awaits on the main thread: posts go to the queue the loop drains every frame.
+    // Unity resumes awaits on the main thread: posts go to the queue the loop drains every frame, and run in this context
+    // (an async method started there resumes and reports its exceptions there, also after the player has shut down).
     internal sealed class UnitySynchronizationContext : SynchronizationContext
     {
-        public override void Post(SendOrPostCallback d, object state) => MainThread.Post(() => { try { d(state); } catch (Exception ex) { Debug.LogException(ex); } });
+        public override void Post(SendOrPostCallback d, object state) => MainThread.Post(() =>
+        {
+            var previous = Current;
+            SetSynchronizationContext(this);
+            try { d(state); } catch (Exception ex) { Debug.LogException(ex); } finally { SetSynchronizationContext(previous); }
+        });
         public override void Send(SendOrPostCallback d, object state)
         {
             if (Thread.CurrentThread.ManagedThreadId == UnityPlayerLoop.MainThreadId) { d(state); return; }
