@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
+using System.Linq;
 using CalraTo.App;
+using CalraTo.Behaviours;
 using CalraTo.Data;
+using CalraTo.FileManagement;
 using CalraTo.LocalizationManagement;
 using CalraTo.SettingsManagement;
 using CalraToServer;
@@ -20,9 +23,14 @@ namespace CalraTo.Tests
     {
         static readonly KeyValuePair<string, string[]>[] s_Scenes =
         {
-            new KeyValuePair<string, string[]>("LoginScreen", new[] { "LoginView" }),
+            new KeyValuePair<string, string[]>("LoginScreen", new[] { "CalraToApp", "LoginView" }),
             new KeyValuePair<string, string[]>("HomeScreen", new[] { "UserMenuView" }),
-            new KeyValuePair<string, string[]>("SettingsScreen", new[] { "GeneralSettingsView" }),
+            new KeyValuePair<string, string[]>("SettingsScreen", new[] { "GeneralSettingsView", "SettingsView" }),
+        };
+        static readonly Dictionary<string, string[]> s_With = new Dictionary<string, string[]>
+        {
+            ["SettingsView/m_ResetAppDialog"] = new[] { "ResetAppView" },
+            ["SettingsView/m_BtnGeneral"] = new[] { "Image" }, ["SettingsView/m_BtnTerms"] = new[] { "Image" }, ["SettingsView/m_BtnPrivacyPolicy"] = new[] { "Image" },
         };
         readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-start-" + Guid.NewGuid().ToString("N"));
         readonly ServerHost m_Server;
@@ -48,7 +56,7 @@ namespace CalraTo.Tests
         static void Start()
         {
             DependencyInjectionService.DestroyAllServices();
-            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp", "LoginView" }, s_Scenes);
+            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp", "LoginView" }, s_Scenes, s_With);
             Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>().IsInitialized(), 10f));
         }
 
@@ -137,6 +145,114 @@ namespace CalraTo.Tests
             Opened("UserMenuView");
             Assert.Equal("2468", Service<ISettingsController>().GetSetting("kiosk-pin").GetString());
             Assert.Equal("Po 1 hodině", Service<ILocalizationController>().GetLocalizationText("txt_auto_close_meetings_1hour"));
+        }
+
+        static void OpenSettings(bool keepMe = false)
+        {
+            Start();
+            Login("Anna-2026", keepMe);
+            Opened("UserMenuView");
+            UnityPlayerLoop.Click("UserMenuView/m_BtnSettings");
+            Opened("SettingsView");
+        }
+
+        [Fact]
+        public void SettingsSectionsShowOneAtATimeAndBackReturnsToTheScreenBefore()
+        {
+            OpenSettings();
+            string[] buttons = { "m_BtnGeneral", "m_BtnTerms", "m_BtnPrivacyPolicy" }, sections = { "m_GeneralObject", "m_TermsObject", "m_PrivacyPolicyObject" };
+            foreach (int i in new[] { 1, 2, 0 })
+            {
+                UnityPlayerLoop.Click("SettingsView/" + buttons[i]);
+                Assert.Equal(new[] { sections[i] }, sections.Where(x => UnityPlayerLoop.Find("SettingsView/" + x).activeSelf));
+                Assert.Equal(new[] { buttons[i] }, buttons.Where(x => UnityPlayerLoop.Find("SettingsView/" + x).GetComponent<Image>().color.a > 0f));
+            }
+            UnityPlayerLoop.Click("SettingsView/m_BtnBack");
+            Opened("UserMenuView");
+            Assert.False(At("SettingsView"));
+        }
+
+        [Fact]
+        public void ClearCacheEmptiesTheCacheOnceConfirmed()
+        {
+            OpenSettings();
+            string cached = Path.Combine(Caching.defaultCache.path, "engine", "__data");
+            Directory.CreateDirectory(Path.GetDirectoryName(cached));
+            File.WriteAllText(cached, "bundle");
+            UnityPlayerLoop.Click("SettingsView/m_BtnClearCache");
+            Assert.Equal(Service<ILocalizationController>().GetLocalizationText("title_clear_cache"), Text("SettingsView/m_MessageBox/m_TxtTitle"));
+            UnityPlayerLoop.Click("SettingsView/m_MessageBox/m_BtnClose");
+            Assert.True(File.Exists(cached));
+            UnityPlayerLoop.Click("SettingsView/m_BtnClearCache");
+            UnityPlayerLoop.Click("SettingsView/m_MessageBox/m_BtnOk");
+            Assert.Empty(Directory.GetFileSystemEntries(Caching.defaultCache.path));
+        }
+
+        [Fact]
+        public void ResetDeletesTheAppDataAndStartsOverAtTheLoginScreen()
+        {
+            OpenSettings(true);
+            UnityPlayerLoop.TypeText("GeneralSettingsView/m_InputKioskModePin", "2468");
+            string user = Path.Combine(PathManager.GetOfflineFolderPath(), "1");
+            Assert.True(UnityPlayerLoop.RunUntil(() => File.Exists(Path.Combine(user, "Avatar.png")), 10f));
+            foreach (var button in new[] { "m_BtnCancel", "m_BtnClose" })
+            {
+                UnityPlayerLoop.Click("SettingsView/m_BtnResetApp");
+                UnityPlayerLoop.Click("SettingsView/m_ResetAppDialog/" + button);
+            }
+            UnityPlayerLoop.RunFrames(10);
+            Assert.True(At("SettingsView") && Directory.Exists(user));
+
+            UnityPlayerLoop.Click("SettingsView/m_BtnResetApp");
+            UnityPlayerLoop.Click("SettingsView/m_ResetAppDialog/m_BtnOk");
+            Opened("LoginView");
+            Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>()?.IsInitialized() == true, 10f));
+            Assert.False(Directory.Exists(user));
+            Assert.Null(Task.Run(() => Service<CalraToDbContext>().GetUserByUsernameAsync("anna@calrato.example")).Result);
+            Assert.Equal(-1, CalraToApp.AppSettings.KeepUserID);
+            Assert.Equal("", Service<ISettingsController>().GetSetting("kiosk-pin").GetString());
+            Login("Anna-2026", false);
+            Opened("UserMenuView");
+        }
+
+        // The player ends: CalraToApp has quit and finished its OnDestroy.
+        static void Quits(Action quit)
+        {
+            bool done = false;
+            CalraToApp.Instance.OnDestroyCompleted += () => done = true;
+            quit();
+            Assert.True(UnityPlayerLoop.RunUntil(() => done, 10f));
+            Assert.True(UnityPlayerLoop.QuitRequested);
+        }
+
+        [Fact]
+        public void QuitFromTheLoginScreenTheUserMenuOrAQuitButtonEndsThePlayer()
+        {
+            Start();
+            Quits(() => UnityPlayerLoop.Click("LoginView/m_BtnApplicationQuit"));
+            Start();
+            Quits(() => new GameObject("Quit").AddComponent<ExitApplicationBehaviour>().ExitApplication());
+            Start();
+            Login("Anna-2026", false);
+            Opened("UserMenuView");
+            Quits(() => UnityPlayerLoop.Click("UserMenuView/m_BtnExitApplication"));
+        }
+
+        [Fact]
+        public void ScreenshotIsSavedAsAPngOfTheScreensSize()
+        {
+            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CaptureScreenshot" });
+            try
+            {
+                var capture = UnityPlayerLoop.Find("CaptureScreenshot").GetComponent<CaptureScreenshot>();
+                capture.TakeScreenshot();
+                var file = new FileInfo(Path.Combine(Application.persistentDataPath, "screen.png"));
+                Assert.True(capture.Save(file));
+                var png = new Texture2D(1, 1);
+                Assert.True(png.LoadImage(File.ReadAllBytes(file.FullName)));
+                Assert.Equal((Screen.width, Screen.height), (png.width, png.height));
+            }
+            finally { UnityPlayerLoop.Shutdown(); }
         }
     }
 }

@@ -5,6 +5,8 @@ using System.Threading.Tasks;
 using CalraTo.Api;
 using CalraTo.App;
 using CalraTo.BugReportManagement;
+using CalraTo.Data;
+using CalraTo.FileManagement.CalraToFiles.Interfaces;
 using CalraTo.LocalizationManagement;
 using CalraTo.MeetingsManagement;
 using CalraTo.Shared;
@@ -86,6 +88,39 @@ namespace CalraTo.Tests
             Assert.Equal(101, shown.IdContentMetadata);
             Assert.Equal(new[] { PresentationStatisticsActionsEnum.Open, PresentationStatisticsActionsEnum.GoToSlide }, shown.PresentationStatistics.Select(x => x.Action));
             Assert.Equal(listed.Id, Run(() => meetings.GetDbMeetings(false, 10, 0)).Single(x => x.Title == "Visit at Acme").Id);
+        }
+
+        // A file shown in the OS app while the app waits in the background (the player's pause and resume) is recorded.
+        static void ShowInTheOsApp(string name)
+        {
+            string opened = Path.Combine(Application.persistentDataPath, "opened.txt");
+            Environment.SetEnvironmentVariable("CALRATO_OPENED", opened);
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(Application.dataPath, "..", "..", "..", "stubs", "OsOpen") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            var files = Get<ICalraToFileManager>();
+            Assert.True(UnityPlayerLoop.RunUntil(() => files.RootFolder != null, 10f));
+            files.Open(files.GetAllFilesUnderFolder(files.RootFolder).Single(x => x.Model.Name == name));
+            Assert.True(UnityPlayerLoop.RunUntil(() => File.Exists(opened), 10f));
+            UnityPlayerLoop.Pause(true);
+            UnityPlayerLoop.Pause(false);
+        }
+
+        [Fact]
+        public void MeetingLeftOpenAtQuitIsRecoveredFromItsBackupAtTheNextSignIn()
+        {
+            Start();
+            Get<IMeetingsController>().StartMeeting();
+            ShowInTheOsApp("Price List.pdf");
+            Assert.True(UnityPlayerLoop.RunUntil(() => Task.Run(() => Get<CalraToDbContext>().GetMeetinBackup()).Result != null, 10f));
+            bool done = false;
+            CalraToApp.Instance.OnDestroyCompleted += () => done = true;
+            CalraToApp.Instance.ExitApplication();
+            Assert.True(UnityPlayerLoop.RunUntil(() => done, 10f));
+
+            Start();
+            Assert.True(UnityPlayerLoop.RunUntil(() => m_Server.State.Meetings.Any(x => ((string)x["Description"])?.EndsWith("Recovered from backup.") == true), 20f));
+            var recovered = m_Server.State.Meetings.Single(x => ((string)x["Description"]).EndsWith("Recovered from backup."));
+            Assert.Equal(102, (int)recovered["PresentationMeetings"][0]["IdContentMetadata"]);
+            Assert.Null(Run(() => Get<CalraToDbContext>().GetMeetinBackup()));
         }
 
         [Fact]
