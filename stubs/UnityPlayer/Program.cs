@@ -40,6 +40,12 @@ static class Program
             switch (parts[0])
             {
                 case "click": UnityPlayerLoop.Click(path); break;
+                case "drag":
+                    var d = (parts.Length > 2 ? parts[2] : "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (d.Length == 2) UnityPlayerLoop.Drag(arg, float.Parse(d[0], CultureInfo.InvariantCulture), float.Parse(d[1], CultureInfo.InvariantCulture));
+                    else Console.WriteLine("drag PATH DX DY");
+                    break;
+                case "hover": UnityPlayerLoop.Hover(path); break;
                 case "type": UnityPlayerLoop.TypeText(arg, parts.Length > 2 ? parts[2] : ""); break;
                 case "key":
                     if (Enum.TryParse<KeyCode>(arg, true, out var key)) UnityPlayerLoop.Key(key);
@@ -52,7 +58,7 @@ static class Program
                     break;
                 case "tree": Console.WriteLine(UnityPlayerLoop.Tree(path)); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine($"Unknown command '{parts[0]}'. Commands: click PATH, type PATH TEXT, key KEYCODE, send PATH METHOD [ARG], wait SECONDS, pause, resume, tree [PATH], quit"); break;
+                default: Console.WriteLine($"Unknown command '{parts[0]}'. Commands: click PATH, drag PATH DX DY, hover PATH, type PATH TEXT, key KEYCODE, send PATH METHOD [ARG], wait SECONDS, pause, resume, tree [PATH], quit"); break;
             }
             return false;
         });

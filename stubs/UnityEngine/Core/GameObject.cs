@@ -106,7 +106,7 @@ namespace UnityEngine
         {
             if (m_Destroyed) return;
             foreach (var child in transform.m_Children.ToArray()) child.gameObject.DestroyGameObject();
-            foreach (var c in m_Components.ToArray()) if (c is MonoBehaviour mb) mb.Die();
+            foreach (var c in m_Components.ToArray()) if (c is MonoBehaviour mb) mb.Die(false); // the others stay found till all are told
             UnityPlayerLoop.StopCoroutinesOf(this);
             transform.Detach();
             foreach (var c in m_Components) c.m_Destroyed = true;

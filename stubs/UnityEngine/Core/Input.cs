@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: Input (keys pressed by the player's `key` command; the mouse clicked by its `click`
-// command on an object of the world; no touches).
+// Stand-in for the Unity engine: Input (keys pressed by the player's `key` command; the mouse clicked, dragged or moved by
+// its `click`, `drag` and `hover` commands on an object of the world, one pointer step a frame; no touches).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -25,20 +25,33 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> s_Queued = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
 
-        private static Vector3? s_QueuedClick;
-        private static bool s_MouseDown, s_MouseUp;
+        private static readonly Queue<(Vector3 position, bool held)> s_Pointer = new Queue<(Vector3, bool)>();
+        private static bool s_MouseHeld, s_MouseDown, s_MouseUp;
         public static Vector3 mousePosition { get; private set; }
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => default;
         public static bool GetKey(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
-        public static bool GetMouseButton(int button) => button == 0 && s_MouseDown;
+        public static bool GetMouseButton(int button) => button == 0 && s_MouseHeld;
         public static bool GetMouseButtonDown(int button) => button == 0 && s_MouseDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && s_MouseUp;
 
         // A left click of the player at a screen point: the button is down during the next frame, up the frame after.
-        public static void ClickAt(Vector3 position) { lock (s_Queued) s_QueuedClick = position; }
+        public static void ClickAt(Vector3 position) => DragAt(position, position, 0);
+
+        // The left button pressed at a screen point, held while the pointer moves to another in steps (a frame each), released there.
+        public static void DragAt(Vector3 from, Vector3 to, int steps)
+        {
+            lock (s_Queued)
+            {
+                for (int i = 0; i <= steps; i++) s_Pointer.Enqueue((from + (to - from) * (steps == 0 ? 0f : (float)i / steps), true));
+                s_Pointer.Enqueue((to, false));
+            }
+        }
+
+        // The pointer moved to a screen point, no button held.
+        public static void MoveTo(Vector3 position) { lock (s_Queued) s_Pointer.Enqueue((position, false)); }
 
         // A key press from the player: down during the next frame, up the frame after.
         public static void PressKey(KeyCode key) { lock (s_Queued) s_Queued.Add(key); }
@@ -46,11 +59,12 @@ namespace UnityEngine
         internal static void NextFrame()
         {
             s_Up.Clear(); s_Up.UnionWith(s_Down); s_Down.Clear();
-            s_MouseUp = s_MouseDown; s_MouseDown = false;
             lock (s_Queued)
             {
                 s_Down.UnionWith(s_Queued); s_Queued.Clear();
-                if (s_QueuedClick is Vector3 p && !s_MouseUp) { mousePosition = p; s_MouseDown = true; s_QueuedClick = null; }
+                bool held = s_MouseHeld;
+                if (s_Pointer.Count > 0) (mousePosition, held) = s_Pointer.Dequeue();
+                s_MouseDown = held && !s_MouseHeld; s_MouseUp = !held && s_MouseHeld; s_MouseHeld = held;
             }
         }
     }

@@ -59,14 +59,14 @@ namespace UnityEngine
             Call("OnDisable");
         }
 
-        internal void Die()
+        internal void Die(bool markDestroyed = true)
         {
             if (m_Destroyed) return;
             Sleep();
             UnityPlayerLoop.StopCoroutinesOf(this);
             CancelInvoke();
             if (m_Awoken) Call("OnDestroy");
-            m_Destroyed = true;
+            m_Destroyed = markDestroyed;
         }
         #endregion
 

@@ -41,6 +41,25 @@ namespace UnityEngine
             return true;
         }
 
+        // The mouse pressed on an object of the world, moved by (dx, dy) screen points over a few frames and released.
+        public static bool Drag(string path, float dx, float dy)
+        {
+            var go = Find(path);
+            if (go == null || !go.activeInHierarchy) { Debug.LogWarning($"Nothing active to drag at '{path}'."); return false; }
+            var from = Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position;
+            Input.DragAt(from, from + new Vector3(dx, dy, 0), 5);
+            return true;
+        }
+
+        // The mouse moved over an object of the world, no button pressed.
+        public static bool Hover(string path)
+        {
+            var go = Find(path);
+            if (go == null || !go.activeInHierarchy) { Debug.LogWarning($"Nothing active to hover at '{path}'."); return false; }
+            Input.MoveTo(Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position);
+            return true;
+        }
+
         // Types into an input field: selects it, sets its text (onValueChanged) and ends the edit (onEndEdit).
         public static bool TypeText(string path, string text)
         {

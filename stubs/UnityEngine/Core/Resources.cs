@@ -68,7 +68,7 @@ namespace UnityEngine
         }
 
         // A file as the asset type asked for: a PNG is a Texture2D, a script's asset is a JSON file of its serialized fields,
-        // any file is a TextAsset.
+        // any other file is a TextAsset.
         private static Object Asset(string file, Type type)
         {
             Object asset = null;
@@ -79,7 +79,7 @@ namespace UnityEngine
             }
             else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && file.EndsWith(".json", StringComparison.OrdinalIgnoreCase))
                 asset = FromJson(File.ReadAllText(file), type);
-            else if (type.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset(File.ReadAllBytes(file));
+            else if (type.IsAssignableFrom(typeof(TextAsset)) && !file.EndsWith(".png", StringComparison.OrdinalIgnoreCase)) asset = new TextAsset(File.ReadAllBytes(file));
             if (asset != null) asset.name = Path.GetFileNameWithoutExtension(file);
             return asset;
         }

@@ -1,4 +1,5 @@
 using CalraTo.Viewer.Cameras;
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -11,6 +12,11 @@ namespace CalraTo.Viewer.Systems
         private ViewerUICamera m_UICamera;
 
         List<MouseButton> m_MouseButtons { get; set; }
+
+        // The object under the pointer (hover) and the one pressed last (drag, keys).
+        private GameObject m_HoveredGO;
+        private GameObject m_SelectedGO;
+        private Vector3 m_LastMousePosition;
 
         void Awake()
         {
@@ -48,11 +54,24 @@ namespace CalraTo.Viewer.Systems
                 isDoubleTouch = m_GestureManager?.RecognizeGestures();
             }
 
+            if (go != m_HoveredGO)
+            {
+                Notify(m_HoveredGO, "OnHover", false);
+                Notify(go, "OnHover", true);
+                m_HoveredGO = go;
+            }
+
             foreach (var button in m_MouseButtons)
             {
                 if (Input.GetMouseButtonDown(button.ID))
                 {
                     button.IsPressed = true;
+
+                    if (!ignoreByUI && go != null)
+                    {
+                        m_SelectedGO = go;
+                        Notify(go, "OnPress", true);
+                    }
                 }
             }
 
@@ -65,6 +84,11 @@ namespace CalraTo.Viewer.Systems
                         button.IsPressed = true;
 
                     }
+
+                    if (m_SelectedGO != null && !Input.GetMouseButtonDown(button.ID) && Input.mousePosition != m_LastMousePosition)
+                    {
+                        Notify(m_SelectedGO, "OnDrag", (Vector2)(Input.mousePosition - m_LastMousePosition));
+                    }
                 }
             }
 
@@ -73,6 +97,7 @@ namespace CalraTo.Viewer.Systems
                 if (Input.GetMouseButtonUp(button.ID))
                 {
                     button.IsPressed = false;
+                    Notify(m_SelectedGO, "OnPress", false);
 
                     // Notify the hit object unless the UI was hit or a gesture was recognized
                     if (!ignoreByUI && go != null && (isDoubleTouch != null && isDoubleTouch == false))
@@ -81,6 +106,19 @@ namespace CalraTo.Viewer.Systems
                     }
                 }
             }
+
+            if (m_SelectedGO != null)
+            {
+                foreach (KeyCode key in Enum.GetValues(typeof(KeyCode)))
+                {
+                    if (Input.GetKeyDown(key))
+                    {
+                        Notify(m_SelectedGO, "OnKey", key);
+                    }
+                }
+            }
+
+            m_LastMousePosition = Input.mousePosition;
         }
 
     }

@@ -8,9 +8,10 @@ public enum EasingModeEnum
     InOutBackward
 }
 
+// The first value is the default of an animation: a curve, so that the smooth start/end of an effect changes it and
+// a repeated effect is made linear.
 public enum EasingTypeEnum
 {
-    Linear,
     Quad,
     Cubic,
     Quart,
@@ -18,7 +19,8 @@ public enum EasingTypeEnum
     Expo,
     Circular,
     Elastic,
-    Back
+    Back,
+    Linear
 }
 
 public interface IEasingFunction

@@ -238,8 +238,10 @@ namespace CalraTo.Viewer.Presentation.Animations
             {
                 case PMediaFormat.MediaTypeEnum.ppMediaTypeSound:
                     Debug.LogError("SOUND");
+                    DBA = AddDefaultBehaviour<BehaviourMediaPlay>(objShape, animation);
                     break;
                 case PMediaFormat.MediaTypeEnum.ppMediaTypeMovie:
+                    DBA = AddDefaultBehaviour<BehaviourMediaPlay>(objShape, animation);
                     break;
                 case PMediaFormat.MediaTypeEnum.ppMediaTypeMixed:
                     break;
@@ -253,6 +255,7 @@ namespace CalraTo.Viewer.Presentation.Animations
                     break;
             }
 
+            behaviourMedia = DBA?.BehaviourAnimation as BehaviourMedia;
             if (behaviourMedia != null)
                 behaviourMedia.LoadMedia(Path.Combine(Common.CurrentMediaPath, shape.MediaFormat.MediaName), shape.MediaFormat.MediaName, false);
 

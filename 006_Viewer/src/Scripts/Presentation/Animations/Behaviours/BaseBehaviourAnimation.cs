@@ -252,7 +252,10 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
         {
             gameObject.SetActive(true);
             enabled = true;
-            SetInitial();
+            if (!IsPlaying)
+            {
+                SetInitial();
+            }
             _effectDuration = EffectDuration;
             CurrentTime = _effectDuration;
             Action();

@@ -35,13 +35,13 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
                     case EnDirection.DirectionDown:
                         return new Vector3(0, -1, 0) * Distance;
                     case EnDirection.DirectionUpLeft:
-                        return new Vector3(1, -1, 0) * Distance;
-                    case EnDirection.DirectionUpRight:
-                        return new Vector3(-1, -1, 0) * Distance;
-                    case EnDirection.DirectionDownLeft:
-                        return new Vector3(1, 1, 0) * Distance;
-                    case EnDirection.DirectionDownRight:
                         return new Vector3(-1, 1, 0) * Distance;
+                    case EnDirection.DirectionUpRight:
+                        return new Vector3(1, 1, 0) * Distance;
+                    case EnDirection.DirectionDownLeft:
+                        return new Vector3(-1, -1, 0) * Distance;
+                    case EnDirection.DirectionDownRight:
+                        return new Vector3(1, -1, 0) * Distance;
                     default:
                         //DirectionUp is default case.
                         Debug.LogError("This direction is not supported. Setting default direction.");

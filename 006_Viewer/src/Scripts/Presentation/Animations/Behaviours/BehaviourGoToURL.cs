@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace CalraTo.Viewer.Presentation.Animations.Behaviours
 {
     /// <summary>
@@ -11,7 +9,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
 
         public override void Action()
         {
-            Application.OpenURL(URL);
+            Singleton<WebBrowser>.Instance.OpenURL(URL);
         }
     }
 }

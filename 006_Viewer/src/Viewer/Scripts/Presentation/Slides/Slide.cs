@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using CalraTo.Viewer.Managers;
 using CalraTo.Viewer.Presentation.Animations;
 using CalraTo.Viewer.Presentation.Snapshots.Models;
@@ -14,6 +15,7 @@ namespace CalraTo.Viewer.Presentation.Slides
     public class Slide : MonoBehaviour
     {
         private readonly List<Shape> m_Shapes = new List<Shape>();
+        private readonly List<AnimationAbstract> m_RunningStep = new List<AnimationAbstract>();
         private SlideManager m_SlideManager;
         private bool m_IsPrepared;
 
@@ -106,9 +108,48 @@ namespace CalraTo.Viewer.Presentation.Slides
             }
         }
 
+        /// <summary>
+        /// A click plays the next step of the slide's animations (the animation at the timeline's index and those following
+        /// it with or after the previous one); a click while that step still plays completes its started animations.
+        /// </summary>
         public void DoObjectAnimation()
         {
-            AnimationsTimeline.DoObjectAnimation();
+            var animations = AnimationsTimeline.Animations;
+            if (m_RunningStep.Count > 0)
+            {
+                int started = AnimationsTimeline.AreObjectEffectsDone ? animations.Count : animations.Index;
+                foreach (var animation in m_RunningStep.Where(x => animations.IndexOfValue(x) < started).ToArray())
+                {
+                    animation.Complete();
+                }
+
+                return;
+            }
+
+            int first = animations.Index;
+            if (!AnimationsTimeline.DoObjectAnimation())
+            {
+                return;
+            }
+
+            for (int i = first; i < animations.Count && (i == first || animations.Values[i].Timing.TriggerType != PTiming.PAnimTriggerType.msoAnimTriggerOnPageClick); i++)
+            {
+                m_RunningStep.Add(animations.Values[i]);
+                animations.Values[i].OnEffectCompleted += HandleOnStepEffectCompleted;
+            }
+        }
+
+        private void HandleOnStepEffectCompleted(object sender, System.EventArgs e)
+        {
+            var animation = (AnimationAbstract)sender;
+            animation.OnEffectCompleted -= HandleOnStepEffectCompleted;
+            m_RunningStep.Remove(animation);
+        }
+
+        private void ForgetRunningStep()
+        {
+            m_RunningStep.ForEach(x => x.OnEffectCompleted -= HandleOnStepEffectCompleted);
+            m_RunningStep.Clear();
         }
 
         public void CompleteFirstAnimations()
@@ -202,6 +243,7 @@ namespace CalraTo.Viewer.Presentation.Slides
         /// </summary>
         public void Deinitialize()
         {
+            ForgetRunningStep();
             AnimationsTimeline.StopAnimations();
             AnimationsTimeline.Animations.Clear();
             AnimationsTimeline.Animations.SetFirst();

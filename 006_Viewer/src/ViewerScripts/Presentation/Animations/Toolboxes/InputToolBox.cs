@@ -9,7 +9,8 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
     {
         private bool _useDefualt = false;
         public bool Lock;
-        private ToolBoxManager tb;
+        private ToolBoxManager m_ToolBoxManager;
+        private ToolBoxManager tb { get => m_ToolBoxManager ?? (m_ToolBoxManager = ToolBoxManager.Instance); set => m_ToolBoxManager = value; }
 
         public ToolBox DefaultToolBox;
 

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Base of every control and toolbox that takes the viewer's input events.
-/// The input system sends its messages (OnClick) to the object under the pointer.
+/// The input system sends its messages (OnHover, OnPress, OnClick, OnDrag, OnKey) to the object under the pointer.
 /// </summary>
 public class InputEvents : MonoBehaviour
 {
@@ -41,5 +41,25 @@ public class InputEvents : MonoBehaviour
         {
             Click();
         }
+    }
+
+    public void OnHover(bool isOver)
+    {
+        if (enabled) Hover(isOver);
+    }
+
+    public void OnPress(bool isDown)
+    {
+        if (enabled) Press(isDown);
+    }
+
+    public void OnDrag(Vector2 delta)
+    {
+        if (enabled) Drag(delta);
+    }
+
+    public void OnKey(KeyCode key)
+    {
+        if (enabled) Key(key);
     }
 }

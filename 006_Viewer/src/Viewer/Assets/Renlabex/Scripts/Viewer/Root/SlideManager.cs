@@ -461,9 +461,6 @@ namespace CalraTo.Viewer.Managers
                         inactiveParrent.SetActive(true);
                     }
 
-                    inactiveParrent = go;
-                    inactiveParrent.SetActive(true);
-
                     AddAnimationsSunchrous(slide, panimations, go, shape, objSlide, inactiveParrent);
                 }
 
