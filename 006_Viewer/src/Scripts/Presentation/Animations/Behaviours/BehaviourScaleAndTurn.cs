@@ -32,6 +32,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
         {
             base.SetDefaultReverse();
             Target.transform.Rotate(0f, 0f, -90f);
+            GetAnimationComponent<BehaviourRotate>().Initial = new Vector3(0, 0, -90);
             GetAnimationComponent<BehaviourRotate>().To = new Vector3(0, 0, 0);
         }
     }
