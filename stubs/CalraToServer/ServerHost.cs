@@ -226,7 +226,9 @@ namespace CalraToServer
                 foreach (var bundle in bundles.Select(x => Clone(x.AsObject())))
                 {
                     string url = (string)bundle["AssetUrl"], name = url.Split('/').Last();
-                    string path = s.DataFile("bundles", r.Q("stage"), url.Substring(0, url.Length - name.Length), r.Q("apiVersion"), $"{name}_v{r.Q("apiVersion")}_{r.Q("platform")}.unity3d");
+                    string folder = url.Substring(0, url.Length - name.Length), file = $"{name}_v{r.Q("apiVersion")}_{r.Q("platform")}.unity3d";
+                    string path = s.DataFile("bundles", r.Q("stage"), folder, r.Q("apiVersion"), file)
+                        ?? s.DataFile("bundles", r.Q("stage").Replace("asset-bundles", "asset-bundles-xr"), folder, r.Q("apiVersion"), file); // an XR file's bundle
                     if (path != null)
                         bundle["Size"] = new FileInfo(path).Length;
                     result.Add(bundle);

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -44,10 +45,15 @@ static class Program
                     else Console.WriteLine($"Unknown key '{arg}'.");
                     break;
                 case "pause": case "resume": UnityPlayerLoop.Pause(parts[0] == "pause"); break;
+                case "plane": case "tap":
+                    var n = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)[1..].Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+                    if (parts[0] == "tap") Input.Tap(new Vector2(n[0], n[1]));
+                    else UnityEngine.XR.ARFoundation.ARDevice.AddSurface(new Vector3(n[0], n[1], n[2]), n.Length > 4 ? new Vector2(n[3], n[4]) : new Vector2(1f, 1f));
+                    break;
                 case "wait": waitUntil = Time.realtimeSinceStartup + float.Parse(arg ?? "0", CultureInfo.InvariantCulture); break;
                 case "tree": Console.WriteLine(UnityPlayerLoop.Tree(arg)); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine($"Unknown command '{parts[0]}'. Commands: click PATH, type PATH TEXT, key KEYCODE, wait SECONDS, pause, resume, tree [PATH], quit"); break;
+                default: Console.WriteLine($"Unknown command '{parts[0]}'. Commands: click PATH, type PATH TEXT, key KEYCODE, wait SECONDS, pause, resume, plane X Y Z [WIDTH DEPTH], tap X Y, tree [PATH], quit"); break;
             }
             return false;
         });

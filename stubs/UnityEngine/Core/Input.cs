@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input (keys pressed by the player's `key` command; no mouse or touches).
+// Stand-in for the Unity engine: Input (keys pressed by the player's `key` command, touches by its `tap`; no mouse).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,10 +23,11 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly HashSet<KeyCode> s_Queued = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+        private static readonly List<Touch> s_QueuedTouches = new List<Touch>(), s_Touches = new List<Touch>();
 
         public static Vector3 mousePosition => Vector3.zero;
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) => default;
+        public static int touchCount => s_Touches.Count;
+        public static Touch GetTouch(int index) => s_Touches[index];
         public static bool GetKey(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
@@ -37,8 +38,13 @@ namespace UnityEngine
         // A key press from the player: down during the next frame, up the frame after.
         public static void PressKey(KeyCode key) { lock (s_Queued) s_Queued.Add(key); }
 
+        // A tap from the player: a touch at that screen point during the next frame.
+        public static void Tap(Vector2 position) { lock (s_QueuedTouches) s_QueuedTouches.Add(new Touch { position = position, phase = TouchPhase.Began }); }
+
         internal static void NextFrame()
         {
+            s_Touches.Clear();
+            lock (s_QueuedTouches) { s_Touches.AddRange(s_QueuedTouches); s_QueuedTouches.Clear(); }
             s_Up.Clear(); s_Up.UnionWith(s_Down); s_Down.Clear();
             lock (s_Queued) { s_Down.UnionWith(s_Queued); s_Queued.Clear(); }
         }

@@ -23,12 +23,15 @@ namespace UnityEngine
             return null;
         }
 
-        // A click on the object: its pointer-click handlers (Button.onClick, Toggle, the scripts' own handlers).
+        // A click on the object: its pointer-click handlers (Button.onClick, Toggle, the scripts' own handlers);
+        // on an object with a collider, its scripts' OnMouseDown and OnMouseUp.
         public static bool Click(string path)
         {
             var go = Find(path);
             var handlers = go == null ? new IPointerClickHandler[0] : go.GetComponents<IPointerClickHandler>();
-            if (handlers.Length == 0 || !go.activeInHierarchy) { Debug.LogWarning($"Nothing active to click at '{path}'."); return false; }
+            bool collider = go != null && go.GetComponent<Collider>() != null;
+            if ((handlers.Length == 0 && !collider) || !go.activeInHierarchy) { Debug.LogWarning($"Nothing active to click at '{path}'."); return false; }
+            if (collider) foreach (var mb in go.GetComponents<MonoBehaviour>()) if (mb.m_Live) { mb.Call("OnMouseDown"); mb.Call("OnMouseUp"); }
             EventSystem.Select(go);
             foreach (var h in handlers)
                 try { h.OnPointerClick(new PointerEventData(EventSystem.current)); } catch (Exception ex) { Debug.LogException(ex); }

@@ -21,13 +21,14 @@ namespace UnityEngine
     public class Light : Behaviour { }
     public class AudioSource : Behaviour { }
 
-    public class Renderer : Component
+    public class Renderer : Component, IShownValue
     {
         [SerializeField] private Material[] m_Materials = new Material[0];
         [SerializeField] private bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public Material[] materials { get => m_Materials; set => m_Materials = value ?? new Material[0]; }
         public Material material { get => m_Materials.Length > 0 ? m_Materials[0] : null; set => m_Materials = new[] { value }; }
+        string IShownValue.ShownValue => string.Join(", ", System.Linq.Enumerable.Select(m_Materials, m => m?.name));
     }
     public class MeshRenderer : Renderer { }
 
@@ -66,12 +67,15 @@ namespace UnityEngine
         public bool IsTag(string tag) => m_Tag == tag;
     }
 
-    // No animation clips play: parameters are kept and read back.
-    public class Animator : Behaviour
+    // No animation clips play: parameters are kept and read back; each layer stays in its state, whose tag the prefab gives.
+    public class Animator : Behaviour, IShownValue
     {
         private readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
-        public int GetLayerIndex(string layerName) => layerName == "Base Layer" ? 0 : -1;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => default;
+        [SerializeField] private string[] m_Layers = { "Base Layer" };
+        [SerializeField] private string[] m_StateTags = new string[0];
+        public int GetLayerIndex(string layerName) => System.Array.IndexOf(m_Layers, layerName);
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_Tag = layerIndex >= 0 && layerIndex < m_StateTags.Length ? m_StateTags[layerIndex] : null };
+        string IShownValue.ShownValue => string.Join(", ", System.Linq.Enumerable.Select(m_Parameters, p => p.Key + "=" + p.Value));
         public void SetBool(string name, bool value) => m_Parameters[name] = value;
         public bool GetBool(string name) => m_Parameters.TryGetValue(name, out var v) && (bool)v;
         public void SetInteger(string name, int value) => m_Parameters[name] = value;

@@ -4,7 +4,7 @@ namespace UnityEngine.Video
     public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
     public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
 
-    public class VideoPlayer : Behaviour
+    public class VideoPlayer : Behaviour, IShownValue
     {
         public bool playOnAwake { get; set; } = true;
         public VideoRenderMode renderMode { get; set; }
@@ -18,8 +18,10 @@ namespace UnityEngine.Video
         public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
         public void Prepare() => isPrepared = true;
-        public void Play() { isPrepared = true; isPlaying = true; }
-        public void Pause() => isPlaying = false;
-        public void Stop() { isPlaying = false; time = 0; }
+        private bool m_Paused;
+        public void Play() { isPrepared = true; isPlaying = true; m_Paused = false; }
+        public void Pause() { m_Paused = isPlaying || m_Paused; isPlaying = false; }
+        public void Stop() { isPlaying = false; m_Paused = false; time = 0; }
+        string IShownValue.ShownValue => isPlaying ? "playing" : m_Paused ? "paused" : "stopped";
     }
 }

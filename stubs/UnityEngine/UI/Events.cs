@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.Events (UnityEvent with runtime listeners).
+// Stand-in for the Unity engine: UnityEngine.Events (UnityEvent with runtime listeners and the persistent calls a prefab sets).
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +9,7 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
-    public abstract class UnityEventBase
+    public abstract partial class UnityEventBase
     {
         protected readonly List<Delegate> m_Listeners = new List<Delegate>();
         protected void Add(Delegate d) => m_Listeners.Add(d);
@@ -21,7 +21,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) => Add(call);
         public void RemoveListener(UnityAction call) => Remove(call);
-        public void Invoke() { foreach (UnityAction d in m_Listeners.ToArray()) d(); }
+        public void Invoke() { InvokePersistent(); foreach (UnityAction d in m_Listeners.ToArray()) d(); }
     }
 
     [Serializable]
@@ -29,7 +29,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
         public void RemoveListener(UnityAction<T0> call) => Remove(call);
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> d in m_Listeners.ToArray()) d(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (UnityAction<T0> d in m_Listeners.ToArray()) d(arg0); }
     }
 
     [Serializable]
@@ -37,6 +37,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
         public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> d in m_Listeners.ToArray()) d(arg0, arg1); }
+        public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(arg0, arg1); foreach (UnityAction<T0, T1> d in m_Listeners.ToArray()) d(arg0, arg1); }
     }
 }

@@ -51,6 +51,7 @@ namespace CalraTo.AR.Tracker
             m_RaycastManager = GetComponent<ARRaycastManager>();
             m_PlaneManager = GetComponent<ARPlaneManager>();
             m_PointCloudManager = GetComponent<ARPointCloudManager>();
+            m_ArSession = FindObjectOfType<ARSession>();
             m_AssetBundleHandler = AssetBundleHandler.Instance;
         }
 

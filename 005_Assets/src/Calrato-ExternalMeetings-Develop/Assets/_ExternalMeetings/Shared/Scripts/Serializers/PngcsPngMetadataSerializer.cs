@@ -41,6 +41,7 @@ namespace CalraTo.Serializers
         public void Deserialize()
         {
             var reader = new PngReader(new MemoryStream(PngData));
+            reader.ReadSkippingAllRows(); // text chunks may follow the image data (Serialize writes them there)
             MetaData = reader.GetMetadata().GetTxtForKey(MetaName);
             reader.End();
         }
