@@ -29,7 +29,7 @@ namespace CalraTo.Tests
     [Collection("PlayerLoop")]
     public class ArViewerTests : IDisposable
     {
-        static readonly string[] s_ArViewer = { "AssetBundleHandler", "ARSession", "ArViewerManager", "ArFoundationController", "UIManager" };
+        static readonly string[] s_ArViewer = { "AssetBundleHandler", "ARSession", "ArViewerManager", "ArFoundationController", "CalraTo.AR.UI.UIManager" };
         static readonly Dictionary<string, string[]> s_With = new Dictionary<string, string[]> { ["ArFoundationController"] = new[] { "ARRaycastManager", "ARPlaneManager", "ARPointCloudManager" } };
         static readonly string s_Bundle = Path.Combine(ServerHost.DefaultDataFolder, "bundles", "asset-bundles-xr", "ar", "1U2_1", "coffeemachine_v1U2_1_standalone.unity3d");
         readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-ar-" + Guid.NewGuid().ToString("N"));

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Input (keys pressed by the player's `key` command, touches by its `tap`; no mouse).
+// Stand-in for the Unity engine: Input (keys pressed by the player's `key` command; the mouse clicked by its `click`
+// command on an object of the world; touches by its `tap`).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -25,15 +26,20 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> s_Queued = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
         private static readonly List<Touch> s_QueuedTouches = new List<Touch>(), s_Touches = new List<Touch>();
 
-        public static Vector3 mousePosition => Vector3.zero;
+        private static Vector3? s_QueuedClick;
+        private static bool s_MouseDown, s_MouseUp;
+        public static Vector3 mousePosition { get; private set; }
         public static int touchCount => s_Touches.Count;
         public static Touch GetTouch(int index) => s_Touches[index];
         public static bool GetKey(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
+        public static bool GetMouseButton(int button) => button == 0 && s_MouseDown;
+        public static bool GetMouseButtonDown(int button) => button == 0 && s_MouseDown;
+        public static bool GetMouseButtonUp(int button) => button == 0 && s_MouseUp;
+
+        // A left click of the player at a screen point: the button is down during the next frame, up the frame after.
+        public static void ClickAt(Vector3 position) { lock (s_Queued) s_QueuedClick = position; }
 
         // A key press from the player: down during the next frame, up the frame after.
         public static void PressKey(KeyCode key) { lock (s_Queued) s_Queued.Add(key); }
@@ -46,7 +52,12 @@ namespace UnityEngine
             s_Touches.Clear();
             lock (s_QueuedTouches) { s_Touches.AddRange(s_QueuedTouches); s_QueuedTouches.Clear(); }
             s_Up.Clear(); s_Up.UnionWith(s_Down); s_Down.Clear();
-            lock (s_Queued) { s_Down.UnionWith(s_Queued); s_Queued.Clear(); }
+            s_MouseUp = s_MouseDown; s_MouseDown = false;
+            lock (s_Queued)
+            {
+                s_Down.UnionWith(s_Queued); s_Queued.Clear();
+                if (s_QueuedClick is Vector3 p && !s_MouseUp) { mousePosition = p; s_MouseDown = true; s_QueuedClick = null; }
+            }
         }
     }
 }

@@ -23,15 +23,19 @@ namespace UnityEngine
             return null;
         }
 
-        // A click on the object: its pointer-click handlers (Button.onClick, Toggle, the scripts' own handlers);
-        // on an object with a collider, its scripts' OnMouseDown and OnMouseUp.
+        // A click on the object: its pointer-click handlers (Button.onClick, Toggle, the scripts' own handlers); an object of
+        // the world (with a collider and no such handler) gets the mouse clicked at its position, its scripts OnMouseDown and OnMouseUp.
         public static bool Click(string path)
         {
             var go = Find(path);
             var handlers = go == null ? new IPointerClickHandler[0] : go.GetComponents<IPointerClickHandler>();
-            bool collider = go != null && go.GetComponent<Collider>() != null;
-            if ((handlers.Length == 0 && !collider) || !go.activeInHierarchy) { Debug.LogWarning($"Nothing active to click at '{path}'."); return false; }
-            if (collider) foreach (var mb in go.GetComponents<MonoBehaviour>()) if (mb.m_Live) { mb.Call("OnMouseDown"); mb.Call("OnMouseUp"); }
+            if (handlers.Length == 0 && go != null && go.activeInHierarchy && go.GetComponent<Collider>() != null)
+            {
+                Input.ClickAt(Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position);
+                foreach (var mb in go.GetComponents<MonoBehaviour>()) if (mb.m_Live) { mb.Call("OnMouseDown"); mb.Call("OnMouseUp"); }
+                return true;
+            }
+            if (handlers.Length == 0 || !go.activeInHierarchy) { Debug.LogWarning($"Nothing active to click at '{path}'."); return false; }
             EventSystem.Select(go);
             foreach (var h in handlers)
                 try { h.OnPointerClick(new PointerEventData(EventSystem.current)); } catch (Exception ex) { Debug.LogException(ex); }
@@ -78,7 +82,7 @@ namespace UnityEngine
             if (comps.Length > 0) sb.Append(" [").Append(string.Join(", ", comps)).Append(']');
             if (go.m_IsAsset) sb.Append(" (prefab)");
             else if (!go.activeSelf) sb.Append(" (inactive)");
-            foreach (var v in go.m_Components.OfType<IShownValue>()) sb.Append(" \"").Append(v.ShownValue).Append('"');
+            foreach (var v in go.m_Components.OfType<IShownValue>()) if (v.ShownValue != null) sb.Append(" \"").Append(v.ShownValue).Append('"');
             sb.AppendLine();
             foreach (var child in go.transform.m_Children) Print(child.gameObject, depth + 1, sb);
         }

@@ -73,7 +73,7 @@ namespace CalraTo.Utilities
             {
                 id = result.PresentationId;
                 version = result.PresentationVersion;
-                Quality quality = result.Quality;
+                CalraTo.FileManagement.CalraToFiles.Enums.FileQualities quality = result.Quality;
 
                 // Close current presetation statistic and meeting
                 PresentationStatisticsHandler lastActiveHandler = Singleton<PresentationControlsBehaviour>.Instance.SlideManager.PresentationStatisticsHandler;
