@@ -24,7 +24,7 @@ namespace UnityEngine
         }
 
         // A click on the object: its pointer-click handlers (Button.onClick, Toggle, the scripts' own handlers); an object of
-        // the world (with a collider and no such handler) gets the mouse clicked at its position.
+        // the world (with a collider and no such handler) gets the mouse clicked at its position, its scripts OnMouseDown and OnMouseUp.
         public static bool Click(string path)
         {
             var go = Find(path);
@@ -32,6 +32,7 @@ namespace UnityEngine
             if (handlers.Length == 0 && go != null && go.activeInHierarchy && go.GetComponent<Collider>() != null)
             {
                 Input.ClickAt(Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position);
+                foreach (var mb in go.GetComponents<MonoBehaviour>()) if (mb.m_Live) { mb.Call("OnMouseDown"); mb.Call("OnMouseUp"); }
                 return true;
             }
             if (handlers.Length == 0 || !go.activeInHierarchy) { Debug.LogWarning($"Nothing active to click at '{path}'."); return false; }
