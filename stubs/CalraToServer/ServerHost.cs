@@ -352,8 +352,8 @@ namespace CalraToServer
             // Bug reports and their attachments.
             Map("POST", "/api/BugReports2", r =>
             {
-                if (r.Body is not JsonObject report)
-                    return Invalid("Description", "The report is required.");
+                if (r.Body is not JsonObject report || string.IsNullOrWhiteSpace((string)report["Description"]))
+                    return Invalid("Description", "The Description field is required.");
                 report = Clone(report);
                 report["Id"] = s.NextId().ToString();
                 report["IdAccount"] = r.AccId;

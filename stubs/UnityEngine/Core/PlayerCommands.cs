@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -12,12 +13,19 @@ namespace UnityEngine
     public static partial class UnityPlayerLoop
     {
         // PATH is a GameObject path from a root, e.g. "LoginView/m_LoginButton"; inactive objects are found too.
+        // NAME#N is the Nth child of that name (from 1), e.g. "MeetingsView/.../m_MeetingPrefab(Clone)#2".
         public static GameObject Find(string path)
         {
-            var parts = path.Trim('/').Split(new[] { '/' }, 2);
+            var parts = path.Trim('/').Split('/');
             foreach (var root in GameObject.s_All.Where(g => g.transform.parent == null && g.name == parts[0]).ToArray())
             {
-                var t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+                var t = root.transform;
+                foreach (var part in parts.Skip(1))
+                {
+                    var m = Regex.Match(part, @"^(.+)#(\d+)$");
+                    string name = m.Success ? m.Groups[1].Value : part;
+                    if ((t = t.m_Children.Where(c => c.gameObject.name == name).Skip(m.Success ? int.Parse(m.Groups[2].Value) - 1 : 0).FirstOrDefault()) == null) break;
+                }
                 if (t != null) return t.gameObject;
             }
             return null;

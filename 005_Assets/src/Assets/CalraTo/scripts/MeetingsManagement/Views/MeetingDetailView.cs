@@ -70,7 +70,7 @@ namespace CalraTo.MeetingsManagement.Views
             var initialMeetingGo = Instantiate<GameObject>(m_PresentationMeetingPrefab, m_PresentationMeetingsContent);
 
             var initialMeetingView = initialMeetingGo.GetComponent<PresentationMeetingView>();
-            initialMeetingView.Init(meeting, isInitial: true);
+            initialMeetingView.Init(meeting, start: true);
 
             var meetings = meeting.PresentationMeetings as List<PresentationMeeting>;
             for (int i = 0; i < meetings.Count; i++)
@@ -84,7 +84,7 @@ namespace CalraTo.MeetingsManagement.Views
 
             var finalMeetingGo = Instantiate<GameObject>(m_PresentationMeetingPrefab, m_PresentationMeetingsContent);
             var finalMeetingView = finalMeetingGo.GetComponent<PresentationMeetingView>();
-            finalMeetingView.Init(meeting, isInitial: false);
+            finalMeetingView.Init(meeting, start: false);
         }
 
         private void OnMeetingChanged()

@@ -65,7 +65,7 @@ namespace CalraTo.ShareFilesManagement.Views
 				m_TxtFileSize.text = (m_RemoteFile.Size / 1000000f).ToString("0.00") + " MB";
 			}
 
-			string extension = Path.GetExtension(m_RemoteFile.FileName).ToLower();
+			string extension = Path.GetExtension(m_RemoteFile.FileName + m_RemoteFile.FileExtension).ToLower();
 
 			if (extension == ".pptx" || extension == ".ppt")
 			{
