@@ -931,6 +931,7 @@ namespace CalraTo.FileManagement.CalraToFiles
                 StartLocal = start.LocalDateTime,
                 End = end,
                 EndLocal = end.LocalDateTime,
+                DurationInSeconds = (int)(end - start).TotalSeconds,
                 DictionaryData = null,
                 Location = m_LocationController.CanGetLocation() ? m_LocationController.GetLocationDto() : null,
                 IDDevice = CalraToApp.AppSettings.Device.ID ?? -1,
