@@ -121,7 +121,7 @@ namespace CalraTo.Tests
         public void FoldersOpenWithTheirStyleAndTheLayoutSwitches()
         {
             Open();
-            Assert.Equal(new[] { "Marketing", "Sales", "Ceník ZÁKAZNÍCI.xlsx", "Price List.pdf" }, Shown(Grid));
+            Assert.Equal(new[] { "Marketing", "Sales", "Ceník ZÁKAZNÍCI.xlsx", "Coffee Machine.ar", "Price List.pdf" }, Shown(Grid));
             Assert.True(Until(() => Image("CurrentFolderView/m_CustomizedBackground").sprite?.texture.width == 16));
 
             UnityPlayerLoop.Click(Grid + "Marketing/m_BtnRunPresentation");
@@ -141,7 +141,7 @@ namespace CalraTo.Tests
 
             UnityPlayerLoop.Click(Row + "m_UpToParentRowPrefab(Clone)");
             Assert.True(Until(() => Find(Row + "Price List.pdf") != null));
-            Assert.Equal(new[] { "Marketing", "Sales", "Ceník ZÁKAZNÍCI.xlsx", "Price List.pdf" }, Shown(Row));
+            Assert.Equal(new[] { "Marketing", "Sales", "Ceník ZÁKAZNÍCI.xlsx", "Coffee Machine.ar", "Price List.pdf" }, Shown(Row));
             Assert.Equal(new Color(0, 0, 0, 0.2f), Image("StatusBarView").color);
             Assert.Equal(16, Image("CurrentFolderView/m_CustomizedBackground").sprite.texture.width);
             Quit();
