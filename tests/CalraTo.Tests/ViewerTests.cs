@@ -10,6 +10,7 @@ using CalraTo.FileManagement.CalraToFiles.Controllers;
 using CalraTo.FileManagement.CalraToFiles.Enums;
 using CalraTo.FileManagement.CalraToFiles.Interfaces;
 using CalraTo.LocalizationManagement;
+using CalraTo.MeetingsManagement;
 using CalraTo.SettingsManagement;
 using CalraTo.Shared;
 using CalraTo.UserManagement;
@@ -25,23 +26,51 @@ using Xunit;
 
 namespace CalraTo.Tests
 {
-    // The viewer run from the app as the player starts it (the files screen's way: the file manager opens the tile's file),
-    // against the server stand-in; scene "PresentationViewer" and its prefabs as the player's command line gives them.
+    // The viewer run from the files screen as the player shows it (a presentation tile's run button), signed in against the
+    // server stand-in; scene "PresentationViewer" and its prefabs as the README's player command line gives them.
     [Collection("PlayerLoop")]
     public class ViewerTests : IDisposable
     {
         static readonly KeyValuePair<string, string[]>[] s_Scenes =
         {
-            new KeyValuePair<string, string[]>("FilesScreen", new[] { "RenroRix" }),
+            new KeyValuePair<string, string[]>("LoginScreen", new[] { "LoginView" }),
+            new KeyValuePair<string, string[]>("HomeScreen", new[] { "UserMenuView" }),
+            new KeyValuePair<string, string[]>("FilesScreen", new[] { "CurrentFolderView", "StatusBarView", "RenroRix" }),
             new KeyValuePair<string, string[]>("PresentationViewer", new[] { "ScreenFader", "FadeOutOnEnabled", "PresentationBehaviour", "PresentationInputSystem", "ToolBoxManager", "SlideAssetPoolingSystem", "PresentationConvertorView" }),
         };
         static readonly Dictionary<string, string[]> s_With = new Dictionary<string, string[]>
         {
+            ["CurrentFolderView/m_FileGridPrefab"] = new[] { "CalraToFileView" },
+            ["CurrentFolderView/m_FileRowPrefab"] = new[] { "CalraToFileView" },
+            ["CurrentFolderView/m_UpToParentGridPrefab"] = new[] { "Button", "UpToParentView" },
+            ["CurrentFolderView/m_UpToParentRowPrefab"] = new[] { "Button", "UpToParentView" },
+            ["StatusBarView/m_SearchView/m_FilePrefab"] = new[] { "CalraToFileView" },
+            ["StatusBarView/m_SearchView/m_RowLayoutFilePrefab"] = new[] { "CalraToFileView" },
+            ["CurrentFolderView/m_FilesGridContent"] = new[] { "ContentSizeFitter" },
+            ["CurrentFolderView/m_FilesRowContent"] = new[] { "ContentSizeFitter" },
+            ["StatusBarView/m_SyncInfoObject"] = new[] { "CalraToSyncInfoView" },
+            ["StatusBarView/m_BtnSearch"] = new[] { "Image" },
+            ["StatusBarView/m_BtnToggleLayout"] = new[] { "Image" },
+            ["StatusBarView/m_SearchView/m_BtnClearSearch"] = new[] { "Image" },
+            ["StatusBarView/m_SearchView/m_BtnCloseSearch"] = new[] { "Image" },
+            ["StatusBarView/m_SearchView/m_InputSearchField"] = new[] { "Text" },
+            ["StatusBarView"] = new[] { "Image" },
             ["PresentationBehaviour/m_SlideCanvas"] = new[] { "CanvasScaler" },
             ["PresentationBehaviour/m_SlidePrefab"] = new[] { "Slide" },
             ["PresentationBehaviour/m_UIManager/m_ThumbnailsView/m_ThumbnailPrefab"] = new[] { "SlideThumbnailView", "RawImage" },
             ["SlideAssetPoolingSystem/m_ObjectPrefab"] = new[] { "RawImage", "InputToolBox", "BoxCollider" },
         };
+        static readonly string[] s_Set =
+        {
+            "StatusBarView/m_SearchView.m_FilesHolder=CurrentFolderView/m_FilesGridContent",
+            "StatusBarView/m_SearchView.m_RowLayoutFilesHolder=CurrentFolderView/m_FilesRowContent",
+            "StatusBarView/m_SearchView/m_InputSearchField.m_TextComponent=StatusBarView/m_SearchView/m_InputSearchField",
+            "CurrentFolderView.m_BtnEndMeeting=StatusBarView/m_BtnEndMeeting",
+            "CurrentFolderView/m_EndMeetingDialog.m_IsActive=0",
+            "PresentationConvertorView/m_UI.m_IsActive=0",
+            "SlideAssetPoolingSystem/m_ObjectPrefab.DefaultToolBox=",
+        };
+        const string Grid = "CurrentFolderView/m_FilesGridContent/";
         const string Slides = "PresentationBehaviour/m_SlideParent/";
         const string UI = "PresentationBehaviour/m_UIManager/";
 
@@ -56,10 +85,15 @@ namespace CalraTo.Tests
 
         public void Dispose()
         {
-            bool done = false;
-            if (CalraToApp.Instance) CalraToApp.Instance.OnDestroyCompleted += () => done = true;
-            UnityPlayerLoop.Shutdown();
-            UnityPlayerLoop.RunUntil(() => done, 10f);
+            if (CalraToApp.Instance)
+            {
+                var stopped = CalraToApp.Instance.StopAppActivity();
+                UnityPlayerLoop.RunUntil(() => stopped.IsCompleted, 10f);
+                bool done = false;
+                CalraToApp.Instance.OnDestroyCompleted += () => done = true;
+                UnityPlayerLoop.Shutdown();
+                UnityPlayerLoop.RunUntil(() => done, 10f);
+            }
             ResetSingletons();
             Task.Run(() => m_Server.DisposeAsync().AsTask()).Wait();
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
@@ -78,17 +112,22 @@ namespace CalraTo.Tests
 
         static T Service<T>() => DependencyInjectionService.GetService<T>();
 
-        // The app with the files screen's viewer connector, signed in, its store downloaded.
+        // Signs in through the login view, starts a meeting (the way to the files screen) and opens the Sales folder once its
+        // presentations are downloaded.
         static void Start()
         {
             DependencyInjectionService.DestroyAllServices();
-            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp", "RenroRix" }, s_Scenes, s_With);
+            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp", "LoginView" }, s_Scenes, s_With, s_Set);
             Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>()?.IsInitialized() == true, 10f));
-            var login = Service<IUserManager>().LoginUserAsync("anna@calrato.example", "Anna-2026", false);
-            Assert.True(UnityPlayerLoop.RunUntil(() => login.IsCompleted, 20f));
-            var files = Service<ICalraToFileManager>();
-            Assert.True(UnityPlayerLoop.RunUntil(() => files.RootFolder != null && !Service<IDownloadManager>().IsDownloading
-                && files.GetAllFilesUnderFolder(files.RootFolder).All(x => x.Model.FileState.Value == FileStates.COMPLETED), 30f));
+            UnityPlayerLoop.TypeText("LoginView/m_UsernameInput", "anna@calrato.example");
+            UnityPlayerLoop.TypeText("LoginView/m_PasswordInput", "Anna-2026");
+            UnityPlayerLoop.Click("LoginView/m_LoginButton");
+            Assert.True(UnityPlayerLoop.RunUntil(() => Find("UserMenuView") != null && Service<ICalraToFileManager>().RootFolder != null, 20f));
+            Service<IMeetingsController>().StartMeeting();
+            Assert.True(UnityPlayerLoop.RunUntil(() => Find(Grid + "Price List.pdf") != null, 20f));
+            Click(Grid + "Sales/m_BtnRunPresentation");
+            Assert.True(UnityPlayerLoop.RunUntil(() => Find(Grid + "Viewer Tour.pptx") != null
+                && new[] { "Viewer Tour.pptx", "Product Overview.pptx" }.All(x => File(x).Model.FileState.Value == FileStates.COMPLETED), 30f));
         }
 
         static CalraToFileController File(string name) => (CalraToFileController)Service<ICalraToFileManager>()
@@ -96,14 +135,12 @@ namespace CalraTo.Tests
 
         static SlideManager SlideManager => Singleton<PresentationControlsBehaviour>.Instance.SlideManager;
 
-        // Runs the file as its tile does and waits for the viewer to show its first slide.
+        // Runs the presentation from its tile and waits for the viewer to show its first slide.
         static void Run(string name)
         {
-            Service<ICalraToFileManager>().Open(File(name));
-            Assert.True(UnityPlayerLoop.RunUntil(() => Find("SlideAssetPoolingSystem") != null, 10f));
-            Find("SlideAssetPoolingSystem/m_ObjectPrefab").GetComponent<CalraTo.Viewer.Presentation.Animations.Toolboxes.InputToolBox>().DefaultToolBox = null;
-            Assert.True(UnityPlayerLoop.RunUntil(() => UnityPlayerLoop.Find("PresentationBehaviour") != null && SlideManager?.ActualSlideID == 1
-                && !UnityPlayerLoop.Find("PresentationBehaviour/m_LoadingManager/m_UI").activeSelf, 20f));
+            Click(Grid + name + "/m_BtnRunPresentation");
+            Assert.True(UnityPlayerLoop.RunUntil(() => Find("PresentationBehaviour") != null && SlideManager?.ActualSlideID == 1
+                && !Find("PresentationBehaviour/m_LoadingManager/m_UI").activeSelf, 20f));
             UnityPlayerLoop.RunFrames(5);
         }
 
@@ -155,13 +192,14 @@ namespace CalraTo.Tests
             Application.logMessageReceived += log;
             try
             {
-                Service<ICalraToFileManager>().Open(file);
+                Click(Grid + "Viewer Tour.pptx/m_BtnRunPresentation");
                 UnityPlayerLoop.RunFrames(10);
             }
             finally { Application.logMessageReceived -= log; }
 
             Assert.Contains("PRESENTATION VIEWER INIT ERROR: PRESENTATION_NOT_FOUND", errors);
             Assert.Null(Find("PresentationBehaviour"));
+            Assert.NotNull(Find("CurrentFolderView"));
         }
 
         [Fact]
@@ -170,7 +208,7 @@ namespace CalraTo.Tests
             Start();
             bool overlayShown = false;
             EventHandler began = (sender, e) => overlayShown = Find("PresentationConvertorView/m_UI").activeSelf;
-            Service<ICalraToFileManager>().Open(File("Product Overview.pptx"));
+            Assert.True(UnityPlayerLoop.Click(Grid + "Product Overview.pptx/m_BtnRunPresentation"));
             Assert.True(UnityPlayerLoop.RunUntil(() => Find("PresentationConvertorView") != null, 10f));
             PresentationManager.OnPresentationConvertBegan += began;
             try { Assert.True(UnityPlayerLoop.RunUntil(() => SlideManager?.ActualSlideID == 1, 20f)); }
@@ -302,7 +340,7 @@ namespace CalraTo.Tests
 
             UnityPlayerLoop.TypeText("PresentationBehaviour/m_KioskModeView/m_PinInput", "2468");
             Click("PresentationBehaviour/m_KioskModeView/m_ConfirmButton");
-            Assert.True(UnityPlayerLoop.RunUntil(() => Find("PresentationBehaviour") == null && Find("RenroRix") != null, 10f));
+            Assert.True(UnityPlayerLoop.RunUntil(() => Find("PresentationBehaviour") == null && Find("CurrentFolderView") != null, 10f));
         }
 
         [Fact]
@@ -315,16 +353,20 @@ namespace CalraTo.Tests
             Shown(2);
 
             Click(UI + "m_CloseButton");
-            Assert.True(UnityPlayerLoop.RunUntil(() => Find("PresentationBehaviour") == null && Find("RenroRix") != null, 10f));
-            var statistics = Service<IMeetingStatisticsController>();
-            Assert.Null(statistics.ActivePresentationMeeting);
-            var meeting = statistics.PresentationMeetings.Cast<CalraTo.MeetingsManagement.Models.PresentationMeeting>().Single();
-            Assert.Equal(120, meeting.IdContentMetadata);
-            Assert.True(meeting.End >= meeting.Start);
-            Assert.Equal(new[] { PresentationStatisticsActionsEnum.GoToSlide, PresentationStatisticsActionsEnum.GoToSlide, PresentationStatisticsActionsEnum.CloseOrLeaveSlide },
-                meeting.PresentationStatistics.Select(x => x.Action));
-            Assert.Equal(2, meeting.PresentationStatistics.Last().SlideNumber);
+            Assert.True(UnityPlayerLoop.RunUntil(() => Find("PresentationBehaviour") == null && Find("CurrentFolderView") != null, 10f));
+            Assert.Null(Service<IMeetingStatisticsController>().ActivePresentationMeeting);
             Assert.False(atlas);
+
+            var meetings = Service<IMeetingsController>();
+            var closed = meetings.CloseMeeting("Visit at Acme", "", "", "");
+            Assert.True(UnityPlayerLoop.RunUntil(() => closed.IsCompleted, 20f));
+            var listed = meetings.GetMeetings(false, 10, 0);
+            Assert.True(UnityPlayerLoop.RunUntil(() => listed.IsCompleted, 20f));
+            var shown = listed.Result.Single(x => x.Title == "Visit at Acme").PresentationMeetings.Single();
+            Assert.Equal(120, shown.IdContentMetadata);
+            Assert.Equal(new[] { PresentationStatisticsActionsEnum.GoToSlide, PresentationStatisticsActionsEnum.GoToSlide, PresentationStatisticsActionsEnum.CloseOrLeaveSlide },
+                shown.PresentationStatistics.Select(x => x.Action));
+            Assert.Equal(new[] { 1, 2, 2 }, shown.PresentationStatistics.Select(x => x.SlideNumber));
         }
     }
 }
