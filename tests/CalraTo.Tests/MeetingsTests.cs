@@ -38,11 +38,12 @@ namespace CalraTo.Tests
 
         // The scenes and prefabs as the README's start command gives them.
         const string M = "MeetingsView", P = M + "/m_PlannedMeetingsObject/m_PlannedMeetingsContentObject", H = M + "/m_HistoryMeetingsObject/m_HistoryMeetingsContentObject",
-            D = M + "/m_MeetingDetail", E = "CurrentFolderView/m_EndMeetingDialog", S = "ShareFilesView", Tile = "/m_MeetingPrefab(Clone)", File = S + "/m_RemoteFilesContent/m_RemoteFilePrefab(Clone)";
-        static readonly KeyValuePair<string, string[]>[] s_Scenes = Specs("LoginScreen=LoginView", "HomeScreen=UserMenuView,MeetingsView",
-            "FilesScreen=CurrentFolderView,StatusBarView,PauseResumeDownload,OpenAnotherApp", "FileLinksScreen=ShareFilesView", "SettingsScreen=GeneralSettingsView,BugReportView,MessageBoxView");
+            D = M + "/m_MeetingDetail", E = "CurrentFolderView/m_EndMeetingDialog", S = "ShareFilesView", Tile = "/m_MeetingPrefab(Clone)", Item = S + "/m_RemoteFilesContent/m_RemoteFilePrefab(Clone)";
+        static readonly KeyValuePair<string, string[]>[] s_Scenes = Specs("LoginScreen=CalraToApp,LoginView", "HomeScreen=UserMenuView,MeetingsView",
+            "FilesScreen=CurrentFolderView,StatusBarView,PauseResumeDownload,OpenAnotherApp", "FileLinksScreen=ShareFilesView", "SettingsScreen=GeneralSettingsView,SettingsView");
         static readonly Dictionary<string, string[]> s_With = new Dictionary<string, string[]>(Specs(
-            "MeetingsView/m_MeetingPrefab=MeetingView,Image",
+            "SettingsView/m_ResetAppDialog=ResetAppView", "SettingsView/m_BtnGeneral=Image", "SettingsView/m_BtnTerms=Image", "SettingsView/m_BtnPrivacyPolicy=Image",
+            "SettingsView/m_BugReportDialog=BugReportView", "MeetingsView/m_MeetingPrefab=MeetingView,Image",
             "MeetingsView/m_PlannedMeetingsContentObject=MeetingsView/m_BtnNewMeetingOnPlanned,MeetingsView/m_BtnLoadMorePlannedMeetings",
             "MeetingsView/m_HistoryMeetingsContentObject=MeetingsView/m_BtnNewMeetingOnHistory,MeetingsView/m_BtnLoadMoreHistoryMeetings",
             "MeetingsView/m_PlannedMeetingsObject=MeetingsView/m_PlannedMeetingsContentObject,MeetingsView/m_BtnHistoryOnPlannedMeetings",
@@ -65,7 +66,7 @@ namespace CalraTo.Tests
             "CurrentFolderView.m_BtnEndMeeting=StatusBarView/m_BtnEndMeeting", "CurrentFolderView/m_EndMeetingDialog.m_IsActive=0", "OpenAnotherApp.m_OnClick=OpenAnotherApp.OpenApp",
             "ShareFilesView/m_BtnCancelSending.m_IsActive=0", "ShareFilesView/m_ShareFilesDialog.m_IsActive=0",
             "ShareFilesView/m_SearchView.m_FilesHolder=ShareFilesView/m_RemoteFilesContent", "ShareFilesView/m_SearchView.m_IsActive=0",
-            "BugReportView.m_MessageBox=MessageBoxView", "MessageBoxView.m_IsActive=0",
+            "SettingsView/m_BugReportDialog.m_MessageBox=SettingsView/m_MessageBox", "SettingsView/m_BugReportDialog.m_IsActive=0", "SettingsView/m_MessageBox.m_IsActive=0",
         };
 
         static KeyValuePair<string, string[]>[] Specs(params string[] specs) =>
@@ -115,7 +116,7 @@ namespace CalraTo.Tests
             Environment.SetEnvironmentVariable("CALRATO_OPENED", opened);
             Environment.SetEnvironmentVariable("PATH", Path.Combine(Application.dataPath, "..", "..", "..", "stubs", "OsOpen") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             Click(start, () => UnityPlayerLoop.Find(Pdf)?.GetComponent<Button>().interactable == true);
-            Click(Pdf, () => System.IO.File.Exists(opened));
+            Click(Pdf, () => File.Exists(opened));
             UnityPlayerLoop.Pause(true);
             UnityPlayerLoop.RunFrames(70);
             UnityPlayerLoop.Pause(false);
@@ -302,8 +303,8 @@ namespace CalraTo.Tests
 
             UnityPlayerLoop.TypeText(E + "/m_InputMeetingName", "Visit at Acme");
             UnityPlayerLoop.TypeText(E + "/m_InputMeetingNextSteps", "Send the offer");
-            Click(E + "/m_BtnShareFiles", () => Shown(File + "#2/m_TxtFileName") == "Price List.pdf");
-            UnityPlayerLoop.Click(File + "#2/m_TglSelected");
+            Click(E + "/m_BtnShareFiles", () => Shown(Item + "#2/m_TxtFileName") == "Price List.pdf");
+            UnityPlayerLoop.Click(Item + "#2/m_TglSelected");
             Click(S + "/m_BtnShareFiles", () => Active(S + "/m_ShareFilesDialog"));
             UnityPlayerLoop.TypeText(S + "/m_ShareFilesDialog/m_InputTo", "john.doe@customer.example");
             Click(S + "/m_ShareFilesDialog/m_BtnSend", () => Active(E));
@@ -330,9 +331,9 @@ namespace CalraTo.Tests
             Click(S + "/m_BtnSearch", () => Active(S + "/m_SearchView"));
             UnityPlayerLoop.TypeText(S + "/m_SearchView/m_InputSearchField", "kampane");
             Assert.True(UnityPlayerLoop.RunUntil(() => Texts<RemoteFileView>(S, "m_TxtFileName").SequenceEqual(new[] { "Ukázka Kampaně.mp4" }), 10f));
-            UnityPlayerLoop.Click(File + "#5/m_TglSelected");
+            UnityPlayerLoop.Click(Item + "#5/m_TglSelected");
             Click(S + "/m_SearchView/m_BtnCloseSearch", () => Texts<RemoteFileView>(S, "m_TxtFileName").Length == 6 && !Active(S + "/m_SearchView"));
-            UnityPlayerLoop.Click(File + "#2/m_TglSelected");
+            UnityPlayerLoop.Click(Item + "#2/m_TglSelected");
             Assert.Equal("2/6", Shown(S + "/m_TxtSelectedFiles"));
             Click(S + "/m_BtnShareFiles", () => Active(S + "/m_ShareFilesDialog"));
             Click(S + "/m_ShareFilesDialog/m_BtnSend", () => Active(E));
@@ -352,25 +353,27 @@ namespace CalraTo.Tests
             Assert.Equal("Share files", Shown(E + "/m_TxtShareFilesButton"));
         });
 
-        // The bug-report window: the logs zipped and sent with the description, the answer in the message box.
+        // The bug-report window of the settings screen: the logs zipped and sent with the description, the answer in the message box.
         [Fact]
         public void BugReportIsSentFromItsWindowAndAServerErrorIsShown() => OnScreens("anna@calrato.example", "Anna-2026", H, () =>
         {
-            Click("UserMenuView/m_BtnSettings", () => Active("BugReportView"));
+            const string Window = "SettingsView/m_BugReportDialog", Message = "SettingsView/m_MessageBox";
+            Click("UserMenuView/m_BtnSettings", () => Active("SettingsView"));
+            Click("SettingsView/m_BtnBugReport", () => Active(Window));
             Debug.LogError("Sync stopped at 40 %");
-            UnityPlayerLoop.TypeText("BugReportView/m_InputDescription", "Sync stops halfway");
-            Click("BugReportView/m_BtnSendBugReport", () => Active("MessageBoxView"));
-            Assert.Equal("The report was sent. Thank you.", Shown("MessageBoxView/m_TxtMessage"));
-            Assert.False(Active("BugReportView"));
+            UnityPlayerLoop.TypeText(Window + "/m_InputDescription", "Sync stops halfway");
+            Click(Window + "/m_BtnSendBugReport", () => Active(Message));
+            Assert.Equal("The report was sent. Thank you.", Shown(Message + "/m_TxtMessage"));
+            Assert.False(Active(Window));
             var report = m_Server.State.BugReports.Values.Single(x => (string)x["Description"] == "Sync stops halfway");
             Assert.Equal(1, (int)report["IdAccount"]);
             Assert.True((long)report["AttachmentSize"] > 0);
 
-            Click("MessageBoxView/m_BtnOk", () => !Active("MessageBoxView"));
-            UnityPlayerLoop.Find("BugReportView").SetActive(true);
-            Assert.Equal("", Shown("BugReportView/m_InputDescription"));
-            Click("BugReportView/m_BtnSendBugReport", () => Active("MessageBoxView"));
-            Assert.Equal("The report could not be sent.", Shown("MessageBoxView/m_TxtMessage"));
+            Click(Message + "/m_BtnOk", () => !Active(Message));
+            Click("SettingsView/m_BtnBugReport", () => Active(Window));
+            Assert.Equal("", Shown(Window + "/m_InputDescription"));
+            Click(Window + "/m_BtnSendBugReport", () => Active(Message));
+            Assert.Equal("The report could not be sent.", Shown(Message + "/m_TxtMessage"));
         });
     }
 }
