@@ -215,9 +215,10 @@ namespace CalraTo.Tests
             Opened("UserMenuView");
         }
 
-        // The player ends: CalraToApp has quit and finished its OnDestroy.
+        // The player ends: CalraToApp has quit and finished its OnDestroy (its start-up downloads done first, as the next start reads their files).
         static void Quits(Action quit)
         {
+            UnityPlayerLoop.RunFrames(30);
             bool done = false;
             CalraToApp.Instance.OnDestroyCompleted += () => done = true;
             quit();

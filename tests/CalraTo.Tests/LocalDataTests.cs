@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -33,10 +34,12 @@ namespace CalraTo.Tests
         protected static T Get<T>() => DependencyInjectionService.GetService<T>();
 
         // Boots the player on the test's thread, so the services' awaits resume in its frames: CalraToApp and the given roots.
-        protected static void Start(params string[] roots)
+        protected static void Start(params string[] roots) => Start(null, null, roots);
+
+        protected static void Start(IList<KeyValuePair<string, string[]>> scenes, IDictionary<string, string[]> with, params string[] roots)
         {
             DependencyInjectionService.DestroyAllServices();
-            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp" }.Concat(roots).ToArray());
+            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp" }.Concat(roots).ToArray(), scenes, with);
             Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>()?.IsInitialized() == true && CalraToApp.AppSettings != null, 10));
         }
 

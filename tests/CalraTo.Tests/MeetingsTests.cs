@@ -53,7 +53,7 @@ namespace CalraTo.Tests
 
         static System.Collections.Generic.KeyValuePair<string, string[]> Scene(string name) => new System.Collections.Generic.KeyValuePair<string, string[]>(name, new string[0]);
 
-        static T Get<T>() => DependencyInjectionService.GetService<T>();
+        internal static T Get<T>() => DependencyInjectionService.GetService<T>();
 
         static T Run<T>(Func<Task<T>> action)
         {
@@ -91,7 +91,7 @@ namespace CalraTo.Tests
         }
 
         // A file shown in the OS app while the app waits in the background (the player's pause and resume) is recorded.
-        static void ShowInTheOsApp(string name)
+        internal static void ShowInTheOsApp(string name)
         {
             string opened = Path.Combine(Application.persistentDataPath, "opened.txt");
             Environment.SetEnvironmentVariable("CALRATO_OPENED", opened);
