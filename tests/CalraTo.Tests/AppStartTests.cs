@@ -60,17 +60,7 @@ namespace CalraTo.Tests
             Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>().IsInitialized(), 10f));
         }
 
-        // Quits once the app's downloads are stopped (a finished one is moved in place) and lets CalraToApp finish its OnDestroy (settings saved, services disposed).
-        static void Quit()
-        {
-            var stopped = CalraToApp.Instance.StopAppActivity();
-            Assert.True(UnityPlayerLoop.RunUntil(() => stopped.IsCompleted, 10f));
-            UnityPlayerLoop.RunFrames(20);
-            bool done = false;
-            CalraToApp.Instance.OnDestroyCompleted += () => done = true;
-            UnityPlayerLoop.Shutdown();
-            Assert.True(UnityPlayerLoop.RunUntil(() => done, 10f));
-        }
+        static void Quit() => LocalDataServices.Stop();
 
         static void Login(string password, bool keepMe)
         {
@@ -215,10 +205,10 @@ namespace CalraTo.Tests
             Opened("UserMenuView");
         }
 
-        // The player ends: CalraToApp has quit and finished its OnDestroy (its start-up downloads done first, as the next start reads their files).
-        static void Quits(Action quit)
+        // The player ends: CalraToApp has quit and finished its OnDestroy (its start-up done first: the next start reads the texts it saved).
+        void Quits(Action quit)
         {
-            UnityPlayerLoop.RunFrames(30);
+            LocalDataServices.WaitForTheServersTexts(m_Server);
             bool done = false;
             CalraToApp.Instance.OnDestroyCompleted += () => done = true;
             quit();

@@ -6,11 +6,14 @@ using System.Threading.Tasks;
 using CalraTo.App;
 using CalraTo.Data;
 using CalraTo.FileManagement;
+using CalraTo.FileManagement.CalraToFiles.Interfaces;
+using CalraTo.Http;
 using CalraTo.LocalizationManagement;
 using CalraTo.LogManagement;
 using CalraTo.LogManagement.Models;
 using CalraTo.MeetingsManagement.Models;
 using CalraTo.SettingsManagement;
+using CalraTo.UserManagement;
 using DependencyInjectionFramework;
 using UnityEngine;
 using Xunit;
@@ -43,12 +46,22 @@ namespace CalraTo.Tests
             Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>()?.IsInitialized() == true && CalraToApp.AppSettings != null, 10));
         }
 
-        // Quits as the app does: its downloads and sync stopped, then CalraToApp's OnDestroy (settings saved, services disposed).
-        protected static void Stop()
+        // The app's start-up is over once it has taken the server's newer texts (its last request at start, made when online).
+        internal static void WaitForTheServersTexts(CalraToServer.ServerHost server)
+        {
+            var version = server.State.Localizations.First(x => (string)x["RowKey"] == "languageVersion")["English"].ToString();
+            Assert.True(UnityPlayerLoop.RunUntil(() => !Get<IHttpService>().IsOnline || Get<ILocalizationController>().GetLocalizationText("languageVersion") == version, 10));
+        }
+
+        // Quits as the app does once a store sync under way is over (its work would go on in the next test's frames): downloads
+        // and sync timer stopped (a finished download moved in place), then CalraToApp's OnDestroy (settings saved, services disposed).
+        internal static void Stop()
         {
             if (!CalraToApp.Instance) { UnityPlayerLoop.Shutdown(); return; }
+            UnityPlayerLoop.RunUntil(() => Get<IUserManager>()?.ActiveUser == null || Get<ICalraToFileManager>()?.IsSyncing() != true, 10);
             var stopped = CalraToApp.Instance.StopAppActivity();
             Assert.True(UnityPlayerLoop.RunUntil(() => stopped.IsCompleted, 10));
+            UnityPlayerLoop.RunFrames(20);
             bool done = false;
             CalraToApp.Instance.OnDestroyCompleted += () => done = true;
             UnityPlayerLoop.Shutdown();

@@ -42,14 +42,15 @@ namespace CalraTo.Tests
 
         public override void Dispose()
         {
-            base.Dispose();
-            if (m_Server != null) StopServer();
+            try { base.Dispose(); }
+            finally { if (m_Server != null) StopServer(); }
         }
 
-        // The app started with the given roots (the player loop on the test's thread); Dispose quits it.
-        static void InApp(Action test, params string[] roots)
+        // The app started with the given roots (the player loop on the test's thread) and done with its start; Dispose quits it.
+        void InApp(Action test, params string[] roots)
         {
             Start(roots);
+            WaitForTheServersTexts(m_Server);
             test();
         }
 
