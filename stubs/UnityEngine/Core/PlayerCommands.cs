@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -12,19 +13,26 @@ namespace UnityEngine
     public static partial class UnityPlayerLoop
     {
         // PATH is a GameObject path from a root, e.g. "LoginView/m_LoginButton"; inactive objects are found too.
+        // NAME#N is the Nth child of that name (from 1), e.g. "MeetingsView/.../m_MeetingPrefab(Clone)#2".
         public static GameObject Find(string path)
         {
-            var parts = path.Trim('/').Split(new[] { '/' }, 2);
+            var parts = path.Trim('/').Split('/');
             foreach (var root in GameObject.s_All.Where(g => g.transform.parent == null && g.name == parts[0]).ToArray())
             {
-                var t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+                var t = root.transform;
+                foreach (var part in parts.Skip(1))
+                {
+                    var m = Regex.Match(part, @"^(.+)#(\d+)$");
+                    string name = m.Success ? m.Groups[1].Value : part;
+                    if ((t = t.m_Children.Where(c => c.gameObject.name == name).Skip(m.Success ? int.Parse(m.Groups[2].Value) - 1 : 0).FirstOrDefault()) == null) break;
+                }
                 if (t != null) return t.gameObject;
             }
             return null;
         }
 
         // A click on the object: its pointer-click handlers (Button.onClick, Toggle, the scripts' own handlers); an object of
-        // the world (with a collider and no such handler) gets the mouse clicked at its position.
+        // the world (with a collider and no such handler) gets the mouse clicked at its position, its scripts OnMouseDown and OnMouseUp.
         public static bool Click(string path)
         {
             var go = Find(path);
@@ -32,6 +40,7 @@ namespace UnityEngine
             if (handlers.Length == 0 && go != null && go.activeInHierarchy && go.GetComponent<Collider>() != null)
             {
                 Input.ClickAt(Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position);
+                foreach (var mb in go.GetComponents<MonoBehaviour>()) if (mb.m_Live) { mb.Call("OnMouseDown"); mb.Call("OnMouseUp"); }
                 return true;
             }
             if (handlers.Length == 0 || !go.activeInHierarchy) { Debug.LogWarning($"Nothing active to click at '{path}'."); return false; }
