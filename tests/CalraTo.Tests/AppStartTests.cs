@@ -32,6 +32,11 @@ namespace CalraTo.Tests
             ["SettingsView/m_ResetAppDialog"] = new[] { "ResetAppView" },
             ["SettingsView/m_BtnGeneral"] = new[] { "Image" }, ["SettingsView/m_BtnTerms"] = new[] { "Image" }, ["SettingsView/m_BtnPrivacyPolicy"] = new[] { "Image" },
         };
+        static readonly string[] s_Set =
+        {
+            "SettingsView/m_TermsObject.m_IsActive=0", "SettingsView/m_PrivacyPolicyObject.m_IsActive=0",
+            "SettingsView/m_MessageBox.m_IsActive=0", "SettingsView/m_ResetAppDialog.m_IsActive=0",
+        };
         readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-start-" + Guid.NewGuid().ToString("N"));
         readonly ServerHost m_Server;
 
@@ -56,7 +61,7 @@ namespace CalraTo.Tests
         static void Start()
         {
             DependencyInjectionService.DestroyAllServices();
-            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp", "LoginView" }, s_Scenes, s_With);
+            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp", "LoginView" }, s_Scenes, s_With, s_Set);
             Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>().IsInitialized(), 10f));
         }
 
@@ -188,12 +193,14 @@ namespace CalraTo.Tests
             foreach (var button in new[] { "m_BtnCancel", "m_BtnClose" })
             {
                 UnityPlayerLoop.Click("SettingsView/m_BtnResetApp");
+                UnityPlayerLoop.RunFrames(1);
                 UnityPlayerLoop.Click("SettingsView/m_ResetAppDialog/" + button);
             }
             UnityPlayerLoop.RunFrames(10);
             Assert.True(At("SettingsView") && Directory.Exists(user));
 
             UnityPlayerLoop.Click("SettingsView/m_BtnResetApp");
+            UnityPlayerLoop.RunFrames(1);
             UnityPlayerLoop.Click("SettingsView/m_ResetAppDialog/m_BtnOk");
             Opened("LoginView");
             Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>()?.IsInitialized() == true, 10f));
