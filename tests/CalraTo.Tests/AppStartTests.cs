@@ -31,11 +31,13 @@ namespace CalraTo.Tests
         {
             ["SettingsView/m_ResetAppDialog"] = new[] { "ResetAppView" },
             ["SettingsView/m_BtnGeneral"] = new[] { "Image" }, ["SettingsView/m_BtnTerms"] = new[] { "Image" }, ["SettingsView/m_BtnPrivacyPolicy"] = new[] { "Image" },
+            ["SettingsView/m_BugReportDialog"] = new[] { "BugReportView" },
         };
         static readonly string[] s_Set =
         {
             "SettingsView/m_TermsObject.m_IsActive=0", "SettingsView/m_PrivacyPolicyObject.m_IsActive=0",
             "SettingsView/m_MessageBox.m_IsActive=0", "SettingsView/m_ResetAppDialog.m_IsActive=0",
+            "SettingsView/m_BugReportDialog.m_MessageBox=SettingsView/m_MessageBox", "SettingsView/m_BugReportDialog.m_IsActive=0",
         };
         readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-start-" + Guid.NewGuid().ToString("N"));
         readonly ServerHost m_Server;
