@@ -30,7 +30,13 @@ namespace CalraTo.Tests
     public class ArViewerTests : IDisposable
     {
         static readonly string[] s_ArViewer = { "AssetBundleHandler", "ARSession", "ArViewerManager", "ArFoundationController", "CalraTo.AR.UI.UIManager" };
-        static readonly Dictionary<string, string[]> s_With = new Dictionary<string, string[]> { ["ArFoundationController"] = new[] { "ARRaycastManager", "ARPlaneManager", "ARPointCloudManager" } };
+        static readonly Dictionary<string, string[]> s_With = new Dictionary<string, string[]>
+        {
+            ["ArFoundationController"] = new[] { "ARRaycastManager", "ARPlaneManager", "ARPointCloudManager" },
+            ["CurrentFolderView/m_FileGridPrefab"] = new[] { "CalraToFileView" },
+            ["CurrentFolderView/m_FilesGridContent"] = new[] { "ContentSizeFitter" },
+        };
+        const string Tile = "CurrentFolderView/m_FilesGridContent/Coffee Machine.ar";
         static readonly string s_Bundle = Path.Combine(ServerHost.DefaultDataFolder, "bundles", "asset-bundles-xr", "ar", "1U2_1", "coffeemachine_v1U2_1_standalone.unity3d");
         readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-ar-" + Guid.NewGuid().ToString("N"));
         ServerHost m_Server;
@@ -39,6 +45,8 @@ namespace CalraTo.Tests
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
             ARDevice.Clear();
+            // A player quits once; the tests boot again in one process, so the XR event manager's quit flag is cleared.
+            typeof(CalraTo.XR.EventSystem.Singleton<CalraTo.XR.EventSystem.XrEventManager>).GetField("isQuit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         }
 
         public void Dispose()
@@ -58,23 +66,30 @@ namespace CalraTo.Tests
 
         static CalraToArState State => ArViewerManager.Instance.State;
 
-        // The app signed in, its store downloaded; scene "ArViewer" holds the AR viewer, "FilesScreen" the files.
-        void StartApp()
+        // The app signed in, its store downloaded, a meeting started: the files screen shows the AR file's tile, whose run opens it.
+        void OpenArFile()
         {
             m_Server = Task.Run(() => ServerHost.StartAsync(Environment.GetEnvironmentVariable("CALRATO_SERVER_URL"), ServerHost.DefaultDataFolder)).Result;
             DependencyInjectionService.DestroyAllServices();
-            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp" },
-                new[] { new KeyValuePair<string, string[]>("ArViewer", s_ArViewer), new KeyValuePair<string, string[]>("FilesScreen", new string[0]) }, s_With);
+            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp" }, new[] { new KeyValuePair<string, string[]>("ArViewer", s_ArViewer),
+                new KeyValuePair<string, string[]>("FilesScreen", new[] { "CurrentFolderView" }), new KeyValuePair<string, string[]>("HomeScreen", new string[0]) }, s_With);
             Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>()?.IsInitialized() == true, 10f));
             var login = Service<IUserManager>().LoginUserAsync("anna@calrato.example", "Anna-2026", true);
             Assert.True(UnityPlayerLoop.RunUntil(() => login.IsCompleted, 20f) && login.Result.SuccesfullyLoggedIn);
             var files = Service<ICalraToFileManager>();
             Assert.True(UnityPlayerLoop.RunUntil(() => files.RootFolder != null && !Service<IDownloadManager>().IsDownloading
-                && files.GetAllFilesUnderFolder(files.RootFolder).All(x => x.Model.FileState.Value == FileStates.COMPLETED), 30f));
+                && files.GetAllFilesUnderFolder(files.RootFolder).All(x => x.Model.FileState.Value == FileStates.COMPLETED || x.Model.OnDemand), 30f));
+            Service<IMeetingsController>().StartMeeting();
+            Assert.True(UnityPlayerLoop.RunUntil(() => UnityPlayerLoop.Find(Tile) != null, 10f));
+            UnityPlayerLoop.RunFrames(2); // the tile's Start
+            Click(Tile + "/m_BtnRunPresentation");
+            Assert.True(UnityPlayerLoop.RunUntil(() => ArViewerManager.Instance?.State == CalraToArState.SurfaceSearching, 10f));
         }
 
         static CalraToFileController ArFile() => (CalraToFileController)Service<ICalraToFileManager>()
             .GetAllFilesUnderFolder(Service<ICalraToFileManager>().RootFolder).Single(x => x.Model.Name == "Coffee Machine.ar");
+
+        static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
         static T Run<T>(Func<Task<T>> action)
         {
@@ -110,13 +125,9 @@ namespace CalraTo.Tests
         [Fact]
         public void ArFileOpensTheArViewerWhichLoadsItsBundle()
         {
-            StartApp();
-            var file = ArFile();
-            Service<ICalraToFileManager>().Open(file);
-
-            Assert.True(UnityPlayerLoop.RunUntil(() => ArViewerManager.Instance?.State == CalraToArState.SurfaceSearching, 10f));
-            Assert.Equal("ArViewer", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            Assert.Equal("ar/coffeemachine", file.XRAssetController.MetaData.URL);
+            OpenArFile();
+            Assert.Equal("ArViewer", Scene);
+            Assert.Equal("ar/coffeemachine", ArFile().XRAssetController.MetaData.URL);
             Assert.True(Active("UIManager/ScanScreen"));
             Assert.False(Active("UIManager/LoadingScreen"));
         }
@@ -124,20 +135,15 @@ namespace CalraTo.Tests
         [Fact]
         public void LeavingRecordsThePresentationMeetingAndKeepsTheLightSetting()
         {
-            StartApp();
-            var meetings = Service<IMeetingsController>();
-            meetings.StartMeeting();
-            Service<ICalraToFileManager>().Open(ArFile());
-            Assert.True(UnityPlayerLoop.RunUntil(() => ArViewerManager.Instance?.State == CalraToArState.SurfaceSearching, 10f));
+            OpenArFile();
             Assert.Equal("off", Shown("ArViewerManager/m_ToggleLightEstimation").Split('"')[1]);
             Click("ArViewerManager/m_ToggleLightEstimation");
             Assert.True(UnityPlayerLoop.Find("ArFoundationController/m_LightEstimation").GetComponent<LightEstimation>().enabled);
 
             Click("ArViewerManager/m_BtnExit");
-            Assert.True(UnityPlayerLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "FilesScreen", 5f));
+            Assert.True(UnityPlayerLoop.RunUntil(() => Scene == "FilesScreen" && UnityPlayerLoop.Find(Tile) != null, 5f));
             Assert.True(Service<ISettingsController>().GetSetting("light-estimation").GetBool());
-            Assert.Null(UnityEngine.Object.FindObjectOfType<AutoCloseMeetingHandler>());
-            Run(async () => { await meetings.CloseMeeting("AR demo"); return 0; });
+            Run(async () => { await Service<IMeetingsController>().CloseMeeting("AR demo"); return 0; });
             var shown = (System.Text.Json.Nodes.JsonArray)m_Server.State.Meetings.Single(x => (string)x["Title"] == "AR demo")["PresentationMeetings"];
             Assert.Equal(140, (int)shown.Single()["IdContentMetadata"]);
         }
@@ -145,17 +151,15 @@ namespace CalraTo.Tests
         [Fact]
         public void ForcedCloseEndsThePresentationMeetingAtTheForcedTime()
         {
-            StartApp();
-            var meetings = Service<IMeetingsController>();
-            meetings.StartMeeting();
-            Service<ICalraToFileManager>().Open(ArFile());
-            Assert.True(UnityPlayerLoop.RunUntil(() => ArViewerManager.Instance?.State == CalraToArState.SurfaceSearching, 10f));
+            OpenArFile();
             var forced = DateTimeOffset.Now.AddMinutes(-30);
 
             ArViewerManager.Instance.ExitViewer(forced.ToString());
-            Assert.True(UnityPlayerLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "FilesScreen", 5f));
-            Assert.Equal(forced.ToString(), UnityEngine.Object.FindObjectOfType<AutoCloseMeetingHandler>().ForcedEndTime);
-            Assert.True(UnityPlayerLoop.RunUntil(() => meetings.IsPresentationMeetingCreated(), 5f));
+            Assert.True(UnityPlayerLoop.RunUntil(() => Scene == "HomeScreen" && m_Server.State.Meetings.Count > 0, 10f));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<AutoCloseMeetingHandler>());
+            var closed = m_Server.State.Meetings.Last();
+            Assert.Equal(140, (int)((System.Text.Json.Nodes.JsonArray)closed["PresentationMeetings"]).Single()["IdContentMetadata"]);
+            Assert.Equal(forced.ToUnixTimeSeconds(), DateTimeOffset.Parse((string)closed["End"]).ToUnixTimeSeconds());
         }
 
         [Fact]
