@@ -285,6 +285,22 @@ namespace CalraTo.Tests
         }
 
         [Fact]
+        public void ThreeDContentOpensAnotherPresentation()
+        {
+            Start();
+            Run("Viewer Tour.pptx");
+            Key(KeyCode.RightArrow);
+            Shown(2);
+            var first = SlideManager;
+
+            Click("PresentationBehaviour/m_AssetBundlesParent/Turbine/OpenOverview");
+            Assert.True(UnityPlayerLoop.RunUntil(() => SlideManager != first && SlideManager?.ActualSlideID == 1, 20f));
+            Assert.Equal(101, Common.SelectedPresentationId);
+            Assert.Equal(101, Service<IMeetingStatisticsController>().ActivePresentationMeeting.IdContentMetadata);
+            Assert.Contains(Service<IMeetingStatisticsController>().PresentationMeetings.Cast<CalraTo.MeetingsManagement.Models.PresentationMeeting>(), x => x.IdContentMetadata == 120);
+        }
+
+        [Fact]
         public void KioskModeKeepsTheViewerUntilThePinIsGiven()
         {
             Start();

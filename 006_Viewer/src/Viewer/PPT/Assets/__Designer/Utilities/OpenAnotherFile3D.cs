@@ -52,7 +52,7 @@ namespace CalraTo.Utilities
             int id = 0; // 3D presentation id
             int version = 0; // 3D presentation version
 
-            string presentationsPath = Path.Combine(Common.PresentationsFolderPath, ViewerData.CompanyID); // Get company root presentations folder path
+            string presentationsPath = Common.PresentationsFolderPath; // The presentations folder holds no company level (as OpenAnotherFile reads it)
 
             // Get selected presentation folder name
             string[] subpaths = Common.CurrentPresentationPath
