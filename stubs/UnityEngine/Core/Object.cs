@@ -74,12 +74,19 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
         public static Object FindObjectOfType(Type type) => LiveObjects(type).FirstOrDefault();
         public static Object[] FindObjectsOfType(Type type) => LiveObjects(type).ToArray();
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => LiveObjects(typeof(T), includeInactive).Cast<T>().FirstOrDefault();
 
-        private static IEnumerable<Object> LiveObjects(Type type)
+        private static bool InScene(GameObject go)
+        {
+            for (var t = go.transform; t != null; t = t.parent) if (t.gameObject.m_IsAsset || t.gameObject.m_Destroyed) return false;
+            return true;
+        }
+
+        private static IEnumerable<Object> LiveObjects(Type type, bool includeInactive = false)
         {
             foreach (var go in GameObject.s_All.ToArray())
             {
-                if (!go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy && !(includeInactive && InScene(go))) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
                 foreach (var c in go.m_Components.ToArray())
                     if (type.IsInstanceOfType(c)) yield return c;

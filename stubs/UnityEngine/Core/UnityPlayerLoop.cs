@@ -70,6 +70,7 @@ namespace UnityEngine
 
         public static Type FindComponentType(string name) =>
             (GameAssembly?.GetTypes() ?? Type.EmptyTypes).Concat(typeof(UnityPlayerLoop).Assembly.GetTypes())
+                .Concat((GameAssembly?.GetReferencedAssemblies() ?? new AssemblyName[0]).Where(a => a.Name == "Plugins").SelectMany(a => Assembly.Load(a).GetTypes())) // the plug-ins' components
                 .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && (t.FullName == name || t.Name == name));
         #endregion
 

@@ -1,5 +1,4 @@
 using HutongGames.PlayMaker;
-using CalraTo.Scenarios.Islands;
 using CalraTo.Viewer.Presentation.Behaviours;
 
 namespace CalraTo.PlayMaker.Actions {

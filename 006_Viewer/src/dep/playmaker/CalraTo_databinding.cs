@@ -1,6 +1,4 @@
-using CalraTo.Playmaker;
 using HutongGames.PlayMaker;
-using CalraTo.UI;
 
 #region GETS
 namespace CalraTo.PlayMaker.DataBinding

@@ -99,6 +99,7 @@ public class CalraToURL : MonoBehaviour {
 				value = ViewerData.DataBindingManager.GetValue(Key);
 			}
 			if (value != null) { result = value.ToString(); }
+			if (Escape && !string.IsNullOrEmpty(result)) { result = WWW.EscapeURL(result).Replace(" ", "%20"); }
 			return result;
         }
 	}

@@ -109,6 +109,14 @@ namespace CalraTo.Viewer.Presentation
             m_PresentationManager.GoToPreviousSlideAsync();
         }
 
+        /// <summary>
+        /// Clears the answers of the presentation's questionnaire (a button of the scene).
+        /// </summary>
+        public void ResetQuestionnaire()
+        {
+            PresentationControlsBehaviour.Instance.SlideManager?.Questionnaire.Reset();
+        }
+
         public static System.Type GetControl(BehaviourType type)
         {
             switch (type)
@@ -116,8 +124,7 @@ namespace CalraTo.Viewer.Presentation
                 case BehaviourType.INPUT:
                     return typeof(QuestionnaireTextInput);
                 case BehaviourType.OUTPUT:
-                    Debug.LogError("Missing: return typeof(QuestionnaireOutput);");
-                    return null;
+                    return typeof(QuestionnaireOutput);
                 case BehaviourType.CHECKBOX:
                     return typeof(QuestionnaireCheckbox);
                 case BehaviourType.RADIO:
@@ -125,16 +132,13 @@ namespace CalraTo.Viewer.Presentation
                 case BehaviourType.SLIDER:
                     return typeof(QuestionnaireSlider);
                 case BehaviourType.SENDFORM:
-                    Debug.LogError("Missing: return typeof(QuestionnaireSender);");
-                    return null;
+                    return typeof(QuestionnaireSender);
                 case BehaviourType.CLOSE:
-                    Debug.LogError("Missing: return typeof(PresentationClose);");
-                    return null;
+                    return typeof(PresentationClose);
                 case BehaviourType.OPEN:
                     return typeof(OpenAnotherFile);
                 case BehaviourType.CANVAS:
-                    Debug.LogError("Missing: return typeof(QuestionnaireCanvas);");
-                    return null;
+                    return typeof(QuestionnaireCanvas);
                 default:
                     return null;
             }
@@ -155,7 +159,7 @@ namespace CalraTo.Viewer.Presentation
                     component = new QuestionnaireTextInputControlComponent(shapeBehaviour);
                     break;
                 case BehaviourType.OUTPUT:
-                    Debug.LogError("Missing: QuestionnaireTextControlComponent");
+                    component = new QuestionnaireTextControlComponent(shapeBehaviour);
                     break;
                 case BehaviourType.CHECKBOX:
                     component = new QuestionnaireSelectableComponent(shapeBehaviour);
@@ -170,16 +174,16 @@ namespace CalraTo.Viewer.Presentation
                     component = new OpenAnotherFileComponent(shapeBehaviour);
                     break;
                 case BehaviourType.VALIDATION_REQUIRED:
-                    Debug.LogError("Missing: RequiredValidationComponent");
+                    component = new RequiredValidationComponent(shapeBehaviour);
                     break;
                 case BehaviourType.VALIDATION_EMAIL:
-                    Debug.LogError("Missing: EmailValidationComponent");
+                    component = new EmailValidationComponent(shapeBehaviour);
                     break;
                 case BehaviourType.VALIDATION_VALUE:
-                    Debug.LogError("Missing: ValueValidationComponent");
+                    component = new ValueValidationComponent(shapeBehaviour);
                     break;
                 case BehaviourType.CANVAS:
-                    Debug.LogError("Missing: QuestionnaireCanvasComponent");
+                    component = new QuestionnaireCanvasComponent(shapeBehaviour);
                     break;
                 default:
                     component = new PresentationBehaviourComponent(shapeBehaviour);

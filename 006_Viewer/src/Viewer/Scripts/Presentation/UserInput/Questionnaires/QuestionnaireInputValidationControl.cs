@@ -45,8 +45,9 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
             Validate();
         }
 
-        public virtual void OnDestroy()
+        public override void OnDestroy()
         {
+            base.OnDestroy();
             IsDestroyed = true;
             ViewerData.DataBindingManager.UnregisterObserver(this, Key);
             if (ValidationComponent != null)

@@ -50,6 +50,19 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
             }
         }
 
+        /// <summary>
+        /// Shows the window of the scene (listing the questionnaire's validation results anew).
+        /// </summary>
+        public static void Show()
+        {
+            var window = FindObjectOfType<ValidationResultsWindow>(true);
+            if (window != null)
+            {
+                window.gameObject.SetActive(false);
+                window.gameObject.SetActive(true);
+            }
+        }
+
         public void ContinueWithouthQuestionnaireData()
         {
             Singleton<PresentationControlsBehaviour>.Instance.SlideManager.Questionnaire.IgnoreValidation = true;

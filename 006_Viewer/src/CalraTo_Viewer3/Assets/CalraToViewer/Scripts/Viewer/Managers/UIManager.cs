@@ -158,7 +158,7 @@ namespace CalraTo.Viewer.Managers
         /// <summary>
         /// The way out: in kiosk mode only after the PIN.
         /// </summary>
-        private void Close()
+        public void Close()
         {
             m_LastActivityTime = Time.time;
             var kioskModeController = m_Controls.PresentationManager?.KioskModeController;

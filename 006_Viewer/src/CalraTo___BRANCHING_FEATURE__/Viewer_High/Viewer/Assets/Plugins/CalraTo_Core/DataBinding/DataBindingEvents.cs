@@ -5,5 +5,10 @@ namespace CalraTo.DataBinding
 	public static class DataBindingEvents
 	{
 		public static event Action OnDataBindingManagerCreated;
+
+		internal static void RaiseDataBindingManagerCreated()
+		{
+			OnDataBindingManagerCreated?.Invoke();
+		}
 	}
 }

@@ -11,10 +11,20 @@ public class DataBindingObject : MonoBehaviour
 	[SerializeField] protected bool _setDefaultValueToSource;
 	protected object _value;
 
+	private bool m_Registered;
+
+	/// <summary>
+	/// The bound key: the object takes its value as it changes from the moment the key is set.
+	/// </summary>
 	public string Key
 	{
 		get => _key;
-		set => _key = value;
+		set
+		{
+			Unregister();
+			_key = value;
+			Register();
+		}
 	}
 
 	public object Value
@@ -29,12 +39,30 @@ public class DataBindingObject : MonoBehaviour
 
 	protected virtual void Awake()
 	{
-		DataBindingManager?.RegisterComponent(this);
+		Register();
 	}
 
 	protected virtual void OnDestroy()
 	{
-		DataBindingManager?.UnregisterComponent(this);
+		Unregister();
+	}
+
+	private void Register()
+	{
+		if (!m_Registered && !string.IsNullOrEmpty(_key) && DataBindingManager != null)
+		{
+			DataBindingManager.RegisterComponent(this);
+			m_Registered = true;
+		}
+	}
+
+	private void Unregister()
+	{
+		if (m_Registered)
+		{
+			DataBindingManager?.UnregisterComponent(this);
+			m_Registered = false;
+		}
 	}
 
 	public object GetDefaultValue()

@@ -137,11 +137,23 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
 
         public static void InitializeQuestionnaireComponents(Dictionary<string, List<PresentationBehaviourComponent>> questionnaireControlComponents)
         {
+            var questionnaire = Singleton<PresentationControlsBehaviour>.Instance.SlideManager.Questionnaire;
             foreach (var questionnaireControlComponent in questionnaireControlComponents)
             {
                 int index = 0;
                 foreach (var component in questionnaireControlComponent.Value)
                 {
+                    if (component is QuestionnaireInputValidationComponent validationComponent)
+                    {
+                        validationComponent.Slide = component.Shape.Slide.ID;
+                        if (questionnaire.GetValidationComponent(validationComponent) == null)
+                            questionnaire.AddValidationComponent(validationComponent.Key, validationComponent);
+                    }
+                    else if (component is IQuestionnaireComponent)
+                    {
+                        questionnaire.AddQuestionnaireComponent(component);
+                    }
+
                     var controlType = component.GetControlType();
 
                     if (controlType == null)

@@ -29,6 +29,15 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
             return null;
         }
 
+        /// <summary>
+        /// Keeps the outcome of a validation: no results when valid, else this component's error.
+        /// </summary>
+        protected IEnumerable<ValidationResult> SetValidationResults(bool valid)
+        {
+            ValidationResults = valid ? null : new[] { new ValidationResult { ErroMessage = ErrorMessage ?? "", Slide = Slide, Key = Key } };
+            return ValidationResults;
+        }
+
         public virtual void HandleObservers()
         {
             foreach (var item in ValidationObservers)
