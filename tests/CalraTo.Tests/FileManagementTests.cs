@@ -80,7 +80,7 @@ namespace CalraTo.Tests
             var files = Service<ICalraToFileManager>();
             WaitForDownloads();
 
-            Assert.Equal("CalraTo Demo s.r.o.(Marketing(Kampaně(Ukázka Kampaně.mp4),Brožura Léto.docx,Katalog Produktů.PDF),Sales(Product Overview.pptx,Viewer Tour.pptx),Ceník ZÁKAZNÍCI.xlsx,Price List.pdf)", Tree(files.RootFolder));
+            Assert.Equal("CalraTo Demo s.r.o.(Marketing(Kampaně(Ukázka Kampaně.mp4),Brožura Léto.docx,Katalog Produktů.PDF),Sales(Product Overview.pptx,Viewer Tour.pptx,Visitor Survey.pptx),Ceník ZÁKAZNÍCI.xlsx,Price List.pdf)", Tree(files.RootFolder));
             Assert.Same(files.RootFolder, Service<ICurrentFolderController>().CurrentFolder.Value);
             var pdf = File("Price List.pdf");
             string downloaded = Path.Combine(pdf.FileModel.Path, "1_0", "Presentation.json");
@@ -103,7 +103,7 @@ namespace CalraTo.Tests
             Start();
             var files = Service<ICalraToFileManager>();
             Assert.True(UnityPlayerLoop.RunUntil(() => files.RootFolder != null && !files.IsSyncing(), 20f));
-            Assert.Equal("CalraTo Demo s.r.o.(Marketing(Kampaně(Ukázka Kampaně.mp4),Brožura Léto.docx,Katalog Produktů.PDF),Sales(Product Overview.pptx,Viewer Tour.pptx),Ceník ZÁKAZNÍCI.xlsx,Price List.pdf)", Tree(files.RootFolder));
+            Assert.Equal("CalraTo Demo s.r.o.(Marketing(Kampaně(Ukázka Kampaně.mp4),Brožura Léto.docx,Katalog Produktů.PDF),Sales(Product Overview.pptx,Viewer Tour.pptx,Visitor Survey.pptx),Ceník ZÁKAZNÍCI.xlsx,Price List.pdf)", Tree(files.RootFolder));
             Assert.Equal(FileStates.COMPLETED, File("Product Overview.pptx").Model.FileState.Value);
         }
     }

@@ -67,7 +67,7 @@ namespace CalraTo.Tests
         }
 
         // As a new start of the player: the singletons' statics as the scripts' domain is loaded again.
-        static void ResetSingletons()
+        internal static void ResetSingletons()
         {
             foreach (var type in typeof(CalraToApp).Assembly.GetTypes())
                 for (var t = type.BaseType; t != null; t = t.BaseType)

@@ -68,7 +68,7 @@ namespace UnityEngine
         }
 
         // A file as the asset type asked for: a PNG is a Texture2D, a script's asset is a JSON file of its serialized fields,
-        // any file is a TextAsset.
+        // a prefab is a JSON GameObject tree (the format of AssetBundle.cs), any file is a TextAsset.
         private static Object Asset(string file, Type type)
         {
             Object asset = null;
@@ -79,6 +79,8 @@ namespace UnityEngine
             }
             else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && file.EndsWith(".json", StringComparison.OrdinalIgnoreCase))
                 asset = FromJson(File.ReadAllText(file), type);
+            else if (type == typeof(GameObject) && file.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase))
+                using (var doc = JsonDocument.Parse(File.ReadAllText(file))) asset = AssetBundle.Build(doc.RootElement, null);
             else if (type.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset(File.ReadAllBytes(file));
             if (asset != null) asset.name = Path.GetFileNameWithoutExtension(file);
             return asset;

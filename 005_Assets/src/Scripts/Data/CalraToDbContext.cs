@@ -956,8 +956,13 @@ namespace CalraTo.Data
 
         public async Task<List<PresentationMeetingDataModel>> GetPresentationMeetingDataAsync(int presentationMeetingLocalId)
         {
-            var data = await this.GetTableAsync<PresentationMeetingDataModel>();
-            return data.Where(x => x.PresentationMeetingLocalId == presentationMeetingLocalId).ToList();
+            return await Task.Run(() =>
+            {
+                lock (m_ThreadLock) // the query runs as it is read: under the lock, so the database is not closed meanwhile
+                {
+                    return Connection.Table<PresentationMeetingDataModel>().Where(x => x.PresentationMeetingLocalId == presentationMeetingLocalId).ToList();
+                }
+            });
         }
 
         public async Task InsertPresentationMeetingDataAsync(PresentationMeetingDataModel dataModel)

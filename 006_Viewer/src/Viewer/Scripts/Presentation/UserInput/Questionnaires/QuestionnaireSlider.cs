@@ -9,7 +9,7 @@ using CalraTo.PoolingSystemNS;
 
 namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
 {
-    public class QuestionnaireSlider : PresentationBehaviourControl
+    public class QuestionnaireSlider : QuestionnaireControl
     {
         public Shape Shape { get; set; }
 
@@ -39,13 +39,14 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
 
         private int Steps = 1;
 
-        public void Awake()
+        public override void Awake()
         {
             Shape = this.GetComponent<Shape>();
             if (Shape != null)
             {
                 Debug.LogError("BackgroundSprite");
             }
+            base.Awake();
         }
 
         public override void Initialize(PresentationBehaviourComponent component)
