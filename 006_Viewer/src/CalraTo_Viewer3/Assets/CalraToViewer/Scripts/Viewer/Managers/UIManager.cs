@@ -159,7 +159,7 @@ namespace CalraTo.Viewer.Managers
         /// <summary>
         /// The way out: in kiosk mode only after the PIN.
         /// </summary>
-        private void Close()
+        public void Close()
         {
             var kioskModeController = m_Controls.PresentationManager?.KioskModeController;
             if (kioskModeController != null)
