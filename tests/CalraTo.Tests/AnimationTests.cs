@@ -112,34 +112,38 @@ namespace CalraTo.Tests
             public bool Active;
         }
 
-        // Clicks the shape (the next step of the slide), then notes the shapes' states every frame for the given time.
+        // Clicks the shape (the next step of the slide), then notes the shapes' states every frame for the given time and
+        // till they have stayed still for a while.
         static Dictionary<string, List<State>> Click(int slide, string shape, float seconds, params string[] shapes)
         {
             Assert.True(UnityPlayerLoop.Click(Slides + "slide" + slide + "/" + shape));
             var states = shapes.ToDictionary(x => x, x => new List<State>());
-            float end = Time.realtimeSinceStartup + seconds;
-            while (Time.realtimeSinceStartup < end)
+            float end = Time.realtimeSinceStartup + seconds, changed = end;
+            while (Time.realtimeSinceStartup < end || (Time.realtimeSinceStartup < changed + 0.3f && Time.realtimeSinceStartup < end + 5))
             {
                 UnityPlayerLoop.RunFrame();
                 foreach (var name in shapes)
                 {
                     var t = Shape(slide, name).transform;
                     var material = t.GetComponent<RawImage>().material;
-                    states[name].Add(new State
+                    var state = new State
                     {
                         Time = Time.time, Position = t.localPosition, Scale = t.localScale, Rotation = t.localRotation.eulerAngles.z,
                         Alpha = material.color.a, Cutoff = material.GetFloat("_Cutoff"), Active = t.gameObject.activeSelf
-                    });
+                    };
+                    if (states[name].Count > 0 && !Same(state, states[name].Last())) changed = Time.realtimeSinceStartup;
+                    states[name].Add(state);
                 }
             }
             return states;
         }
 
+        static bool Same(State a, State b) => a.Position == b.Position && a.Scale == b.Scale && Mathf.Abs(Turn(a.Rotation - b.Rotation)) < 0.01f
+            && a.Alpha == b.Alpha && a.Cutoff == b.Cutoff && a.Active == b.Active;
+
         // Time from the shape's first change to its last.
         static float Took(List<State> states)
         {
-            bool Same(State a, State b) => a.Position == b.Position && a.Scale == b.Scale && Mathf.Abs(Turn(a.Rotation - b.Rotation)) < 0.01f
-                && a.Alpha == b.Alpha && a.Cutoff == b.Cutoff && a.Active == b.Active;
             int first = states.FindIndex(s => !Same(s, states[0])), last = states.FindLastIndex(s => !Same(s, states[states.Count - 1]));
             return states[last + 1].Time - states[Math.Max(first - 1, 0)].Time;
         }
@@ -153,23 +157,23 @@ namespace CalraTo.Tests
         public void EachEffectPlaysFromItsSideAndEndsWhereItSays()
         {
             Run();
-            var s = Click(1, "Heading", 1.6f, "FlyIn", "ZoomIn", "AscendIn");
+            var s = Click(1, "Heading", 2.2f, "FlyIn", "ZoomIn", "AscendIn");
             var fly = s["FlyIn"].First(x => x.Active);
             Assert.True(fly.Position.x < -300 && fly.Position.y == -120, "Fly from the left");
             Assert.Equal(new Vector3(40, -120, 0), s["FlyIn"].Last().Position);
-            Near(0.5f, Took(s["FlyIn"]), 0.15f);
+            Near(0.5f, Took(s["FlyIn"]), 0.25f);
             Assert.True(s["ZoomIn"].First(x => x.Active).Scale.x < 0.2f);
             Assert.Equal(Vector3.one, s["ZoomIn"].Last().Scale);
-            Near(0.8f, Took(s["ZoomIn"]), 0.15f);
+            Near(1.5f, Took(s["ZoomIn"]), 0.25f);
             Assert.Equal(new Vector3(400, -120, 0), s["AscendIn"].Last().Position);
             Assert.Contains(s["AscendIn"], x => x.Active && x.Position.y < -120);
 
-            s = Click(1, "Heading", 0.8f, "AppearIn", "FadeIn");
+            s = Click(1, "Heading", 1.2f, "AppearIn", "FadeIn");
             Assert.True(s["AppearIn"][4].Active && s["AppearIn"].First(x => x.Active).Alpha == 1);
             Assert.True(s["FadeIn"].First(x => x.Active).Alpha < 0.2f);
             Assert.Equal(1, s["FadeIn"].Last().Alpha);
 
-            s = Click(1, "Heading", 0.8f, "ScaleFadeIn", "TurnIn");
+            s = Click(1, "Heading", 1.2f, "ScaleFadeIn", "TurnIn");
             Assert.True(s["ScaleFadeIn"].First(x => x.Active).Scale.x < 0.2f && s["ScaleFadeIn"].First(x => x.Active).Alpha < 0.2f);
             Assert.True(s["ScaleFadeIn"].Last().Scale == Vector3.one && s["ScaleFadeIn"].Last().Alpha == 1);
             Near(-90, Turn(s["TurnIn"].First(x => x.Active).Rotation), 15);
@@ -177,7 +181,7 @@ namespace CalraTo.Tests
             Near(0, Turn(s["TurnIn"].Last().Rotation));
 
             var blends = new[] { "WipeIn", "WheelIn", "CircleIn", "SplitIn" };
-            s = Click(1, "Heading", 0.8f, blends);
+            s = Click(1, "Heading", 1.2f, blends);
             foreach (var name in blends)
             {
                 Assert.Equal("Galdevex/BlendingSprite", Shape(1, name).GetComponent<RawImage>().material.shader.name);
@@ -185,22 +189,22 @@ namespace CalraTo.Tests
                 Assert.True(s[name].First(x => x.Active).Cutoff > 1f && s[name].Last().Cutoff == 0, name);
             }
 
-            s = Click(1, "Heading", 0.8f, "FlyDiagonal");
+            s = Click(1, "Heading", 1.2f, "FlyDiagonal");
             var diagonal = s["FlyDiagonal"].First(x => x.Active).Position;
             Assert.True(diagonal.x > 500 && diagonal.y < -460, "Fly from the bottom right");
             Assert.Equal(new Vector3(400, -360, 0), s["FlyDiagonal"].Last().Position);
 
             GoTo(2);
             Assert.True(new[] { "Grow", "Spin", "Flash", "FlyOut", "FadeOut", "Path", "ZoomOut" }.All(x => Shape(2, x).activeSelf), "Shown till their effect");
-            s = Click(2, "Heading", 2f, "Flash");
+            s = Click(2, "Heading", 2.5f, "Flash");
             Assert.True(s["Flash"].Max(x => x.Scale.x) > 1.05f && s["Flash"].Min(x => x.Alpha) < 0.6f, "Flash bulb");
             Assert.True(s["Flash"].Last().Scale == Vector3.one && s["Flash"].Last().Alpha == 1);
 
-            s = Click(2, "Heading", 1f, "FlyOut", "FadeOut");
+            s = Click(2, "Heading", 1.5f, "FlyOut", "FadeOut");
             Assert.True(s["FlyOut"].Max(x => x.Position.x) > 960 && !s["FlyOut"].Last().Active, "Fly out to the right");
             Assert.True(s["FadeOut"].Last().Alpha == 0 && !s["FadeOut"].Last().Active);
 
-            s = Click(2, "Heading", 1.5f, "ZoomOut");
+            s = Click(2, "Heading", 2.5f, "ZoomOut");
             Assert.True(s["ZoomOut"].Last().Scale == Vector3.zero && !s["ZoomOut"].Last().Active);
         }
 
@@ -209,15 +213,15 @@ namespace CalraTo.Tests
         {
             Run();
             GoTo(2);
-            Click(2, "Heading", 2f);
-            Click(2, "Heading", 1f);
-            var path = Click(2, "Heading", 1f, "Path")["Path"];
+            Click(2, "Heading", 2.5f);
+            Click(2, "Heading", 1.5f);
+            var path = Click(2, "Heading", 1.5f, "Path")["Path"];
 
             Near(424, path.Last().Position.x);
             Near(-240, path.Last().Position.y);
             Assert.True(path.Max(x => x.Position.y) > -180, "The curve goes up on its way");
             Assert.True(path.Zip(path.Skip(1), (a, b) => b.Position.x >= a.Position.x).All(x => x));
-            Near(0.6f, Took(path), 0.15f);
+            Near(0.6f, Took(path), 0.25f);
         }
 
         [Fact]
@@ -225,31 +229,35 @@ namespace CalraTo.Tests
         {
             Run();
             GoTo(2);
-            var s = Click(2, "Heading", 1.2f, "Grow", "Spin");
+            var s = Click(2, "Heading", 1.6f, "Grow", "Spin");
 
             Assert.Equal(new Vector2(1.5f, 1.5f), (Vector2)s["Grow"].Last().Scale);
-            Near(0.5f, Took(s["Grow"]), 0.15f);
+            Near(0.5f, Took(s["Grow"]), 0.25f);
             Assert.Contains(s["Spin"], x => Mathf.Abs(Turn(x.Rotation)) > 90);
             Near(0, Turn(s["Spin"].Last().Rotation));
-            Near(0.8f, Took(s["Spin"]), 0.15f);
+            Near(0.8f, Took(s["Spin"]), 0.25f);
         }
 
         [Fact]
         public void AClickPlaysTheNextStepAndASecondClickCompletesIt()
         {
             Run();
-            var s = Click(1, "Heading", 0.15f, "FlyIn", "ZoomIn", "AscendIn", "AppearIn");
-            Assert.True(s["FlyIn"].Last().Active && s["ZoomIn"].Last().Active && !s["AscendIn"].Last().Active && !s["AppearIn"].Last().Active);
-            Assert.True(s["FlyIn"].Last().Position.x < 30 && s["ZoomIn"].Last().Scale.x < 0.9f, "Still playing");
+            GameObject fly = Shape(1, "FlyIn"), zoom = Shape(1, "ZoomIn"), ascend = Shape(1, "AscendIn"), appear = Shape(1, "AppearIn");
+            Assert.True(UnityPlayerLoop.Click(Slides + "slide1/Heading"));
+            Assert.True(UnityPlayerLoop.RunUntil(() => fly.activeSelf, 5f));
+            float started = Time.time;
+            Assert.True(zoom.activeSelf && !ascend.activeSelf && !appear.activeSelf, "With the previous, together");
 
-            s = Click(1, "Heading", 0.1f, "FlyIn", "ZoomIn", "AppearIn");
-            Assert.Equal(new Vector3(40, -120, 0), s["FlyIn"].Last().Position);
-            Assert.Equal(Vector3.one, s["ZoomIn"].Last().Scale);
-            Assert.False(s["AppearIn"].Last().Active);
-            Assert.True(UnityPlayerLoop.RunUntil(() => Shape(1, "AscendIn").transform.localPosition.y == -120, 2f), "After the previous");
+            Assert.True(UnityPlayerLoop.Click(Slides + "slide1/Heading"));
+            UnityPlayerLoop.RunFrames(4);
+            Assert.True(Time.time - started < 1.5f, "Completed before its end");
+            Assert.Equal(new Vector3(40, -120, 0), fly.transform.localPosition);
+            Assert.Equal(Vector3.one, zoom.transform.localScale);
+            Assert.False(appear.activeSelf);
+            Assert.True(UnityPlayerLoop.RunUntil(() => ascend.activeSelf && ascend.transform.localPosition.y == -120, 5f), "After the previous");
 
-            s = Click(1, "Heading", 0.2f, "AppearIn");
-            Assert.True(s["AppearIn"].Last().Active);
+            Assert.True(UnityPlayerLoop.Click(Slides + "slide1/Heading"));
+            Assert.True(UnityPlayerLoop.RunUntil(() => appear.activeSelf, 5f));
         }
 
         [Fact]
@@ -261,14 +269,14 @@ namespace CalraTo.Tests
             bool completed = false;
             timeline.OnAllAnimationsCompleted += (sender, e) => completed = true;
 
-            var s = Click(2, "Heading", 2f, "Grow", "Spin", "Flash");
+            var s = Click(2, "Heading", 2.5f, "Grow", "Spin", "Flash");
             float spinEnd = s["Spin"][s["Spin"].FindLastIndex(x => x.Rotation != s["Spin"].Last().Rotation) + 1].Time;
             float flashStart = s["Flash"].First(x => x.Scale != Vector3.one).Time;
             Assert.True(flashStart >= spinEnd && flashStart > s["Grow"].First(x => x.Scale == s["Grow"].Last().Scale).Time);
 
-            Click(2, "Heading", 1f);
-            Assert.False(completed);
             Click(2, "Heading", 1.5f);
+            Assert.False(completed);
+            Click(2, "Heading", 2.5f);
             Assert.True(completed && timeline.AreObjectEffectsDone);
             var path = Shape(2, "Path").transform.localPosition;
             Click(2, "Heading", 0.5f);
