@@ -61,6 +61,8 @@ namespace UnityEngine
         // Destroys every object and clears the loop's state (tests boot again after it).
         public static void Shutdown()
         {
+            // Scripts awaiting in OnDestroy resume on the main thread after every object is gone, not on a pool thread meanwhile.
+            if (!(SynchronizationContext.Current is UnitySynchronizationContext)) SynchronizationContext.SetSynchronizationContext(new UnitySynchronizationContext());
             foreach (var mb in s_Live.ToArray()) mb.Call("OnApplicationQuit");
             foreach (var go in GameObject.s_All.Where(g => g.transform.parent == null).ToArray()) go.DestroyGameObject();
             s_Live.Clear(); s_Timers.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear();
