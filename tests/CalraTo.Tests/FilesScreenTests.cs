@@ -66,16 +66,20 @@ namespace CalraTo.Tests
         public FilesScreenTests()
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
-            m_Server = Task.Run(() => ServerHost.StartAsync(Environment.GetEnvironmentVariable("CALRATO_SERVER_URL"), ServerHost.DefaultDataFolder)).Result;
+            StartServer();
         }
 
         public void Dispose()
         {
             if (CalraToApp.Instance) Quit();
-            m_Server?.Dispose();
+            if (m_Server != null) StopServer();
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-            Directory.Delete(m_Folder, true);
+            if (Directory.Exists(m_Folder)) Directory.Delete(m_Folder, true);
         }
+
+        void StartServer() => m_Server = Task.Run(() => ServerHost.StartAsync(Environment.GetEnvironmentVariable("CALRATO_SERVER_URL"), ServerHost.DefaultDataFolder)).Result;
+
+        void StopServer() { Task.Run(() => m_Server.DisposeAsync().AsTask()).Wait(); m_Server = null; }
 
         static T Service<T>() => DependencyInjectionService.GetService<T>();
         static GameObject Find(string path) => UnityPlayerLoop.Find(path);
@@ -92,6 +96,14 @@ namespace CalraTo.Tests
         static bool AllDownloaded() => Service<ICalraToFileManager>().GetAllFilesUnderFolder(Service<ICalraToFileManager>().RootFolder)
             .All(x => x.Model.FileState.Value == FileStates.COMPLETED || x.Model.OnDemand);
 
+        // Clicks a tile's run button once the tile has started (it joins its buttons in Start).
+        static void Run(string tile, string button = "/m_BtnRunPresentation")
+        {
+            Assert.True(Until(() => Find(tile) != null));
+            UnityPlayerLoop.RunFrames(1);
+            Assert.True(UnityPlayerLoop.Click(tile + button));
+        }
+
         // Signs in through the login view and starts a meeting (the program's own way to the files screen) once the store is there.
         void Open()
         {
@@ -106,11 +118,12 @@ namespace CalraTo.Tests
             Assert.True(Until(() => Find(Grid + "Price List.pdf") != null));
         }
 
-        // Quits on the player's thread, so the screen's views go before the app's services are disposed.
+        // Quits on the player's thread once the downloads are stopped (as AppStartTests).
         static void Quit()
         {
             var stopped = CalraToApp.Instance.StopAppActivity();
             Assert.True(Until(() => stopped.IsCompleted, 10f));
+            UnityPlayerLoop.RunFrames(20);
             bool done = false;
             CalraToApp.Instance.OnDestroyCompleted += () => done = true;
             UnityPlayerLoop.Shutdown();
@@ -145,6 +158,199 @@ namespace CalraTo.Tests
             Assert.Equal(new Color(0, 0, 0, 0.2f), Image("StatusBarView").color);
             Assert.Equal(16, Image("CurrentFolderView/m_CustomizedBackground").sprite.texture.width);
             Quit();
+        }
+
+        [Fact]
+        public void TilesAndTheSyncLineFollowTheDownloads()
+        {
+            m_Server.State.DownloadRate = 200_000;
+            Open();
+            Run(Grid + "Marketing");
+            Run(Grid + "Kampaně");
+            const string video = Grid + "Ukázka Kampaně.mp4";
+            Assert.True(Until(() => Find(video) != null && State(video) == Local("txt_meeting_queue")));
+            Assert.False(Find(video + "/m_BtnRunPresentation").GetComponent<Button>().interactable);
+
+            Assert.True(Until(() => State(video) == Local("txt_meeting_downloading") && Progress(video) > 0f && Progress(video) < 1f));
+            Assert.StartsWith(Local("txt_sync_downloading") + " (", Text(Sync + "m_TxtState"));
+
+            // The folder sums its child's download.
+            UnityPlayerLoop.Click(Grid + "m_UpToParentGridPrefab(Clone)");
+            Assert.True(Until(() => Find(Grid + "Kampaně") != null && State(Grid + "Kampaně") == Local("txt_meeting_downloading") && Progress(Grid + "Kampaně") > 0f));
+            Assert.True(Until(() => AllDownloaded() && State(Grid + "Kampaně") == "" && Text(Sync + "m_TxtState") == Local("txt_sync_completed")));
+            Quit();
+        }
+
+        [Fact]
+        public void DownloadsPauseAndResumeAndATileDownloadsPausesOrWaitsOnDemand()
+        {
+            m_Server.State.DownloadRate = 100_000;
+            Open();
+            Assert.True(Until(() => Text(Sync + "m_TxtState").StartsWith(Local("txt_sync_downloading"))));
+            UnityPlayerLoop.Key(KeyCode.P);
+            Assert.True(Until(() => Text(Sync + "m_TxtState") == Local("txt_sync_paused")));
+            Run(Grid + "Marketing");
+            const string catalog = Grid + "Katalog Produktů.PDF", video = Grid + "Ukázka Kampaně.mp4";
+            Assert.True(Until(() => Find(catalog) != null && State(catalog) == Local("txt_meeting_paused")));
+
+            // Downloaded now, while the rest stays paused.
+            Run(catalog, "/m_BtnDownload");
+            Assert.True(Until(() => State(catalog) == "" && File("Katalog Produktů.PDF").Model.FileState.Value == FileStates.COMPLETED));
+            Assert.True(Until(() => Text(Sync + "m_TxtState") == Local("txt_sync_paused")));
+
+            Run(Grid + "Kampaně");
+            Assert.True(Until(() => Find(video) != null && State(video) == Local("txt_meeting_paused")));
+            Run(video, "/m_BtnOnDemand");
+            Assert.Equal(Local("txt_meeting_demand"), State(video));
+
+            // Resumed: the rest is downloaded, the file on demand waits for its button.
+            UnityPlayerLoop.Key(KeyCode.P);
+            Assert.True(Until(() => AllDownloaded() && Text(Sync + "m_TxtState") == Local("txt_sync_completed")));
+            Assert.Equal(Local("txt_meeting_demand"), State(video));
+            m_Server.State.DownloadRate = 300_000;
+            Run(video, "/m_BtnDownload");
+            Assert.True(Until(() => State(video) == Local("txt_meeting_downloading")));
+            Run(video, "/m_BtnPause");
+            Assert.True(Until(() => State(video) == Local("txt_meeting_paused") && Text(Sync + "m_TxtState") == Local("txt_sync_paused")));
+            UnityPlayerLoop.Key(KeyCode.P);
+            Assert.True(Until(() => State(video) == "" && File("Ukázka Kampaně.mp4").Model.FileState.Value == FileStates.COMPLETED));
+            Quit();
+        }
+
+        [Fact]
+        public void SyncRunsOnDemandAndTheSyncLineShowsTheServerOffline()
+        {
+            Open();
+            Assert.True(Until(() => AllDownloaded() && Text(Sync + "m_TxtState") == Local("txt_sync_completed")));
+            var price = File("Price List.pdf").FileModel.Path;
+
+            // A sync on demand (the S key, the sync button) brings back a file lost on the device.
+            foreach (var sync in new Action[] { () => UnityPlayerLoop.Key(KeyCode.S), () => UnityPlayerLoop.Click(Sync + "m_BtnSync") })
+            {
+                Directory.Delete(price, true);
+                sync();
+                Assert.True(Until(() => Directory.Exists(price) && AllDownloaded() && Text(Sync + "m_TxtState") == Local("txt_sync_completed")));
+            }
+
+            StopServer();
+            UnityPlayerLoop.Click(Sync + "m_BtnSync");
+            Assert.True(Until(() => Text(Sync + "m_TxtState") == Local("txt_sync_error")));
+            StartServer();
+            UnityPlayerLoop.Click(Sync + "m_BtnSync");
+            Assert.True(Until(() => Text(Sync + "m_TxtState") == Local("txt_sync_completed")));
+            Quit();
+        }
+
+        [Fact]
+        public void SearchShowsTheFilesFoundAndClearingOrClosingReturnsToTheFolder()
+        {
+            Open();
+            string[] root = Shown(Grid);
+            UnityPlayerLoop.Click("StatusBarView/m_BtnSearch");
+            Assert.True(Find(Search.TrimEnd('/')).activeSelf);
+            Assert.False(Find("StatusBarView/m_BtnSearch").activeSelf);
+
+            UnityPlayerLoop.TypeText(Search + "m_InputSearchField", "cenik");
+            Assert.True(Until(() => Shown(Grid).SequenceEqual(new[] { "Ceník ZÁKAZNÍCI.xlsx" })));
+            UnityPlayerLoop.TypeText(Search + "m_InputSearchField", "KAMPAN");
+            Assert.True(Until(() => Shown(Grid).SequenceEqual(new[] { "Ukázka Kampaně.mp4" })));
+            UnityPlayerLoop.Click(Search + "m_BtnClearSearch");
+            Assert.True(Until(() => Shown(Grid).SequenceEqual(root)));
+            Assert.Equal("", Find(Search + "m_InputSearchField").GetComponent<InputField>().text);
+
+            UnityPlayerLoop.TypeText(Search + "m_InputSearchField", "léto");
+            Assert.True(Until(() => Shown(Grid).SequenceEqual(new[] { "Brožura Léto.docx" })));
+            UnityPlayerLoop.Click(Search + "m_BtnCloseSearch");
+            Assert.True(Until(() => Shown(Grid).SequenceEqual(root)));
+            Assert.False(Find(Search.TrimEnd('/')).activeSelf);
+            Assert.True(Find("StatusBarView/m_BtnSearch").activeSelf);
+            Quit();
+        }
+
+        [Fact]
+        public void AFileOpensInTheOsAppAndTheEndButtonEndsTheMeeting()
+        {
+            string opened = Path.Combine(Application.persistentDataPath, "opened.txt");
+            Environment.SetEnvironmentVariable("CALRATO_OPENED", opened);
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(Application.dataPath, "..", "..", "..", "stubs", "OsOpen") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            Open();
+            Assert.True(Until(AllDownloaded));
+            // Nothing shown yet: the meeting is left for the home screen.
+            UnityPlayerLoop.Click("StatusBarView/m_BtnEndMeeting");
+            Assert.True(Until(() => Find("UserMenuView") != null));
+
+            Service<IMeetingsController>().StartMeeting();
+            Run(Grid + "Ceník ZÁKAZNÍCI.xlsx");
+            string path = File("Ceník ZÁKAZNÍCI.xlsx").GetPathToActualFile();
+            Assert.True(Until(() => System.IO.File.Exists(opened) && System.IO.File.ReadAllText(opened).Trim() == path));
+            Assert.True(System.IO.File.Exists(path));
+            // Back from the OS app, the time the file was shown is part of the meeting.
+            UnityPlayerLoop.Pause(true);
+            UnityPlayerLoop.Pause(false);
+            Assert.True(Service<IMeetingsController>().IsPresentationMeetingCreated());
+            UnityPlayerLoop.Click("StatusBarView/m_BtnEndMeeting");
+            Assert.True(Find("CurrentFolderView/m_EndMeetingDialog").activeSelf);
+            Quit();
+        }
+
+        [Fact]
+        public void AnotherAppOpensFromItsPathOnThisPlatform()
+        {
+            string app = Path.Combine(Application.persistentDataPath, "app.sh");
+            System.IO.File.WriteAllText(app, "#!/bin/sh\ntouch \"$0.ran\"\n");
+            System.IO.File.SetUnixFileMode(app, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            m_Set.Add("OpenAnotherApp.m_WindowsAppPath=" + app);
+            Open();
+            UnityPlayerLoop.Click("OpenAnotherApp");
+            Assert.True(Until(() => System.IO.File.Exists(app + ".ran"), 10f));
+            Quit();
+        }
+
+        static CalraToFileController NewFile(string name, FileStates state, long size = 0, long downloaded = 0)
+        {
+            var file = new CalraToFileController(null) { Model = new CalraToFileModel { Name = name, FileType = FileTypes.File, Conversions = new List<CalraTo.FileManagement.CalraToFiles.Dto.ConversionInfoDto> { new CalraTo.FileManagement.CalraToFiles.Dto.ConversionInfoDto { Size = size } } } };
+            file.Model.DownloadedSize = downloaded;
+            file.SetFileState(state);
+            return file;
+        }
+
+        static CalraToFolderController NewFolder(string name, params BaseFileController[] children)
+        {
+            var folder = new CalraToFolderController(null) { Model = new CalraToFolderModel { Name = name, FileType = FileTypes.Folder, Children = children.ToList() } };
+            folder.Initialize();
+            return folder;
+        }
+
+        [Fact]
+        public void FolderStateAndProgressSumItsChildren()
+        {
+            FileStates Of(params FileStates[] states) => NewFolder("F", states.Select(x => (BaseFileController)NewFile("f", x)).ToArray()).Model.FileState.Value;
+            Assert.Equal(FileStates.DOWNLOADING, Of(FileStates.COMPLETED, FileStates.PAUSED, FileStates.DOWNLOADING));
+            Assert.Equal(FileStates.PAUSED, Of(FileStates.IN_QUEUE, FileStates.PAUSED));
+            Assert.Equal(FileStates.IN_QUEUE, Of(FileStates.ON_DEMAND, FileStates.IN_QUEUE, FileStates.COMPLETED));
+            Assert.Equal(FileStates.ON_DEMAND, Of(FileStates.ON_DEMAND, FileStates.ON_DEMAND));
+            Assert.Equal(FileStates.COMPLETED, Of(FileStates.ON_DEMAND, FileStates.COMPLETED));
+            Assert.Equal(FileStates.COMPLETED, Of());
+
+            var file = NewFile("b", FileStates.DOWNLOADING, 300);
+            var folder = NewFolder("F", NewFile("a", FileStates.COMPLETED, 100, 100), NewFolder("G", file));
+            file.PresentationDownloadProgressChanged(150);
+            Assert.Equal(0.5f, file.Model.DownloadProgress.Value);
+            Assert.Equal(0.625f, folder.Model.DownloadProgress.Value);
+        }
+
+        [Fact]
+        public void SearchFilterFollowsItsSettings()
+        {
+            var files = new List<BaseFileController> { NewFile("Ceník ZÁKAZNÍCI.xlsx", FileStates.COMPLETED), NewFile("cenik.pdf", FileStates.COMPLETED), NewFolder("Ceníky") };
+            string[] Find(string text, bool diacritics = false, bool caseSensitive = false, bool folders = false) =>
+                Task.Run(() => new CalraToFileSearchFilter(files, new SearchEngineSettings { UseDiacritism = diacritics, CaseSensitive = caseSensitive, IncludeFoldersInResult = folders }).Apply(text))
+                    .Result.Cast<BaseFileController>().Select(x => x.Model.Name).ToArray();
+            Assert.Equal(new[] { "Ceník ZÁKAZNÍCI.xlsx", "cenik.pdf" }, Find("CENÍK"));
+            Assert.Equal(new[] { "Ceník ZÁKAZNÍCI.xlsx", "cenik.pdf", "Ceníky" }, Find("cenik", folders: true));
+            Assert.Equal(new[] { "Ceník ZÁKAZNÍCI.xlsx" }, Find("Ceník", diacritics: true, caseSensitive: true));
+            Assert.Equal(new[] { "cenik.pdf" }, Find("cenik", diacritics: true));
+            Assert.Empty(Find("CENIK", caseSensitive: true));
         }
     }
 }

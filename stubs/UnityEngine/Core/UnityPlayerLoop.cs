@@ -62,7 +62,8 @@ namespace UnityEngine
         public static void Shutdown()
         {
             foreach (var mb in s_Live.ToArray()) mb.Call("OnApplicationQuit");
-            foreach (var go in GameObject.s_All.Where(g => g.transform.parent == null).ToArray()) go.DestroyGameObject();
+            // The scene's objects go first, then those kept across scenes (DontDestroyOnLoad).
+            foreach (var go in GameObject.s_All.Where(g => g.transform.parent == null).OrderBy(g => g.m_Scene == SceneManagement.SceneManager.DontDestroyScene).ToArray()) go.DestroyGameObject();
             s_Live.Clear(); s_Timers.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear();
             if (SynchronizationContext.Current is UnitySynchronizationContext) SynchronizationContext.SetSynchronizationContext(s_PreviousContext);
             try { MainThread.RunPending(); } catch (Exception ex) { Debug.LogException(ex); }

@@ -256,7 +256,8 @@ namespace CalraTo.FileManagement.CalraToFiles.Views
 
         private void SetOnDemand()
         {
-            Debug.LogWarning("SetOnDemand not implemented yet.");
+            m_CalraToFileManager.SetOnDemandFileFilterAsync(SourceFile.Model, true);
+            SourceFile.SetFileState(FileStates.ON_DEMAND);
         }
 
         private void HandleOnFileStateChanged(object sender, FileStates e)

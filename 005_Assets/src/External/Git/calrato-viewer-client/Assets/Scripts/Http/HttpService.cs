@@ -78,7 +78,7 @@ namespace CalraTo.Http
             if (_runnigUnityRequests.Contains(webRequest))
                 _runnigUnityRequests.Remove(webRequest);
 
-            IsOnline = webRequest.result != UnityWebRequest.Result.ConnectionError;
+            if (!request.Cancel) IsOnline = webRequest.result != UnityWebRequest.Result.ConnectionError;
 
             if (_runnigRequests.Contains(request))
                 _runnigRequests.Remove(request);
