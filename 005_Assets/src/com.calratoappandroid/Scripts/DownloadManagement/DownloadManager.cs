@@ -452,7 +452,7 @@ namespace CalraTo.DownloadManagement
             
             if (result.ErrorOccurred)
             {
-                Debug.LogError($"Download error occured for {m_ActualDownloadingFile.FileUrl} {result.StatusCode}");
+                Debug.LogError($"Download error occured for {m_ActualDownloadingFile?.FileUrl} {result.StatusCode}");
                 m_ActualDownloadingFile?.OnError?.Invoke();
                 m_ActualDownloadingFile = null;
                 RefreshQueues();

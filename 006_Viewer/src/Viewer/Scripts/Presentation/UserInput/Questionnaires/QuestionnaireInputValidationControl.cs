@@ -4,7 +4,6 @@ using SuperPowerXML.Model;
 using UnityEngine;
 using CalraTo.Viewer.Presentation.Behaviours;
 using System.Diagnostics.Contracts;
-using CalraTo.Viewer.Presentation.Behaviours.Observers;
 
 namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
 {
@@ -46,8 +45,9 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
             Validate();
         }
 
-        public virtual void OnDestroy()
+        public override void OnDestroy()
         {
+            base.OnDestroy();
             IsDestroyed = true;
             ViewerData.DataBindingManager.UnregisterObserver(this, Key);
             if (ValidationComponent != null)

@@ -1,4 +1,3 @@
-using Assets.Scripts.Presentation.Behaviours.Communication;
 using CalraTo.Viewer.Presentation.Behaviours;
 using System.Collections;
 using System.Collections.Generic;
@@ -48,6 +47,19 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
                     }
                     yield return null;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Shows the window of the scene (listing the questionnaire's validation results anew).
+        /// </summary>
+        public static void Show()
+        {
+            var window = FindObjectOfType<ValidationResultsWindow>(true);
+            if (window != null)
+            {
+                window.gameObject.SetActive(false);
+                window.gameObject.SetActive(true);
             }
         }
 
