@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using CalraTo.Viewer.Presentation.Behaviours;
+using CalraTo.Viewer.Presentation.Slides;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -20,6 +22,8 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
 
         public override void Press(bool isDown)
         {
+            // A stroke drawn is no swipe of the slide.
+            Singleton<PresentationControlsBehaviour>.Instance.SlideManager.SetCanSwipe(GetComponent<Shape>().Slide.ID, !isDown);
             if (isDown)
             {
                 m_Strokes.Add(new List<float[]>());

@@ -64,6 +64,12 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
             this.UpdateInput();
         }
 
+        public override void Press(bool isDown)
+        {
+            // A drag along the slider is no swipe of its slide.
+            Singleton<PresentationControlsBehaviour>.Instance.SlideManager.SetCanSwipe(Shape.Slide.ID, !isDown);
+        }
+
         public override void Click()
         {
             this.Click(false);
