@@ -226,6 +226,7 @@ namespace CalraTo.Tests
             var closing = Service<IMeetingsController>().CloseMeeting("Trade fair", null, null, null);
             Assert.True(UnityPlayerLoop.RunUntil(() => closing.IsCompleted, 20f));
             Service<CalraTo.SceneManagement.ISceneManager>().LoadSceneAsync("HomeScreen"); // as the end-meeting form does
+            Assert.True(UnityPlayerLoop.RunUntil(() => Find("CurrentFolderView") == null, 10f));
             var uploaded = m_Server.State.Meetings.Single(x => (string)x["Title"] == "Trade fair")["PresentationMeetings"][0];
             Assert.Equal(130, (int)uploaded["IdContentMetadata"]);
             Assert.Equal("anna@example.com", (string)uploaded["DictionaryData"]["email"]);
