@@ -282,9 +282,18 @@ namespace CalraTo.Tests
 
             var meeting = Service<IMeetingStatisticsController>().ActivePresentationMeeting;
             Assert.Equal(120, meeting.IdContentMetadata);
-            var recorded = Task.Run(() => Service<CalraToDbContext>().GetPresentationMeetingStatisticsAsync(meeting.LocalDbId));
-            Assert.True(UnityPlayerLoop.RunUntil(() => recorded.IsCompleted, 10f));
-            Assert.Equal(new[] { 1, 2, 3 }, recorded.Result.Where(x => x.Action == PresentationStatisticsActionsEnum.GoToSlide).Select(x => x.SlideNumber));
+            // The statistics are stored as they come: read until the third is there.
+            int[] recorded = null;
+            Task<List<CalraTo.Data.Models.Data.PresentationMeetingsStatisticsDataModel>> read = null;
+            Assert.True(UnityPlayerLoop.RunUntil(() =>
+            {
+                if (read?.IsCompleted == true)
+                    recorded = read.Result.Where(x => x.Action == PresentationStatisticsActionsEnum.GoToSlide).Select(x => x.SlideNumber).ToArray();
+                if (read == null || read.IsCompleted)
+                    read = Task.Run(() => Service<CalraToDbContext>().GetPresentationMeetingStatisticsAsync(meeting.LocalDbId));
+                return recorded?.Length == 3;
+            }, 10f));
+            Assert.Equal(new[] { 1, 2, 3 }, recorded);
         }
 
         [Fact]

@@ -43,7 +43,6 @@ public class CalraToApplicationManager : MonoBehaviour
 
     public static void StartViewer()
     {
-        var Common = DependencyInjectionFramework.DependencyInjectionService.GetService<CalraTo.FileManagement.IPathManager>();
         if ( null != ViewerData.LogActionParams )
         {
             Dictionary<String, object> logParams = new Dictionary<String, object>()

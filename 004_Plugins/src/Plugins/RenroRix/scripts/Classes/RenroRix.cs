@@ -9,7 +9,6 @@ using DependencyInjectionFramework;
 
 using CalraTo.Shared;
 using CalraTo.SceneManagement;
-using CalraTo.FileManagement;
 
 public class RenroRix : BaseInjectingMonoBehaviour
 {
@@ -40,7 +39,6 @@ public class RenroRix : BaseInjectingMonoBehaviour
     #region Injected services
 
     private ISceneManager m_SceneManager { get; set; }
-    private IPathManager m_PathManager { get; set; }
 
     #endregion
 
@@ -48,9 +46,8 @@ public class RenroRix : BaseInjectingMonoBehaviour
 
     public override void InitializeDependencies()
     {
-        InjectDependencies<ISceneManager, IPathManager>();
+        InjectDependencies<ISceneManager>();
         m_SceneManager = Dependencies<ISceneManager>();
-        m_PathManager = Dependencies<IPathManager>();
     }
 
     #endregion
@@ -88,7 +85,8 @@ public class RenroRix : BaseInjectingMonoBehaviour
             return;
         }
 
-        m_PathManager.SetCurrentPresentation(presentationViewerData.PresentationPath, 
+        Common.CurrentPresentationPath = presentationViewerData.PresentationPath;
+        Common.SetCurrentPresentation(Common.CurrentPresentationPath, 
                                       presentationViewerData.PresentationFileName, 
                                       presentationViewerData.PresentationID, 
                                       presentationViewerData.PresentationVersion);
