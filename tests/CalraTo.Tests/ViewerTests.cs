@@ -101,7 +101,7 @@ namespace CalraTo.Tests
         }
 
         // As a new start of the player: the singletons' statics as the scripts' domain is loaded again.
-        static void ResetSingletons()
+        internal static void ResetSingletons()
         {
             foreach (var type in typeof(CalraToApp).Assembly.GetTypes())
                 for (var t = type.BaseType; t != null; t = t.BaseType)
@@ -329,6 +329,22 @@ namespace CalraTo.Tests
             Key(KeyCode.RightArrow);
             Shown(3);
             Assert.False(turbine.activeSelf);
+        }
+
+        [Fact]
+        public void ThreeDContentOpensAnotherPresentation()
+        {
+            Start();
+            Run("Viewer Tour.pptx");
+            Key(KeyCode.RightArrow);
+            Shown(2);
+            var first = SlideManager;
+
+            Click("PresentationBehaviour/m_AssetBundlesParent/Turbine/OpenOverview");
+            Assert.True(UnityPlayerLoop.RunUntil(() => SlideManager != first && SlideManager?.ActualSlideID == 1, 20f));
+            Assert.Equal(101, Common.SelectedPresentationId);
+            Assert.Equal(101, Service<IMeetingStatisticsController>().ActivePresentationMeeting.IdContentMetadata);
+            Assert.Contains(Service<IMeetingStatisticsController>().PresentationMeetings.Cast<CalraTo.MeetingsManagement.Models.PresentationMeeting>(), x => x.IdContentMetadata == 120);
         }
 
         [Fact]
