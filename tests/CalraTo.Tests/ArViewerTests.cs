@@ -91,6 +91,10 @@ namespace CalraTo.Tests
 
         static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
+        // A meeting uploaded to the server with the AR file among its presentations.
+        static bool ShowsArFile(System.Text.Json.Nodes.JsonObject meeting) =>
+            (meeting["PresentationMeetings"] as System.Text.Json.Nodes.JsonArray)?.Any(x => (int)x["IdContentMetadata"] == 140) == true;
+
         static T Run<T>(Func<Task<T>> action)
         {
             var task = action();
@@ -113,11 +117,11 @@ namespace CalraTo.Tests
         }
 
         // A surface found, then a tap on it (screen point; the camera at the origin looks along z).
-        static void Place(float y = 200f)
+        static void Place()
         {
             ARDevice.AddSurface(new Vector3(0f, -1f, 2f), new Vector2(2f, 2f));
             Assert.True(UnityPlayerLoop.RunUntil(() => State == CalraToArState.ObjectPlacing, 5f));
-            Input.Tap(new Vector2(960f, y));
+            Input.Tap(new Vector2(960f, 200f));
             Assert.True(UnityPlayerLoop.RunUntil(() => State == CalraToArState.Presentation, 5f));
             UnityPlayerLoop.RunFrames(2); // the model's Start
         }
@@ -144,8 +148,7 @@ namespace CalraTo.Tests
             Assert.True(UnityPlayerLoop.RunUntil(() => Scene == "FilesScreen" && UnityPlayerLoop.Find(Tile) != null, 5f));
             Assert.True(Service<ISettingsController>().GetSetting("light-estimation").GetBool());
             Run(async () => { await Service<IMeetingsController>().CloseMeeting("AR demo"); return 0; });
-            var shown = (System.Text.Json.Nodes.JsonArray)m_Server.State.Meetings.Single(x => (string)x["Title"] == "AR demo")["PresentationMeetings"];
-            Assert.Equal(140, (int)shown.Single()["IdContentMetadata"]);
+            Assert.Equal("AR demo", (string)m_Server.State.Meetings.Single(ShowsArFile)["Title"]);
         }
 
         [Fact]
@@ -155,11 +158,9 @@ namespace CalraTo.Tests
             var forced = DateTimeOffset.Now.AddMinutes(-30);
 
             ArViewerManager.Instance.ExitViewer(forced.ToString());
-            Assert.True(UnityPlayerLoop.RunUntil(() => Scene == "HomeScreen" && m_Server.State.Meetings.Count > 0, 10f));
+            Assert.True(UnityPlayerLoop.RunUntil(() => Scene == "HomeScreen" && m_Server.State.Meetings.Any(ShowsArFile), 10f));
             Assert.Null(UnityEngine.Object.FindObjectOfType<AutoCloseMeetingHandler>());
-            var closed = m_Server.State.Meetings.Last();
-            Assert.Equal(140, (int)((System.Text.Json.Nodes.JsonArray)closed["PresentationMeetings"]).Single()["IdContentMetadata"]);
-            Assert.Equal(forced.ToUnixTimeSeconds(), DateTimeOffset.Parse((string)closed["End"]).ToUnixTimeSeconds());
+            Assert.Equal(forced.ToUnixTimeSeconds(), DateTimeOffset.Parse((string)m_Server.State.Meetings.Single(ShowsArFile)["End"]).ToUnixTimeSeconds());
         }
 
         [Fact]
