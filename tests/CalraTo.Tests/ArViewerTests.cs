@@ -155,9 +155,13 @@ namespace CalraTo.Tests
         public void ForcedCloseEndsThePresentationMeetingAtTheForcedTime()
         {
             OpenArFile();
-            var forced = DateTimeOffset.Now.AddMinutes(-30);
 
-            ArViewerManager.Instance.ExitViewer(forced.ToString());
+            // 61 minutes in the background (the setting's 60 by default): the pause time the viewer noted is moved back rather than waited for.
+            UnityPlayerLoop.Pause(true);
+            var pausedAt = typeof(ArViewerManager).GetField("m_PausedTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var forced = ((DateTimeOffset)pausedAt.GetValue(ArViewerManager.Instance)).AddMinutes(-61);
+            pausedAt.SetValue(ArViewerManager.Instance, forced);
+            UnityPlayerLoop.Pause(false);
             Assert.True(UnityPlayerLoop.RunUntil(() => Scene == "HomeScreen" && m_Server.State.Meetings.Any(ShowsArFile), 10f));
             Assert.Null(UnityEngine.Object.FindObjectOfType<AutoCloseMeetingHandler>());
             Assert.Equal(forced.ToUnixTimeSeconds(), DateTimeOffset.Parse((string)m_Server.State.Meetings.Single(ShowsArFile)["End"]).ToUnixTimeSeconds());
