@@ -31,6 +31,13 @@ namespace CalraTo.Tests
         {
             ["SettingsView/m_ResetAppDialog"] = new[] { "ResetAppView" },
             ["SettingsView/m_BtnGeneral"] = new[] { "Image" }, ["SettingsView/m_BtnTerms"] = new[] { "Image" }, ["SettingsView/m_BtnPrivacyPolicy"] = new[] { "Image" },
+            ["SettingsView/m_BugReportDialog"] = new[] { "BugReportView" },
+        };
+        static readonly string[] s_Set =
+        {
+            "SettingsView/m_TermsObject.m_IsActive=0", "SettingsView/m_PrivacyPolicyObject.m_IsActive=0",
+            "SettingsView/m_MessageBox.m_IsActive=0", "SettingsView/m_ResetAppDialog.m_IsActive=0",
+            "SettingsView/m_BugReportDialog.m_MessageBox=SettingsView/m_MessageBox", "SettingsView/m_BugReportDialog.m_IsActive=0",
         };
         readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-start-" + Guid.NewGuid().ToString("N"));
         readonly ServerHost m_Server;
@@ -56,21 +63,11 @@ namespace CalraTo.Tests
         static void Start()
         {
             DependencyInjectionService.DestroyAllServices();
-            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp", "LoginView" }, s_Scenes, s_With);
+            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp", "LoginView" }, s_Scenes, s_With, s_Set);
             Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>().IsInitialized(), 10f));
         }
 
-        // Quits once the app's downloads are stopped (a finished one is moved in place) and lets CalraToApp finish its OnDestroy (settings saved, services disposed).
-        static void Quit()
-        {
-            var stopped = CalraToApp.Instance.StopAppActivity();
-            Assert.True(UnityPlayerLoop.RunUntil(() => stopped.IsCompleted, 10f));
-            UnityPlayerLoop.RunFrames(20);
-            bool done = false;
-            CalraToApp.Instance.OnDestroyCompleted += () => done = true;
-            UnityPlayerLoop.Shutdown();
-            Assert.True(UnityPlayerLoop.RunUntil(() => done, 10f));
-        }
+        static void Quit() => LocalDataServices.Stop();
 
         static void Login(string password, bool keepMe)
         {
@@ -198,12 +195,14 @@ namespace CalraTo.Tests
             foreach (var button in new[] { "m_BtnCancel", "m_BtnClose" })
             {
                 UnityPlayerLoop.Click("SettingsView/m_BtnResetApp");
+                UnityPlayerLoop.RunFrames(1);
                 UnityPlayerLoop.Click("SettingsView/m_ResetAppDialog/" + button);
             }
             UnityPlayerLoop.RunFrames(10);
             Assert.True(At("SettingsView") && Directory.Exists(user));
 
             UnityPlayerLoop.Click("SettingsView/m_BtnResetApp");
+            UnityPlayerLoop.RunFrames(1);
             UnityPlayerLoop.Click("SettingsView/m_ResetAppDialog/m_BtnOk");
             Opened("LoginView");
             Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>()?.IsInitialized() == true, 10f));
@@ -215,9 +214,10 @@ namespace CalraTo.Tests
             Opened("UserMenuView");
         }
 
-        // The player ends: CalraToApp has quit and finished its OnDestroy.
-        static void Quits(Action quit)
+        // The player ends: CalraToApp has quit and finished its OnDestroy (its start-up done first: the next start reads the texts it saved).
+        void Quits(Action quit)
         {
+            LocalDataServices.WaitForTheServersTexts(m_Server);
             bool done = false;
             CalraToApp.Instance.OnDestroyCompleted += () => done = true;
             quit();
