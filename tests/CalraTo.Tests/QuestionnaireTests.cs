@@ -52,6 +52,7 @@ namespace CalraTo.Tests
             ["PresentationBehaviour/m_SlidePrefab"] = new[] { "Slide" },
             ["PresentationBehaviour/m_UIManager/m_ThumbnailsView/m_ThumbnailPrefab"] = new[] { "SlideThumbnailView", "RawImage" },
             ["SlideAssetPoolingSystem/m_ObjectPrefab"] = new[] { "RawImage", "InputToolBox", "BoxCollider" },
+            ["PresentationInputSystem/m_GestureManager"] = new[] { "SwipeGestureRecognize" },
             ["ValidationResultsWindow/ValidationResultListItemPrefab"] = new[] { "ValidationResultListItem" },
         };
         static readonly string[] s_Set =
@@ -60,6 +61,8 @@ namespace CalraTo.Tests
             "CurrentFolderView/m_EndMeetingDialog.m_IsActive=0",
             "PresentationConvertorView/m_UI.m_IsActive=0",
             "SlideAssetPoolingSystem/m_ObjectPrefab.DefaultToolBox=",
+            "PresentationInputSystem/m_GestureManager.m_GestureRecognizers=PresentationInputSystem/m_GestureManager",
+            "PresentationInputSystem/m_GestureManager.m_DeadZone=5",
             "ValidationResultsWindow.m_IsActive=0",
         };
         const string Slide2 = "PresentationBehaviour/m_SlideParent/slide2/";
@@ -169,14 +172,16 @@ namespace CalraTo.Tests
             Click(Slide2 + "Newsletter");
             Click(Slide2 + "Interest[RADIO]Wind");
             Click(Slide2 + "Interest[RADIO]Solar");
-            Click(Slide2 + "RatingBar");
+            Assert.True(UnityPlayerLoop.Drag(Slide2 + "RatingBar", 150, 0)); // from its middle to three quarters
+            UnityPlayerLoop.RunFrames(10);
 
+            Assert.Equal(2, SlideManager.ActualSlideID);
             Assert.Equal("Anna Nováková", Bound("name"));
             Assert.Equal(true, Bound("newsletter"));
             Assert.True(Find(Slide2 + "Newsletter").GetComponent<RawImage>().enabled);
             Assert.Equal("Solar", Bound("interest"));
             Assert.False(Find(Slide2 + "Interest[RADIO]Wind").GetComponent<RawImage>().enabled);
-            Assert.Equal(4f, Bound("rating"));
+            Assert.Equal(8f, Bound("rating"));
         }
 
         [Fact]
