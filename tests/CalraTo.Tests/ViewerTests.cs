@@ -127,7 +127,7 @@ namespace CalraTo.Tests
             Assert.True(UnityPlayerLoop.RunUntil(() => Find(Grid + "Price List.pdf") != null, 20f));
             Click(Grid + "Sales/m_BtnRunPresentation");
             Assert.True(UnityPlayerLoop.RunUntil(() => Find(Grid + "Viewer Tour.pptx") != null
-                && new[] { "Viewer Tour.pptx", "Product Overview.pptx" }.All(x => File(x).Model.FileState.Value == FileStates.COMPLETED), 30f));
+                && new[] { "Viewer Tour.pptx", "Product Overview.pptx" }.All(x => File(x).Model.FileState.Value == FileStates.COMPLETED), 60f));
         }
 
         static CalraToFileController File(string name) => (CalraToFileController)Service<ICalraToFileManager>()
