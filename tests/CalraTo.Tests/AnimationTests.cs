@@ -172,9 +172,9 @@ namespace CalraTo.Tests
             s = Click(1, "Heading", 0.8f, "ScaleFadeIn", "TurnIn");
             Assert.True(s["ScaleFadeIn"].First(x => x.Active).Scale.x < 0.2f && s["ScaleFadeIn"].First(x => x.Active).Alpha < 0.2f);
             Assert.True(s["ScaleFadeIn"].Last().Scale == Vector3.one && s["ScaleFadeIn"].Last().Alpha == 1);
-            Near(270, s["TurnIn"].First(x => x.Active).Rotation, 15);
-            Assert.Contains(s["TurnIn"], x => x.Rotation > 300 && x.Rotation < 350);
-            Near(0, s["TurnIn"].Last().Rotation);
+            Near(-90, Turn(s["TurnIn"].First(x => x.Active).Rotation), 15);
+            Assert.Contains(s["TurnIn"], x => Turn(x.Rotation) > -60 && Turn(x.Rotation) < -10);
+            Near(0, Turn(s["TurnIn"].Last().Rotation));
 
             var blends = new[] { "WipeIn", "WheelIn", "CircleIn", "SplitIn" };
             s = Click(1, "Heading", 0.8f, blends);
