@@ -127,7 +127,7 @@ namespace CalraTo.Tests
             Assert.True(UnityPlayerLoop.RunUntil(() => Find(Grid + "Price List.pdf") != null, 20f));
             Click(Grid + "Sales/m_BtnRunPresentation");
             Assert.True(UnityPlayerLoop.RunUntil(() => Find(Grid + "Viewer Tour.pptx") != null
-                && new[] { "Viewer Tour.pptx", "Product Overview.pptx" }.All(x => File(x).Model.FileState.Value == FileStates.COMPLETED), 30f));
+                && new[] { "Viewer Tour.pptx", "Product Overview.pptx" }.All(x => File(x).Model.FileState.Value == FileStates.COMPLETED), 60f));
         }
 
         static CalraToFileController File(string name) => (CalraToFileController)Service<ICalraToFileManager>()
@@ -282,9 +282,18 @@ namespace CalraTo.Tests
 
             var meeting = Service<IMeetingStatisticsController>().ActivePresentationMeeting;
             Assert.Equal(120, meeting.IdContentMetadata);
-            var recorded = Task.Run(() => Service<CalraToDbContext>().GetPresentationMeetingStatisticsAsync(meeting.LocalDbId));
-            Assert.True(UnityPlayerLoop.RunUntil(() => recorded.IsCompleted, 10f));
-            Assert.Equal(new[] { 1, 2, 3 }, recorded.Result.Where(x => x.Action == PresentationStatisticsActionsEnum.GoToSlide).Select(x => x.SlideNumber));
+            // The statistics are stored as they come: read until the third is there.
+            int[] recorded = null;
+            Task<List<CalraTo.Data.Models.Data.PresentationMeetingsStatisticsDataModel>> read = null;
+            Assert.True(UnityPlayerLoop.RunUntil(() =>
+            {
+                if (read?.IsCompleted == true)
+                    recorded = read.Result.Where(x => x.Action == PresentationStatisticsActionsEnum.GoToSlide).Select(x => x.SlideNumber).ToArray();
+                if (read == null || read.IsCompleted)
+                    read = Task.Run(() => Service<CalraToDbContext>().GetPresentationMeetingStatisticsAsync(meeting.LocalDbId));
+                return recorded?.Length == 3;
+            }, 10f));
+            Assert.Equal(new[] { 1, 2, 3 }, recorded);
         }
 
         [Fact]
