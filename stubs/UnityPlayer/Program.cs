@@ -12,25 +12,9 @@ static class Program
 {
     static int Main(string[] args)
     {
-        var roots = new List<string>();
-        var scenes = new List<KeyValuePair<string, string[]>>();
-        var with = new Dictionary<string, string[]>();
-        var set = new List<string>();
-        for (int i = 0; i < args.Length; i++)
-        {
-            if (args[i] == "--set" && i + 1 < args.Length) set.Add(args[++i]);
-            else if ((args[i] == "--scene" || args[i] == "--with") && i + 1 < args.Length)
-            {
-                var pair = args[++i].Split('=', 2);
-                var comps = pair.Length > 1 ? pair[1].Split(',', StringSplitOptions.RemoveEmptyEntries) : new string[0];
-                if (args[i - 1] == "--scene") scenes.Add(new KeyValuePair<string, string[]>(pair[0], comps)); else with[pair[0]] = comps;
-            }
-            else roots.Add(args[i]);
-        }
-
         var commands = new ConcurrentQueue<string>();
         new Thread(() => { string line; while ((line = Console.ReadLine()) != null) commands.Enqueue(line); }) { IsBackground = true }.Start();
-        UnityPlayerLoop.Boot(Assembly.Load("Assembly-CSharp"), roots, scenes, with, set);
+        UnityPlayerLoop.Boot(Assembly.Load("Assembly-CSharp"), args);
         float waitUntil = 0f;
         UnityPlayerLoop.Run(() =>
         {
