@@ -2,19 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
-using CalraTo.App;
-using CalraTo.DownloadManagement;
-using CalraTo.FileManagement.CalraToFiles.Enums;
 using CalraTo.FileManagement.CalraToFiles.Interfaces;
-using CalraTo.LocalizationManagement;
-using CalraTo.UserManagement;
 using CalraTo.Viewer.Managers;
 using CalraTo.Viewer.Presentation.Animations.Behaviours;
 using CalraTo.Viewer.Presentation.Animations.Toolboxes;
-using CalraTo.Viewer.Presentation.Behaviours;
-using CalraToServer;
-using DependencyInjectionFramework;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -25,84 +16,19 @@ namespace CalraTo.Tests
     // The viewer's animations, toolboxes and input on the store's "Animation Tour.pptx", run from the app as the player does
     // (scene PresentationViewer with the gesture manager's swipe recognizer), against the server stand-in.
     [Collection("PlayerLoop")]
-    public class AnimationTests : IDisposable
+    public class AnimationTests : LocalDataServices
     {
-        static readonly KeyValuePair<string, string[]>[] s_Scenes =
-        {
-            new KeyValuePair<string, string[]>("FilesScreen", new[] { "RenroRix" }),
-            new KeyValuePair<string, string[]>("PresentationViewer", new[] { "ScreenFader", "FadeOutOnEnabled", "PresentationBehaviour", "PresentationInputSystem", "ToolBoxManager", "SlideAssetPoolingSystem", "PresentationConvertorView" }),
-        };
-        static readonly Dictionary<string, string[]> s_With = new Dictionary<string, string[]>
-        {
-            ["PresentationBehaviour/m_SlideCanvas"] = new[] { "CanvasScaler" },
-            ["PresentationBehaviour/m_SlidePrefab"] = new[] { "Slide" },
-            ["PresentationBehaviour/m_UIManager/m_ThumbnailsView/m_ThumbnailPrefab"] = new[] { "SlideThumbnailView", "RawImage" },
-            ["SlideAssetPoolingSystem/m_ObjectPrefab"] = new[] { "RawImage", "InputToolBox", "BoxCollider" },
-            ["PresentationInputSystem/m_GestureManager"] = new[] { "SwipeGestureRecognize" },
-        };
-        static readonly string[] s_Set =
-        {
-            "SlideAssetPoolingSystem/m_ObjectPrefab.DefaultToolBox=",
-            "PresentationInputSystem/m_GestureManager.m_GestureRecognizers=PresentationInputSystem/m_GestureManager",
-            "PresentationInputSystem/m_GestureManager.m_DeadZone=5",
-        };
-        const string Slides = "PresentationBehaviour/m_SlideParent/";
+        public AnimationTests() : base(true) { }
 
-        readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-anim-" + Guid.NewGuid().ToString("N"));
-        readonly ServerHost m_Server;
+        static GameObject Shape(int slide, string name) => Find(Slides + "slide" + slide + "/" + name);
 
-        public AnimationTests()
-        {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
-            m_Server = Task.Run(() => ServerHost.StartAsync(Environment.GetEnvironmentVariable("CALRATO_SERVER_URL"), ServerHost.DefaultDataFolder)).Result;
-        }
-
-        public void Dispose()
-        {
-            bool done = false;
-            if (CalraToApp.Instance) CalraToApp.Instance.OnDestroyCompleted += () => done = true;
-            UnityPlayerLoop.Shutdown();
-            UnityPlayerLoop.RunUntil(() => done, 10f);
-            foreach (var type in typeof(CalraToApp).Assembly.GetTypes())
-                for (var t = type.BaseType; t != null; t = t.BaseType)
-                    if (t.IsGenericType && !t.ContainsGenericParameters && t.GetGenericTypeDefinition() == typeof(Singleton<>))
-                        foreach (var name in new[] { "isQuit", "instance" })
-                            t.GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, name == "isQuit" ? (object)false : null);
-            Task.Run(() => m_Server.DisposeAsync().AsTask()).Wait();
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-            Directory.Delete(m_Folder, true);
-        }
-
-        static T Service<T>() => DependencyInjectionService.GetService<T>();
-        static SlideManager SlideManager => Singleton<PresentationControlsBehaviour>.Instance.SlideManager;
-        static GameObject Shape(int slide, string name) => UnityPlayerLoop.Find(Slides + "slide" + slide + "/" + name);
-
-        // Signs in, lets the store download and runs the presentation from the file manager as its tile does.
+        // Signed in, on the files screen, the presentation run from the file manager as its tile does once the store is downloaded.
         static void Run()
         {
-            DependencyInjectionService.DestroyAllServices();
-            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp", "RenroRix" }, s_Scenes, s_With, s_Set);
-            Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>()?.IsInitialized() == true, 10f));
-            var login = Service<IUserManager>().LoginUserAsync("anna@calrato.example", "Anna-2026", false);
-            Assert.True(UnityPlayerLoop.RunUntil(() => login.IsCompleted, 20f));
-            var files = Service<ICalraToFileManager>();
-            Assert.True(UnityPlayerLoop.RunUntil(() => files.RootFolder != null && !Service<IDownloadManager>().IsDownloading
-                && files.GetAllFilesUnderFolder(files.RootFolder).All(x => x.Model.FileState.Value == FileStates.COMPLETED), 30f));
-            files.Open(files.GetAllFilesUnderFolder(files.RootFolder).Single(x => x.Model.Name == "Animation Tour.pptx"));
-            Assert.True(UnityPlayerLoop.RunUntil(() => UnityPlayerLoop.Find("PresentationBehaviour") != null && SlideManager?.ActualSlideID == 1
-                && SlideManager.GetIsSlidePrepared(2) && !UnityPlayerLoop.Find("PresentationBehaviour/m_LoadingManager/m_UI").activeSelf, 30f));
-            UnityPlayerLoop.RunFrames(5);
-        }
-
-        static void GoTo(int slide)
-        {
-            while (SlideManager.ActualSlideID != slide)
-            {
-                UnityPlayerLoop.Key(SlideManager.ActualSlideID < slide ? KeyCode.RightArrow : KeyCode.LeftArrow);
-                int from = SlideManager.ActualSlideID;
-                Assert.True(UnityPlayerLoop.RunUntil(() => SlideManager.ActualSlideID != from && SlideManager.GetIsSlidePrepared(SlideManager.ActualSlideID), 10f));
-            }
-            UnityPlayerLoop.RunFrames(5);
+            OnFilesScreen();
+            WaitForDownloads();
+            Get<ICalraToFileManager>().Open(StoreFile("Animation Tour.pptx"));
+            FirstSlide();
         }
 
         struct State
@@ -244,7 +170,7 @@ namespace CalraTo.Tests
             Run();
             GameObject fly = Shape(1, "FlyIn"), zoom = Shape(1, "ZoomIn"), ascend = Shape(1, "AscendIn"), appear = Shape(1, "AppearIn");
             Assert.True(UnityPlayerLoop.Click(Slides + "slide1/Heading"));
-            Assert.True(UnityPlayerLoop.RunUntil(() => fly.activeSelf, 5f));
+            Assert.True(Until(() => fly.activeSelf, 5f));
             float started = Time.time;
             Assert.True(zoom.activeSelf && !ascend.activeSelf && !appear.activeSelf, "With the previous, together");
 
@@ -254,10 +180,10 @@ namespace CalraTo.Tests
             Assert.Equal(new Vector3(40, -120, 0), fly.transform.localPosition);
             Assert.Equal(Vector3.one, zoom.transform.localScale);
             Assert.False(appear.activeSelf);
-            Assert.True(UnityPlayerLoop.RunUntil(() => ascend.activeSelf && ascend.transform.localPosition.y == -120, 5f), "After the previous");
+            Assert.True(Until(() => ascend.activeSelf && ascend.transform.localPosition.y == -120, 5f), "After the previous");
 
             Assert.True(UnityPlayerLoop.Click(Slides + "slide1/Heading"));
-            Assert.True(UnityPlayerLoop.RunUntil(() => appear.activeSelf, 5f));
+            Assert.True(Until(() => appear.activeSelf, 5f));
         }
 
         [Fact]
@@ -288,19 +214,15 @@ namespace CalraTo.Tests
         {
             Run();
             GoTo(3);
-            var logged = new List<string>();
-            Application.LogCallback log = (text, stack, type) => logged.Add(text);
-            Application.logMessageReceived += log;
-            try
+            var logged = Logged(() =>
             {
                 Assert.True(UnityPlayerLoop.Click(Slides + "slide3/Website"));
                 UnityPlayerLoop.RunFrames(5);
-            }
-            finally { Application.logMessageReceived -= log; }
+            });
             Assert.Contains("Application.OpenURL: https://www.calrato.example/pricing", logged);
 
             Assert.True(UnityPlayerLoop.Click(Slides + "slide3/BackToStart"));
-            Assert.True(UnityPlayerLoop.RunUntil(() => SlideManager.ActualSlideID == 1, 5f));
+            Assert.True(Until(() => SlideManager.ActualSlideID == 1, 5f));
         }
 
         class RecordingToolBox : ToolBox
@@ -344,7 +266,7 @@ namespace CalraTo.Tests
         {
             Run();
             Assert.True(UnityPlayerLoop.Drag(Slides + "slide1/Heading", -300, 0));
-            Assert.True(UnityPlayerLoop.RunUntil(() => SlideManager.ActualSlideID == 2, 5f));
+            Assert.True(Until(() => SlideManager.ActualSlideID == 2, 5f));
             UnityPlayerLoop.RunFrames(10);
             Assert.False(Shape(1, "FlyIn").activeSelf);
 
@@ -355,7 +277,7 @@ namespace CalraTo.Tests
 
             SlideManager.SetCanSwipe(2, true);
             Assert.True(UnityPlayerLoop.Drag(Slides + "slide2/Heading", 300, 0));
-            Assert.True(UnityPlayerLoop.RunUntil(() => SlideManager.ActualSlideID == 1, 5f));
+            Assert.True(Until(() => SlideManager.ActualSlideID == 1, 5f));
         }
 
         [Fact]

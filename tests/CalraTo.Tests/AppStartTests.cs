@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Threading.Tasks;
 using System.Linq;
 using CalraTo.App;
 using CalraTo.Behaviours;
@@ -9,8 +7,6 @@ using CalraTo.Data;
 using CalraTo.FileManagement;
 using CalraTo.LocalizationManagement;
 using CalraTo.SettingsManagement;
-using CalraToServer;
-using DependencyInjectionFramework;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -19,85 +15,24 @@ namespace CalraTo.Tests
 {
     // The app as the player starts it: CalraToApp (Startup) with the login scene, against the server stand-in.
     [Collection("PlayerLoop")]
-    public class AppStartTests : IDisposable
+    public class AppStartTests : LocalDataServices
     {
-        static readonly KeyValuePair<string, string[]>[] s_Scenes =
-        {
-            new KeyValuePair<string, string[]>("LoginScreen", new[] { "CalraToApp", "LoginView" }),
-            new KeyValuePair<string, string[]>("HomeScreen", new[] { "UserMenuView" }),
-            new KeyValuePair<string, string[]>("SettingsScreen", new[] { "GeneralSettingsView", "SettingsView" }),
-        };
-        static readonly Dictionary<string, string[]> s_With = new Dictionary<string, string[]>
-        {
-            ["SettingsView/m_ResetAppDialog"] = new[] { "ResetAppView" },
-            ["SettingsView/m_BtnGeneral"] = new[] { "Image" }, ["SettingsView/m_BtnTerms"] = new[] { "Image" }, ["SettingsView/m_BtnPrivacyPolicy"] = new[] { "Image" },
-            ["SettingsView/m_BugReportDialog"] = new[] { "BugReportView" },
-        };
-        static readonly string[] s_Set =
-        {
-            "SettingsView/m_TermsObject.m_IsActive=0", "SettingsView/m_PrivacyPolicyObject.m_IsActive=0",
-            "SettingsView/m_MessageBox.m_IsActive=0", "SettingsView/m_ResetAppDialog.m_IsActive=0",
-            "SettingsView/m_BugReportDialog.m_MessageBox=SettingsView/m_MessageBox", "SettingsView/m_BugReportDialog.m_IsActive=0",
-        };
-        readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-start-" + Guid.NewGuid().ToString("N"));
-        readonly ServerHost m_Server;
+        public AppStartTests() : base(true) { }
 
-        public AppStartTests()
-        {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
-            m_Server = Task.Run(() => ServerHost.StartAsync(Environment.GetEnvironmentVariable("CALRATO_SERVER_URL"), ServerHost.DefaultDataFolder)).Result;
-        }
-
-        public void Dispose()
-        {
-            if (CalraToApp.Instance) Quit();
-            Task.Run(() => m_Server.DisposeAsync().AsTask()).Wait();
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-            Directory.Delete(m_Folder, true);
-        }
-
-        static T Service<T>() => DependencyInjectionService.GetService<T>();
-
-        static string Text(string path) => UnityPlayerLoop.Find(path).GetComponent<Text>().text;
-
-        static void Start()
-        {
-            DependencyInjectionService.DestroyAllServices();
-            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp", "LoginView" }, s_Scenes, s_With, s_Set);
-            Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>().IsInitialized(), 10f));
-        }
-
-        static void Quit() => LocalDataServices.Stop();
-
-        static void Login(string password, bool keepMe)
-        {
-            UnityPlayerLoop.TypeText("LoginView/m_UsernameInput", "anna@calrato.example");
-            UnityPlayerLoop.TypeText("LoginView/m_PasswordInput", password);
-            if (keepMe) UnityPlayerLoop.Click("LoginView/m_KeepMe");
-            UnityPlayerLoop.Click("LoginView/m_LoginButton");
-        }
-
-        static bool At(string view) => UnityPlayerLoop.Find(view) != null;
-
-        // The scene is loaded and its views have started.
-        static void Opened(string view)
-        {
-            Assert.True(UnityPlayerLoop.RunUntil(() => At(view), 10f));
-            UnityPlayerLoop.RunFrames(2);
-        }
+        static bool At(string view) => Find(view) != null;
 
         [Fact]
         public void LoginThroughTheLoginViewOpensTheHomeScreen()
         {
-            Start();
-            Login("wrong", false);
-            Assert.True(UnityPlayerLoop.RunUntil(() => Text("LoginView/m_MessageBox/m_TxtMessage") != "", 10f));
-            Assert.Equal(Service<ILocalizationController>().GetLocalizationText("message_login_error_text"), Text("LoginView/m_MessageBox/m_TxtMessage"));
+            Start("LoginView");
+            SignIn(password: "wrong");
+            Assert.True(Until(() => Text("LoginView/m_MessageBox/m_TxtMessage") != "", 10f));
+            Assert.Equal(Local("message_login_error_text"), Text("LoginView/m_MessageBox/m_TxtMessage"));
 
-            Login("Anna-2026", false);
+            SignIn();
             Opened("UserMenuView");
             Assert.Equal("Anna Nováková", Text("UserMenuView/m_UsernameText"));
-            Assert.NotNull(Task.Run(() => Service<CalraToDbContext>().GetUserByUsernameAsync("anna@calrato.example")).Result);
+            Assert.NotNull(Wait(Get<CalraToDbContext>().GetUserByUsernameAsync("anna@calrato.example")));
             Assert.True(CalraToApp.AppSettings.Device.ID > 0);
             Assert.Equal(-1, CalraToApp.AppSettings.KeepUserID);
         }
@@ -105,20 +40,20 @@ namespace CalraTo.Tests
         [Fact]
         public void RememberedUserIsLoggedInOnTheNextStartUntilLoggedOut()
         {
-            Start();
-            Login("Anna-2026", true);
+            Start("LoginView");
+            SignIn(keepMe: true);
             Opened("UserMenuView");
-            Quit();
+            Stop();
 
-            Start();
+            Start("LoginView");
             Opened("UserMenuView");
             UnityPlayerLoop.Click("UserMenuView/m_BtnUser");
             UnityPlayerLoop.Click("UserMenuView/m_BtnLogout");
             Opened("LoginView");
             Assert.Equal(-1, CalraToApp.AppSettings.KeepUserID);
-            Quit();
+            Stop();
 
-            Start();
+            Start("LoginView");
             UnityPlayerLoop.RunFrames(60);
             Assert.False(At("UserMenuView"));
         }
@@ -126,28 +61,28 @@ namespace CalraTo.Tests
         [Fact]
         public void SettingsScreenKeepsChangesAndSwitchesTheLanguage()
         {
-            Start();
-            Login("Anna-2026", true);
+            Start("LoginView");
+            SignIn(keepMe: true);
             Opened("UserMenuView");
             UnityPlayerLoop.Click("UserMenuView/m_BtnSettings");
             Opened("GeneralSettingsView");
-            var meetings = UnityPlayerLoop.Find("GeneralSettingsView/m_DropCloseMeetings").GetComponent<Dropdown>();
+            var meetings = Find("GeneralSettingsView/m_DropCloseMeetings").GetComponent<Dropdown>();
             Assert.Equal("After 1 hour", meetings.options[meetings.value].text);
             UnityPlayerLoop.TypeText("GeneralSettingsView/m_InputKioskModePin", "2468");
             UnityPlayerLoop.TypeText("GeneralSettingsView/m_DropLanguage", "Czech");
-            Assert.True(UnityPlayerLoop.RunUntil(() => meetings.options[meetings.value].text == "Po 1 hodině", 10f));
-            Quit();
+            Assert.True(Until(() => meetings.options[meetings.value].text == "Po 1 hodině", 10f));
+            Stop();
 
-            Start();
+            Start("LoginView");
             Opened("UserMenuView");
-            Assert.Equal("2468", Service<ISettingsController>().GetSetting("kiosk-pin").GetString());
-            Assert.Equal("Po 1 hodině", Service<ILocalizationController>().GetLocalizationText("txt_auto_close_meetings_1hour"));
+            Assert.Equal("2468", Get<ISettingsController>().GetSetting("kiosk-pin").GetString());
+            Assert.Equal("Po 1 hodině", Local("txt_auto_close_meetings_1hour"));
         }
 
         static void OpenSettings(bool keepMe = false)
         {
-            Start();
-            Login("Anna-2026", keepMe);
+            Start("LoginView");
+            SignIn(keepMe: keepMe);
             Opened("UserMenuView");
             UnityPlayerLoop.Click("UserMenuView/m_BtnSettings");
             Opened("SettingsView");
@@ -161,8 +96,8 @@ namespace CalraTo.Tests
             foreach (int i in new[] { 1, 2, 0 })
             {
                 UnityPlayerLoop.Click("SettingsView/" + buttons[i]);
-                Assert.Equal(new[] { sections[i] }, sections.Where(x => UnityPlayerLoop.Find("SettingsView/" + x).activeSelf));
-                Assert.Equal(new[] { buttons[i] }, buttons.Where(x => UnityPlayerLoop.Find("SettingsView/" + x).GetComponent<Image>().color.a > 0f));
+                Assert.Equal(new[] { sections[i] }, sections.Where(x => Find("SettingsView/" + x).activeSelf));
+                Assert.Equal(new[] { buttons[i] }, buttons.Where(x => Find("SettingsView/" + x).GetComponent<Image>().color.a > 0f));
             }
             UnityPlayerLoop.Click("SettingsView/m_BtnBack");
             Opened("UserMenuView");
@@ -177,7 +112,7 @@ namespace CalraTo.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(cached));
             File.WriteAllText(cached, "bundle");
             UnityPlayerLoop.Click("SettingsView/m_BtnClearCache");
-            Assert.Equal(Service<ILocalizationController>().GetLocalizationText("title_clear_cache"), Text("SettingsView/m_MessageBox/m_TxtTitle"));
+            Assert.Equal(Local("title_clear_cache"), Text("SettingsView/m_MessageBox/m_TxtTitle"));
             UnityPlayerLoop.Click("SettingsView/m_MessageBox/m_BtnClose");
             Assert.True(File.Exists(cached));
             UnityPlayerLoop.Click("SettingsView/m_BtnClearCache");
@@ -191,7 +126,7 @@ namespace CalraTo.Tests
             OpenSettings(true);
             UnityPlayerLoop.TypeText("GeneralSettingsView/m_InputKioskModePin", "2468");
             string user = Path.Combine(PathManager.GetOfflineFolderPath(), "1");
-            Assert.True(UnityPlayerLoop.RunUntil(() => File.Exists(Path.Combine(user, "Avatar.png")), 10f));
+            Assert.True(Until(() => File.Exists(Path.Combine(user, "Avatar.png")), 10f));
             foreach (var button in new[] { "m_BtnCancel", "m_BtnClose" })
             {
                 UnityPlayerLoop.Click("SettingsView/m_BtnResetApp");
@@ -205,35 +140,35 @@ namespace CalraTo.Tests
             UnityPlayerLoop.RunFrames(1);
             UnityPlayerLoop.Click("SettingsView/m_ResetAppDialog/m_BtnOk");
             Opened("LoginView");
-            Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>()?.IsInitialized() == true, 10f));
+            Assert.True(Until(() => Get<ILocalizationController>()?.IsInitialized() == true, 10f));
             Assert.False(Directory.Exists(user));
-            Assert.Null(Task.Run(() => Service<CalraToDbContext>().GetUserByUsernameAsync("anna@calrato.example")).Result);
+            Assert.Null(Wait(Get<CalraToDbContext>().GetUserByUsernameAsync("anna@calrato.example")));
             Assert.Equal(-1, CalraToApp.AppSettings.KeepUserID);
-            Assert.Equal("", Service<ISettingsController>().GetSetting("kiosk-pin").GetString());
-            Login("Anna-2026", false);
+            Assert.Equal("", Get<ISettingsController>().GetSetting("kiosk-pin").GetString());
+            SignIn();
             Opened("UserMenuView");
         }
 
         // The player ends: CalraToApp has quit and finished its OnDestroy (its start-up done first: the next start reads the texts it saved).
         void Quits(Action quit)
         {
-            LocalDataServices.WaitForTheServersTexts(m_Server);
+            WaitForTheServersTexts(m_Server);
             bool done = false;
             CalraToApp.Instance.OnDestroyCompleted += () => done = true;
             quit();
-            Assert.True(UnityPlayerLoop.RunUntil(() => done, 10f));
+            Assert.True(Until(() => done, 10f));
             Assert.True(UnityPlayerLoop.QuitRequested);
         }
 
         [Fact]
         public void QuitFromTheLoginScreenTheUserMenuOrAQuitButtonEndsThePlayer()
         {
-            Start();
+            Start("LoginView");
             Quits(() => UnityPlayerLoop.Click("LoginView/m_BtnApplicationQuit"));
-            Start();
+            Start("LoginView");
             Quits(() => new GameObject("Quit").AddComponent<ExitApplicationBehaviour>().ExitApplication());
-            Start();
-            Login("Anna-2026", false);
+            Start("LoginView");
+            SignIn();
             Opened("UserMenuView");
             Quits(() => UnityPlayerLoop.Click("UserMenuView/m_BtnExitApplication"));
         }
@@ -241,18 +176,14 @@ namespace CalraTo.Tests
         [Fact]
         public void ScreenshotIsSavedAsAPngOfTheScreensSize()
         {
-            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CaptureScreenshot" });
-            try
-            {
-                var capture = UnityPlayerLoop.Find("CaptureScreenshot").GetComponent<CaptureScreenshot>();
-                capture.TakeScreenshot();
-                var file = new FileInfo(Path.Combine(Application.persistentDataPath, "screen.png"));
-                Assert.True(capture.Save(file));
-                var png = new Texture2D(1, 1);
-                Assert.True(png.LoadImage(File.ReadAllBytes(file.FullName)));
-                Assert.Equal((Screen.width, Screen.height), (png.width, png.height));
-            }
-            finally { UnityPlayerLoop.Shutdown(); }
+            Boot("CaptureScreenshot");
+            var capture = Find("CaptureScreenshot").GetComponent<CaptureScreenshot>();
+            capture.TakeScreenshot();
+            var file = new FileInfo(Path.Combine(Application.persistentDataPath, "screen.png"));
+            Assert.True(capture.Save(file));
+            var png = new Texture2D(1, 1);
+            Assert.True(png.LoadImage(File.ReadAllBytes(file.FullName)));
+            Assert.Equal((Screen.width, Screen.height), (png.width, png.height));
         }
     }
 }

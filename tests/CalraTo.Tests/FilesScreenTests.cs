@@ -3,17 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using CalraTo.App;
 using CalraTo.FileManagement.CalraToFiles.Controllers;
 using CalraTo.FileManagement.CalraToFiles.Enums;
-using CalraTo.FileManagement.CalraToFiles.Interfaces;
 using CalraTo.FileManagement.CalraToFiles.Models;
-using CalraTo.LocalizationManagement;
 using CalraTo.MeetingsManagement;
 using CalraTo.SearchEngine.Models;
 using CalraTo.SearchEngine.SearchFilters;
-using CalraToServer;
-using DependencyInjectionFramework;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -22,79 +17,17 @@ namespace CalraTo.Tests
 {
     // The files screen as the player shows it (scene FilesScreen, the README's start), signed in against the server stand-in.
     [Collection("PlayerLoop")]
-    public class FilesScreenTests : IDisposable
+    public class FilesScreenTests : LocalDataServices
     {
-        const string Grid = "CurrentFolderView/m_FilesGridContent/", Row = "CurrentFolderView/m_FilesRowContent/", Sync = "StatusBarView/m_SyncInfoObject/";
-        const string Search = "StatusBarView/m_SearchView/";
-        static readonly KeyValuePair<string, string[]>[] s_Scenes =
-        {
-            new KeyValuePair<string, string[]>("LoginScreen", new[] { "LoginView" }),
-            new KeyValuePair<string, string[]>("HomeScreen", new[] { "UserMenuView" }),
-            new KeyValuePair<string, string[]>("FilesScreen", new[] { "CurrentFolderView", "StatusBarView", "PauseResumeDownload", "OpenAnotherApp" }),
-        };
-        static readonly Dictionary<string, string[]> s_With = new Dictionary<string, string[]>
-        {
-            ["CurrentFolderView/m_FileGridPrefab"] = new[] { "CalraToFileView" },
-            ["CurrentFolderView/m_FileRowPrefab"] = new[] { "CalraToFileView" },
-            ["CurrentFolderView/m_UpToParentGridPrefab"] = new[] { "Button", "UpToParentView" },
-            ["CurrentFolderView/m_UpToParentRowPrefab"] = new[] { "Button", "UpToParentView" },
-            ["CurrentFolderView/m_FilesGridContent"] = new[] { "ContentSizeFitter" },
-            ["CurrentFolderView/m_FilesRowContent"] = new[] { "ContentSizeFitter" },
-            ["StatusBarView/m_SearchView/m_FilePrefab"] = new[] { "CalraToFileView" },
-            ["StatusBarView/m_SearchView/m_RowLayoutFilePrefab"] = new[] { "CalraToFileView" },
-            ["StatusBarView/m_SyncInfoObject"] = new[] { "CalraToSyncInfoView" },
-            ["StatusBarView/m_BtnSearch"] = new[] { "Image" },
-            ["StatusBarView/m_BtnToggleLayout"] = new[] { "Image" },
-            ["StatusBarView/m_SearchView/m_BtnClearSearch"] = new[] { "Image" },
-            ["StatusBarView/m_SearchView/m_BtnCloseSearch"] = new[] { "Image" },
-            ["StatusBarView/m_SearchView/m_InputSearchField"] = new[] { "Text" },
-            ["StatusBarView"] = new[] { "Image" },
-            ["OpenAnotherApp"] = new[] { "Button" },
-        };
-        readonly List<string> m_Set = new List<string>
-        {
-            "StatusBarView/m_SearchView.m_FilesHolder=CurrentFolderView/m_FilesGridContent",
-            "StatusBarView/m_SearchView.m_RowLayoutFilesHolder=CurrentFolderView/m_FilesRowContent",
-            "StatusBarView/m_SearchView/m_InputSearchField.m_TextComponent=StatusBarView/m_SearchView/m_InputSearchField",
-            "CurrentFolderView.m_BtnEndMeeting=StatusBarView/m_BtnEndMeeting",
-            "CurrentFolderView/m_EndMeetingDialog.m_IsActive=0",
-            "OpenAnotherApp.m_OnClick=OpenAnotherApp.OpenApp",
-        };
-        readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-filesscreen-" + Guid.NewGuid().ToString("N"));
-        ServerHost m_Server;
+        const string Row = "CurrentFolderView/m_FilesRowContent/", Sync = "StatusBarView/m_SyncInfoObject/", Search = "StatusBarView/m_SearchView/";
 
-        public FilesScreenTests()
-        {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
-            StartServer();
-        }
+        public FilesScreenTests() : base(true) { }
 
-        public void Dispose()
-        {
-            if (CalraToApp.Instance) Quit();
-            if (m_Server != null) StopServer();
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-            if (Directory.Exists(m_Folder)) Directory.Delete(m_Folder, true);
-        }
-
-        void StartServer() => m_Server = Task.Run(() => ServerHost.StartAsync(Environment.GetEnvironmentVariable("CALRATO_SERVER_URL"), ServerHost.DefaultDataFolder)).Result;
-
-        void StopServer() { Task.Run(() => m_Server.DisposeAsync().AsTask()).Wait(); m_Server = null; }
-
-        static T Service<T>() => DependencyInjectionService.GetService<T>();
-        static GameObject Find(string path) => UnityPlayerLoop.Find(path);
-        static string Text(string path) => Find(path).GetComponent<Text>().text;
         static Image Image(string path) => Find(path).GetComponent<Image>();
         static string[] Shown(string holder) => Find(holder.TrimEnd('/')).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).ToArray();
         // A tile's download state as shown: the state text while its status is up, else "".
         static string State(string tile) => Find(tile + "/m_DownloadStatusObject").activeSelf ? Text(tile + "/m_TxtDownloadState") : "";
         static float Progress(string tile) => Image(tile + "/m_ImgDownloadProgress").fillAmount;
-        static string Local(string key) => Service<ILocalizationController>().GetLocalizationText(key);
-        static bool Until(Func<bool> condition, float seconds = 20f) => UnityPlayerLoop.RunUntil(condition, seconds);
-        static CalraToFileController File(string name) => (CalraToFileController)Service<ICalraToFileManager>()
-            .GetAllFilesUnderFolder(Service<ICalraToFileManager>().RootFolder).Single(x => x.Model.Name == name);
-        static bool AllDownloaded() => Service<ICalraToFileManager>().GetAllFilesUnderFolder(Service<ICalraToFileManager>().RootFolder)
-            .All(x => x.Model.FileState.Value == FileStates.COMPLETED || x.Model.OnDemand);
 
         // Clicks a tile's run button once the tile has started (it joins its buttons in Start).
         static void Run(string tile, string button = "/m_BtnRunPresentation")
@@ -104,36 +37,10 @@ namespace CalraTo.Tests
             Assert.True(UnityPlayerLoop.Click(tile + button));
         }
 
-        // Signs in through the login view and starts a meeting (the program's own way to the files screen) once the store is there.
-        void Open()
-        {
-            DependencyInjectionService.DestroyAllServices();
-            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp", "LoginView" }, s_Scenes, s_With, m_Set);
-            Assert.True(Until(() => Service<ILocalizationController>()?.IsInitialized() == true));
-            UnityPlayerLoop.TypeText("LoginView/m_UsernameInput", "anna@calrato.example");
-            UnityPlayerLoop.TypeText("LoginView/m_PasswordInput", "Anna-2026");
-            UnityPlayerLoop.Click("LoginView/m_LoginButton");
-            Assert.True(Until(() => Find("UserMenuView") != null && Service<ICalraToFileManager>().RootFolder != null));
-            Service<IMeetingsController>().StartMeeting();
-            Assert.True(Until(() => Find(Grid + "Price List.pdf") != null));
-        }
-
-        // Quits on the player's thread once the downloads are stopped (as AppStartTests).
-        static void Quit()
-        {
-            var stopped = CalraToApp.Instance.StopAppActivity();
-            Assert.True(Until(() => stopped.IsCompleted, 10f));
-            UnityPlayerLoop.RunFrames(20);
-            bool done = false;
-            CalraToApp.Instance.OnDestroyCompleted += () => done = true;
-            UnityPlayerLoop.Shutdown();
-            Assert.True(Until(() => done, 10f));
-        }
-
         [Fact]
         public void FoldersOpenWithTheirStyleAndTheLayoutSwitches()
         {
-            Open();
+            OnFilesScreen();
             Assert.Equal(new[] { "Marketing", "Sales", "Ceník ZÁKAZNÍCI.xlsx", "Coffee Machine.ar", "Price List.pdf" }, Shown(Grid));
             Assert.True(Until(() => Image("CurrentFolderView/m_CustomizedBackground").sprite?.texture.width == 16));
 
@@ -157,14 +64,13 @@ namespace CalraTo.Tests
             Assert.Equal(new[] { "Marketing", "Sales", "Ceník ZÁKAZNÍCI.xlsx", "Coffee Machine.ar", "Price List.pdf" }, Shown(Row));
             Assert.Equal(new Color(0, 0, 0, 0.2f), Image("StatusBarView").color);
             Assert.Equal(16, Image("CurrentFolderView/m_CustomizedBackground").sprite.texture.width);
-            Quit();
         }
 
         [Fact]
         public void TilesAndTheSyncLineFollowTheDownloads()
         {
             m_Server.State.DownloadRate = 200_000;
-            Open();
+            OnFilesScreen();
             Run(Grid + "Marketing");
             Run(Grid + "Kampaně");
             const string video = Grid + "Ukázka Kampaně.mp4";
@@ -178,14 +84,13 @@ namespace CalraTo.Tests
             UnityPlayerLoop.Click(Grid + "m_UpToParentGridPrefab(Clone)");
             Assert.True(Until(() => Find(Grid + "Kampaně") != null && State(Grid + "Kampaně") == Local("txt_meeting_downloading") && Progress(Grid + "Kampaně") > 0f));
             Assert.True(Until(() => AllDownloaded() && State(Grid + "Kampaně") == "" && Text(Sync + "m_TxtState") == Local("txt_sync_completed")));
-            Quit();
         }
 
         [Fact]
         public void DownloadsPauseAndResumeAndATileDownloadsPausesOrWaitsOnDemand()
         {
             m_Server.State.DownloadRate = 100_000;
-            Open();
+            OnFilesScreen();
             Assert.True(Until(() => Text(Sync + "m_TxtState").StartsWith(Local("txt_sync_downloading"))));
             UnityPlayerLoop.Key(KeyCode.P);
             Assert.True(Until(() => Text(Sync + "m_TxtState") == Local("txt_sync_paused")));
@@ -195,7 +100,7 @@ namespace CalraTo.Tests
 
             // Downloaded now, while the rest stays paused.
             Run(catalog, "/m_BtnDownload");
-            Assert.True(Until(() => State(catalog) == "" && File("Katalog Produktů.PDF").Model.FileState.Value == FileStates.COMPLETED));
+            Assert.True(Until(() => State(catalog) == "" && StoreFile("Katalog Produktů.PDF").Model.FileState.Value == FileStates.COMPLETED));
             Assert.True(Until(() => Text(Sync + "m_TxtState") == Local("txt_sync_paused")));
 
             Run(Grid + "Kampaně");
@@ -213,16 +118,15 @@ namespace CalraTo.Tests
             Run(video, "/m_BtnPause");
             Assert.True(Until(() => State(video) == Local("txt_meeting_paused") && Text(Sync + "m_TxtState") == Local("txt_sync_paused")));
             UnityPlayerLoop.Key(KeyCode.P);
-            Assert.True(Until(() => State(video) == "" && File("Ukázka Kampaně.mp4").Model.FileState.Value == FileStates.COMPLETED));
-            Quit();
+            Assert.True(Until(() => State(video) == "" && StoreFile("Ukázka Kampaně.mp4").Model.FileState.Value == FileStates.COMPLETED));
         }
 
         [Fact]
         public void SyncRunsOnDemandAndTheSyncLineShowsTheServerOffline()
         {
-            Open();
+            OnFilesScreen();
             Assert.True(Until(() => AllDownloaded() && Text(Sync + "m_TxtState") == Local("txt_sync_completed")));
-            var price = File("Price List.pdf").FileModel.Path;
+            var price = StoreFile("Price List.pdf").FileModel.Path;
 
             // A sync on demand (the S key, the sync button) brings back a file lost on the device.
             foreach (var sync in new Action[] { () => UnityPlayerLoop.Key(KeyCode.S), () => UnityPlayerLoop.Click(Sync + "m_BtnSync") })
@@ -238,13 +142,12 @@ namespace CalraTo.Tests
             StartServer();
             UnityPlayerLoop.Click(Sync + "m_BtnSync");
             Assert.True(Until(() => Text(Sync + "m_TxtState") == Local("txt_sync_completed")));
-            Quit();
         }
 
         [Fact]
         public void SearchShowsTheFilesFoundAndClearingOrClosingReturnsToTheFolder()
         {
-            Open();
+            OnFilesScreen();
             string[] root = Shown(Grid);
             UnityPlayerLoop.Click("StatusBarView/m_BtnSearch");
             Assert.True(Find(Search.TrimEnd('/')).activeSelf);
@@ -264,46 +167,40 @@ namespace CalraTo.Tests
             Assert.True(Until(() => Shown(Grid).SequenceEqual(root)));
             Assert.False(Find(Search.TrimEnd('/')).activeSelf);
             Assert.True(Find("StatusBarView/m_BtnSearch").activeSelf);
-            Quit();
         }
 
         [Fact]
         public void AFileOpensInTheOsAppAndTheEndButtonEndsTheMeeting()
         {
-            string opened = Path.Combine(Application.persistentDataPath, "opened.txt");
-            Environment.SetEnvironmentVariable("CALRATO_OPENED", opened);
-            Environment.SetEnvironmentVariable("PATH", Path.Combine(Application.dataPath, "..", "..", "..", "stubs", "OsOpen") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
-            Open();
-            Assert.True(Until(AllDownloaded));
+            string opened = OsOpener();
+            OnFilesScreen();
+            Assert.True(Until(() => AllDownloaded()));
             // Nothing shown yet: the meeting is left for the home screen.
             UnityPlayerLoop.Click("StatusBarView/m_BtnEndMeeting");
             Assert.True(Until(() => Find("UserMenuView") != null));
 
-            Service<IMeetingsController>().StartMeeting();
+            Get<IMeetingsController>().StartMeeting();
             Run(Grid + "Ceník ZÁKAZNÍCI.xlsx");
-            string path = File("Ceník ZÁKAZNÍCI.xlsx").GetPathToActualFile();
-            Assert.True(Until(() => System.IO.File.Exists(opened) && System.IO.File.ReadAllText(opened).Trim() == path));
-            Assert.True(System.IO.File.Exists(path));
+            string path = StoreFile("Ceník ZÁKAZNÍCI.xlsx").GetPathToActualFile();
+            Assert.True(Until(() => File.Exists(opened) && File.ReadAllText(opened).Trim() == path));
+            Assert.True(File.Exists(path));
             // Back from the OS app, the time the file was shown is part of the meeting.
             UnityPlayerLoop.Pause(true);
             UnityPlayerLoop.Pause(false);
-            Assert.True(Service<IMeetingsController>().IsPresentationMeetingCreated());
+            Assert.True(Get<IMeetingsController>().IsPresentationMeetingCreated());
             UnityPlayerLoop.Click("StatusBarView/m_BtnEndMeeting");
             Assert.True(Find("CurrentFolderView/m_EndMeetingDialog").activeSelf);
-            Quit();
         }
 
         [Fact]
         public void AnotherAppOpensFromItsPathOnThisPlatform()
         {
             string app = Path.Combine(Application.persistentDataPath, "app.sh");
-            System.IO.File.WriteAllText(app, "#!/bin/sh\ntouch \"$0.ran\"\n");
-            System.IO.File.SetUnixFileMode(app, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
-            m_Set.Add("OpenAnotherApp.m_WindowsAppPath=" + app);
-            Open();
+            File.WriteAllText(app, "#!/bin/sh\ntouch \"$0.ran\"\n");
+            File.SetUnixFileMode(app, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            OnFilesScreen("--set", "OpenAnotherApp.m_WindowsAppPath=" + app);
             UnityPlayerLoop.Click("OpenAnotherApp");
-            Assert.True(Until(() => System.IO.File.Exists(app + ".ran"), 10f));
-            Quit();
+            Assert.True(Until(() => File.Exists(app + ".ran"), 10f));
         }
 
         static CalraToFileController NewFile(string name, FileStates state, long size = 0, long downloaded = 0)

@@ -1,87 +1,24 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using CalraTo.App;
 using CalraTo.Data;
 using CalraTo.FileManagement;
-using CalraTo.FileManagement.CalraToFiles.Interfaces;
-using CalraTo.Http;
-using CalraTo.LocalizationManagement;
 using CalraTo.LogManagement;
 using CalraTo.LogManagement.Models;
 using CalraTo.MeetingsManagement.Models;
 using CalraTo.SettingsManagement;
-using CalraTo.UserManagement;
-using DependencyInjectionFramework;
 using UnityEngine;
 using Xunit;
 
 namespace CalraTo.Tests
 {
-    // The app as the player starts it (CalraToApp runs Startup), on a fresh persistent data folder per test.
-    public abstract class LocalDataServices : IDisposable
-    {
-        readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-data-" + Guid.NewGuid().ToString("N"));
-
-        protected LocalDataServices() => Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
-
-        public virtual void Dispose()
-        {
-            Stop();
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-            Directory.Delete(m_Folder, true);
-        }
-
-        protected static T Get<T>() => DependencyInjectionService.GetService<T>();
-
-        // Boots the player on the test's thread, so the services' awaits resume in its frames: CalraToApp and the given roots.
-        protected static void Start(params string[] roots) => Start(null, null, roots);
-
-        protected static void Start(IList<KeyValuePair<string, string[]>> scenes, IDictionary<string, string[]> with, params string[] roots)
-        {
-            DependencyInjectionService.DestroyAllServices();
-            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp" }.Concat(roots).ToArray(), scenes, with);
-            Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>()?.IsInitialized() == true && CalraToApp.AppSettings != null, 10));
-        }
-
-        // The app's start-up is over once it has taken the server's newer texts (its last request at start, made when online).
-        internal static void WaitForTheServersTexts(CalraToServer.ServerHost server)
-        {
-            var version = server.State.Localizations.First(x => (string)x["RowKey"] == "languageVersion")["English"].ToString();
-            Assert.True(UnityPlayerLoop.RunUntil(() => !Get<IHttpService>().IsOnline || Get<ILocalizationController>().GetLocalizationText("languageVersion") == version, 10));
-        }
-
-        // Quits as the app does once a store sync under way is over (its work would go on in the next test's frames): downloads
-        // and sync timer stopped (a finished download moved in place), then CalraToApp's OnDestroy (settings saved, services disposed).
-        internal static void Stop()
-        {
-            if (!CalraToApp.Instance) { UnityPlayerLoop.Shutdown(); return; }
-            UnityPlayerLoop.RunUntil(() => Get<IUserManager>()?.ActiveUser == null || Get<ICalraToFileManager>()?.IsSyncing() != true, 10);
-            var stopped = CalraToApp.Instance.StopAppActivity();
-            Assert.True(UnityPlayerLoop.RunUntil(() => stopped.IsCompleted, 10));
-            UnityPlayerLoop.RunFrames(20);
-            bool done = false;
-            CalraToApp.Instance.OnDestroyCompleted += () => done = true;
-            UnityPlayerLoop.Shutdown();
-            Assert.True(UnityPlayerLoop.RunUntil(() => done, 10));
-        }
-
-        protected static T Wait<T>(Task<T> task)
-        {
-            Assert.True(UnityPlayerLoop.RunUntil(() => task.IsCompleted, 10));
-            return task.Result;
-        }
-
-        protected static void Wait(Task task) => Assert.True(UnityPlayerLoop.RunUntil(() => task.IsCompleted, 10));
-
-        protected static string DbPath => Path.Combine(PathManager.GetOfflineFolderPath(), "CalraToDb.db");
-    }
-
+    // The local data services as Startup joins them, on the app as the player starts it.
     [Collection("PlayerLoop")]
     public class LocalDataTests : LocalDataServices
     {
+        static string DbPath => Path.Combine(PathManager.GetOfflineFolderPath(), "CalraToDb.db");
+
         [Fact]
         public void DatabaseIsCreatedOnFirstStartAndReopenedWithItsData()
         {
@@ -139,12 +76,11 @@ namespace CalraTo.Tests
         public void TextsLoadInTheChosenLanguageAndSwitchWithTheLanguageSetting()
         {
             Start();
-            var texts = Get<ILocalizationController>();
-            Assert.Equal("Synchronized", texts.GetLocalizationText("txt_sync_completed"));
-            Assert.Equal("", texts.GetLocalizationText("txt_no_such_key"));
+            Assert.Equal("Synchronized", Local("txt_sync_completed"));
+            Assert.Equal("", Local("txt_no_such_key"));
 
             Get<ISettingsController>().UpdateSetting("languageIso", "cs-CZ");
-            Assert.True(UnityPlayerLoop.RunUntil(() => texts.GetLocalizationText("txt_sync_completed") == "Synchronizováno", 10));
+            Assert.True(Until(() => Local("txt_sync_completed") == "Synchronizováno", 10));
         }
 
         [Fact]
@@ -155,7 +91,7 @@ namespace CalraTo.Tests
             File.WriteAllText(Path.Combine(PathManager.GetOfflineFolderPath(), "localizations.json"),
                 "[{\"RowKey\":\"languageVersion\",\"Czech\":\"0\",\"English\":\"0\"},{\"RowKey\":\"txt_sync_completed\",\"Czech\":\"x\",\"English\":\"old\"}]");
             Start();
-            Assert.Equal("Synchronized", Get<ILocalizationController>().GetLocalizationText("txt_sync_completed"));
+            Assert.Equal("Synchronized", Local("txt_sync_completed"));
         }
 
         [Fact]
@@ -166,13 +102,13 @@ namespace CalraTo.Tests
             string added = null;
             logs.OnLogAdded += (s, e) => added = e.Log.Message;
             Debug.LogWarning("disk almost full");
-            Assert.True(UnityPlayerLoop.RunUntil(() => added == "disk almost full", 10));
+            Assert.True(Until(() => added == "disk almost full", 10));
             var old = new LogModel { EventDate = DateTime.UtcNow.AddDays(-30), LogTypeStr = "Log", Message = "last month" };
             Wait(Get<CalraToDbContext>().InserLogEntryAsync(old));
             Assert.Contains(logs.GetAllLogs(), l => l.Message == "last month");
 
             logs.DeleteOldLogsFromDB();
-            Assert.True(UnityPlayerLoop.RunUntil(() => logs.GetAllLogs().All(l => l.Message != "last month"), 10));
+            Assert.True(Until(() => logs.GetAllLogs().All(l => l.Message != "last month"), 10));
             Assert.Equal("Warning", logs.GetAllLogs().Single(l => l.Message == "disk almost full").LogTypeStr);
         }
     }

@@ -1,10 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using CalraTo.Data;
-using CalraTo.LocalizationManagement;
 using CalraTo.SettingsManagement;
-using DependencyInjectionFramework;
-using UnityEngine;
 using Xunit;
 
 namespace CalraTo.Tests
@@ -25,9 +22,9 @@ namespace CalraTo.Tests
             settings.UpdateSetting("textures-number", "50");
             settings.UpdateSetting("languageIso", "cs-CZ");
             Assert.Equal("cs-CZ", changedTo);
-            Assert.True(UnityPlayerLoop.RunUntil(() => Get<ILocalizationController>().GetLocalizationText("txt_sync_completed") == "Synchronizováno", 10));
+            Assert.True(Until(() => Local("txt_sync_completed") == "Synchronizováno", 10));
             // The updates are written in the background: both are in the database before the app stops.
-            Assert.True(UnityPlayerLoop.RunUntil(() => Task.Run(Get<CalraToDbContext>().GetSettingsAsync).Result
+            Assert.True(Until(() => Task.Run(Get<CalraToDbContext>().GetSettingsAsync).Result
                 .Count(x => x.SettingId == "languageIso" && x.SettingValue == "cs-CZ" || x.SettingId == "textures-number" && x.SettingValue == "50") == 2, 10));
             Stop();
 
@@ -35,7 +32,7 @@ namespace CalraTo.Tests
             settings = Get<ISettingsController>();
             Assert.Equal(50, settings.GetSetting("textures-number").GetInt());
             Assert.Equal("cs-CZ", settings.GetSetting("languageIso").GetString());
-            Assert.Equal("Synchronizováno", Get<ILocalizationController>().GetLocalizationText("txt_sync_completed"));
+            Assert.Equal("Synchronizováno", Local("txt_sync_completed"));
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,33 +5,23 @@ using Xunit;
 
 namespace CalraTo.Tests
 {
+    // The first scene (InitApp, the version gate) before scene 1, the login screen.
     [Collection("PlayerLoop")]
-    public class VersionGateTests
+    public class VersionGateTests : LocalDataServices
     {
         [Theory]
         [InlineData("2.1.30", false)]
         [InlineData("2.1.31", true)]
         public void InitAppKeepsDataOnlyFromACompatibleVersion(string savedVersion, bool kept)
         {
-            string dataPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            string offline = Path.Combine(dataPath, "CalraTo", "Offline");
+            string offline = Path.Combine(m_Folder, "CalraTo", "Offline");
             Directory.CreateDirectory(Path.Combine(offline, "7"));
             File.WriteAllText(Path.Combine(offline, "app.version"), "{\"Version\":\"" + savedVersion + "\"}");
             File.WriteAllText(Path.Combine(offline, "7", "store.json"), "{}");
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
-            try
-            {
-                UnityPlayerLoop.Boot(typeof(InitApp).Assembly, new[] { "InitApp" }, new[] { new KeyValuePair<string, string[]>("Home", new string[0]) });
-                Assert.True(UnityPlayerLoop.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 10));
-                Assert.Equal(kept, File.Exists(Path.Combine(offline, "7", "store.json")));
-                Assert.Equal("{\"Version\":\"" + Application.version + "\"}", File.ReadAllText(Path.Combine(offline, "app.version")));
-            }
-            finally
-            {
-                UnityPlayerLoop.Shutdown();
-                Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-                Directory.Delete(dataPath, true);
-            }
+            Boot("InitApp");
+            Assert.True(Until(() => SceneManager.GetActiveScene().buildIndex == 1, 10));
+            Assert.Equal(kept, File.Exists(Path.Combine(offline, "7", "store.json")));
+            Assert.Equal("{\"Version\":\"" + Application.version + "\"}", File.ReadAllText(Path.Combine(offline, "app.version")));
         }
     }
 }

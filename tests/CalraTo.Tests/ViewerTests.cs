@@ -3,23 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using CalraTo.App;
 using CalraTo.Data;
-using CalraTo.DownloadManagement;
-using CalraTo.FileManagement.CalraToFiles.Controllers;
 using CalraTo.FileManagement.CalraToFiles.Enums;
-using CalraTo.FileManagement.CalraToFiles.Interfaces;
-using CalraTo.LocalizationManagement;
 using CalraTo.MeetingsManagement;
 using CalraTo.SettingsManagement;
 using CalraTo.Shared;
-using CalraTo.UserManagement;
 using CalraTo.Viewer.Managers;
 using CalraTo.Viewer.Presentation;
-using CalraTo.Viewer.Presentation.Behaviours;
-using CalraTo.Viewer.Presentation.Slides;
-using CalraToServer;
-using DependencyInjectionFramework;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -29,129 +19,42 @@ namespace CalraTo.Tests
     // The viewer run from the files screen as the player shows it (a presentation tile's run button), signed in against the
     // server stand-in; scene "PresentationViewer" and its prefabs as the README's player command line gives them.
     [Collection("PlayerLoop")]
-    public class ViewerTests : IDisposable
+    public class ViewerTests : LocalDataServices
     {
-        static readonly KeyValuePair<string, string[]>[] s_Scenes =
-        {
-            new KeyValuePair<string, string[]>("LoginScreen", new[] { "LoginView" }),
-            new KeyValuePair<string, string[]>("HomeScreen", new[] { "UserMenuView" }),
-            new KeyValuePair<string, string[]>("FilesScreen", new[] { "CurrentFolderView", "StatusBarView", "RenroRix" }),
-            new KeyValuePair<string, string[]>("PresentationViewer", new[] { "ScreenFader", "FadeOutOnEnabled", "PresentationBehaviour", "PresentationInputSystem", "ToolBoxManager", "SlideAssetPoolingSystem", "PresentationConvertorView" }),
-        };
-        static readonly Dictionary<string, string[]> s_With = new Dictionary<string, string[]>
-        {
-            ["CurrentFolderView/m_FileGridPrefab"] = new[] { "CalraToFileView" },
-            ["CurrentFolderView/m_FileRowPrefab"] = new[] { "CalraToFileView" },
-            ["CurrentFolderView/m_UpToParentGridPrefab"] = new[] { "Button", "UpToParentView" },
-            ["CurrentFolderView/m_UpToParentRowPrefab"] = new[] { "Button", "UpToParentView" },
-            ["StatusBarView/m_SearchView/m_FilePrefab"] = new[] { "CalraToFileView" },
-            ["StatusBarView/m_SearchView/m_RowLayoutFilePrefab"] = new[] { "CalraToFileView" },
-            ["CurrentFolderView/m_FilesGridContent"] = new[] { "ContentSizeFitter" },
-            ["CurrentFolderView/m_FilesRowContent"] = new[] { "ContentSizeFitter" },
-            ["StatusBarView/m_SyncInfoObject"] = new[] { "CalraToSyncInfoView" },
-            ["StatusBarView/m_BtnSearch"] = new[] { "Image" },
-            ["StatusBarView/m_BtnToggleLayout"] = new[] { "Image" },
-            ["StatusBarView/m_SearchView/m_BtnClearSearch"] = new[] { "Image" },
-            ["StatusBarView/m_SearchView/m_BtnCloseSearch"] = new[] { "Image" },
-            ["StatusBarView/m_SearchView/m_InputSearchField"] = new[] { "Text" },
-            ["StatusBarView"] = new[] { "Image" },
-            ["PresentationBehaviour/m_SlideCanvas"] = new[] { "CanvasScaler" },
-            ["PresentationBehaviour/m_SlidePrefab"] = new[] { "Slide" },
-            ["PresentationBehaviour/m_UIManager/m_ThumbnailsView/m_ThumbnailPrefab"] = new[] { "SlideThumbnailView", "RawImage" },
-            ["SlideAssetPoolingSystem/m_ObjectPrefab"] = new[] { "RawImage", "InputToolBox", "BoxCollider" },
-        };
-        static readonly string[] s_Set =
-        {
-            "StatusBarView/m_SearchView.m_FilesHolder=CurrentFolderView/m_FilesGridContent",
-            "StatusBarView/m_SearchView.m_RowLayoutFilesHolder=CurrentFolderView/m_FilesRowContent",
-            "StatusBarView/m_SearchView/m_InputSearchField.m_TextComponent=StatusBarView/m_SearchView/m_InputSearchField",
-            "CurrentFolderView.m_BtnEndMeeting=StatusBarView/m_BtnEndMeeting",
-            "CurrentFolderView/m_EndMeetingDialog.m_IsActive=0",
-            "PresentationConvertorView/m_UI.m_IsActive=0",
-            "SlideAssetPoolingSystem/m_ObjectPrefab.DefaultToolBox=",
-        };
-        const string Grid = "CurrentFolderView/m_FilesGridContent/";
-        const string Slides = "PresentationBehaviour/m_SlideParent/";
         const string UI = "PresentationBehaviour/m_UIManager/";
 
-        readonly string m_Folder = Path.Combine(Path.GetTempPath(), "calrato-viewer-" + Guid.NewGuid().ToString("N"));
-        readonly ServerHost m_Server;
+        public ViewerTests() : base(true) { }
 
-        public ViewerTests()
+        // Signed in, on the files screen, the Sales folder opened once its presentations are downloaded.
+        static void InSales()
         {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Folder);
-            m_Server = Task.Run(() => ServerHost.StartAsync(Environment.GetEnvironmentVariable("CALRATO_SERVER_URL"), ServerHost.DefaultDataFolder)).Result;
-        }
-
-        public void Dispose()
-        {
-            if (CalraToApp.Instance)
-            {
-                var stopped = CalraToApp.Instance.StopAppActivity();
-                UnityPlayerLoop.RunUntil(() => stopped.IsCompleted, 10f);
-                bool done = false;
-                CalraToApp.Instance.OnDestroyCompleted += () => done = true;
-                UnityPlayerLoop.Shutdown();
-                UnityPlayerLoop.RunUntil(() => done, 10f);
-            }
-            ResetSingletons();
-            Task.Run(() => m_Server.DisposeAsync().AsTask()).Wait();
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-            Directory.Delete(m_Folder, true);
-        }
-
-        // As a new start of the player: the singletons' statics as the scripts' domain is loaded again.
-        internal static void ResetSingletons()
-        {
-            foreach (var type in typeof(CalraToApp).Assembly.GetTypes())
-                for (var t = type.BaseType; t != null; t = t.BaseType)
-                    if (t.IsGenericType && !t.ContainsGenericParameters && t.GetGenericTypeDefinition() == typeof(Singleton<>))
-                        foreach (var name in new[] { "isQuit", "instance" })
-                            t.GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, name == "isQuit" ? (object)false : null);
-        }
-
-        static T Service<T>() => DependencyInjectionService.GetService<T>();
-
-        // Signs in through the login view, starts a meeting (the way to the files screen) and opens the Sales folder once its
-        // presentations are downloaded.
-        static void Start()
-        {
-            DependencyInjectionService.DestroyAllServices();
-            UnityPlayerLoop.Boot(typeof(CalraToApp).Assembly, new[] { "CalraToApp", "LoginView" }, s_Scenes, s_With, s_Set);
-            Assert.True(UnityPlayerLoop.RunUntil(() => Service<ILocalizationController>()?.IsInitialized() == true, 10f));
-            UnityPlayerLoop.TypeText("LoginView/m_UsernameInput", "anna@calrato.example");
-            UnityPlayerLoop.TypeText("LoginView/m_PasswordInput", "Anna-2026");
-            UnityPlayerLoop.Click("LoginView/m_LoginButton");
-            Assert.True(UnityPlayerLoop.RunUntil(() => Find("UserMenuView") != null && Service<ICalraToFileManager>().RootFolder != null, 20f));
-            Service<IMeetingsController>().StartMeeting();
-            Assert.True(UnityPlayerLoop.RunUntil(() => Find(Grid + "Price List.pdf") != null, 20f));
+            OnFilesScreen();
             Click(Grid + "Sales/m_BtnRunPresentation");
-            Assert.True(UnityPlayerLoop.RunUntil(() => Find(Grid + "Viewer Tour.pptx") != null
-                && new[] { "Viewer Tour.pptx", "Product Overview.pptx" }.All(x => File(x).Model.FileState.Value == FileStates.COMPLETED), 60f));
+            Assert.True(Until(() => Find(Grid + "Viewer Tour.pptx") != null
+                && new[] { "Viewer Tour.pptx", "Product Overview.pptx" }.All(x => StoreFile(x).Model.FileState.Value == FileStates.COMPLETED), 60f));
         }
-
-        static CalraToFileController File(string name) => (CalraToFileController)Service<ICalraToFileManager>()
-            .GetAllFilesUnderFolder(Service<ICalraToFileManager>().RootFolder).Single(x => x.Model.Name == name);
-
-        static SlideManager SlideManager => Singleton<PresentationControlsBehaviour>.Instance.SlideManager;
 
         // Runs the presentation from its tile and waits for the viewer to show its first slide.
         static void Run(string name)
         {
             Click(Grid + name + "/m_BtnRunPresentation");
-            Assert.True(UnityPlayerLoop.RunUntil(() => Find("PresentationBehaviour") != null && SlideManager?.ActualSlideID == 1
-                && !Find("PresentationBehaviour/m_LoadingManager/m_UI").activeSelf, 20f));
-            UnityPlayerLoop.RunFrames(5);
+            FirstSlide();
         }
 
-        static GameObject Find(string path) => UnityPlayerLoop.Find(path);
+        static void Shown(int slide) => Assert.True(Until(() => SlideManager.ActualSlideID == slide, 10f));
 
-        static void Shown(int slide) => Assert.True(UnityPlayerLoop.RunUntil(() => SlideManager.ActualSlideID == slide, 10f));
+        static void Key(KeyCode key)
+        {
+            UnityPlayerLoop.Key(key);
+            UnityPlayerLoop.RunFrames(3);
+        }
+
+        static bool Prepared(int slide) => SlideManager.GetIsSlidePrepared(slide);
 
         [Fact]
         public void PresentationRunFromItsTileShowsItsFirstSlidePlacedFromTheAtlases()
         {
-            Start();
+            InSales();
             Run("Viewer Tour.pptx");
 
             var slide = Find(Slides + "slide1");
@@ -167,35 +70,17 @@ namespace CalraTo.Tests
             Assert.Equal(1f, Find("PresentationBehaviour/m_LoadingManager/m_LoadingImage").GetComponent<Image>().fillAmount, 1);
         }
 
-        static void Click(string path)
-        {
-            Assert.True(UnityPlayerLoop.Click(path));
-            UnityPlayerLoop.RunFrames(3);
-        }
-
-        static void Key(KeyCode key)
-        {
-            UnityPlayerLoop.Key(key);
-            UnityPlayerLoop.RunFrames(3);
-        }
-
-        static bool Prepared(int slide) => SlideManager.GetIsSlidePrepared(slide);
-
         [Fact]
         public void PresentationWhoseFolderIsMissingReportsTheError()
         {
-            Start();
-            var file = File("Viewer Tour.pptx");
+            InSales();
+            var file = StoreFile("Viewer Tour.pptx");
             Directory.Delete(Path.Combine(file.FileModel.Path, file.GetAivName()), true);
-            var errors = new List<string>();
-            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
-            Application.logMessageReceived += log;
-            try
+            var errors = Logged(() =>
             {
                 Click(Grid + "Viewer Tour.pptx/m_BtnRunPresentation");
                 UnityPlayerLoop.RunFrames(10);
-            }
-            finally { Application.logMessageReceived -= log; }
+            }, LogType.Error);
 
             Assert.Contains("PRESENTATION VIEWER INIT ERROR: PRESENTATION_NOT_FOUND", errors);
             Assert.Null(Find("PresentationBehaviour"));
@@ -205,17 +90,17 @@ namespace CalraTo.Tests
         [Fact]
         public void OldSingleFilePresentationIsSplitFirstUnderTheConvertingOverlay()
         {
-            Start();
+            InSales();
             bool overlayShown = false;
             EventHandler began = (sender, e) => overlayShown = Find("PresentationConvertorView/m_UI").activeSelf;
             Assert.True(UnityPlayerLoop.Click(Grid + "Product Overview.pptx/m_BtnRunPresentation"));
-            Assert.True(UnityPlayerLoop.RunUntil(() => Find("PresentationConvertorView") != null, 10f));
+            Assert.True(Until(() => Find("PresentationConvertorView") != null, 10f));
             PresentationManager.OnPresentationConvertBegan += began;
-            try { Assert.True(UnityPlayerLoop.RunUntil(() => SlideManager?.ActualSlideID == 1, 20f)); }
+            try { Assert.True(Until(() => SlideManager?.ActualSlideID == 1, 20f)); }
             finally { PresentationManager.OnPresentationConvertBegan -= began; }
 
             var folder = Common.CurrentPresentationPath;
-            Assert.True(System.IO.File.Exists(Path.Combine(folder, "NewPresentation.json")));
+            Assert.True(File.Exists(Path.Combine(folder, "NewPresentation.json")));
             Assert.Equal(3, Directory.GetFiles(folder, "NewPresentation-*.json").Length);
             Assert.True(overlayShown);
             Assert.False(Find("PresentationConvertorView/m_UI").activeSelf);
@@ -226,7 +111,7 @@ namespace CalraTo.Tests
         [Fact]
         public void SlidesAreReachedThroughThumbnailsArrowsAndKeysWithTheirNeighboursPrepared()
         {
-            Start();
+            InSales();
             Run("Viewer Tour.pptx");
             Assert.True(Prepared(2));
             Assert.False(Find(UI + "m_ThumbnailsView/m_ThumbnailsParent").activeSelf);
@@ -253,11 +138,11 @@ namespace CalraTo.Tests
         [Fact]
         public void SlideShownAgainComesBackAsItWasLeft()
         {
-            Start();
+            InSales();
             Run("Viewer Tour.pptx");
             Assert.False(Find(Slides + "slide1/Detail").activeSelf);
             Click(Slides + "slide1/Title");
-            Assert.True(UnityPlayerLoop.RunUntil(() => Find(Slides + "slide1/Detail").activeSelf, 5f));
+            Assert.True(Until(() => Find(Slides + "slide1/Detail").activeSelf, 5f));
 
             Key(KeyCode.RightArrow);
             Key(KeyCode.RightArrow);
@@ -273,24 +158,24 @@ namespace CalraTo.Tests
         [Fact]
         public void EachSlideViewIsRecordedInTheMeetingStatistics()
         {
-            Start();
+            InSales();
             Run("Viewer Tour.pptx");
             Key(KeyCode.RightArrow);
             Shown(2);
             Key(KeyCode.RightArrow);
             Shown(3);
 
-            var meeting = Service<IMeetingStatisticsController>().ActivePresentationMeeting;
+            var meeting = Get<IMeetingStatisticsController>().ActivePresentationMeeting;
             Assert.Equal(120, meeting.IdContentMetadata);
             // The statistics are stored as they come: read until the third is there.
             int[] recorded = null;
             Task<List<CalraTo.Data.Models.Data.PresentationMeetingsStatisticsDataModel>> read = null;
-            Assert.True(UnityPlayerLoop.RunUntil(() =>
+            Assert.True(Until(() =>
             {
                 if (read?.IsCompleted == true)
                     recorded = read.Result.Where(x => x.Action == PresentationStatisticsActionsEnum.GoToSlide).Select(x => x.SlideNumber).ToArray();
                 if (read == null || read.IsCompleted)
-                    read = Task.Run(() => Service<CalraToDbContext>().GetPresentationMeetingStatisticsAsync(meeting.LocalDbId));
+                    read = Task.Run(() => Get<CalraToDbContext>().GetPresentationMeetingStatisticsAsync(meeting.LocalDbId));
                 return recorded?.Length == 3;
             }, 10f));
             Assert.Equal(new[] { 1, 2, 3 }, recorded);
@@ -299,7 +184,7 @@ namespace CalraTo.Tests
         [Fact]
         public void SlideLinkOpensAnotherPresentation()
         {
-            Start();
+            InSales();
             Run("Viewer Tour.pptx");
             Key(KeyCode.RightArrow);
             Key(KeyCode.RightArrow);
@@ -307,17 +192,17 @@ namespace CalraTo.Tests
             var first = SlideManager;
 
             Click(Slides + "slide3/OpenOverview");
-            Assert.True(UnityPlayerLoop.RunUntil(() => SlideManager != first && SlideManager?.ActualSlideID == 1, 20f));
+            Assert.True(Until(() => SlideManager != first && SlideManager?.ActualSlideID == 1, 20f));
             Assert.Equal(101, Common.SelectedPresentationId);
             Assert.Equal(new Vector2(1280, 720), SlideManager.SlideSize);
-            Assert.Equal(101, Service<IMeetingStatisticsController>().ActivePresentationMeeting.IdContentMetadata);
-            Assert.Contains(Service<IMeetingStatisticsController>().PresentationMeetings.Cast<CalraTo.MeetingsManagement.Models.PresentationMeeting>(), x => x.IdContentMetadata == 120);
+            Assert.Equal(101, Get<IMeetingStatisticsController>().ActivePresentationMeeting.IdContentMetadata);
+            Assert.Contains(Get<IMeetingStatisticsController>().PresentationMeetings.Cast<CalraTo.MeetingsManagement.Models.PresentationMeeting>(), x => x.IdContentMetadata == 120);
         }
 
         [Fact]
         public void ThreeDContentOfASlideIsShownWithItsSlide()
         {
-            Start();
+            InSales();
             Run("Viewer Tour.pptx");
             var turbine = Find("PresentationBehaviour/m_AssetBundlesParent/Turbine");
             Assert.False(turbine.activeSelf);
@@ -334,25 +219,25 @@ namespace CalraTo.Tests
         [Fact]
         public void ThreeDContentOpensAnotherPresentation()
         {
-            Start();
+            InSales();
             Run("Viewer Tour.pptx");
             Key(KeyCode.RightArrow);
             Shown(2);
             var first = SlideManager;
 
             Click("PresentationBehaviour/m_AssetBundlesParent/Turbine/OpenOverview");
-            Assert.True(UnityPlayerLoop.RunUntil(() => SlideManager != first && SlideManager?.ActualSlideID == 1, 20f));
+            Assert.True(Until(() => SlideManager != first && SlideManager?.ActualSlideID == 1, 20f));
             Assert.Equal(101, Common.SelectedPresentationId);
-            Assert.Equal(101, Service<IMeetingStatisticsController>().ActivePresentationMeeting.IdContentMetadata);
-            Assert.Contains(Service<IMeetingStatisticsController>().PresentationMeetings.Cast<CalraTo.MeetingsManagement.Models.PresentationMeeting>(), x => x.IdContentMetadata == 120);
+            Assert.Equal(101, Get<IMeetingStatisticsController>().ActivePresentationMeeting.IdContentMetadata);
+            Assert.Contains(Get<IMeetingStatisticsController>().PresentationMeetings.Cast<CalraTo.MeetingsManagement.Models.PresentationMeeting>(), x => x.IdContentMetadata == 120);
         }
 
         [Fact]
         public void KioskModeKeepsTheViewerUntilThePinIsGiven()
         {
-            Start();
-            Service<ISettingsController>().UpdateSetting("kiosk-use-kiosk", "True");
-            Service<ISettingsController>().UpdateSetting("kiosk-pin", "2468");
+            InSales();
+            Get<ISettingsController>().UpdateSetting("kiosk-use-kiosk", "True");
+            Get<ISettingsController>().UpdateSetting("kiosk-pin", "2468");
             Run("Viewer Tour.pptx");
 
             Click(UI + "m_CloseButton");
@@ -365,28 +250,28 @@ namespace CalraTo.Tests
 
             UnityPlayerLoop.TypeText("PresentationBehaviour/m_KioskModeView/m_PinInput", "2468");
             Click("PresentationBehaviour/m_KioskModeView/m_ConfirmButton");
-            Assert.True(UnityPlayerLoop.RunUntil(() => Find("PresentationBehaviour") == null && Find("CurrentFolderView") != null, 10f));
+            Assert.True(Until(() => Find("PresentationBehaviour") == null && Find("CurrentFolderView") != null, 10f));
         }
 
         [Fact]
         public void LeavingTheViewerClosesTheMeetingWithWhatWasShownAndGoesBackToTheFiles()
         {
-            Start();
+            InSales();
             Run("Viewer Tour.pptx");
             var atlas = Find(Slides + "slide1/Title").GetComponent<RawImage>().mainTexture;
             Key(KeyCode.RightArrow);
             Shown(2);
 
             Click(UI + "m_CloseButton");
-            Assert.True(UnityPlayerLoop.RunUntil(() => Find("PresentationBehaviour") == null && Find("CurrentFolderView") != null, 10f));
-            Assert.Null(Service<IMeetingStatisticsController>().ActivePresentationMeeting);
+            Assert.True(Until(() => Find("PresentationBehaviour") == null && Find("CurrentFolderView") != null, 10f));
+            Assert.Null(Get<IMeetingStatisticsController>().ActivePresentationMeeting);
             Assert.False(atlas);
 
-            var meetings = Service<IMeetingsController>();
+            var meetings = Get<IMeetingsController>();
             var closed = meetings.CloseMeeting("Visit at Acme", "", "", "");
-            Assert.True(UnityPlayerLoop.RunUntil(() => closed.IsCompleted, 20f));
+            Assert.True(Until(() => closed.IsCompleted, 20f));
             var listed = meetings.GetMeetings(false, 10, 0);
-            Assert.True(UnityPlayerLoop.RunUntil(() => listed.IsCompleted, 20f));
+            Assert.True(Until(() => listed.IsCompleted, 20f));
             var shown = listed.Result.Single(x => x.Title == "Visit at Acme").PresentationMeetings.Single();
             Assert.Equal(120, shown.IdContentMetadata);
             Assert.Equal(new[] { PresentationStatisticsActionsEnum.GoToSlide, PresentationStatisticsActionsEnum.GoToSlide, PresentationStatisticsActionsEnum.CloseOrLeaveSlide },
