@@ -254,6 +254,25 @@ namespace CalraTo.Tests
         }
 
         [Fact]
+        public void ViewerLeftLongerThanTheAutoCloseSettingIsClosedWithItsMeetingOnResume()
+        {
+            InSales();
+            Run("Viewer Tour.pptx");
+
+            // 61 minutes in the background (the setting's 60 by default): the pause time the viewer noted is moved back rather than waited for.
+            UnityPlayerLoop.Pause(true);
+            var ui = Find("PresentationBehaviour/m_UIManager").GetComponent<UIManager>();
+            var pausedAt = typeof(UIManager).GetField("m_PausedTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            bool ShowsTour(System.Text.Json.Nodes.JsonObject meeting) =>
+                (meeting["PresentationMeetings"] as System.Text.Json.Nodes.JsonArray)?.Any(x => (int)x["IdContentMetadata"] == 120) == true;
+            var forced = ((DateTimeOffset?)pausedAt.GetValue(ui)).Value.AddMinutes(-61);
+            pausedAt.SetValue(ui, forced);
+            UnityPlayerLoop.Pause(false);
+            Assert.True(Until(() => Find("PresentationBehaviour") == null && m_Server.State.Meetings.Any(ShowsTour), 20f));
+            Assert.Equal(forced.ToUnixTimeSeconds(), DateTimeOffset.Parse((string)m_Server.State.Meetings.Single(ShowsTour)["End"]).ToUnixTimeSeconds());
+        }
+
+        [Fact]
         public void LeavingTheViewerClosesTheMeetingWithWhatWasShownAndGoesBackToTheFiles()
         {
             InSales();
