@@ -4,7 +4,8 @@ namespace UnityEngine
     public static class Time
     {
         private static float s_LevelLoadTime;
-        public static float time { get; private set; }
+        private static double s_Time; // kept in double: a float sum drops the short frames of a long run
+        public static float time => (float)s_Time;
         public static float deltaTime { get; private set; }
         internal const float maximumDeltaTime = 0.3333333f;
         internal static int frameCount { get; private set; }
@@ -14,7 +15,7 @@ namespace UnityEngine
         internal static void Advance(float realDelta)
         {
             deltaTime = realDelta;
-            time += deltaTime;
+            s_Time += deltaTime;
             frameCount++;
         }
         internal static void LevelLoaded() => s_LevelLoadTime = time;
