@@ -148,7 +148,6 @@ namespace UnityEngine
             {
                 case null: case string _: case ValueType _: return v;
                 case Object o: return map.TryGetValue(o, out var m) ? m : o;
-                case Events.UnityEventBase e: { var ev = NewInstance(e.GetType()); CopyFields(e, ev, map); return ev; } // persistent calls only
                 case Array a:
                     var arr = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
                     for (int i = 0; i < a.Length; i++) arr.SetValue(CopyValue(a.GetValue(i), map), i);

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: rays and Physics.Raycast. No projection is set up (world coordinates stand for screen
 // points): a ray hits the enabled box colliders of active objects whose box, seen along the ray, holds its origin.
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -19,16 +18,15 @@ namespace UnityEngine
         {
             hitInfo = default;
             BoxCollider best = null;
-            foreach (var go in GameObject.s_All.Where(g => g.activeInHierarchy).ToArray())
-                foreach (var box in go.GetComponents<BoxCollider>())
-                {
-                    if (!box.enabled) continue;
-                    var t = box.transform;
-                    Vector3 c = t.position, half = Vector3.Scale(t.lossyScale, box.size) * 0.5f;
-                    if (System.Math.Abs(ray.origin.x - c.x) > System.Math.Abs(half.x) || System.Math.Abs(ray.origin.y - c.y) > System.Math.Abs(half.y)) continue;
-                    if (c.z - ray.origin.z > maxDistance) continue;
-                    if (best == null || c.z <= best.transform.position.z) best = box;
-                }
+            foreach (var box in Object.FindObjectsOfType<BoxCollider>())
+            {
+                if (!box.enabled) continue;
+                var t = box.transform;
+                Vector3 c = t.position, half = Vector3.Scale(t.lossyScale, box.size) * 0.5f;
+                if (System.Math.Abs(ray.origin.x - c.x) > System.Math.Abs(half.x) || System.Math.Abs(ray.origin.y - c.y) > System.Math.Abs(half.y)) continue;
+                if (c.z - ray.origin.z > maxDistance) continue;
+                if (best == null || c.z <= best.transform.position.z) best = box;
+            }
             if (best == null) return false;
             hitInfo = new RaycastHit { collider = best };
             return true;

@@ -39,7 +39,7 @@ namespace UnityEngine
             var handlers = go == null ? new IPointerClickHandler[0] : go.GetComponents<IPointerClickHandler>();
             if (handlers.Length == 0 && go != null && go.activeInHierarchy && go.GetComponent<Collider>() != null)
             {
-                Input.ClickAt(Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position);
+                Input.ClickAt(ScreenPointOf(go));
                 foreach (var mb in go.GetComponents<MonoBehaviour>()) if (mb.m_Live) { mb.Call("OnMouseDown"); mb.Call("OnMouseUp"); }
                 return true;
             }
@@ -50,12 +50,15 @@ namespace UnityEngine
             return true;
         }
 
+        // Where an object of the world stands on the screen.
+        static Vector3 ScreenPointOf(GameObject go) => Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position;
+
         // The mouse pressed on an object of the world, moved by (dx, dy) screen points over a few frames and released.
         public static bool Drag(string path, float dx, float dy)
         {
             var go = Find(path);
             if (go == null || !go.activeInHierarchy) { Debug.LogWarning($"Nothing active to drag at '{path}'."); return false; }
-            var from = Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position;
+            var from = ScreenPointOf(go);
             Input.DragAt(from, from + new Vector3(dx, dy, 0), 5);
             return true;
         }
@@ -65,7 +68,7 @@ namespace UnityEngine
         {
             var go = Find(path);
             if (go == null || !go.activeInHierarchy) { Debug.LogWarning($"Nothing active to hover at '{path}'."); return false; }
-            Input.MoveTo(Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position);
+            Input.MoveTo(ScreenPointOf(go));
             return true;
         }
 

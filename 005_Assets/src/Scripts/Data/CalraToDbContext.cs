@@ -204,6 +204,18 @@ namespace CalraTo.Data
             });
         }
 
+        // The rows that match, read under the lock (a TableQuery runs as it is read, after GetTableAsync has let the lock go).
+        public async Task<List<T>> GetTableAsync<T>(Expression<Func<T, bool>> predicate) where T : new()
+        {
+            return await Task.Run(() =>
+            {
+                lock (m_ThreadLock)
+                {
+                    return Connection.Table<T>().Where(predicate).ToList();
+                }
+            });
+        }
+
         #endregion
 
         #region Destroy/reset database
@@ -956,13 +968,7 @@ namespace CalraTo.Data
 
         public async Task<List<PresentationMeetingDataModel>> GetPresentationMeetingDataAsync(int presentationMeetingLocalId)
         {
-            return await Task.Run(() =>
-            {
-                lock (m_ThreadLock) // the query runs as it is read: under the lock, so the database is not closed meanwhile
-                {
-                    return Connection.Table<PresentationMeetingDataModel>().Where(x => x.PresentationMeetingLocalId == presentationMeetingLocalId).ToList();
-                }
-            });
+            return await GetTableAsync<PresentationMeetingDataModel>(x => x.PresentationMeetingLocalId == presentationMeetingLocalId);
         }
 
         public async Task InsertPresentationMeetingDataAsync(PresentationMeetingDataModel dataModel)
@@ -997,8 +1003,7 @@ namespace CalraTo.Data
 
         public async Task<List<PresentationMeetingsStatisticsDataModel>> GetPresentationMeetingStatisticsAsync(int presentationMeetingLocalId)
         {
-            var data = await this.GetTableAsync<PresentationMeetingsStatisticsDataModel>();
-            return data.Where(x => x.PresentationMeetingLocalId == presentationMeetingLocalId).ToList();
+            return await GetTableAsync<PresentationMeetingsStatisticsDataModel>(x => x.PresentationMeetingLocalId == presentationMeetingLocalId);
         }
 
         public async Task InsertPresentationMeetingStatisticsAsync(PresentationMeetingsStatisticsDataModel dataModel)

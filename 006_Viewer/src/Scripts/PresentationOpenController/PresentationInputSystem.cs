@@ -17,6 +17,7 @@ namespace CalraTo.Viewer.Systems
         private GameObject m_HoveredGO;
         private GameObject m_SelectedGO;
         private Vector3 m_LastMousePosition;
+        private static readonly KeyCode[] s_KeyCodes = (KeyCode[])Enum.GetValues(typeof(KeyCode));
 
         void Awake()
         {
@@ -109,7 +110,7 @@ namespace CalraTo.Viewer.Systems
 
             if (m_SelectedGO != null)
             {
-                foreach (KeyCode key in Enum.GetValues(typeof(KeyCode)))
+                foreach (var key in s_KeyCodes)
                 {
                     if (Input.GetKeyDown(key))
                     {

@@ -85,8 +85,7 @@ public class RenroRix : BaseInjectingMonoBehaviour
             return;
         }
 
-        Common.CurrentPresentationPath = presentationViewerData.PresentationPath;
-        Common.SetCurrentPresentation(Common.CurrentPresentationPath, 
+        Common.SetCurrentPresentation(presentationViewerData.PresentationPath, 
                                       presentationViewerData.PresentationFileName, 
                                       presentationViewerData.PresentationID, 
                                       presentationViewerData.PresentationVersion);

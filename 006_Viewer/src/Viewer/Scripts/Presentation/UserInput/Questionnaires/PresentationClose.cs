@@ -10,11 +10,6 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
     /// </summary>
     public class PresentationClose : PresentationBehaviourControl
     {
-        public override void Click()
-        {
-            this.Click(false);
-        }
-
         public override void Click(bool autoClick)
         {
             if (!Singleton<PresentationControlsBehaviour>.Instance.SlideManager.Questionnaire.Validate())

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 namespace CalraTo.Viewer.Cameras
 {
     /// <summary>
-    /// The camera of the viewer's UI; the UI element under the pointer, if any.
+    /// The camera of the viewer's UI; the element under the pointer, if any (its caller tells a UI element by its layer).
     /// </summary>
     public class ViewerUICamera : MonoBehaviour
     {
@@ -13,7 +13,7 @@ namespace CalraTo.Viewer.Cameras
             get
             {
                 var selected = EventSystem.current?.currentSelectedGameObject;
-                if (selected == null || selected.layer != LayerMask.NameToLayer("UI"))
+                if (selected == null)
                 {
                     return null;
                 }
