@@ -61,11 +61,7 @@ namespace CalraTo.Tests
         [Fact]
         public void SettingsScreenKeepsChangesAndSwitchesTheLanguage()
         {
-            Start("LoginView");
-            SignIn(keepMe: true);
-            Opened("UserMenuView");
-            UnityPlayerLoop.Click("UserMenuView/m_BtnSettings");
-            Opened("GeneralSettingsView");
+            OpenSettings(true);
             var meetings = Find("GeneralSettingsView/m_DropCloseMeetings").GetComponent<Dropdown>();
             Assert.Equal("After 1 hour", meetings.options[meetings.value].text);
             UnityPlayerLoop.TypeText("GeneralSettingsView/m_InputKioskModePin", "2468");
@@ -147,17 +143,6 @@ namespace CalraTo.Tests
             Assert.Equal("", Get<ISettingsController>().GetSetting("kiosk-pin").GetString());
             SignIn();
             Opened("UserMenuView");
-        }
-
-        // The player ends: CalraToApp has quit and finished its OnDestroy (its start-up done first: the next start reads the texts it saved).
-        void Quits(Action quit)
-        {
-            WaitForTheServersTexts(m_Server);
-            bool done = false;
-            CalraToApp.Instance.OnDestroyCompleted += () => done = true;
-            quit();
-            Assert.True(Until(() => done, 10f));
-            Assert.True(UnityPlayerLoop.QuitRequested);
         }
 
         [Fact]

@@ -37,8 +37,7 @@ namespace CalraTo.Tests
         static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
         // A meeting uploaded to the server with the AR file among its presentations.
-        static bool ShowsArFile(System.Text.Json.Nodes.JsonObject meeting) =>
-            (meeting["PresentationMeetings"] as System.Text.Json.Nodes.JsonArray)?.Any(x => (int)x["IdContentMetadata"] == 140) == true;
+        static bool ShowsArFile(System.Text.Json.Nodes.JsonObject meeting) => Shows(meeting, 140);
 
         static GameObject Model => Find("AssetBundleHandler/CoffeeMachine(Clone)");
 
@@ -92,12 +91,8 @@ namespace CalraTo.Tests
         {
             OpenArFile();
 
-            // 61 minutes in the background (the setting's 60 by default): the pause time the viewer noted is moved back rather than waited for.
-            UnityPlayerLoop.Pause(true);
-            var pausedAt = typeof(ArViewerManager).GetField("m_PausedTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            var forced = ((DateTimeOffset)pausedAt.GetValue(ArViewerManager.Instance)).AddMinutes(-61);
-            pausedAt.SetValue(ArViewerManager.Instance, forced);
-            UnityPlayerLoop.Pause(false);
+            // 61 minutes in the background (the setting's 60 by default).
+            var forced = PausedFor(ArViewerManager.Instance, 61);
             Assert.True(Until(() => Scene == "HomeScreen" && m_Server.State.Meetings.Any(ShowsArFile), 10f));
             Assert.Null(UnityEngine.Object.FindObjectOfType<AutoCloseMeetingHandler>());
             Assert.Equal(forced.ToUnixTimeSeconds(), DateTimeOffset.Parse((string)m_Server.State.Meetings.Single(ShowsArFile)["End"]).ToUnixTimeSeconds());

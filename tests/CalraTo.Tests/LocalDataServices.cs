@@ -142,6 +142,32 @@ namespace CalraTo.Tests
             Assert.True(Until(() => done, 10));
         }
 
+        // The player ends: CalraToApp has quit and finished its OnDestroy (its start-up done first: the next start reads the texts it saved).
+        protected void Quits(Action quit)
+        {
+            WaitForTheServersTexts(m_Server);
+            bool done = false;
+            CalraToApp.Instance.OnDestroyCompleted += () => done = true;
+            quit();
+            Assert.True(Until(() => done, 10f));
+            Assert.True(UnityPlayerLoop.QuitRequested);
+        }
+
+        // The app in the background for the given minutes and back: the pause time its owner noted is moved back rather than waited for.
+        protected static DateTimeOffset PausedFor(object owner, int minutes)
+        {
+            UnityPlayerLoop.Pause(true);
+            var pausedAt = owner.GetType().GetField("m_PausedTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var paused = ((DateTimeOffset)pausedAt.GetValue(owner)).AddMinutes(-minutes);
+            pausedAt.SetValue(owner, paused);
+            UnityPlayerLoop.Pause(false);
+            return paused;
+        }
+
+        // A meeting uploaded to the server with the file of that id among its presentations.
+        protected static bool Shows(System.Text.Json.Nodes.JsonObject meeting, int id) =>
+            (meeting["PresentationMeetings"] as System.Text.Json.Nodes.JsonArray)?.Any(x => (int)x["IdContentMetadata"] == id) == true;
+
         protected static T Wait<T>(Task<T> task)
         {
             Assert.True(Until(() => task.IsCompleted));

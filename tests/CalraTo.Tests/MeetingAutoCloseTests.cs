@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using CalraTo.MeetingsManagement;
 using CalraTo.SceneManagement;
 using CalraTo.SettingsManagement;
@@ -28,12 +27,7 @@ namespace CalraTo.Tests
             Assert.True(meetings.IsPresentationMeetingCreated());
             Assert.Equal("FilesScreen", Get<ISceneManager>().GetActualScene());
 
-            // 31 minutes in the background: the pause time the meetings noted is moved back rather than waited for.
-            UnityPlayerLoop.Pause(true);
-            var pausedAt = typeof(MeetingsController).GetField("m_PausedTime", BindingFlags.Instance | BindingFlags.NonPublic);
-            var paused = ((DateTimeOffset)pausedAt.GetValue(meetings)).AddMinutes(-31);
-            pausedAt.SetValue(meetings, paused);
-            UnityPlayerLoop.Pause(false);
+            var paused = PausedFor(meetings, 31);
             Assert.True(Until(() => m_Server.State.Meetings.Any(x => (int)x["IdOwner"] == 1 && Math.Abs((DateTimeOffset.Parse(x["End"].ToString()) - paused).TotalSeconds) < 1), 20f));
             Assert.True(Until(() => Get<ISceneManager>().GetActualScene() == "HomeScreen", 10f));
             Assert.False(meetings.IsPresentationMeetingCreated());

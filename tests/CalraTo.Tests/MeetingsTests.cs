@@ -84,10 +84,7 @@ namespace CalraTo.Tests
             Get<IMeetingsController>().StartMeeting();
             ShowInTheOsApp("Price List.pdf");
             Assert.True(Until(() => Task.Run(() => Get<CalraToDbContext>().GetMeetinBackup()).Result != null, 10f));
-            bool done = false;
-            CalraToApp.Instance.OnDestroyCompleted += () => done = true;
-            CalraToApp.Instance.ExitApplication();
-            Assert.True(Until(() => done, 10f));
+            Quits(() => CalraToApp.Instance.ExitApplication());
 
             SignedIn();
             Assert.True(Until(() => m_Server.State.Meetings.Any(x => ((string)x["Description"])?.EndsWith("Recovered from backup.") == true), 20f));

@@ -124,8 +124,7 @@ namespace CalraTo.Tests
             Assert.False(Find("ValidationResultsWindow").activeSelf);
 
             Leave();
-            var closing = Get<IMeetingsController>().CloseMeeting("Trade fair", null, null, null);
-            Assert.True(Until(() => closing.IsCompleted, 20f));
+            Wait(Get<IMeetingsController>().CloseMeeting("Trade fair", null, null, null));
             Get<CalraTo.SceneManagement.ISceneManager>().LoadSceneAsync("HomeScreen"); // as the end-meeting form does
             Assert.True(Until(() => Find("CurrentFolderView") == null, 10f));
             var uploaded = m_Server.State.Meetings.Single(x => (string)x["Title"] == "Trade fair")["PresentationMeetings"][0];

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -144,14 +143,9 @@ namespace CalraTo.Tests
             Click(Slides + "slide1/Title");
             Assert.True(Until(() => Find(Slides + "slide1/Detail").activeSelf, 5f));
 
-            Key(KeyCode.RightArrow);
-            Key(KeyCode.RightArrow);
-            Shown(3);
+            GoTo(3);
             Assert.Null(Find(Slides + "slide1/Detail"));
-            Key(KeyCode.LeftArrow);
-            Key(KeyCode.LeftArrow);
-            Shown(1);
-            UnityPlayerLoop.RunFrames(5);
+            GoTo(1);
             Assert.True(Find(Slides + "slide1/Detail").activeSelf);
         }
 
@@ -160,25 +154,15 @@ namespace CalraTo.Tests
         {
             InSales();
             Run("Viewer Tour.pptx");
-            Key(KeyCode.RightArrow);
-            Shown(2);
-            Key(KeyCode.RightArrow);
-            Shown(3);
+            GoTo(3);
 
             var meeting = Get<IMeetingStatisticsController>().ActivePresentationMeeting;
             Assert.Equal(120, meeting.IdContentMetadata);
             // The statistics are stored as they come: read until the third is there.
-            int[] recorded = null;
-            Task<List<CalraTo.Data.Models.Data.PresentationMeetingsStatisticsDataModel>> read = null;
-            Assert.True(Until(() =>
-            {
-                if (read?.IsCompleted == true)
-                    recorded = read.Result.Where(x => x.Action == PresentationStatisticsActionsEnum.GoToSlide).Select(x => x.SlideNumber).ToArray();
-                if (read == null || read.IsCompleted)
-                    read = Task.Run(() => Get<CalraToDbContext>().GetPresentationMeetingStatisticsAsync(meeting.LocalDbId));
-                return recorded?.Length == 3;
-            }, 10f));
-            Assert.Equal(new[] { 1, 2, 3 }, recorded);
+            int[] Recorded() => Task.Run(() => Get<CalraToDbContext>().GetPresentationMeetingStatisticsAsync(meeting.LocalDbId)).Result
+                .Where(x => x.Action == PresentationStatisticsActionsEnum.GoToSlide).Select(x => x.SlideNumber).ToArray();
+            Assert.True(Until(() => Recorded().Length == 3, 10f));
+            Assert.Equal(new[] { 1, 2, 3 }, Recorded());
         }
 
         [Fact]
@@ -186,9 +170,7 @@ namespace CalraTo.Tests
         {
             InSales();
             Run("Viewer Tour.pptx");
-            Key(KeyCode.RightArrow);
-            Key(KeyCode.RightArrow);
-            Shown(3);
+            GoTo(3);
             var first = SlideManager;
 
             Click(Slides + "slide3/OpenOverview");
@@ -208,11 +190,9 @@ namespace CalraTo.Tests
             Assert.False(turbine.activeSelf);
             Assert.NotNull(Find("PresentationBehaviour/m_AssetBundlesParent/Turbine/Blades"));
 
-            Key(KeyCode.RightArrow);
-            Shown(2);
+            GoTo(2);
             Assert.True(turbine.activeSelf);
-            Key(KeyCode.RightArrow);
-            Shown(3);
+            GoTo(3);
             Assert.False(turbine.activeSelf);
         }
 
@@ -221,8 +201,7 @@ namespace CalraTo.Tests
         {
             InSales();
             Run("Viewer Tour.pptx");
-            Key(KeyCode.RightArrow);
-            Shown(2);
+            GoTo(2);
             var first = SlideManager;
 
             Click("PresentationBehaviour/m_AssetBundlesParent/Turbine/OpenOverview");
@@ -259,17 +238,10 @@ namespace CalraTo.Tests
             InSales();
             Run("Viewer Tour.pptx");
 
-            // 61 minutes in the background (the setting's 60 by default): the pause time the viewer noted is moved back rather than waited for.
-            UnityPlayerLoop.Pause(true);
-            var ui = Find("PresentationBehaviour/m_UIManager").GetComponent<UIManager>();
-            var pausedAt = typeof(UIManager).GetField("m_PausedTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            bool ShowsTour(System.Text.Json.Nodes.JsonObject meeting) =>
-                (meeting["PresentationMeetings"] as System.Text.Json.Nodes.JsonArray)?.Any(x => (int)x["IdContentMetadata"] == 120) == true;
-            var forced = ((DateTimeOffset?)pausedAt.GetValue(ui)).Value.AddMinutes(-61);
-            pausedAt.SetValue(ui, forced);
-            UnityPlayerLoop.Pause(false);
-            Assert.True(Until(() => Find("PresentationBehaviour") == null && m_Server.State.Meetings.Any(ShowsTour), 20f));
-            Assert.Equal(forced.ToUnixTimeSeconds(), DateTimeOffset.Parse((string)m_Server.State.Meetings.Single(ShowsTour)["End"]).ToUnixTimeSeconds());
+            // 61 minutes in the background (the setting's 60 by default).
+            var forced = PausedFor(Find("PresentationBehaviour/m_UIManager").GetComponent<UIManager>(), 61);
+            Assert.True(Until(() => Find("PresentationBehaviour") == null && m_Server.State.Meetings.Any(x => Shows(x, 120)), 20f));
+            Assert.Equal(forced.ToUnixTimeSeconds(), DateTimeOffset.Parse((string)m_Server.State.Meetings.Single(x => Shows(x, 120))["End"]).ToUnixTimeSeconds());
         }
 
         [Fact]
@@ -278,8 +250,7 @@ namespace CalraTo.Tests
             InSales();
             Run("Viewer Tour.pptx");
             var atlas = Find(Slides + "slide1/Title").GetComponent<RawImage>().mainTexture;
-            Key(KeyCode.RightArrow);
-            Shown(2);
+            GoTo(2);
 
             Click(UI + "m_CloseButton");
             Assert.True(Until(() => Find("PresentationBehaviour") == null && Find("CurrentFolderView") != null, 10f));
@@ -287,11 +258,8 @@ namespace CalraTo.Tests
             Assert.False(atlas);
 
             var meetings = Get<IMeetingsController>();
-            var closed = meetings.CloseMeeting("Visit at Acme", "", "", "");
-            Assert.True(Until(() => closed.IsCompleted, 20f));
-            var listed = meetings.GetMeetings(false, 10, 0);
-            Assert.True(Until(() => listed.IsCompleted, 20f));
-            var shown = listed.Result.Single(x => x.Title == "Visit at Acme").PresentationMeetings.Single();
+            Wait(meetings.CloseMeeting("Visit at Acme", "", "", ""));
+            var shown = Wait(meetings.GetMeetings(false, 10, 0)).Single(x => x.Title == "Visit at Acme").PresentationMeetings.Single();
             Assert.Equal(120, shown.IdContentMetadata);
             Assert.Equal(new[] { PresentationStatisticsActionsEnum.GoToSlide, PresentationStatisticsActionsEnum.GoToSlide, PresentationStatisticsActionsEnum.CloseOrLeaveSlide },
                 shown.PresentationStatistics.Select(x => x.Action));
