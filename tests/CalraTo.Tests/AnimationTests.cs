@@ -214,12 +214,10 @@ namespace CalraTo.Tests
         {
             Run();
             GoTo(3);
-            var logged = Logged(() =>
-            {
-                Assert.True(UnityPlayerLoop.Click(Slides + "slide3/Website"));
-                UnityPlayerLoop.RunFrames(5);
-            });
-            Assert.Contains("Application.OpenURL: https://www.calrato.example/pricing", logged);
+            string opened = OsOpener();
+            Assert.True(UnityPlayerLoop.Click(Slides + "slide3/Website"));
+            Assert.True(Until(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 1));
+            Assert.Equal(new[] { "https://www.calrato.example/pricing" }, File.ReadAllLines(opened));
 
             Assert.True(UnityPlayerLoop.Click(Slides + "slide3/BackToStart"));
             Assert.True(Until(() => SlideManager.ActualSlideID == 1, 5f));

@@ -174,8 +174,10 @@ namespace CalraTo.Tests
             Open();
             Fill("Anna Nováková", "anna@example.com");
             Click(Slide2 + "Interest[RADIO]Wind");
-            var opened = Logged(() => Singleton<WebBrowser>.Instance.OpenURL("https://crm.example/lead?who=@[name]&mail=@[email|escape=false]&contact=@{contact|separator=;}&terms=@[terms]"));
-            Assert.Equal("Application.OpenURL: https://crm.example/lead?who=Anna+Nov%C3%A1kov%C3%A1&mail=anna@example.com&contact=Anna+Nov%C3%A1kov%C3%A1%3Banna%40example.com&terms=True", opened.Single(x => x.StartsWith("Application.OpenURL: ")));
+            string opened = OsOpener();
+            Singleton<WebBrowser>.Instance.OpenURL("https://crm.example/lead?who=@[name]&mail=@[email|escape=false]&contact=@{contact|separator=;}&terms=@[terms]");
+            Assert.True(Until(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 1));
+            Assert.Equal("https://crm.example/lead?who=Anna+Nov%C3%A1kov%C3%A1&mail=anna@example.com&contact=Anna+Nov%C3%A1kov%C3%A1%3Banna%40example.com&terms=True", File.ReadAllLines(opened).Single());
         }
 
         [Fact]
@@ -184,16 +186,14 @@ namespace CalraTo.Tests
             Open();
             Fill("Anna Nováková", "anna@example.com");
             Click(Slide2 + "Interest[RADIO]Solar");
-            var opened = Logged(() =>
-            {
-                Assert.True(UnityPlayerLoop.Send("PresentationBehaviour/m_AssetBundlesParent/SurveyLogic", "SendEvent", "Submit"));
-                Assert.True(Until(() => SlideManager.ActualSlideID == 3, 10f));
-            });
+            string opened = OsOpener();
+            Assert.True(UnityPlayerLoop.Send("PresentationBehaviour/m_AssetBundlesParent/SurveyLogic", "SendEvent", "Submit"));
+            Assert.True(Until(() => SlideManager.ActualSlideID == 3 && File.Exists(opened) && File.ReadAllLines(opened).Length == 1, 10f));
 
             Assert.Equal("Anna Nováková", CalraTo.Utilities.MeetingDataStorage.GetDataValueString("visitor"));
             Assert.Equal(Path.Combine(Common.CurrentPresentationPath, "Media", "intro.mp4"), Bound("video"));
             Assert.Equal(true, Bound("followUp"));
-            Assert.Equal("Application.OpenURL: https://survey.calrato.example/lead?contact=Anna+Nov%C3%A1kov%C3%A1%2Canna%40example.com&interest=Solar", opened.Single(x => x.StartsWith("Application.OpenURL: ")));
+            Assert.Equal("https://survey.calrato.example/lead?contact=Anna+Nov%C3%A1kov%C3%A1%2Canna%40example.com&interest=Solar", File.ReadAllLines(opened).Single());
 
             Assert.Equal("True", ViewerData.DataBindingManager.Exporter.GetData()["followUp"]);
         }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Application (paths in the repository and the user's folder, version, platform, quit).
+// Stand-in for the Unity engine: Application (paths in the repository and the user's folder, version, platform, quit, pages handed to the OS opener).
 using System;
 using System.IO;
 using System.Threading;
@@ -53,8 +53,12 @@ namespace UnityEngine
         }
         public static void Quit(int exitCode) => Quit();
 
-        // The player opens no browser: the address is logged.
-        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+        // As on a desktop player, the address goes to the OS's opener (shell execute: xdg-open where Windows is absent).
+        public static void OpenURL(string url)
+        {
+            try { System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(url) { UseShellExecute = true })?.Dispose(); }
+            catch (System.ComponentModel.Win32Exception e) { Debug.LogWarning("Application.OpenURL: " + e.Message); }
+        }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
