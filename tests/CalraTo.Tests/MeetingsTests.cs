@@ -112,6 +112,21 @@ namespace CalraTo.Tests
         }
 
         [Fact]
+        public void LoadingMorePlannedMeetingsKeepsTheFirstPageForAnOfflineStart()
+        {
+            Start();
+            Assert.True(Login("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
+            var first = Wait(Get<IMeetingsController>().GetMeetings(true, 5, 0)).Select(x => x.Title).ToArray();
+            Wait(Get<IMeetingsController>().GetMeetings(true, 5, 5));
+
+            Stop();
+            StopServer();
+            Start();
+            Assert.True(Login("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
+            Assert.Equal(first, Wait(Get<IMeetingsController>().GetMeetings(true, 5, 0)).Select(x => x.Title));
+        }
+
+        [Fact]
         public void MeetingDetailShowsItsPresentationsAndAnEditIsPatchedOnTheServer()
         {
             OnHome();

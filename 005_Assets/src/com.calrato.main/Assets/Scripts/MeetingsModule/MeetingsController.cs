@@ -266,7 +266,7 @@ namespace CalraTo.MeetingsManagement
 
 							var response = await m_ApiManager.GetMeetingListAsync(planned, idOwner, count, skip);
 							
-							await m_DbContext.ChceckPlannedMeetingsAndDeleteOld(idOwner, response);
+							if (skip == 0) await m_DbContext.ChceckPlannedMeetingsAndDeleteOld(idOwner, response);
 
 							meetings = await ProcessMeetingsFromServer(response);
 						}
