@@ -216,7 +216,7 @@ namespace CalraTo.Tests
             GoTo(3);
             string opened = OsOpener();
             Assert.True(UnityPlayerLoop.Click(Slides + "slide3/Website"));
-            Assert.True(Until(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 1));
+            Assert.True(Until(() => OpenerNoted(opened)));
             Assert.Equal(new[] { "https://www.calrato.example/pricing" }, File.ReadAllLines(opened));
 
             Assert.True(UnityPlayerLoop.Click(Slides + "slide3/BackToStart"));

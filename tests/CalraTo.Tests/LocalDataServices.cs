@@ -224,6 +224,9 @@ namespace CalraTo.Tests
             return opened;
         }
 
+        // The opener has noted that many targets.
+        protected static bool OpenerNoted(string opened, int count = 1) => File.Exists(opened) && File.ReadAllLines(opened).Length == count;
+
         // A file shown in the OS app while the app waits in the background (the player's pause and resume) is recorded.
         protected static void ShowInTheOsApp(string name)
         {

@@ -176,7 +176,7 @@ namespace CalraTo.Tests
             Click(Slide2 + "Interest[RADIO]Wind");
             string opened = OsOpener();
             Singleton<WebBrowser>.Instance.OpenURL("https://crm.example/lead?who=@[name]&mail=@[email|escape=false]&contact=@{contact|separator=;}&terms=@[terms]");
-            Assert.True(Until(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 1));
+            Assert.True(Until(() => OpenerNoted(opened)));
             Assert.Equal("https://crm.example/lead?who=Anna+Nov%C3%A1kov%C3%A1&mail=anna@example.com&contact=Anna+Nov%C3%A1kov%C3%A1%3Banna%40example.com&terms=True", File.ReadAllLines(opened).Single());
         }
 
@@ -188,7 +188,7 @@ namespace CalraTo.Tests
             Click(Slide2 + "Interest[RADIO]Solar");
             string opened = OsOpener();
             Assert.True(UnityPlayerLoop.Send("PresentationBehaviour/m_AssetBundlesParent/SurveyLogic", "SendEvent", "Submit"));
-            Assert.True(Until(() => SlideManager.ActualSlideID == 3 && File.Exists(opened) && File.ReadAllLines(opened).Length == 1, 10f));
+            Assert.True(Until(() => SlideManager.ActualSlideID == 3 && OpenerNoted(opened), 10f));
 
             Assert.Equal("Anna Nováková", CalraTo.Utilities.MeetingDataStorage.GetDataValueString("visitor"));
             Assert.Equal(Path.Combine(Common.CurrentPresentationPath, "Media", "intro.mp4"), Bound("video"));

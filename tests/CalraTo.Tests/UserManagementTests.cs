@@ -120,7 +120,7 @@ namespace CalraTo.Tests
             string forgot = ApiManager.ServerUrl("https://portal.example/user/forgot-password"), register = ApiManager.ServerUrl("https://portal.example/user/register");
             Get<IWebViewController>().LoadPage(forgot);
             Get<IWebViewController>().LoadPage(register);
-            Assert.True(Until(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 2, 10f));
+            Assert.True(Until(() => OpenerNoted(opened, 2), 10f));
             Assert.Contains(forgot, File.ReadAllLines(opened));
             Assert.Contains(register, File.ReadAllLines(opened));
             using (var http = new System.Net.Http.HttpClient())
