@@ -181,6 +181,17 @@ namespace CalraTo.Tests
         }
 
         [Fact]
+        public void AFilteredGroupSkipsAFieldLeftEmpty()
+        {
+            Open();
+            Type("Name", "Anna");
+            string opened = OsOpener();
+            Singleton<WebBrowser>.Instance.OpenURL("https://crm.example/lead?contact=@{contact|filter=value Contains n}");
+            Assert.True(Until(() => OpenerNoted(opened)));
+            Assert.Equal("https://crm.example/lead?contact=Anna", File.ReadAllLines(opened).Single());
+        }
+
+        [Fact]
         public void PlayMakerActionsUseTheStoreTheMeetingDataSlidesLinksVideosAndUrls()
         {
             Open();

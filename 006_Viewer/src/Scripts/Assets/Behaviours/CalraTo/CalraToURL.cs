@@ -158,7 +158,7 @@ public class CalraToURL : MonoBehaviour {
 						}
 						else
 						{
-							value = ViewerData.DataBindingManager.GetValue(key).ToString();
+							value = ViewerData.DataBindingManager.GetValue(key)?.ToString();
 						}
 						
 						// Apply filter to collection
