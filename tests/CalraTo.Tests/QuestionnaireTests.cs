@@ -177,7 +177,7 @@ namespace CalraTo.Tests
             string opened = OsOpener();
             Singleton<WebBrowser>.Instance.OpenURL("https://crm.example/lead?who=@[name]&mail=@[email|escape=false]&contact=@{contact|separator=;}&terms=@[terms]");
             Assert.True(Until(() => OpenerNoted(opened)));
-            Assert.Equal("https://crm.example/lead?who=Anna+Nov%C3%A1kov%C3%A1&mail=anna@example.com&contact=Anna+Nov%C3%A1kov%C3%A1%3Banna%40example.com&terms=True", File.ReadAllLines(opened).Single());
+            Assert.Equal("https://crm.example/lead?who=Anna%20Nov%C3%A1kov%C3%A1&mail=anna@example.com&contact=Anna%20Nov%C3%A1kov%C3%A1%3Banna%40example.com&terms=True", File.ReadAllLines(opened).Single());
         }
 
         [Fact]
@@ -204,7 +204,7 @@ namespace CalraTo.Tests
             Assert.Equal("Anna Nováková", CalraTo.Utilities.MeetingDataStorage.GetDataValueString("visitor"));
             Assert.Equal(Path.Combine(Common.CurrentPresentationPath, "Media", "intro.mp4"), Bound("video"));
             Assert.Equal(true, Bound("followUp"));
-            Assert.Equal("https://survey.calrato.example/lead?contact=Anna+Nov%C3%A1kov%C3%A1%2Canna%40example.com&interest=Solar", File.ReadAllLines(opened).Single());
+            Assert.Equal("https://survey.calrato.example/lead?contact=Anna%20Nov%C3%A1kov%C3%A1%2Canna%40example.com&interest=Solar", File.ReadAllLines(opened).Single());
 
             Assert.Equal("True", ViewerData.DataBindingManager.Exporter.GetData()["followUp"]);
         }

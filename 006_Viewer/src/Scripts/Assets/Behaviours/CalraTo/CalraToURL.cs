@@ -99,7 +99,7 @@ public class CalraToURL : MonoBehaviour {
 				value = ViewerData.DataBindingManager.GetValue(Key);
 			}
 			if (value != null) { result = value.ToString(); }
-			if (Escape && !string.IsNullOrEmpty(result)) { result = WWW.EscapeURL(result).Replace(" ", "%20"); }
+			if (Escape && !string.IsNullOrEmpty(result)) { result = WWW.EscapeURL(result).Replace("+", "%20"); }
 			return result;
         }
 	}
@@ -201,7 +201,7 @@ public class CalraToURL : MonoBehaviour {
 			// ESCAPE STRING
 			if (Escape && !string.IsNullOrEmpty(result))
 			{
-				result = WWW.EscapeURL(result).Replace(" ", "%20");
+				result = WWW.EscapeURL(result).Replace("+", "%20");
 			}
 
 			return result;
