@@ -32,6 +32,14 @@ namespace CalraTo.Viewer.Managers
             }
         }
 
+        /// <summary>
+        /// The slide shown is about to change.
+        /// </summary>
+        public void BeginTransition()
+        {
+            OnTransitionBegin?.Invoke(this, EventArgs.Empty);
+        }
+
         private void OnDestroy()
         {
             if (Singleton<GestureManager>.IsCreated)

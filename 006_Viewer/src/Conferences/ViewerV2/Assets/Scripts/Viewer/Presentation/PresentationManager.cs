@@ -352,6 +352,7 @@ namespace CalraTo.Viewer.Presentation
             if (SlideManager.ActualSlideID != id)
             {
                 var oldID = SlideManager.ActualSlideID;
+                m_TransitionManager.BeginTransition();
                 await SlideManager.GoToSlideAsync(id);
 
                 Init3DAssetsForSlide(id, oldID);
