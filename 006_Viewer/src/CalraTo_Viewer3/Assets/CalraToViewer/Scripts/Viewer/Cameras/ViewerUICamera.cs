@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -12,13 +13,14 @@ namespace CalraTo.Viewer.Cameras
         {
             get
             {
-                var selected = EventSystem.current?.currentSelectedGameObject;
-                if (selected == null)
+                var results = new List<RaycastResult>();
+                EventSystem.current?.RaycastAll(new PointerEventData(EventSystem.current) { position = Input.mousePosition }, results);
+                if (results.Count == 0)
                 {
                     return null;
                 }
 
-                return new RaycastResult { gameObject = selected };
+                return results[0];
             }
         }
     }
