@@ -42,7 +42,7 @@ namespace CalraTo.Viewer.Presentation.Slides
         /// <summary>
         /// Animations started by a click on this shape.
         /// </summary>
-        public AnimationsTimeline AnimationsTimeline => GetComponent<AnimationsTimeline>() ?? gameObject.AddComponent<AnimationsTimeline>();
+        public AnimationsTimeline AnimationsTimeline => HasAnimationTimeline ? GetComponent<AnimationsTimeline>() : gameObject.AddComponent<AnimationsTimeline>();
 
         public bool HasVideoPlayer => GetComponent<VideoPlayer>() != null || GetComponent<CalraToMovieControl>() != null;
 
@@ -75,7 +75,7 @@ namespace CalraTo.Viewer.Presentation.Slides
             PShape = pshape;
             Slide = slide;
 
-            var boxCollider = BoxCollider ?? gameObject.AddComponent<BoxCollider>();
+            var boxCollider = BoxCollider ? BoxCollider : gameObject.AddComponent<BoxCollider>();
             boxCollider.enabled = true;
             boxCollider.size = new Vector3(pshape.Width, pshape.Height, 1f);
 

@@ -38,7 +38,7 @@ namespace CalraTo.Viewer.Presentation.Slides
         /// </summary>
         public Dictionary<string, List<PresentationBehaviourComponent>> QuestionnaireControlComponents { get; private set; }
 
-        public AnimationsTimeline AnimationsTimeline => GetComponent<AnimationsTimeline>() ?? gameObject.AddComponent<AnimationsTimeline>();
+        public AnimationsTimeline AnimationsTimeline => GetComponent<AnimationsTimeline>() ? GetComponent<AnimationsTimeline>() : gameObject.AddComponent<AnimationsTimeline>();
 
         /// <summary>
         /// The slide starts with animations that do not wait for a click.
