@@ -9,7 +9,7 @@ namespace CalraTo.Viewer.Cameras
     {
         private RaycastHit m_LastHit;
 
-        public Camera Camera => GetComponent<Camera>() ?? gameObject.AddComponent<Camera>();
+        public Camera Camera => GetComponent<Camera>() ? GetComponent<Camera>() : gameObject.AddComponent<Camera>();
 
         public Vector2 AspectRatio { get; private set; } = new Vector2(16, 9);
 

@@ -7,6 +7,6 @@ namespace CalraTo.Viewer.Cameras
     /// </summary>
     public class Camera3D : MonoBehaviour
     {
-        public Camera Camera => GetComponent<Camera>() ?? gameObject.AddComponent<Camera>();
+        public Camera Camera => GetComponent<Camera>() ? GetComponent<Camera>() : gameObject.AddComponent<Camera>();
     }
 }
