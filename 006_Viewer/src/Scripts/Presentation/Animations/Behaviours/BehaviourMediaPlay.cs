@@ -13,7 +13,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
         public override void LoadMedia(string path, string mediaName, bool stream)
         {
             MediaName = mediaName;
-            m_MovieControl = GetComponent<CalraToMovieControl>() ?? gameObject.AddComponent<CalraToMovieControl>();
+            m_MovieControl = GetComponent<CalraToMovieControl>() ? GetComponent<CalraToMovieControl>() : gameObject.AddComponent<CalraToMovieControl>();
             m_MovieControl.Initialize(GetComponent<Shape>(), path);
         }
 
