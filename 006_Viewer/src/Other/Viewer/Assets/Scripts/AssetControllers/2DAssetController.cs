@@ -569,14 +569,16 @@ namespace CalraTo.Viewer.AssetControllers
 					{
 						Resources.UnloadAsset(atlas.Texture);
 					}
-
-					try
+					else
 					{
-						UnityEngine.Object.DestroyImmediate(atlas.Texture, true);
-					}
-					catch
-					{
-						Debug.Log($"Cant destroy 2D asset ({atlas.ID}).");
+						try
+						{
+							UnityEngine.Object.DestroyImmediate(atlas.Texture, true);
+						}
+						catch
+						{
+							Debug.Log($"Cant destroy 2D asset ({atlas.ID}).");
+						}
 					}
 					
 					UnityEngine.Object.DestroyImmediate(atlas.Material, true);
