@@ -435,11 +435,11 @@ namespace CalraTo.Viewer.AssetControllers
 					ReleaseBackgroundMemory();
 				}
 				await LoadBackgroundsFromFileAsync(atlasData, m_BackgroundsPath);
-				atlas = m_Backgrounds[atlasData.Texture];
+				atlas = GetBackground(atlasData.Texture);
 			}
 
 
-			return new AtlasInfo() { Info = info, Atlas = atlas };
+			return atlas == null ? null : new AtlasInfo() { Info = info, Atlas = atlas };
 		}
 		
 		
@@ -485,10 +485,10 @@ namespace CalraTo.Viewer.AssetControllers
 					ReleaseAtlasMemory();
 				}
 				await LoadAtlasFromFileAsync(atlasData, m_AtlasPath, false);
-				atlas = m_Atlases[atlasData.Texture];
+				atlas = GetAtlas(atlasData.Texture);
 			}
 
-			return new AtlasInfo() { Info = info, Atlas = atlas };
+			return atlas == null ? null : new AtlasInfo() { Info = info, Atlas = atlas };
 		}
 		
 		
