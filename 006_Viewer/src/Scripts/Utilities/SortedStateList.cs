@@ -183,7 +183,7 @@ namespace CalraTo.Utilities
 
         public bool HasPreceeding()
         {
-            if (_oldIndex >= 0 && _oldIndex < Count - 1)
+            if (_oldIndex >= 0 && _oldIndex < Count)
             {
                 return true;
             }
