@@ -54,7 +54,7 @@ namespace CalraTo.Shared
             float timeElapsed = 0;
             while (timeElapsed < m_FadingTime)
             {
-                int alpha = (int)(Mathf.Lerp(0, 225, timeElapsed / m_FadingTime));
+                int alpha = (int)(Mathf.Lerp(0, 255, timeElapsed / m_FadingTime));
                 m_FadeImage.color = new Color32((byte)(color.r * 255), (byte)(color.g * 255), (byte)(color.b * 255), (byte)alpha);
                 timeElapsed += Time.deltaTime;
                 yield return null;
