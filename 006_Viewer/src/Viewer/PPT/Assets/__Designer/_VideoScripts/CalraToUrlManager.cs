@@ -12,7 +12,7 @@ namespace CalraTo.Viewer.Utils
     {
         public string GetVideoURL(string nameVideo)
         {
-            var path = Directory.GetFiles(Common.CurrentMediaPath).FirstOrDefault(x => x.Contains(nameVideo));
+            var path = Directory.GetFiles(Common.CurrentMediaPath).FirstOrDefault(x => Path.GetFileNameWithoutExtension(x) == nameVideo || Path.GetFileName(x) == nameVideo);
             if (!string.IsNullOrEmpty(path))
             {
                 return path;
