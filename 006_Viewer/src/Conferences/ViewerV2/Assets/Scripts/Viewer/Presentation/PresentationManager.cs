@@ -145,6 +145,7 @@ namespace CalraTo.Viewer.Presentation
             catch (Exception e)
             {
                 Debug.LogError($"{DEBUG_PREFIX}: Cannot load presentation ({e.Message}).");
+                throw;
             }
         }
 
