@@ -385,7 +385,7 @@ namespace CalraTo.Viewer.AssetControllers
 				}
 			}
 
-			if (info == null || atlasData == null)
+			if (info == null || atlasData == null || GetThumbnail(atlasData.Texture) == null)
 			{
 				return null;
 			}
