@@ -22,10 +22,10 @@ namespace CalraTo.Tests
 
         static GameObject Shape(int slide, string name) => Find(Slides + "slide" + slide + "/" + name);
 
-        // Signed in, on the files screen, the presentation run from the file manager as its tile does once the store is downloaded.
-        static void Run()
+        // Signed in (the given roots and arguments added), on the files screen, the presentation run from the file manager as its tile does once the store is downloaded.
+        static void Run(params string[] args)
         {
-            OnFilesScreen();
+            OnFilesScreen(args);
             WaitForDownloads();
             Get<ICalraToFileManager>().Open(StoreFile("Animation Tour.pptx"));
             FirstSlide();
@@ -221,6 +221,19 @@ namespace CalraTo.Tests
 
             Assert.True(UnityPlayerLoop.Click(Slides + "slide3/BackToStart"));
             Assert.True(Until(() => SlideManager.ActualSlideID == 1, 5f));
+        }
+
+        [Fact]
+        public void ALinkActsOnTheTriggerItIsSetFor()
+        {
+            string opened = OsOpener();
+            Run("BehaviourGoToURL", "--set", "BehaviourGoToURL._trigger=OnStart", "--set", "BehaviourGoToURL.URL=https://www.calrato.example/start");
+            Assert.True(OpenerNoted(opened), "A link set to start opens its address at its start");
+
+            GoTo(3);
+            Shape(3, "BackToStart").GetComponent<BehaviourGoToSlide>().Trigger = Triggers.OnPress;
+            Assert.True(UnityPlayerLoop.Click(Slides + "slide3/BackToStart"));
+            Assert.True(Until(() => SlideManager.ActualSlideID == 1, 5f), "A link set to a press goes to its slide on the press");
         }
 
         class RecordingToolBox : ToolBox

@@ -34,7 +34,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
 
         public virtual void Start()
         {
-            if (!CanUse(Triggers.OnHover)) return;
+            if (!CanUse(Triggers.OnStart)) return;
             Action();
         }
 
@@ -55,7 +55,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
 
         public override void Press(bool isDown)
         {
-            if (!CanUse(Triggers.OnHover)) return;
+            if (!CanUse(Triggers.OnPress)) return;
             Action();
         }
 
