@@ -209,6 +209,21 @@ namespace CalraTo.Tests
             Assert.Equal(path, Shape(2, "Path").transform.localPosition);
         }
 
+        // Stopped while the flash waits for the spin before it (as a slide let go is), the timeline stays at the flash.
+        [Fact]
+        public void StoppingTheAnimationsLeavesTheStepThatWaitsForThePrevious()
+        {
+            Run();
+            GoTo(2);
+            var timeline = SlideManager.GetActualSlide().AnimationsTimeline;
+            Assert.True(UnityPlayerLoop.Click(Slides + "slide2/Heading"));
+            Assert.True(Until(() => Shape(2, "Spin").transform.localRotation.eulerAngles.z != 0, 5f));
+            int flash = timeline.Animations.Index;
+
+            timeline.StopAnimations();
+            Assert.Equal(flash, timeline.Animations.Index);
+        }
+
         [Fact]
         public void LinksGoToTheirSlideOrOpenTheirAddress()
         {

@@ -252,7 +252,7 @@ namespace CalraTo.Viewer.Presentation.Animations
             {
                 if (anims[i] is DefaultBehaviourAnimation)
                 {
-                    (anims[i] as DefaultBehaviourAnimation).BehaviourAnimation.OnActionCompleted -= currentAnimation_OnEffectCompleted;
+                    anims[i].OnEffectCompleted -= currentAnimation_OnEffectCompleted;
                 }
                 anims[i].Stop();
             }
