@@ -195,11 +195,11 @@ namespace CalraTo.Viewer.Presentation.Animations
             {
                 var animation = animations.Values[i];
 
+                if ((animation.Duration * animation.RepeatCount + animation.Timing.TriggerDelayTime) > pickedAnimation.Duration * pickedAnimation.RepeatCount + pickedAnimation.Timing.TriggerDelayTime)
+                    pickedAnimation = animation;
+
                 if (animation.Timing.TriggerType != PTiming.PAnimTriggerType.msoAnimTriggerWithPrevious)
                     return pickedAnimation;
-
-                if ((animation.Duration + animation.Timing.TriggerDelayTime) > pickedAnimation.Duration + pickedAnimation.Timing.TriggerDelayTime)
-                    pickedAnimation = animation;
             }
 
             return pickedAnimation;
