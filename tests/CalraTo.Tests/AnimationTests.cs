@@ -125,6 +125,7 @@ namespace CalraTo.Tests
             s = Click(2, "Heading", 2.5f, "Flash");
             Assert.True(s["Flash"].Max(x => x.Scale.x) > 1.05f && s["Flash"].Min(x => x.Alpha) < 0.6f, "Flash bulb");
             Assert.True(s["Flash"].Last().Scale == Vector3.one && s["Flash"].Last().Alpha == 1);
+            Assert.All(Shape(2, "Flash").GetComponent<BehaviourFlashBulb>().GetEasingFunctions(), x => Assert.Equal(EasingModeEnum.Out, x.EasingMode));
 
             s = Click(2, "Heading", 1.5f, "FlyOut", "FadeOut");
             Assert.True(s["FlyOut"].Max(x => x.Position.x) > 960 && !s["FlyOut"].Last().Active, "Fly out to the right");

@@ -334,6 +334,10 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
                     EasingFunction.EasingMode = EasingModeEnum.In;
                 }
             }
+            else
+            {
+                EasingFunction.EasingMode = EasingMode;
+            }
         }
     }
 }
