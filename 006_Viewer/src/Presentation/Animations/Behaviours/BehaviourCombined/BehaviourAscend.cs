@@ -21,9 +21,9 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
 
         public void SetDefaultReverse()
         {
-			this.GetAnimationComponent<BehaviourFade>().Initial = 0;
+			this.GetAnimationComponent<BehaviourHide>().SetTo(0);
 			TargetPosition += new Vector3(0, -0.5f, 0);
-			this.GetAnimationComponent<BehaviourFade>().To = 1;
+			this.GetAnimationComponent<BehaviourHide>().To = 1;
             this.GetAnimationComponent<BehaviourMove>().By = new Vector3(0, 0.5f, 0);
         }
 		
