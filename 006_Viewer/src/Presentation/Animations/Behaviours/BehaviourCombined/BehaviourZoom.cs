@@ -71,8 +71,8 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
 
         public void SetDefaultReverse()
         {
-            InitAnimationReverse();
             Reverse = true;
+            InitAnimationReverse();
         }
 
         private Vector3 GetBottomOfTheScreen()
