@@ -230,7 +230,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
 
         protected void TweenFrom(float t)
         {
-            T value = Type.Tween(t, From, Type.Sub(From, Initial), EasingFunction, _effectDuration);
+            T value = Type.Tween(t, From, Type.Sub(Initial, From), EasingFunction, _effectDuration);
             Tween(value);
 
         }
