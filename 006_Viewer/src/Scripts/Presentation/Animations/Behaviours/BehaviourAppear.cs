@@ -39,6 +39,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
             {
                 color.a = 1f;
             }
+            this.m_Material.color = color;
 
             ActionCompleted();
         }
