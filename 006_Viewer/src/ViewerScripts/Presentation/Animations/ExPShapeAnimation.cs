@@ -26,8 +26,8 @@ namespace CalraTo.Viewer.Presentation.Animations
                     behaviour = AddDefaultBehaviour<BehaviourFly>(objShape, shapeAnimation);
                     BehaviourFly move = (BehaviourFly)behaviour.BehaviourAnimation;
 
-                    EnDirection direction = (EnDirection)shapeAnimation.EffectParameters.Direction;
-                    float distance = BehaviourFlyUtils.ComputeDistance((EnDirection)shapeAnimation.EffectParameters.Direction, shape);
+                    EnDirection direction = shapeAnimation.EffectParameters != null ? (EnDirection)shapeAnimation.EffectParameters.Direction : move.Direction;
+                    float distance = BehaviourFlyUtils.ComputeDistance(direction, shape);
                     move.Distance = distance;
                     break;
                 case AnimEffect.msoAnimEffectFlashBulb:
