@@ -73,11 +73,11 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
             }
             if (!UseDefaultToolBox())
             {
-                tb.CurrentToolbox?.Click();
+                tb.CurrentToolbox?.Click(autoClick);
             }
             else
             {
-                DefaultToolBox?.Click();
+                DefaultToolBox?.Click(autoClick);
             }
         }
 
