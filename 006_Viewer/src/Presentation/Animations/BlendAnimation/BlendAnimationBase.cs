@@ -88,7 +88,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
 
         public override void Action()
         {
-
+                SetNormalBlendMask();
                 SetBlendTexture();
 
             
