@@ -34,7 +34,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
                 case EnDirection.DirectionUpLeft:
                     return _shapePosition.magnitude + _distanceFromCenterToOuterConner;
                 case EnDirection.DirectionLeft:
-                    return centerOfShape.x - shape.Rectangle.width / 2;
+                    return centerOfShape.x + shape.Rectangle.width / 2;
                 case EnDirection.DirectionRight:
                     return SlideSize.x + centerOfShape.x - shape.Rectangle.width / 2;
                 default:
