@@ -248,6 +248,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
             if (HasAnimationComponent<T>())
             {
                 GetAnimationComponent<T>().OnDestroyScript();
+                UsedAnimations.Remove(typeof(T));
             }
         }
 
