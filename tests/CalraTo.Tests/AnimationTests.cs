@@ -22,10 +22,10 @@ namespace CalraTo.Tests
 
         static GameObject Shape(int slide, string name) => Find(Slides + "slide" + slide + "/" + name);
 
-        // Signed in, on the files screen, the presentation run from the file manager as its tile does once the store is downloaded.
-        static void Run()
+        // Signed in (the given roots and arguments added), on the files screen, the presentation run from the file manager as its tile does once the store is downloaded.
+        static void Run(params string[] args)
         {
-            OnFilesScreen();
+            OnFilesScreen(args);
             WaitForDownloads();
             Get<ICalraToFileManager>().Open(StoreFile("Animation Tour.pptx"));
             FirstSlide();
@@ -125,6 +125,7 @@ namespace CalraTo.Tests
             s = Click(2, "Heading", 2.5f, "Flash");
             Assert.True(s["Flash"].Max(x => x.Scale.x) > 1.05f && s["Flash"].Min(x => x.Alpha) < 0.6f, "Flash bulb");
             Assert.True(s["Flash"].Last().Scale == Vector3.one && s["Flash"].Last().Alpha == 1);
+            Assert.All(Shape(2, "Flash").GetComponent<BehaviourFlashBulb>().GetEasingFunctions(), x => Assert.Equal(EasingModeEnum.Out, x.EasingMode));
 
             s = Click(2, "Heading", 1.5f, "FlyOut", "FadeOut");
             Assert.True(s["FlyOut"].Max(x => x.Position.x) > 960 && !s["FlyOut"].Last().Active, "Fly out to the right");
@@ -209,6 +210,21 @@ namespace CalraTo.Tests
             Assert.Equal(path, Shape(2, "Path").transform.localPosition);
         }
 
+        // Stopped while the flash waits for the spin before it (as a slide let go is), the timeline stays at the flash.
+        [Fact]
+        public void StoppingTheAnimationsLeavesTheStepThatWaitsForThePrevious()
+        {
+            Run();
+            GoTo(2);
+            var timeline = SlideManager.GetActualSlide().AnimationsTimeline;
+            Assert.True(UnityPlayerLoop.Click(Slides + "slide2/Heading"));
+            Assert.True(Until(() => Shape(2, "Spin").transform.localRotation.eulerAngles.z != 0, 5f));
+            int flash = timeline.Animations.Index;
+
+            timeline.StopAnimations();
+            Assert.Equal(flash, timeline.Animations.Index);
+        }
+
         [Fact]
         public void LinksGoToTheirSlideOrOpenTheirAddress()
         {
@@ -221,6 +237,19 @@ namespace CalraTo.Tests
 
             Assert.True(UnityPlayerLoop.Click(Slides + "slide3/BackToStart"));
             Assert.True(Until(() => SlideManager.ActualSlideID == 1, 5f));
+        }
+
+        [Fact]
+        public void ALinkActsOnTheTriggerItIsSetFor()
+        {
+            string opened = OsOpener();
+            Run("BehaviourGoToURL", "--set", "BehaviourGoToURL._trigger=OnStart", "--set", "BehaviourGoToURL.URL=https://www.calrato.example/start");
+            Assert.True(OpenerNoted(opened), "A link set to start opens its address at its start");
+
+            GoTo(3);
+            Shape(3, "BackToStart").GetComponent<BehaviourGoToSlide>().Trigger = Triggers.OnPress;
+            Assert.True(UnityPlayerLoop.Click(Slides + "slide3/BackToStart"));
+            Assert.True(Until(() => SlideManager.ActualSlideID == 1, 5f), "A link set to a press goes to its slide on the press");
         }
 
         class RecordingToolBox : ToolBox

@@ -195,11 +195,11 @@ namespace CalraTo.Viewer.Presentation.Animations
             {
                 var animation = animations.Values[i];
 
+                if ((animation.Duration * animation.RepeatCount + animation.Timing.TriggerDelayTime) > pickedAnimation.Duration * pickedAnimation.RepeatCount + pickedAnimation.Timing.TriggerDelayTime)
+                    pickedAnimation = animation;
+
                 if (animation.Timing.TriggerType != PTiming.PAnimTriggerType.msoAnimTriggerWithPrevious)
                     return pickedAnimation;
-
-                if ((animation.Duration + animation.Timing.TriggerDelayTime) > pickedAnimation.Duration + pickedAnimation.Timing.TriggerDelayTime)
-                    pickedAnimation = animation;
             }
 
             return pickedAnimation;
@@ -252,7 +252,7 @@ namespace CalraTo.Viewer.Presentation.Animations
             {
                 if (anims[i] is DefaultBehaviourAnimation)
                 {
-                    (anims[i] as DefaultBehaviourAnimation).BehaviourAnimation.OnActionCompleted -= currentAnimation_OnEffectCompleted;
+                    anims[i].OnEffectCompleted -= currentAnimation_OnEffectCompleted;
                 }
                 anims[i].Stop();
             }
