@@ -293,6 +293,28 @@ namespace CalraTo.Tests
         }
 
         [Fact]
+        public void APausedVideoResumesWhereItStoodAndItsPictureGoesWithItsSlide()
+        {
+            Run();
+            GoTo(3);
+            var shown = Shape(3, "Video").GetComponent<VideoPlayer>().targetTexture;
+            Click(3, "Heading", 1f);
+            var player = Shape(3, "Video").GetComponent<VideoPlayer>();
+            var picture = player.targetTexture;
+            Assert.False(shown);
+
+            Click(Slides + "slide3/Video", () => !player.isPlaying);
+            double at = player.time;
+            Assert.True(at > 0.5, $"paused at {at}");
+            UnityPlayerLoop.RunFrames(30);
+            Click(Slides + "slide3/Video", () => player.isPlaying);
+            Assert.InRange(player.time, at, at + 0.5);
+
+            GoTo(2);
+            Assert.False(picture);
+        }
+
+        [Fact]
         public void EasingFollowsTheEffectsTiming()
         {
             Run();

@@ -14,13 +14,17 @@ namespace UnityEngine.Video
         public ushort controlledAudioTrackCount { get; set; }
         public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
-        public double time { get; set; }
+        public bool isPaused => m_Paused;
+        // The playhead runs with the game time while the player plays.
+        private double m_Time;
+        private float m_TimeSetAt;
+        public double time { get => isPlaying ? m_Time + (Time.time - m_TimeSetAt) : m_Time; set { m_Time = value; m_TimeSetAt = Time.time; } }
         public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
         public void Prepare() => isPrepared = true;
         private bool m_Paused;
-        public void Play() { isPrepared = true; isPlaying = true; m_Paused = false; }
-        public void Pause() { m_Paused = isPlaying || m_Paused; isPlaying = false; }
+        public void Play() { if (!isPlaying) time = m_Time; isPrepared = true; isPlaying = true; m_Paused = false; }
+        public void Pause() { time = time; m_Paused = isPlaying || m_Paused; isPlaying = false; }
         public void Stop() { isPlaying = false; m_Paused = false; time = 0; }
         string IShownValue.ShownValue => isPlaying ? "playing" : m_Paused ? "paused" : "stopped";
     }

@@ -123,6 +123,7 @@ namespace CalraTo.Presentation.Media
             m_VideoPlayer.playOnAwake = false;
             var targetRect = GetComponent<RectTransform>();
 			m_VideoPlayer.renderMode = VideoRenderMode.RenderTexture;
+			Destroy(m_VideoPlayer.targetTexture);
 			m_VideoPlayer.targetTexture = new RenderTexture((int)targetRect.sizeDelta.x, (int)targetRect.sizeDelta.y, 0);
             m_VideoPlayer.url = Filepath.Replace("file://", "");
             m_RawImage.material.color = Color.white;
@@ -147,6 +148,7 @@ namespace CalraTo.Presentation.Media
 			}
 			if (m_VideoPlayer != null)
 			{
+				Destroy(m_VideoPlayer.targetTexture);
 				Destroy(GetComponent<VideoPlayer>());
 			}
 		}
@@ -174,7 +176,10 @@ namespace CalraTo.Presentation.Media
         {
             if (m_VideoPlayer != null)
             {
-                m_VideoPlayer.time = 0;
+                if (!m_VideoPlayer.isPaused)
+                {
+                    m_VideoPlayer.time = 0;
+                }
                 m_VideoPlayer.Play();
             }
 			
