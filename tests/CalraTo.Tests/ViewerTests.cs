@@ -70,6 +70,19 @@ namespace CalraTo.Tests
         }
 
         [Fact]
+        public void PictureWithoutItsHeightOrWidthKeepsTheProportionsOfItsImage()
+        {
+            InSales();
+            var file = StoreFile("Viewer Tour.pptx");
+            var slide = Path.Combine(file.FileModel.Path, file.GetAivName(), "NewPresentation-1.json");
+            File.WriteAllText(slide, File.ReadAllText(slide).Replace("\"Height\": 120,", "\"Height\": 0,").Replace("\"Width\": 400,", "\"Width\": 0,"));
+            Run("Viewer Tour.pptx");
+
+            Assert.Equal(new Vector2(800, 120), ((RectTransform)Find(Slides + "slide1/Title").transform).sizeDelta);
+            Assert.Equal(new Vector2(400, 200), ((RectTransform)Find(Slides + "slide1/Detail").transform).sizeDelta);
+        }
+
+        [Fact]
         public void PresentationWhoseFolderIsMissingReportsTheError()
         {
             InSales();

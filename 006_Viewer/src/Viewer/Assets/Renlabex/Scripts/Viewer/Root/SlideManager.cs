@@ -369,12 +369,12 @@ namespace CalraTo.Viewer.Managers
                             if (tempShapes[itemIndex].Height == 0)
                             {
                                 var aspectRatio = (atlasInfo.Info.OriginalSize.x / atlasInfo.Info.OriginalSize.y);
-                                tempShapes[itemIndex].Height = tempShapes[itemIndex].Width * aspectRatio;
+                                tempShapes[itemIndex].Height = tempShapes[itemIndex].Width / aspectRatio;
                             }
                             else if (tempShapes[itemIndex].Width == 0)
                             {
                                 var aspectRatio = (atlasInfo.Info.OriginalSize.y / atlasInfo.Info.OriginalSize.x);
-                                tempShapes[itemIndex].Width = tempShapes[itemIndex].Height * aspectRatio;
+                                tempShapes[itemIndex].Width = tempShapes[itemIndex].Height / aspectRatio;
                             }
 							slideAssetRectTransform.sizeDelta = new Vector2(tempShapes[itemIndex].Width, tempShapes[itemIndex].Height);
                             slideAssetRectTransform.localScale = Vector3.one;
