@@ -225,6 +225,28 @@ namespace CalraTo.Tests
         }
 
         [Fact]
+        public void LinkToAPresentationNotOnThisDeviceGoesBackToTheFilesWithWhatWasShown()
+        {
+            InSales();
+            var overview = StoreFile("Product Overview.pptx");
+            var folder = Path.Combine(overview.FileModel.Path, overview.GetAivName());
+            foreach (var (slide, link) in new[] { (2, "PresentationBehaviour/m_AssetBundlesParent/Turbine/OpenOverview"), (3, Slides + "slide3/OpenOverview") })
+            {
+                // Not here (the files screen downloads it again): the link leaves the viewer as its close does.
+                Assert.True(Until(() => File.Exists(Path.Combine(folder, "Presentation.json")) && overview.Model.FileState.Value == FileStates.COMPLETED, 20f));
+                Directory.Delete(folder, true);
+                Run("Viewer Tour.pptx");
+                GoTo(slide);
+                Click(link, () => Find("PresentationBehaviour") == null && Find("CurrentFolderView") != null);
+                Assert.Null(Get<IMeetingStatisticsController>().ActivePresentationMeeting);
+            }
+
+            var meetings = Get<IMeetingsController>();
+            Wait(meetings.CloseMeeting("Visit at Acme", "", "", ""));
+            Assert.Equal(new[] { 120, 120 }, Wait(meetings.GetMeetings(false, 10, 0)).Single(x => x.Title == "Visit at Acme").PresentationMeetings.Select(x => x.IdContentMetadata));
+        }
+
+        [Fact]
         public void KioskModeKeepsTheViewerUntilThePinIsGiven()
         {
             InSales();

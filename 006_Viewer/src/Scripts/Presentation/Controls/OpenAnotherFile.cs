@@ -58,10 +58,8 @@ namespace CalraTo.Viewer.Presentation.Controls
                 id = model.PresentationId;
                 version = model.PresentationVersion;
                 CalraTo.FileManagement.CalraToFiles.Enums.FileQualities quality = model.Quality;
-                PresentationStatisticsHandler handler = Singleton<PresentationControlsBehaviour>.Instance.SlideManager.PresentationStatisticsHandler;
-                ViewerData.MeetingStatisticManager.ClosePresentationStatistics(handler.FurtherMostVisitedSlide.ID, handler.CurrentSlideDuration, handler.PresentationDuration);
-                await ViewerData.MeetingStatisticManager?.ClosePresentationMeeting();
                 bool found = false;
+                string openPath = null;
                 for (int i = 1; i >=0; i--)
                 {
                     string newPresentationPath = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(presentationsPath,folder),id.ToString()),version.ToString()+"_"+i) ;
@@ -69,11 +67,15 @@ namespace CalraTo.Viewer.Presentation.Controls
                     if (Directory.Exists(newPresentationPath))
                     {
                         found = true;
-                        Common.SetCurrentPresentation(newPresentationPath,presentationName,id,version);
+                        openPath = newPresentationPath;
                     }
                 }
                 if(found == false)
                     return;
+                PresentationStatisticsHandler handler = Singleton<PresentationControlsBehaviour>.Instance.SlideManager.PresentationStatisticsHandler;
+                ViewerData.MeetingStatisticManager.ClosePresentationStatistics(handler.FurtherMostVisitedSlide.ID, handler.CurrentSlideDuration, handler.PresentationDuration);
+                await ViewerData.MeetingStatisticManager?.ClosePresentationMeeting();
+                Common.SetCurrentPresentation(openPath,presentationName,id,version);
                 AnalyticLogger.LogEvent(RenlabexcoLogger.PRESENTATION_OPEN);
                 try
                 {
@@ -98,7 +100,8 @@ namespace CalraTo.Viewer.Presentation.Controls
                     {
                         Singleton<PresentationControlsBehaviour>.Instance.PresentationManager.ClearMemory();
                         Debug.LogErrorFormat("Presentation {0} does not exists.",Path);
-                        await m_SceneManager.LoadSceneAsync("FilesScreen");
+                        PresentationStatisticsHandler handler = Singleton<PresentationControlsBehaviour>.Instance.SlideManager.PresentationStatisticsHandler;
+                        CalraToApplicationManager.ExitViewer(handler.FurtherMostVisitedSlide.ID, handler.CurrentSlideDuration, handler.PresentationDuration);
                     },  Color.black,true);
             }
         }

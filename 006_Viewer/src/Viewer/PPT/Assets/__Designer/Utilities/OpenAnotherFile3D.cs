@@ -75,15 +75,9 @@ namespace CalraTo.Utilities
                 version = result.PresentationVersion;
                 CalraTo.FileManagement.CalraToFiles.Enums.FileQualities quality = result.Quality;
 
-                // Close current presetation statistic and meeting
-                PresentationStatisticsHandler lastActiveHandler = Singleton<PresentationControlsBehaviour>.Instance.SlideManager.PresentationStatisticsHandler;
-                ViewerData.MeetingStatisticManager.ClosePresentationStatistics(lastActiveHandler.FurtherMostVisitedSlide.ID,
-                        lastActiveHandler.CurrentSlideDuration,
-                        lastActiveHandler.PresentationDuration);
-                await ViewerData.MeetingStatisticManager.ClosePresentationMeeting();
-
                 bool hasPresentation = false;
-                // Set current presentationName and path for open
+                string openPath = null;
+                // Find the presentation's path for open
                 for (int quality1 = 1; quality1 >= 0; quality1--)
                 {
                     string presentationPath = Path.Combine(Path.Combine(Path.Combine(presentationsPath, folder), id.ToString()), version.ToString() + "_" + quality1.ToString());
@@ -91,13 +85,23 @@ namespace CalraTo.Utilities
                     if (Directory.Exists(presentationPath))
                     {
                         hasPresentation = true;
-                        Common.SetCurrentPresentation(presentationPath, PresentationName, id, version);
+                        openPath = presentationPath;
                     }
                 }
 
-                // If not exists - return
+                // If not exists - return (the current presentation stays open with its meeting)
                 if (!hasPresentation)
                     return;     
+
+                // Close current presetation statistic and meeting
+                PresentationStatisticsHandler lastActiveHandler = Singleton<PresentationControlsBehaviour>.Instance.SlideManager.PresentationStatisticsHandler;
+                ViewerData.MeetingStatisticManager.ClosePresentationStatistics(lastActiveHandler.FurtherMostVisitedSlide.ID,
+                        lastActiveHandler.CurrentSlideDuration,
+                        lastActiveHandler.PresentationDuration);
+                await ViewerData.MeetingStatisticManager.ClosePresentationMeeting();
+
+                // Set current presentationName and path for open
+                Common.SetCurrentPresentation(openPath, PresentationName, id, version);
 
                 AnalyticLogger.LogEvent(JalbetoLogger.PRESENTATION_OPEN);
 
@@ -135,7 +139,9 @@ namespace CalraTo.Utilities
                 ScreenFader.FadeIn(async () =>
                 {
                     Debug.LogErrorFormat("Presentation {0} does not exists.", PresentationName);
-                    await m_SceneManager.LoadSceneAsync("FilesScreen");
+                    // Back to the files as the viewer's close goes: its meeting closed and handed to the meeting
+                    PresentationStatisticsHandler lastActiveHandler = Singleton<PresentationControlsBehaviour>.Instance.SlideManager.PresentationStatisticsHandler;
+                    CalraToApplicationManager.ExitViewer(lastActiveHandler.FurtherMostVisitedSlide.ID, lastActiveHandler.CurrentSlideDuration, lastActiveHandler.PresentationDuration);
                 }, Color.black, true);
             }
         }
