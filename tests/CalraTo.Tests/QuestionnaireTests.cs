@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CalraTo.FileManagement.CalraToFiles.Interfaces;
@@ -78,6 +79,26 @@ namespace CalraTo.Tests
             Assert.Equal("Solar", Bound("interest"));
             Assert.False(Find(Slide2 + "Interest[RADIO]Wind").GetComponent<RawImage>().enabled);
             Assert.Equal(8f, Bound("rating"));
+        }
+
+        [Fact]
+        public void SliderTakesItsFractionalStepOnADeviceWithADecimalComma()
+        {
+            OnFilesScreen();
+            WaitForDownloads();
+            var file = StoreFile("Visitor Survey.pptx");
+            var slide = Path.Combine(file.FileModel.Path, file.GetAivName(), "NewPresentation-2.json");
+            File.WriteAllText(slide, File.ReadAllText(slide).Replace("\"Step\": \"1\"", "\"Step\": \"0.5\""));
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("cs-CZ");
+            try
+            {
+                Run();
+                Assert.True(UnityPlayerLoop.Drag(Slide2 + "RatingBar", 150, 0));
+                UnityPlayerLoop.RunFrames(10);
+                Assert.Equal(8.5f, Bound("rating"));
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
         public float Step { get { return m_Step; } set { m_Step = value; ActualizeSteps(); } }
 
         private Shape m_Point;
-        public Shape Point { get { return m_Point; } set { m_Point = value; SetValue(Value); } }
+        public Shape Point { get { return m_Point; } set { m_Point = value; ActualizeSlider(Value); } }
 
         private float m_Value;
         public float Value { get { return m_Value; } set
@@ -98,6 +98,7 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
 
         public void ActualizeSlider(float value)
         {
+            m_Value = value;
             this.SetValue((value - Min) / (Max - Min));
         }
 

@@ -1,6 +1,7 @@
 using CalraTo.Viewer.Presentation.Behaviours;
 using CalraTo.Viewer.Presentation.Slides;
 using System;
+using System.Globalization;
 using SuperPowerXML.Model;
 using UnityEngine;
 using CalraTo.Viewer.Presentation.Animations.Toolboxes;
@@ -28,7 +29,7 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
             String csMin;
             if (shapeBehaviour.Properties.TryGetValue("Min", out csMin))
             {
-                if (float.TryParse(csMin, out glMin))
+                if (float.TryParse(csMin, NumberStyles.Float, CultureInfo.InvariantCulture, out glMin))
                 {
                     Min = glMin;
                 }
@@ -38,7 +39,7 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
             String csMax;
             if (shapeBehaviour.Properties.TryGetValue("Max", out csMax))
             {
-                if (float.TryParse(csMax, out glMax))
+                if (float.TryParse(csMax, NumberStyles.Float, CultureInfo.InvariantCulture, out glMax))
                 {
                     Max = glMax;
                 }
@@ -48,7 +49,7 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
             String csActual;
             if (shapeBehaviour.Properties.TryGetValue("Actual", out csActual))
             {
-                if (float.TryParse(csActual, out glActual))
+                if (float.TryParse(csActual, NumberStyles.Float, CultureInfo.InvariantCulture, out glActual))
                 {
                     Actual = glActual;
                 }
@@ -58,7 +59,7 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
             String csStep;
             if (shapeBehaviour.Properties.TryGetValue("Step", out csStep))
             {
-                if (float.TryParse(csStep, out glStep))
+                if (float.TryParse(csStep, NumberStyles.Float, CultureInfo.InvariantCulture, out glStep))
                 {
                     Step = glStep;
                 }
