@@ -79,7 +79,8 @@ namespace SuperPowerXML.Model
 
         public PColor(float r, float g, float b)
         {
-            if (r < 1)
+            this.a = 1.0f;
+            if (r <= 1)
             {
                 this.R = r;
             }
@@ -88,7 +89,7 @@ namespace SuperPowerXML.Model
                 this.R = r / 255f;
             }
 
-            if (g < 1)
+            if (g <= 1)
             {
                 this.G = g;
             }
@@ -97,7 +98,7 @@ namespace SuperPowerXML.Model
                 this.G = g / 255f;
             }
 
-            if (b < 1)
+            if (b <= 1)
             {
                 this.B = b;
             }
@@ -115,9 +116,9 @@ namespace SuperPowerXML.Model
         {
             get
             {
-                string red = ((int)(this.r * 255 * 255)).ToString("X");
-                string green = ((int)(this.g * 255 * 255)).ToString("X");
-                string blue = ((int)(this.b * 255 * 255)).ToString("X");
+                string red = ((int)(this.r * 255)).ToString("X2");
+                string green = ((int)(this.g * 255)).ToString("X2");
+                string blue = ((int)(this.b * 255)).ToString("X2");
 
                 return red + green + blue;
             }
