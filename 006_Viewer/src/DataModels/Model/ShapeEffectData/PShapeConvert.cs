@@ -12,7 +12,7 @@ namespace SuperPowerXML.Model
         /// <returns>Value in points</returns>
         public static long EtP(long value)
         {
-            return (long)Math.Round(value / 9525f);
+            return (long)Math.Round(value / 12700f);
         }
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace SuperPowerXML.Model
         /// <returns>Value in EMUs</returns>
         public static long PtE(long value)
         {
-            return (long)Math.Round(value * 9525f);
+            return (long)Math.Round(value * 12700f);
         }
     }
 }
