@@ -89,7 +89,7 @@ namespace CalraTo.Viewer.AssetBundles
         }
         public bool IsXrAsset(string url)
         {
-            return m_XrAssets.Contains(url);
+            return m_XrAssets.Contains(url.Replace(" ", "%20"));
         }
         public async Task ClearMemoryAsync()
         {
