@@ -51,7 +51,7 @@ namespace CalraTo.Gestures
 
             foreach (var recognizer in m_GestureRecognizers)
             {
-                result = result || recognizer.RecognizeGesture();
+                result = recognizer.RecognizeGesture() || result;
             }
 
             return result;
