@@ -70,6 +70,19 @@ namespace CalraTo.Tests
         }
 
         [Fact]
+        public void PictureWithoutItsHeightOrWidthKeepsTheProportionsOfItsImage()
+        {
+            InSales();
+            var file = StoreFile("Viewer Tour.pptx");
+            var slide = Path.Combine(file.FileModel.Path, file.GetAivName(), "NewPresentation-1.json");
+            File.WriteAllText(slide, File.ReadAllText(slide).Replace("\"Height\": 120,", "\"Height\": 0,").Replace("\"Width\": 400,", "\"Width\": 0,"));
+            Run("Viewer Tour.pptx");
+
+            Assert.Equal(new Vector2(800, 120), ((RectTransform)Find(Slides + "slide1/Title").transform).sizeDelta);
+            Assert.Equal(new Vector2(400, 200), ((RectTransform)Find(Slides + "slide1/Detail").transform).sizeDelta);
+        }
+
+        [Fact]
         public void PresentationWhoseFolderIsMissingReportsTheError()
         {
             InSales();
@@ -209,6 +222,28 @@ namespace CalraTo.Tests
             Assert.Equal(101, Common.SelectedPresentationId);
             Assert.Equal(101, Get<IMeetingStatisticsController>().ActivePresentationMeeting.IdContentMetadata);
             Assert.Contains(Get<IMeetingStatisticsController>().PresentationMeetings.Cast<CalraTo.MeetingsManagement.Models.PresentationMeeting>(), x => x.IdContentMetadata == 120);
+        }
+
+        [Fact]
+        public void LinkToAPresentationNotOnThisDeviceGoesBackToTheFilesWithWhatWasShown()
+        {
+            InSales();
+            var overview = StoreFile("Product Overview.pptx");
+            var folder = Path.Combine(overview.FileModel.Path, overview.GetAivName());
+            foreach (var (slide, link) in new[] { (2, "PresentationBehaviour/m_AssetBundlesParent/Turbine/OpenOverview"), (3, Slides + "slide3/OpenOverview") })
+            {
+                // Not here (the files screen downloads it again): the link leaves the viewer as its close does.
+                Assert.True(Until(() => File.Exists(Path.Combine(folder, "Presentation.json")) && overview.Model.FileState.Value == FileStates.COMPLETED, 20f));
+                Directory.Delete(folder, true);
+                Run("Viewer Tour.pptx");
+                GoTo(slide);
+                Click(link, () => Find("PresentationBehaviour") == null && Find("CurrentFolderView") != null);
+                Assert.Null(Get<IMeetingStatisticsController>().ActivePresentationMeeting);
+            }
+
+            var meetings = Get<IMeetingsController>();
+            Wait(meetings.CloseMeeting("Visit at Acme", "", "", ""));
+            Assert.Equal(new[] { 120, 120 }, Wait(meetings.GetMeetings(false, 10, 0)).Single(x => x.Title == "Visit at Acme").PresentationMeetings.Select(x => x.IdContentMetadata));
         }
 
         [Fact]
