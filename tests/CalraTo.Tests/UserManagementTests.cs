@@ -50,6 +50,9 @@ namespace CalraTo.Tests
         {
             Assert.True(Login("petr@calrato.example", "Petr-2026", true).SuccesfullyLoggedIn);
             StopServer();
+            var refused = Login("petr@calrato.example", "not-his-password", true);
+            Assert.False(refused.SuccesfullyLoggedIn);
+            Assert.Equal(Local("message_login_error_text"), refused.ErrorMessage);
             Assert.True(Login("petr@calrato.example", "Petr-2026", true).SuccesfullyLoggedIn);
             Assert.False(Get<IHttpService>().IsOnline);
             Assert.False(Login("nobody@calrato.example", "x", true).SuccesfullyLoggedIn);

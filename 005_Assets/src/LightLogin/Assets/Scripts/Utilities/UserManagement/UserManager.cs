@@ -188,7 +188,7 @@ namespace CalraTo.UserManagement
 		{
 			CalraToUserModel userModel = await m_DbContext.GetUserByUsernameAsync(username);
 
-			if (userModel != null)
+			if (userModel != null && !string.IsNullOrEmpty(password) && userModel.LoginData.Password == password)
 			{
 				ActiveUser = userModel;
 
@@ -203,7 +203,7 @@ namespace CalraTo.UserManagement
 				return new LoginResponseArgs() { SuccesfullyLoggedIn = true };
 			}
 
-			return new LoginResponseArgs() { SuccesfullyLoggedIn = false, ErrorMessage = m_LocalizationController.GetLocalizationText("message_login_error_first_login") };
+			return new LoginResponseArgs() { SuccesfullyLoggedIn = false, ErrorMessage = m_LocalizationController.GetLocalizationText(userModel == null ? "message_login_error_first_login" : "message_login_error_text") };
 		}
 
 		public string GetUniqueUserID()
