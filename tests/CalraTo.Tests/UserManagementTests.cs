@@ -77,6 +77,25 @@ namespace CalraTo.Tests
             Assert.True(again.IsAuthorized);
         });
 
+        // Its refresh token no longer taken and its password changed elsewhere: the remembered user has to sign in again.
+        [Fact]
+        public void RememberedUserWhoseTokensAndPasswordNoLongerHoldIsNotLoggedIn() => InApp(() =>
+        {
+            Assert.True(Login("anna@calrato.example", "Anna-2026", true).SuccesfullyLoggedIn);
+            var user = Get<IUserManager>().ActiveUser;
+            user.Expired = DateTime.UtcNow.AddMinutes(-1);
+            user.RefreshToken = "expired";
+            Wait(Get<CalraToDbContext>().UpdateUserAsync(user));
+            m_Server.State.AccountByName("anna@calrato.example")["Password"] = "Anna-2027";
+
+            Stop();
+            Start();
+            var response = Wait(Get<IUserManager>().TryLoginUserByIdAsync(Get<IAppSettingsController>().AppSettings.KeepUserID));
+            Assert.False(response.SuccesfullyLoggedIn);
+            Assert.Equal(Local("message_login_credentails_expired"), response.ErrorMessage);
+            Assert.Null(Get<IUserManager>().ActiveUser);
+        });
+
         [Fact]
         public void LogoutForgetsTheUser() => InApp(() =>
         {

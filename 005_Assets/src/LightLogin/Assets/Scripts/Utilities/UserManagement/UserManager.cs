@@ -272,7 +272,10 @@ namespace CalraTo.UserManagement
 				{
 					Debug.Log("Invalid refresh token. Logging user by password");
 
-					await LoginUserAsync(user.LoginData.Email, user.LoginData.Password, true);
+					if (!(await LoginUserAsync(user.LoginData.Email, user.LoginData.Password, true)).SuccesfullyLoggedIn && m_HttpService.IsOnline)
+					{
+						LogoutActiveUser(false);
+					}
 				}
 				else if (m_HttpService.IsOnline)
 				{
