@@ -97,6 +97,17 @@ namespace CalraTo.Tests
         });
 
         [Fact]
+        public void RolesTakenAwayOnTheServerAreDroppedAtTheNextSignIn() => InApp(() =>
+        {
+            Assert.True(Login().SuccesfullyLoggedIn);
+            Assert.True(Get<IUserManager>().ActiveUser.LoginData.HaveRole(LoginDataModel.Roles.PresentationUploader));
+            m_Server.State.AccountByName("anna@calrato.example")["Roles"] = new System.Text.Json.Nodes.JsonArray("AccountManager");
+            Assert.True(Login().SuccesfullyLoggedIn);
+            Assert.False(Get<IUserManager>().ActiveUser.LoginData.HaveRole(LoginDataModel.Roles.PresentationUploader));
+            Assert.True(Get<IUserManager>().ActiveUser.LoginData.HaveRole(LoginDataModel.Roles.AccountManager));
+        });
+
+        [Fact]
         public void LogoutForgetsTheUser() => InApp(() =>
         {
             Assert.True(Login("anna@calrato.example", "Anna-2026", true).SuccesfullyLoggedIn);

@@ -178,6 +178,7 @@ namespace CalraTo.UserManagement.Models {
 		public bool KeepMe { get; set; }
 
 		private void SetRoles(List<string> roles) {
+			this.Role = 0;
 			foreach (var item in roles) {
 				if (Enum.IsDefined(typeof(Roles), item)) {
 					this.Role |= (Roles)Enum.Parse(typeof(Roles), item);
