@@ -205,8 +205,16 @@ namespace CalraTo.Tests
                 Assert.Equal(Local("txt_external_login_failed"), refused.ErrorMessage);
                 Assert.True(ExternalLogin("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
                 Assert.Equal("petr@calrato.example", Get<IUserManager>().ActiveUser.LoginData.UserName);
+                // Full screen at the smallest resolution (none narrower to step down to): the window starts all the same.
+                Screen.SetResolution(1280, 720, true);
+                Assert.True(ExternalLogin("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
+                Assert.True(Screen.fullScreen && Screen.width == 1280);
             }
-            finally { Environment.SetEnvironmentVariable("CALRATO_CRM_EMAIL", null); }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CALRATO_CRM_EMAIL", null);
+                Screen.SetResolution(1920, 1080, false);
+            }
         });
     }
 }

@@ -103,7 +103,7 @@ namespace CalraTo.UserManagement.Controllers.ExternalLogin
 		        var resolution = new UnityEngine.Vector2Int(UnityEngine.Screen.width, UnityEngine.Screen.height);
 		        if (fullscreen)
 		        {
-			        var testResolution = UnityEngine.Screen.resolutions.ToList().Where(r => r.width < resolution.x && r.width <= 1600).OrderByDescending(x => x.width).ThenByDescending(x => x.height).First();
+			        var testResolution = UnityEngine.Screen.resolutions.ToList().Where(r => r.width < resolution.x && r.width <= 1600).OrderByDescending(x => x.width).ThenByDescending(x => x.height).DefaultIfEmpty(new Resolution { width = resolution.x, height = resolution.y }).First();
 
 			        UnityEngine.Screen.SetResolution(testResolution.width, testResolution.height, false);
 		        }
@@ -126,6 +126,7 @@ namespace CalraTo.UserManagement.Controllers.ExternalLogin
 	        catch (Exception e)
 	        {
 		        Debug.LogError(e.Message);
+		        LoginFailed(e.Message);
 	        }
         }
 
