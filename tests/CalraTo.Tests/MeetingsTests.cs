@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using CalraTo.Api;
 using CalraTo.App;
 using CalraTo.Data;
 using CalraTo.MeetingsManagement;
@@ -9,6 +10,7 @@ using CalraTo.MeetingsManagement.Views;
 using CalraTo.ShareFilesManagement;
 using CalraTo.ShareFilesManagement.Views;
 using CalraTo.Shared;
+using CalraTo.UserManagement;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -124,6 +126,19 @@ namespace CalraTo.Tests
             Start();
             Assert.True(Login("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
             Assert.Equal(first, Wait(Get<IMeetingsController>().GetMeetings(true, 5, 0)).Select(x => x.Title));
+        }
+
+        // The user signs out while the CRM's planned meetings are on their way: they are still read.
+        [Theory]
+        [InlineData("petr@calrato.example", "Petr-2026")]
+        [InlineData("sarah@calrato.example", "Sarah-2026")]
+        public void PlannedMeetingsArrivingAfterSignOutAreStillRead(string user, string password)
+        {
+            Start();
+            Assert.True(Login(user, password).SuccesfullyLoggedIn);
+            var planned = Get<IApiManager>().GetMeetingListAsync(true, Get<IUserManager>().ActiveUser.LoginDataId, 5, 0);
+            Get<IUserManager>().LogoutActiveUser(true);
+            Assert.Equal(5, Wait(planned)?.Count);
         }
 
         [Fact]

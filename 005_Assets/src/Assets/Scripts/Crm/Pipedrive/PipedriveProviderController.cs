@@ -83,7 +83,7 @@ namespace CalraTo.Crm.Pipedrive
                     };
 
                     Meeting newMeeting = pipedriveMeeting;
-                    Meeting oldMeeting = await m_DbContext.GetCrmMeetingAsync(m_UserManager.ActiveUser.LoginDataId, pipedriveMeeting.CrmEventId);
+                    Meeting oldMeeting = await m_DbContext.GetCrmMeetingAsync(idOwner, pipedriveMeeting.CrmEventId);
                     if (oldMeeting != null)
                     {
                         newMeeting.Id = oldMeeting.Id;

@@ -79,7 +79,7 @@ namespace CalraTo.Crm.Salesforce
 
                 Meeting newMeeting = salesforceMeeting;
                 
-                Meeting oldMeeting = await m_DbContext.GetCrmMeetingAsync(m_UserManager.ActiveUser.LoginDataId, salesforceMeeting.CrmEventId);
+                Meeting oldMeeting = await m_DbContext.GetCrmMeetingAsync(idOwner, salesforceMeeting.CrmEventId);
                 if(oldMeeting != null)
                 {
                     newMeeting.Id = oldMeeting.Id;
