@@ -128,6 +128,22 @@ namespace CalraTo.Tests
             Assert.Equal(first, Wait(Get<IMeetingsController>().GetMeetings(true, 5, 0)).Select(x => x.Title));
         }
 
+        // A day's planned meetings moved to the next day in the CRM: each is stored once, on its new day.
+        [Fact]
+        public void PlannedMeetingsMovedToTheNextDayAreStoredOnce()
+        {
+            Start();
+            Assert.True(Login("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
+            Wait(Get<IMeetingsController>().GetMeetings(true, 5, 0));
+            foreach (var activity in m_Server.State.Pipedrive["2"].AsArray().Where(x => (string)x["due_date"] == "2030-03-12"))
+                activity["due_date"] = "2030-03-13";
+            Wait(Get<IMeetingsController>().GetMeetings(true, 5, 0));
+
+            var stored = Wait(Get<IMeetingsController>().GetDbMeetings(true, 10, 0));
+            Assert.Equal(new[] { "Service check", "Product presentation", "Contract signing", "Offer review", "Fleet demo" }, stored.Select(x => x.Title));
+            Assert.All(stored.Take(2), x => Assert.Equal(13, x.StartLocal.Day));
+        }
+
         // The user signs out while the CRM's planned meetings are on their way: they are still read.
         [Theory]
         [InlineData("petr@calrato.example", "Petr-2026")]

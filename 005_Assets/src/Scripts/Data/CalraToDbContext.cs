@@ -383,7 +383,7 @@ namespace CalraTo.Data
         
         public async Task<List<Meeting>> GetMeetingsAsync(int idOwner, DateTime start, DateTime stop)
         {
-            string query = $"select * from Meetings where idOwner={idOwner} and StartLocal >= '{start.ToString("yyyy-MM-dd")}%' and EndLocal <= '{stop.ToString("yyyy-MM-dd")}%'";
+            string query = $"select * from Meetings where idOwner={idOwner} and StartLocal >= '{start.ToString("yyyy-MM-dd")}' and EndLocal <= '{stop.ToString("yyyy-MM-dd")}%'";
             var selectCmd = Connection.CreateCommand(query);
             var jobResult = new List<Meeting>();
 
