@@ -8,6 +8,7 @@ using CalraTo.LogManagement;
 using CalraTo.LogManagement.Models;
 using CalraTo.MeetingsManagement.Models;
 using CalraTo.SettingsManagement;
+using CalraTo.UserManagement.Models;
 using UnityEngine;
 using Xunit;
 
@@ -58,6 +59,24 @@ namespace CalraTo.Tests
 
             Start();
             Assert.Empty(Wait(Get<CalraToDbContext>().GetMeetingsAsync(3, 10, 0)));
+        }
+
+        // A row stored twice (two sign-ins of a new user at once) is refused and undone: the database takes the next rows and keeps them.
+        [Fact]
+        public void AnInsertTheDatabaseRefusesLeavesItWorking()
+        {
+            Start();
+            var db = Get<CalraToDbContext>();
+            var user = new CalraToUserModel { LoginData = new LoginDataModel("anna@calrato.example", "Anna-2026") { ID = 1 } };
+            Wait(db.InserUserAsync(user));
+            Assert.ThrowsAny<SQLite.SQLiteException>(() => Wait(db.InserUserAsync(new CalraToUserModel { LoginData = user.LoginData })));
+            Wait(db.InsertMeetingAsync(new Meeting { IdOwner = 3, Title = "Kick-off" }));
+            Assert.ThrowsAny<SQLite.SQLiteException>(() => Wait(db.InsertAsync(user.LoginData)));
+            Wait(db.InsertMeetingAsync(new Meeting { IdOwner = 3, Title = "Follow-up" }));
+            Stop();
+
+            Start();
+            Assert.Equal(new[] { "Follow-up", "Kick-off" }, Wait(Get<CalraToDbContext>().GetMeetingsAsync(3, 10, 0)).Select(x => x.Title).OrderBy(x => x));
         }
 
         [Fact]

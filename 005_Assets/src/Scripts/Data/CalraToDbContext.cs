@@ -185,9 +185,8 @@ namespace CalraTo.Data
             {
                 lock (m_ThreadLock)
                 {
-                    Connection.BeginTransaction();
-                    var res = Connection.Insert(obj);
-                    Connection.Commit();
+                    var res = 0;
+                    Connection.RunInTransaction(() => res = Connection.Insert(obj));
                     return res;
                 }
             });
@@ -1186,11 +1185,12 @@ namespace CalraTo.Data
             {
                 lock (m_ThreadLock)
                 {
-                    Connection.BeginTransaction();
-                    user.LoginDataId = user.LoginData.ID;
-                    Connection.Insert(user);
-                    Connection.Insert(user.LoginData);
-                    Connection.Commit();
+                    Connection.RunInTransaction(() =>
+                    {
+                        user.LoginDataId = user.LoginData.ID;
+                        Connection.Insert(user);
+                        Connection.Insert(user.LoginData);
+                    });
                 }
 
                 return user;
