@@ -102,13 +102,16 @@ namespace CalraTo.Tests
             Assert.True(Until(() => Local("txt_sync_completed") == "Synchronizováno", 10));
         }
 
-        [Fact]
-        public void AnOlderLocalLanguageFileIsReplacedByTheNewerResource()
+        // An older local language file, or one without its version row, is replaced by the resource.
+        [Theory]
+        [InlineData("{\"RowKey\":\"languageVersion\",\"Czech\":\"0\",\"English\":\"0\"},")]
+        [InlineData("")]
+        public void AnOlderLocalLanguageFileIsReplacedByTheNewerResource(string version)
         {
             Start();
             Stop();
             File.WriteAllText(Path.Combine(PathManager.GetOfflineFolderPath(), "localizations.json"),
-                "[{\"RowKey\":\"languageVersion\",\"Czech\":\"0\",\"English\":\"0\"},{\"RowKey\":\"txt_sync_completed\",\"Czech\":\"x\",\"English\":\"old\"}]");
+                "[" + version + "{\"RowKey\":\"txt_sync_completed\",\"Czech\":\"x\",\"English\":\"old\"}]");
             Start();
             Assert.Equal("Synchronized", Local("txt_sync_completed"));
         }

@@ -138,7 +138,7 @@ namespace CalraTo.LocalizationManagement
         private async Task CheckLocalizationVersion()
         {
             int serverVersion = await m_ApiManager.GetLocalizationServerVersionAsync();
-            int localVersion = Convert.ToInt32(GetLocalizationText("languageVersion"));
+            int.TryParse(GetLocalizationText("languageVersion"), out int localVersion);
 
             if (serverVersion > localVersion)
             {
@@ -188,7 +188,7 @@ namespace CalraTo.LocalizationManagement
 
         private bool IsLocalLanguageFileUpToDate()
         {
-            int localFileVersion = Convert.ToInt32(GetLocalizationText("languageVersion"));
+            int.TryParse(GetLocalizationText("languageVersion"), out int localFileVersion);
 
             if (m_ResourcesLocalizationVersion > localFileVersion)
                 return false;
