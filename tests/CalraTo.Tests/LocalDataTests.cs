@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CalraTo.App;
@@ -114,6 +115,21 @@ namespace CalraTo.Tests
                 "[" + version + "{\"RowKey\":\"txt_sync_completed\",\"Czech\":\"x\",\"English\":\"old\"}]");
             Start();
             Assert.Equal("Synchronized", Local("txt_sync_completed"));
+        }
+
+        // A system language that names no culture as the OS shows culture names (here in German): the default language stands.
+        [Fact]
+        public void TextsStartInTheDefaultLanguageWhenTheSystemLanguageMatchesNoCulture()
+        {
+            var ui = CultureInfo.CurrentUICulture;
+            CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("de-DE");
+            try
+            {
+                Start();
+                Assert.Equal("en-US", Get<ISettingsController>().GetSetting("languageIso").GetString());
+                Assert.Equal("Synchronized", Local("txt_sync_completed"));
+            }
+            finally { CultureInfo.CurrentUICulture = ui; CultureInfo.DefaultThreadCurrentUICulture = null; }
         }
 
         [Fact]

@@ -82,7 +82,7 @@ namespace CalraTo.LocalizationManagement
         {
             return CultureInfo.GetCultures(CultureTypes.AllCultures)
                 .Where(x => x.DisplayName.Contains(Application.systemLanguage.ToString()))
-                .Where(x => x.ToString().Contains('-')).First().ToString();
+                .Where(x => x.ToString().Contains('-')).FirstOrDefault()?.ToString() ?? "en-US";
         }
 
         public void Dispose()
