@@ -30,10 +30,10 @@ namespace CalraTo.Utils.WebView
 				m_MobileWebViewBehaviour = webViewRoot.AddComponent<MobileWebViewBehaviour>();
 
 				m_MobileWebViewBehaviour.Initialzie();
-
-				m_MobileWebViewBehaviour.OnLoadCompleted += HandleMobileWebViewBehaviour_OnLoadCompleted;
-				m_MobileWebViewBehaviour.OnNativeClosed += HandleMobileWebViewBehaviour_OnNativeClosed;
 			}
+
+			m_MobileWebViewBehaviour.OnLoadCompleted += HandleMobileWebViewBehaviour_OnLoadCompleted;
+			m_MobileWebViewBehaviour.OnNativeClosed += HandleMobileWebViewBehaviour_OnNativeClosed;
 		}
 
 
