@@ -41,7 +41,7 @@ namespace CalraTo.UserManagement.Views {
             }
 
             RectTransform childRectTransform = gameObject.GetComponent<RectTransform>();
-            childRectTransform.sizeDelta = new Vector2(m_UsernameText.preferredWidth + childRectTransform.sizeDelta.x + (4 * 4.5f), childRectTransform.sizeDelta.y);
+            childRectTransform.sizeDelta = new Vector2((m_UsernameText != null ? m_UsernameText.preferredWidth : 0) + childRectTransform.sizeDelta.x + (4 * 4.5f), childRectTransform.sizeDelta.y);
         }
 
         void ShowSettingsScreen() {
