@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CalraTo.App;
@@ -8,6 +9,7 @@ using CalraTo.LogManagement;
 using CalraTo.LogManagement.Models;
 using CalraTo.MeetingsManagement.Models;
 using CalraTo.SettingsManagement;
+using CalraTo.UserManagement.Models;
 using UnityEngine;
 using Xunit;
 
@@ -60,6 +62,24 @@ namespace CalraTo.Tests
             Assert.Empty(Wait(Get<CalraToDbContext>().GetMeetingsAsync(3, 10, 0)));
         }
 
+        // A row stored twice (two sign-ins of a new user at once) is refused and undone: the database takes the next rows and keeps them.
+        [Fact]
+        public void AnInsertTheDatabaseRefusesLeavesItWorking()
+        {
+            Start();
+            var db = Get<CalraToDbContext>();
+            var user = new CalraToUserModel { LoginData = new LoginDataModel("anna@calrato.example", "Anna-2026") { ID = 1 } };
+            Wait(db.InserUserAsync(user));
+            Assert.ThrowsAny<SQLite.SQLiteException>(() => Wait(db.InserUserAsync(new CalraToUserModel { LoginData = user.LoginData })));
+            Wait(db.InsertMeetingAsync(new Meeting { IdOwner = 3, Title = "Kick-off" }));
+            Assert.ThrowsAny<SQLite.SQLiteException>(() => Wait(db.InsertAsync(user.LoginData)));
+            Wait(db.InsertMeetingAsync(new Meeting { IdOwner = 3, Title = "Follow-up" }));
+            Stop();
+
+            Start();
+            Assert.Equal(new[] { "Follow-up", "Kick-off" }, Wait(Get<CalraToDbContext>().GetMeetingsAsync(3, 10, 0)).Select(x => x.Title).OrderBy(x => x));
+        }
+
         [Fact]
         public void AppSettingsAreSavedAndReadBackAcrossStarts()
         {
@@ -83,15 +103,33 @@ namespace CalraTo.Tests
             Assert.True(Until(() => Local("txt_sync_completed") == "Synchronizováno", 10));
         }
 
-        [Fact]
-        public void AnOlderLocalLanguageFileIsReplacedByTheNewerResource()
+        // An older local language file, or one without its version row, is replaced by the resource.
+        [Theory]
+        [InlineData("{\"RowKey\":\"languageVersion\",\"Czech\":\"0\",\"English\":\"0\"},")]
+        [InlineData("")]
+        public void AnOlderLocalLanguageFileIsReplacedByTheNewerResource(string version)
         {
             Start();
             Stop();
             File.WriteAllText(Path.Combine(PathManager.GetOfflineFolderPath(), "localizations.json"),
-                "[{\"RowKey\":\"languageVersion\",\"Czech\":\"0\",\"English\":\"0\"},{\"RowKey\":\"txt_sync_completed\",\"Czech\":\"x\",\"English\":\"old\"}]");
+                "[" + version + "{\"RowKey\":\"txt_sync_completed\",\"Czech\":\"x\",\"English\":\"old\"}]");
             Start();
             Assert.Equal("Synchronized", Local("txt_sync_completed"));
+        }
+
+        // A system language that names no culture as the OS shows culture names (here in German): the default language stands.
+        [Fact]
+        public void TextsStartInTheDefaultLanguageWhenTheSystemLanguageMatchesNoCulture()
+        {
+            var ui = CultureInfo.CurrentUICulture;
+            CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("de-DE");
+            try
+            {
+                Start();
+                Assert.Equal("en-US", Get<ISettingsController>().GetSetting("languageIso").GetString());
+                Assert.Equal("Synchronized", Local("txt_sync_completed"));
+            }
+            finally { CultureInfo.CurrentUICulture = ui; CultureInfo.DefaultThreadCurrentUICulture = null; }
         }
 
         [Fact]

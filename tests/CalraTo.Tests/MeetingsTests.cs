@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using CalraTo.Api;
 using CalraTo.App;
 using CalraTo.Data;
 using CalraTo.MeetingsManagement;
@@ -9,6 +10,7 @@ using CalraTo.MeetingsManagement.Views;
 using CalraTo.ShareFilesManagement;
 using CalraTo.ShareFilesManagement.Views;
 using CalraTo.Shared;
+using CalraTo.UserManagement;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -124,6 +126,35 @@ namespace CalraTo.Tests
             Start();
             Assert.True(Login("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
             Assert.Equal(first, Wait(Get<IMeetingsController>().GetMeetings(true, 5, 0)).Select(x => x.Title));
+        }
+
+        // A day's planned meetings moved to the next day in the CRM: each is stored once, on its new day.
+        [Fact]
+        public void PlannedMeetingsMovedToTheNextDayAreStoredOnce()
+        {
+            Start();
+            Assert.True(Login("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
+            Wait(Get<IMeetingsController>().GetMeetings(true, 5, 0));
+            foreach (var activity in m_Server.State.Pipedrive["2"].AsArray().Where(x => (string)x["due_date"] == "2030-03-12"))
+                activity["due_date"] = "2030-03-13";
+            Wait(Get<IMeetingsController>().GetMeetings(true, 5, 0));
+
+            var stored = Wait(Get<IMeetingsController>().GetDbMeetings(true, 10, 0));
+            Assert.Equal(new[] { "Service check", "Product presentation", "Contract signing", "Offer review", "Fleet demo" }, stored.Select(x => x.Title));
+            Assert.All(stored.Take(2), x => Assert.Equal(13, x.StartLocal.Day));
+        }
+
+        // The user signs out while the CRM's planned meetings are on their way: they are still read.
+        [Theory]
+        [InlineData("petr@calrato.example", "Petr-2026")]
+        [InlineData("sarah@calrato.example", "Sarah-2026")]
+        public void PlannedMeetingsArrivingAfterSignOutAreStillRead(string user, string password)
+        {
+            Start();
+            Assert.True(Login(user, password).SuccesfullyLoggedIn);
+            var planned = Get<IApiManager>().GetMeetingListAsync(true, Get<IUserManager>().ActiveUser.LoginDataId, 5, 0);
+            Get<IUserManager>().LogoutActiveUser(true);
+            Assert.Equal(5, Wait(planned)?.Count);
         }
 
         [Fact]

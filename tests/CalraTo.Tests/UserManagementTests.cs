@@ -50,6 +50,9 @@ namespace CalraTo.Tests
         {
             Assert.True(Login("petr@calrato.example", "Petr-2026", true).SuccesfullyLoggedIn);
             StopServer();
+            var refused = Login("petr@calrato.example", "not-his-password", true);
+            Assert.False(refused.SuccesfullyLoggedIn);
+            Assert.Equal(Local("message_login_error_text"), refused.ErrorMessage);
             Assert.True(Login("petr@calrato.example", "Petr-2026", true).SuccesfullyLoggedIn);
             Assert.False(Get<IHttpService>().IsOnline);
             Assert.False(Login("nobody@calrato.example", "x", true).SuccesfullyLoggedIn);
@@ -72,6 +75,36 @@ namespace CalraTo.Tests
             var again = Get<IUserManager>().ActiveUser;
             Assert.NotEqual(oldToken, again.AccessToken);
             Assert.True(again.IsAuthorized);
+        });
+
+        // Its refresh token no longer taken and its password changed elsewhere: the remembered user has to sign in again.
+        [Fact]
+        public void RememberedUserWhoseTokensAndPasswordNoLongerHoldIsNotLoggedIn() => InApp(() =>
+        {
+            Assert.True(Login("anna@calrato.example", "Anna-2026", true).SuccesfullyLoggedIn);
+            var user = Get<IUserManager>().ActiveUser;
+            user.Expired = DateTime.UtcNow.AddMinutes(-1);
+            user.RefreshToken = "expired";
+            Wait(Get<CalraToDbContext>().UpdateUserAsync(user));
+            m_Server.State.AccountByName("anna@calrato.example")["Password"] = "Anna-2027";
+
+            Stop();
+            Start();
+            var response = Wait(Get<IUserManager>().TryLoginUserByIdAsync(Get<IAppSettingsController>().AppSettings.KeepUserID));
+            Assert.False(response.SuccesfullyLoggedIn);
+            Assert.Equal(Local("message_login_credentails_expired"), response.ErrorMessage);
+            Assert.Null(Get<IUserManager>().ActiveUser);
+        });
+
+        [Fact]
+        public void RolesTakenAwayOnTheServerAreDroppedAtTheNextSignIn() => InApp(() =>
+        {
+            Assert.True(Login().SuccesfullyLoggedIn);
+            Assert.True(Get<IUserManager>().ActiveUser.LoginData.HaveRole(LoginDataModel.Roles.PresentationUploader));
+            m_Server.State.AccountByName("anna@calrato.example")["Roles"] = new System.Text.Json.Nodes.JsonArray("AccountManager");
+            Assert.True(Login().SuccesfullyLoggedIn);
+            Assert.False(Get<IUserManager>().ActiveUser.LoginData.HaveRole(LoginDataModel.Roles.PresentationUploader));
+            Assert.True(Get<IUserManager>().ActiveUser.LoginData.HaveRole(LoginDataModel.Roles.AccountManager));
         });
 
         [Fact]
@@ -172,8 +205,16 @@ namespace CalraTo.Tests
                 Assert.Equal(Local("txt_external_login_failed"), refused.ErrorMessage);
                 Assert.True(ExternalLogin("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
                 Assert.Equal("petr@calrato.example", Get<IUserManager>().ActiveUser.LoginData.UserName);
+                // Full screen at the smallest resolution (none narrower to step down to): the window starts all the same.
+                Screen.SetResolution(1280, 720, true);
+                Assert.True(ExternalLogin("petr@calrato.example", "Petr-2026").SuccesfullyLoggedIn);
+                Assert.True(Screen.fullScreen && Screen.width == 1280);
             }
-            finally { Environment.SetEnvironmentVariable("CALRATO_CRM_EMAIL", null); }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CALRATO_CRM_EMAIL", null);
+                Screen.SetResolution(1920, 1080, false);
+            }
         });
     }
 }

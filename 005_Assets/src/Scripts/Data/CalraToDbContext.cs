@@ -185,9 +185,8 @@ namespace CalraTo.Data
             {
                 lock (m_ThreadLock)
                 {
-                    Connection.BeginTransaction();
-                    var res = Connection.Insert(obj);
-                    Connection.Commit();
+                    var res = 0;
+                    Connection.RunInTransaction(() => res = Connection.Insert(obj));
                     return res;
                 }
             });
@@ -383,7 +382,7 @@ namespace CalraTo.Data
         
         public async Task<List<Meeting>> GetMeetingsAsync(int idOwner, DateTime start, DateTime stop)
         {
-            string query = $"select * from Meetings where idOwner={idOwner} and StartLocal >= '{start.ToString("yyyy-MM-dd")}%' and EndLocal <= '{stop.ToString("yyyy-MM-dd")}%'";
+            string query = $"select * from Meetings where idOwner={idOwner} and StartLocal >= '{start.ToString("yyyy-MM-dd")}' and EndLocal <= '{stop.ToString("yyyy-MM-dd")}%'";
             var selectCmd = Connection.CreateCommand(query);
             var jobResult = new List<Meeting>();
 
@@ -1186,11 +1185,12 @@ namespace CalraTo.Data
             {
                 lock (m_ThreadLock)
                 {
-                    Connection.BeginTransaction();
-                    user.LoginDataId = user.LoginData.ID;
-                    Connection.Insert(user);
-                    Connection.Insert(user.LoginData);
-                    Connection.Commit();
+                    Connection.RunInTransaction(() =>
+                    {
+                        user.LoginDataId = user.LoginData.ID;
+                        Connection.Insert(user);
+                        Connection.Insert(user.LoginData);
+                    });
                 }
 
                 return user;
