@@ -49,11 +49,13 @@ namespace CalraTo.Tests
         public void StoredUserLogsInOfflineWhenTheServerCannotBeReached() => InApp(() =>
         {
             Assert.True(Login("petr@calrato.example", "Petr-2026", true).SuccesfullyLoggedIn);
+            m_Server.State.AccountByName("petr@calrato.example")["Password"] = "Petr-2027";
+            Assert.True(Login("petr@calrato.example", "Petr-2027", true).SuccesfullyLoggedIn);
             StopServer();
-            var refused = Login("petr@calrato.example", "not-his-password", true);
+            var refused = Login("petr@calrato.example", "Petr-2026", true);
             Assert.False(refused.SuccesfullyLoggedIn);
             Assert.Equal(Local("message_login_error_text"), refused.ErrorMessage);
-            Assert.True(Login("petr@calrato.example", "Petr-2026", true).SuccesfullyLoggedIn);
+            Assert.True(Login("petr@calrato.example", "Petr-2027", true).SuccesfullyLoggedIn);
             Assert.False(Get<IHttpService>().IsOnline);
             Assert.False(Login("nobody@calrato.example", "x", true).SuccesfullyLoggedIn);
         });

@@ -150,6 +150,9 @@ namespace CalraTo.UserManagement
 			else
 			{
 				userModel.LoginData.Update(userInfo);
+
+				if (!string.IsNullOrEmpty(password))
+					userModel.LoginData.Password = password;
 			}
 
 			userModel.LoginData.KeepMe = keepMe;
