@@ -1,6 +1,9 @@
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using CalraTo.Api;
+using CalraTo.DownloadManagement;
+using CalraTo.DownloadManagement.Models;
 using CalraTo.FileManagement;
 using CalraTo.FileManagement.CalraToFiles.Controllers;
 using CalraTo.FileManagement.CalraToFiles.Enums;
@@ -51,6 +54,29 @@ namespace CalraTo.Tests
             Assert.True(Until(() => files.RootFolder != null && !files.IsSyncing(), 20f));
             Assert.Equal("CalraTo Demo s.r.o.(Marketing(Kampaně(Ukázka Kampaně.mp4),Brožura Léto.docx,Katalog Produktů.PDF),Sales(Animation Tour.pptx,Product Overview.pptx,Viewer Tour.pptx,Visitor Survey.pptx),Ceník ZÁKAZNÍCI.xlsx,Coffee Machine.ar,Price List.pdf)", Tree(files.RootFolder));
             Assert.Equal(FileStates.COMPLETED, StoreFile("Product Overview.pptx").Model.FileState.Value);
+        }
+
+        [Fact]
+        public void DownloadsPausedAndResumedAtOnceEndWithEveryFileInPlace()
+        {
+            m_Server.State.DownloadRate = 200_000;
+            SignedIn();
+            var files = Get<ICalraToFileManager>();
+            var downloads = Get<IDownloadManager>();
+            Assert.True(Until(() => files.RootFolder != null && StoreFile("Ukázka Kampaně.mp4").Model.FileState.Value == FileStates.IN_QUEUE
+                && downloads.DownloadManagerState.Value == DownloadManagerState.DOWNLOADING_FILE));
+            // A file still in the queue is among the downloads.
+            Assert.True(downloads.IsDownloadingFile(Get<IApiManager>().GetFileUrl(105, 1, 0)));
+
+            // Resumed before the stopped request has ended: the file starts again, the rest follows one by one.
+            files.PauseDownload();
+            files.PauseDownload();
+            WaitForDownloads();
+            foreach (CalraToFileController file in files.GetAllFilesUnderFolder(files.RootFolder))
+                using (var archive = ZipFile.OpenRead(Path.Combine(ServerHost.DefaultDataFolder, "files", file.FileModel.Id.ToString(), file.GetAivName() + ".aiv")))
+                    foreach (var entry in archive.Entries.Where(x => x.Name != ""))
+                        using (var content = new StreamReader(entry.Open()))
+                            Assert.Equal(content.ReadToEnd(), File.ReadAllText(Path.Combine(file.FileModel.Path, file.GetAivName(), entry.FullName)));
         }
     }
 }

@@ -223,6 +223,7 @@ namespace CalraTo.DownloadManagement
 
             return m_DownloadQueue.Any(x => x.FileUrl.Contains(fileUrl))
                     || m_ProrityDownloadQueue.Any(x => x.FileUrl.Contains(fileUrl))
+                    || m_ThumbnailQueue.Concat(m_BackgroundQueue).Concat(m_FileQueue).Any(x => x.FileUrl.Contains(fileUrl))
                     || m_DownloadedFiles.Any(x => x.FileUrl.Contains(fileUrl));
         }
 
@@ -448,6 +449,11 @@ namespace CalraTo.DownloadManagement
             m_ActualTask = m_HttpService.DoRequestWithProgressAsync(httpRequest);
 
             var result = await m_ActualTask;
+            if (m_ActualDownloadingFile != null && m_ActualDownloadingFile.HttpRequest != httpRequest)
+            {
+                // Stopped (paused) while under way and another download started since: that one is current now.
+                return;
+            }
             m_ActualTask = null;
             
             if (result.ErrorOccurred)
