@@ -8,6 +8,7 @@ using CalraTo.FileManagement;
 using CalraTo.FileManagement.CalraToFiles.Controllers;
 using CalraTo.FileManagement.CalraToFiles.Enums;
 using CalraTo.FileManagement.CalraToFiles.Interfaces;
+using CalraTo.UserManagement;
 using CalraToServer;
 using Xunit;
 
@@ -77,6 +78,35 @@ namespace CalraTo.Tests
                     foreach (var entry in archive.Entries.Where(x => x.Name != ""))
                         using (var content = new StreamReader(entry.Open()))
                             Assert.Equal(content.ReadToEnd(), File.ReadAllText(Path.Combine(file.FileModel.Path, file.GetAivName(), entry.FullName)));
+        }
+
+        [Fact]
+        public void StoreIsLoadedAtEverySignIn()
+        {
+            SignedIn();
+            for (int signIn = 1; signIn <= 3; signIn++)
+            {
+                Assert.True(Until(() => Get<ICalraToFileManager>().RootFolder != null && !Get<ICalraToFileManager>().IsSyncing()), "sign-in " + signIn);
+                Get<IUserManager>().LogoutActiveUser();
+                Assert.True(Until(() => Get<ICalraToFileManager>().RootFolder == null));
+                Assert.True(Login().SuccesfullyLoggedIn);
+            }
+        }
+
+        [Fact]
+        public void AssetBundlesKeptOfflineOutlastAnOfflineSync()
+        {
+            SignedIn(true);
+            WaitForDownloads();
+            Stop();
+            StopServer();
+            // A sync offline gets no answer from the server; the next start still knows the presentation's 3D assets.
+            OnFilesScreen();
+            Assert.True(Until(() => Text("StatusBarView/m_SyncInfoObject/m_TxtState") == Local("txt_sync_error")));
+            Stop();
+            SignedIn(true);
+            Assert.True(Until(() => Get<ICalraToFileManager>().RootFolder != null));
+            Assert.True(StoreFile("Viewer Tour.pptx").FileModel.Has3DAsset);
         }
     }
 }

@@ -145,7 +145,6 @@ namespace CalraTo.FileManagement.CalraToFiles
         private void HandleOnUserLoggedOut(object sender, CalraToUserModel e)
         {
             m_UserManager.OnUserLoggedIn += HandleOnUserLoggedIn;
-            m_UserManager.OnUserLoggedOut -= HandleOnUserLoggedOut;
             m_SyncManager.UnregisterSynchronizableObject(this);
         }
 
@@ -208,7 +207,8 @@ namespace CalraTo.FileManagement.CalraToFiles
             }
 
             await SaveStoreAsync(m_Store);
-            await SaveAssetBundlesAsync(assetBundles, !CmMode);
+            if (assetBundles != null)
+                await SaveAssetBundlesAsync(assetBundles, !CmMode);
             
             m_PreparedDownloadQueue = new Queue<DownloadFileModel>();
 
@@ -724,12 +724,12 @@ namespace CalraTo.FileManagement.CalraToFiles
 
         public void DownloadWhilePaused(BaseFileController fileController)
         {
-            PrepareSyncQueue(fileController);
-
             if (m_PreparedDownloadQueue == null)
             {
                 return;
             }
+
+            PrepareSyncQueue(fileController);
 
             Debug.Log(string.Format("[CalraToFileManager]: Downloading while paused {0} files.", m_PreparedDownloadQueue.Count));
 
