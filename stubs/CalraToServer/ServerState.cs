@@ -17,7 +17,7 @@ namespace CalraToServer
         public int RefreshDays { get; }
         public List<JsonObject> Accounts { get; }
         public JsonObject Store { get; }
-        public DateTime StoreModified { get; }
+        public DateTime StoreModified { get; set; }
         public JsonObject Assets { get; }
         public List<JsonObject> Meetings { get; }
         public JsonObject Pipedrive { get; }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CalraTo.FileManagement.CalraToFiles.Controllers;
 using CalraTo.FileManagement.CalraToFiles.Enums;
+using CalraTo.FileManagement.CalraToFiles.Interfaces;
 using CalraTo.FileManagement.CalraToFiles.Models;
 using CalraTo.MeetingsManagement;
 using CalraTo.SearchEngine.Models;
@@ -142,6 +143,26 @@ namespace CalraTo.Tests
             StartServer();
             UnityPlayerLoop.Click(Sync + "m_BtnSync");
             Assert.True(Until(() => Text(Sync + "m_TxtState") == Local("txt_sync_completed")));
+        }
+
+        [Fact]
+        public void AFolderASyncBringsJoinsItsParentAndItsTile()
+        {
+            var marketing = m_Server.State.StoreItem(x => (string)x["Path"] == "Marketing")["Items"].AsArray();
+            var campaigns = m_Server.State.StoreItem(x => (string)x["Path"] == "Marketing/Kampaně");
+            marketing.Remove(campaigns);
+            OnFilesScreen();
+            Assert.True(Until(() => AllDownloaded() && Text(Sync + "m_TxtState") == Local("txt_sync_completed")));
+
+            // The folder is back on the server: the next sync brings it into Marketing, whose tile follows its download.
+            m_Server.State.DownloadRate = 200_000;
+            marketing.Add(campaigns);
+            m_Server.State.StoreModified = DateTime.UtcNow;
+            UnityPlayerLoop.Click(Sync + "m_BtnSync");
+            Assert.True(Until(() => State(Grid + "Marketing") == Local("txt_meeting_downloading") && Progress(Grid + "Marketing") < 1f));
+            var folder = (CalraToFolderController)Get<ICalraToFileManager>().RootFolder.FolderModel.Children.Single(x => x.Model.Name == "Marketing");
+            Assert.Same(folder, folder.FolderModel.Children.Single(x => x.Model.Name == "Kampaně").Model.Parent);
+            Assert.True(Until(() => AllDownloaded() && State(Grid + "Marketing") == "" && Progress(Grid + "Marketing") == 1f));
         }
 
         [Fact]

@@ -64,6 +64,17 @@ namespace CalraTo.FileManagement.CalraToFiles.Controllers
                 
                 Debug.Log($"[{nameof(CalraToFolderController)}]: Adding file {child.Model.Name} into {Model.Name}");
                 
+                child.Model.Parent = this;
+                child.Model.DownloadProgress.OnValueChanged += (s, e) =>
+                {
+                    FolderModel.CalculateDownloadProgress();
+                };
+                
+                child.Model.FileState.OnValueChanged += (s, e) =>
+                {
+                    FolderModel.FileState.Throw();
+                };
+                
                 if (child.Model.FileType == Enums.FileTypes.File)
                 {
                     var file = child as CalraToFileController;
