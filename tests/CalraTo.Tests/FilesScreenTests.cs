@@ -166,6 +166,18 @@ namespace CalraTo.Tests
         }
 
         [Fact]
+        public void TheUpTileLetsGoOfTheFolderItLeaves()
+        {
+            OnFilesScreen();
+            Run(Grid + "Marketing");
+            Assert.True(Until(() => Find(Grid + "m_UpToParentGridPrefab(Clone)") != null));
+            Click(Grid + "m_UpToParentGridPrefab(Clone)", () => Find(Grid + "Price List.pdf") != null);
+            var image = Get<ICalraToFileManager>().RootFolder.FolderModel.Background.Image;
+            var handlers = (Delegate)image.GetType().GetField("m_OnValueChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(image);
+            Assert.DoesNotContain(handlers.GetInvocationList(), x => x.Target is CalraTo.FileManagement.CalraToFiles.Views.UpToParentView);
+        }
+
+        [Fact]
         public void SearchShowsTheFilesFoundAndClearingOrClosingReturnsToTheFolder()
         {
             OnFilesScreen();

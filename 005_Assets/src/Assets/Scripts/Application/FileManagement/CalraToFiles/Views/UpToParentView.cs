@@ -15,6 +15,7 @@ namespace CalraTo.FileManagement.CalraToFiles.Views
         private Image m_ImgBackground = null;
 
         private Button m_UpToParentButton;
+        private CalraToFolderController m_ParentFolder;
         private ICurrentFolderController m_CurrentFolderController { get; set; }
 
         public override void InitializeDependencies()
@@ -26,6 +27,7 @@ namespace CalraTo.FileManagement.CalraToFiles.Views
         public override void OnInitialized()
         {
             m_UpToParentButton = GetComponent<Button>();
+            m_ParentFolder = m_CurrentFolderController.CurrentFolder.Value.Model.Parent;
             if (m_CurrentFolderController.CurrentFolder.Value.Model.Parent?.FolderModel.Background != null)
             {
                 m_CurrentFolderController.CurrentFolder.Value.Model.Parent.FolderModel.Background.Image.OnValueChanged += HandleBackgourdImageAsync;
@@ -64,9 +66,9 @@ namespace CalraTo.FileManagement.CalraToFiles.Views
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            if (m_CurrentFolderController.CurrentFolder.Value.Model.Parent?.FolderModel.Background != null)
+            if (m_ParentFolder?.FolderModel.Background != null)
             {
-                m_CurrentFolderController.CurrentFolder.Value.Model.Parent.FolderModel.Background.Image.OnValueChanged -= HandleBackgourdImageAsync;
+                m_ParentFolder.FolderModel.Background.Image.OnValueChanged -= HandleBackgourdImageAsync;
             }
         }
     }
