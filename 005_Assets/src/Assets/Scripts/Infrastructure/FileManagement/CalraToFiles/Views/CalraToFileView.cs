@@ -83,7 +83,7 @@ namespace CalraTo.FileManagement.CalraToFiles.Views
 
             SourceFile.Model.FileState.OnValueChanged += HandleOnFileStateChanged;
             SourceFile.Model.DownloadProgress.OnValueChanged += HandleOnDownloadProgressChanged;
-            SourceFile.Model.Thumbnail.Image.OnValueChanged += HandleThumbnailChanged;
+            if (SourceFile.Model.Thumbnail != null) SourceFile.Model.Thumbnail.Image.OnValueChanged += HandleThumbnailChanged;
 
 
             HandleDownloadState(SourceFile.Model.FileState.Value);
@@ -356,7 +356,7 @@ namespace CalraTo.FileManagement.CalraToFiles.Views
             if (SourceFile != null)
             {
                 SourceFile.Model.FileState.OnValueChanged -= HandleOnFileStateChanged;
-                SourceFile.Model.Thumbnail.Image.OnValueChanged -= HandleThumbnailChanged;
+                if (SourceFile.Model.Thumbnail != null) SourceFile.Model.Thumbnail.Image.OnValueChanged -= HandleThumbnailChanged;
                 SourceFile.Model.DownloadProgress.OnValueChanged -= HandleOnDownloadProgressChanged;
             }
 
