@@ -9,6 +9,7 @@ using CalraTo.FileManagement.CalraToFiles.Models;
 using CalraTo.MeetingsManagement;
 using CalraTo.SearchEngine.Models;
 using CalraTo.SearchEngine.SearchFilters;
+using CalraTo.SyncManagement;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -119,6 +120,37 @@ namespace CalraTo.Tests
             Assert.True(Until(() => State(video) == Local("txt_meeting_paused") && Text(Sync + "m_TxtState") == Local("txt_sync_paused")));
             UnityPlayerLoop.Key(KeyCode.P);
             Assert.True(Until(() => State(video) == "" && StoreFile("Ukázka Kampaně.mp4").Model.FileState.Value == FileStates.COMPLETED));
+        }
+
+        // The sync timer's rounds, each begun and ended on the sync line's event; a round of a second in place of ten minutes.
+        static void CountRounds(Action<Func<int>, Func<int>> run)
+        {
+            int begun = 0, ended = 0;
+            EventHandler<bool> count = (sender, syncing) => { if (syncing) begun++; else ended++; };
+            SyncManager.OnSyncChanged += count;
+            try { run(() => begun, () => ended); }
+            finally { SyncManager.OnSyncChanged -= count; }
+        }
+
+        [Fact]
+        public void SyncTimerRestartedOrStoppedWhileWaitingRunsNoRoundOfTheOldTimer()
+        {
+            OnFilesScreen();
+            WaitForDownloads();
+            var sync = Get<ISyncManager>();
+            sync.StartSyncTimer(1000);
+            CountRounds((begun, ended) =>
+            {
+                for (int round = 1; round <= 2; round++)
+                {
+                    Assert.True(Until(() => !sync.IsSyncing()));
+                    sync.SyncData();
+                    Assert.True(Until(() => begun() >= round && ended() == begun()));
+                }
+                sync.StopSyncTimer();
+                int rounds = begun();
+                Assert.False(Until(() => begun() > rounds, 5f));
+            });
         }
 
         [Fact]

@@ -146,13 +146,13 @@ namespace CalraTo.SyncManagement
 			var tf = new TaskFactory(m_CancellationToken);
 			while (true)
 			{
-				if (m_IsCanceling)
+				if (m_IsCanceling || tf.CancellationToken.IsCancellationRequested)
 				{
 					break;
 				}
 				
 				await SyncAsync();
-				await tf.StartNew(() => Thread.Sleep(miliseconds));
+				await tf.StartNew(() => tf.CancellationToken.WaitHandle.WaitOne(miliseconds));
 			}
 		}
 
