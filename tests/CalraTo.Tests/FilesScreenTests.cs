@@ -154,6 +154,27 @@ namespace CalraTo.Tests
         }
 
         [Fact]
+        public void SyncRoundThatFailsEndsAndTheTimerGoesOn()
+        {
+            Start("LoginView");
+            SignIn();
+            Opened("UserMenuView");
+            WaitForDownloads();
+            UnityPlayerLoop.Click("UserMenuView/m_BtnUser");
+            UnityPlayerLoop.Click("UserMenuView/m_BtnLogout");
+            Opened("LoginView");
+            // Signed out, the timer's round has no user to sync for.
+            var sync = Get<ISyncManager>();
+            sync.StartSyncTimer(1000);
+            Assert.True(Until(() => !sync.IsSyncing()));
+            CountRounds((begun, ended) =>
+            {
+                sync.SyncData();
+                Assert.True(Until(() => ended() >= 1 && begun() >= 2, 10f));
+            });
+        }
+
+        [Fact]
         public void SyncRunsOnDemandAndTheSyncLineShowsTheServerOffline()
         {
             OnFilesScreen();

@@ -76,9 +76,14 @@ namespace CalraTo.SyncManagement
 			{
 				OnSyncChanged?.Invoke(this, true);
 
-				await synchronizable.SyncDataAsync();
-
-				OnSyncChanged?.Invoke(this, false);
+				try
+				{
+					await synchronizable.SyncDataAsync();
+				}
+				finally
+				{
+					OnSyncChanged?.Invoke(this, false);
+				}
 			}
 		}
 
@@ -112,8 +117,15 @@ namespace CalraTo.SyncManagement
 			string itemStr = tasks.Count == 1 ? "item" : "items";
 			Debug.Log($"[{GetType().Name}]: Syncing {tasks.Count} {itemStr}.");
 
-			await Task.WhenAll(tasks);
-			Debug.Log("SyncManager: Synced all");
+			try
+			{
+				await Task.WhenAll(tasks);
+				Debug.Log("SyncManager: Synced all");
+			}
+			catch (Exception e)
+			{
+				Debug.LogError($"[{GetType().Name}]: Sync failed ({e.Message}).");
+			}
 
 			OnSyncChanged?.Invoke(this, false);
 		}
