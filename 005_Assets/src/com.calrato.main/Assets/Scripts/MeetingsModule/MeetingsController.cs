@@ -773,53 +773,60 @@ namespace CalraTo.MeetingsManagement
 
 			m_IsSyncing = true;
 
-			await AddUnsyncedLocalMeetingsToServer();
-
-			await m_RemoteFilesController.DownloadRemoteFilesAsync();
-
-			var meetings	= new List<Meeting>();
-
-			if(m_UserManager.ActiveUser.LoginData.IsLoggedWithCrm == true)
-			{	if (m_LoadedPlannedMeetings == 0)
-				{
-					m_LoadedPlannedMeetings = m_LoadedMeetings / 2;
-				}
-				var plannedMeetings = await this.GetMeetings(true, m_LoadedPlannedMeetings, 0);
-
-				if (m_LoadedHistoryMeetings == 0)
-				{
-					m_LoadedHistoryMeetings = m_LoadedMeetings - (plannedMeetings?.Count ?? 0);
-				}
-				var historyMeetings = await this.GetMeetings(false, m_LoadedHistoryMeetings, 0);
-
-				if (historyMeetings != null && historyMeetings.Count > 0)
-					meetings.AddRange(historyMeetings);
-
-				if (plannedMeetings != null && plannedMeetings.Count > 0)
-					foreach (var plannedMeeting in plannedMeetings)
-					{
-						if (meetings.FirstOrDefault(x => x.CrmEventId == plannedMeeting.CrmEventId) == null)
-							meetings.Add(plannedMeeting);
-					}
-			}
-			else
+			try
 			{
-				var historyMeetings = await this.GetMeetings(false, m_LoadedMeetings, 0);
-				if (historyMeetings != null && historyMeetings.Count > 0)
-					meetings.AddRange(historyMeetings);
+				await AddUnsyncedLocalMeetingsToServer();
+
+				await m_RemoteFilesController.DownloadRemoteFilesAsync();
+
+				var meetings	= new List<Meeting>();
+
+				if(m_UserManager.ActiveUser.LoginData.IsLoggedWithCrm == true)
+				{	if (m_LoadedPlannedMeetings == 0)
+					{
+						m_LoadedPlannedMeetings = m_LoadedMeetings / 2;
+					}
+					var plannedMeetings = await this.GetMeetings(true, m_LoadedPlannedMeetings, 0);
+
+					if (m_LoadedHistoryMeetings == 0)
+					{
+						m_LoadedHistoryMeetings = m_LoadedMeetings - (plannedMeetings?.Count ?? 0);
+					}
+					var historyMeetings = await this.GetMeetings(false, m_LoadedHistoryMeetings, 0);
+
+					if (historyMeetings != null && historyMeetings.Count > 0)
+						meetings.AddRange(historyMeetings);
+
+					if (plannedMeetings != null && plannedMeetings.Count > 0)
+						foreach (var plannedMeeting in plannedMeetings)
+						{
+							if (meetings.FirstOrDefault(x => x.CrmEventId == plannedMeeting.CrmEventId) == null)
+								meetings.Add(plannedMeeting);
+						}
+				}
+				else
+				{
+					var historyMeetings = await this.GetMeetings(false, m_LoadedMeetings, 0);
+					if (historyMeetings != null && historyMeetings.Count > 0)
+						meetings.AddRange(historyMeetings);
+				}
+
+				if(meetings.Count == 0)
+				{	m_IsSyncing = false;
+
+					return;
+				}
+
+				this.OnMeetingsUpdate?.Invoke(this, meetings);
+
+				Debug.Log($"[{GetType().Name}]: Synced.");
+
+				m_IsSyncing = false;
 			}
-
-			if(meetings.Count == 0)
-			{	m_IsSyncing = false;
-
-				return;
+			finally
+			{
+				m_IsSyncing = false;
 			}
-
-			this.OnMeetingsUpdate?.Invoke(this, meetings);
-
-			Debug.Log($"[{GetType().Name}]: Synced.");
-
-			m_IsSyncing = false;
 		}
 
 		public async Task UpdateMeeting(Meeting meeting)
