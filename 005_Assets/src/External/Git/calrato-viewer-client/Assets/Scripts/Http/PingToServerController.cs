@@ -81,12 +81,12 @@ namespace CalraTo.Http
 
             while (true)
             {
-                if (m_IsCanceling)
+                if (m_IsCanceling || factory.CancellationToken.IsCancellationRequested)
                     break;
 
                 await PingToServer();
 
-                await factory.StartNew(() => { Thread.Sleep(milliseconds); });
+                await factory.StartNew(() => { factory.CancellationToken.WaitHandle.WaitOne(milliseconds); });
             }
         }
 
