@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using CalraTo.FileManagement;
 using CalraTo.FileManagement.CalraToFiles.Controllers;
 using CalraTo.FileManagement.CalraToFiles.Enums;
 using CalraTo.FileManagement.CalraToFiles.Models;
@@ -29,6 +30,8 @@ namespace CalraTo.Tests
         // A tile's download state as shown: the state text while its status is up, else "".
         static string State(string tile) => Find(tile + "/m_DownloadStatusObject").activeSelf ? Text(tile + "/m_TxtDownloadState") : "";
         static float Progress(string tile) => Image(tile + "/m_ImgDownloadProgress").fillAmount;
+        // The app holds a download's temporary file open (the process's open files).
+        static bool HoldsATempFile() => Directory.GetFiles("/proc/self/fd").Any(x => new FileInfo(x).LinkTarget?.StartsWith(Get<IPathManager>().TempPath) == true);
 
         // Clicks a tile's run button once the tile has started (it joins its buttons in Start).
         static void Run(string tile, string button = "/m_BtnRunPresentation")
@@ -95,6 +98,8 @@ namespace CalraTo.Tests
             Assert.True(Until(() => Text(Sync + "m_TxtState").StartsWith(Local("txt_sync_downloading"))));
             UnityPlayerLoop.Key(KeyCode.P);
             Assert.True(Until(() => Text(Sync + "m_TxtState") == Local("txt_sync_paused")));
+            // The download the pause stopped leaves its temporary file closed.
+            Assert.True(Until(() => !HoldsATempFile()));
             Run(Grid + "Marketing");
             const string catalog = Grid + "Katalog Produktů.PDF", video = Grid + "Ukázka Kampaně.mp4";
             Assert.True(Until(() => Find(catalog) != null && State(catalog) == Local("txt_meeting_paused")));

@@ -453,6 +453,7 @@ namespace CalraTo.DownloadManagement
             if (result.ErrorOccurred)
             {
                 Debug.LogError($"Download error occured for {m_ActualDownloadingFile?.FileUrl} {result.StatusCode}");
+                (httpRequest.DownloadHandler as ToFileDownloadHandler)?.Dispose();
                 m_ActualDownloadingFile?.OnError?.Invoke();
                 m_ActualDownloadingFile = null;
                 RefreshQueues();
