@@ -126,5 +126,14 @@ namespace CalraTo.MeetingsManagement.Views
 	        m_Selected = false;
             GetComponent<Image>().color = m_BaseColor;
         }
+
+        protected override void OnDestroy()
+        {
+            if (m_Meeting != null)
+            {
+                m_Meeting.OnChanged -= OnMeetingChanged;
+            }
+            base.OnDestroy();
+        }
     }
 }
