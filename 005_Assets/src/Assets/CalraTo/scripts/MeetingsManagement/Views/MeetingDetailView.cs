@@ -94,7 +94,7 @@ namespace CalraTo.MeetingsManagement.Views
             else
                 m_MeetingTitle.text = m_Meeting.Title;
 
-            if (m_Meeting.Description.Trim() != "")
+            if (m_Meeting.Description != null && m_Meeting.Description.Trim() != "")
             {
                 m_MeetingDescription.gameObject.SetActive(true);
                 m_MeetingDescription.text = m_Meeting.Description;
