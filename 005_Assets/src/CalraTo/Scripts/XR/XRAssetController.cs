@@ -96,6 +96,7 @@ namespace CalraTo.XR
 				if (MetaData == null)
 				{
 					Debug.Log("OpenXrExperience - Metadata still null");
+					return;
 				}
 
 				XRViewerData data = new XRViewerData()
