@@ -70,10 +70,15 @@ namespace CalraTo.BugReportManagement
 
                     int folderOffset = reportFolderPath.Length;
 
-                    await m_FileManager.CompressFolderAsync(reportFolderPath, zipStream, folderOffset);
-
-                    zipStream.IsStreamOwner = true;
-                    zipStream.Close();
+                    try
+                    {
+                        await m_FileManager.CompressFolderAsync(reportFolderPath, zipStream, folderOffset);
+                    }
+                    finally
+                    {
+                        zipStream.IsStreamOwner = true;
+                        zipStream.Close();
+                    }
 
                     Directory.Delete(reportFolderPath, true);
                     await m_ApiManager.SendBugReportAsync(report, outPathname);
