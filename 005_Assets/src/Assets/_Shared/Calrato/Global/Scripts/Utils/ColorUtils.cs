@@ -59,7 +59,7 @@ namespace CalraTo.Utils
                                                     b += texColors[i].b;
                                                 }
 
-                                                return new Color32((byte)(r / total), (byte)(g / total), (byte)(b / total), 1);
+                                                return new Color32((byte)(r / total), (byte)(g / total), (byte)(b / total), 255);
                                             });
         }
 
