@@ -32,7 +32,7 @@ namespace CalraTo.CrossPlatformUtils
 
             if (exceptionOccured)
             {
-                Application.OpenURL("https://apps.apple.com/us/app/");
+                Application.OpenURL("https://apps.apple.com/us/app/" + StorePath);
             }
         }
     }
