@@ -75,7 +75,10 @@ namespace CalraTo.PoolingSystemNS.Utils
                 }
             }
 
-            instance = null;
+            if (instance == this)
+            {
+                instance = null;
+            }
         }
         protected virtual void RegisterEvents()
         {

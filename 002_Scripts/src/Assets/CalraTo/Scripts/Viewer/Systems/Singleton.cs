@@ -84,7 +84,7 @@ namespace CalraTo.XR.EventSystem
         public virtual void OnDestroy()
         {
             if (!isQuit && eventRegistered) UnRegisterEvents();
-            instance = null;
+            if (instance == this) instance = null;
         }
 
         protected virtual void RegisterEvents()

@@ -97,7 +97,8 @@ public class Singleton<T> : MonoBehaviour where T : Component
         {
             UnRegisterEvents();
         }
-        instance = null;
+        if (instance == this)
+            instance = null;
     }
 
     protected virtual void RegisterEvents()

@@ -141,7 +141,10 @@ namespace CalraTo.Utils
                     UnRegisterEvents();
                 }
             }
-            instance = null;
+            if (instance == this)
+            {
+                instance = null;
+            }
         }
 
         /// <summary>
