@@ -16,7 +16,7 @@ namespace CalraTo.XR.EventSystem
 
         public string GetValue(string key)
         {
-            return Args?.FirstOrDefault(x => x.Name == key).Value;
+            return Args?.FirstOrDefault(x => x.Name == key)?.Value;
         }
     }
 
