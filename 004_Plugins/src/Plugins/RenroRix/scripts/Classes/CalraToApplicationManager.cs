@@ -18,7 +18,7 @@ public class CalraToApplicationManager : MonoBehaviour
         await Resources.UnloadUnusedAssets();
 
         ViewerData.MeetingStatisticManager?.ClosePresentationStatistics(furtherMostVisitedSlide, currentSlideDuration, presentationDuration);
-        await ViewerData.MeetingStatisticManager?.ClosePresentationMeeting(forcedEndTime);
+        await (ViewerData.MeetingStatisticManager?.ClosePresentationMeeting(forcedEndTime) ?? System.Threading.Tasks.Task.CompletedTask);
 
         if ( null != forcedEndTime )
         {
