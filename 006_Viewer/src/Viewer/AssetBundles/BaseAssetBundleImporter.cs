@@ -103,7 +103,7 @@ namespace CalraTo.Viewer.AssetBundles
                 return null;
             }
 
-            UnityWebRequest uwr = UnityWebRequestAssetBundle.GetAssetBundle(uri, version, 0);
+            using UnityWebRequest uwr = UnityWebRequestAssetBundle.GetAssetBundle(uri, version, 0);
 
             await uwr.SendWebRequest();
 

@@ -57,7 +57,7 @@ namespace CalraTo.AR.AssetBundles
         {
             var uri = "file://" + path;
 
-            var uwr = UnityWebRequestAssetBundle.GetAssetBundle(uri, 0);
+            using var uwr = UnityWebRequestAssetBundle.GetAssetBundle(uri, 0);
 
             await uwr.SendWebRequest();
 
