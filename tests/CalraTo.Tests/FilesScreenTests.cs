@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using CalraTo.FileManagement;
 using CalraTo.FileManagement.CalraToFiles.Controllers;
 using CalraTo.FileManagement.CalraToFiles.Enums;
 using CalraTo.FileManagement.CalraToFiles.Interfaces;
@@ -10,6 +11,7 @@ using CalraTo.FileManagement.CalraToFiles.Models;
 using CalraTo.MeetingsManagement;
 using CalraTo.SearchEngine.Models;
 using CalraTo.SearchEngine.SearchFilters;
+using CalraTo.SyncManagement;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -29,6 +31,8 @@ namespace CalraTo.Tests
         // A tile's download state as shown: the state text while its status is up, else "".
         static string State(string tile) => Find(tile + "/m_DownloadStatusObject").activeSelf ? Text(tile + "/m_TxtDownloadState") : "";
         static float Progress(string tile) => Image(tile + "/m_ImgDownloadProgress").fillAmount;
+        // The app holds a download's temporary file open (the process's open files).
+        static bool HoldsATempFile() => Directory.GetFiles("/proc/self/fd").Any(x => new FileInfo(x).LinkTarget?.StartsWith(Get<IPathManager>().TempPath) == true);
 
         // Clicks a tile's run button once the tile has started (it joins its buttons in Start).
         static void Run(string tile, string button = "/m_BtnRunPresentation")
@@ -95,6 +99,8 @@ namespace CalraTo.Tests
             Assert.True(Until(() => Text(Sync + "m_TxtState").StartsWith(Local("txt_sync_downloading"))));
             UnityPlayerLoop.Key(KeyCode.P);
             Assert.True(Until(() => Text(Sync + "m_TxtState") == Local("txt_sync_paused")));
+            // The download the pause stopped leaves its temporary file closed.
+            Assert.True(Until(() => !HoldsATempFile()));
             Run(Grid + "Marketing");
             const string catalog = Grid + "Katalog Produktů.PDF", video = Grid + "Ukázka Kampaně.mp4";
             Assert.True(Until(() => Find(catalog) != null && State(catalog) == Local("txt_meeting_paused")));
@@ -120,6 +126,58 @@ namespace CalraTo.Tests
             Assert.True(Until(() => State(video) == Local("txt_meeting_paused") && Text(Sync + "m_TxtState") == Local("txt_sync_paused")));
             UnityPlayerLoop.Key(KeyCode.P);
             Assert.True(Until(() => State(video) == "" && StoreFile("Ukázka Kampaně.mp4").Model.FileState.Value == FileStates.COMPLETED));
+        }
+
+        // The sync timer's rounds, each begun and ended on the sync line's event; a round of a second in place of ten minutes.
+        static void CountRounds(Action<Func<int>, Func<int>> run)
+        {
+            int begun = 0, ended = 0;
+            EventHandler<bool> count = (sender, syncing) => { if (syncing) begun++; else ended++; };
+            SyncManager.OnSyncChanged += count;
+            try { run(() => begun, () => ended); }
+            finally { SyncManager.OnSyncChanged -= count; }
+        }
+
+        [Fact]
+        public void SyncTimerRestartedOrStoppedWhileWaitingRunsNoRoundOfTheOldTimer()
+        {
+            OnFilesScreen();
+            WaitForDownloads();
+            var sync = Get<ISyncManager>();
+            sync.StartSyncTimer(1000);
+            CountRounds((begun, ended) =>
+            {
+                for (int round = 1; round <= 2; round++)
+                {
+                    Assert.True(Until(() => !sync.IsSyncing()));
+                    sync.SyncData();
+                    Assert.True(Until(() => begun() >= round && ended() == begun()));
+                }
+                sync.StopSyncTimer();
+                int rounds = begun();
+                Assert.False(Until(() => begun() > rounds, 5f));
+            });
+        }
+
+        [Fact]
+        public void SyncRoundThatFailsEndsAndTheTimerGoesOn()
+        {
+            Start("LoginView");
+            SignIn();
+            Opened("UserMenuView");
+            WaitForDownloads();
+            UnityPlayerLoop.Click("UserMenuView/m_BtnUser");
+            UnityPlayerLoop.Click("UserMenuView/m_BtnLogout");
+            Opened("LoginView");
+            // Signed out, the timer's round has no user to sync for.
+            var sync = Get<ISyncManager>();
+            sync.StartSyncTimer(1000);
+            Assert.True(Until(() => !sync.IsSyncing()));
+            CountRounds((begun, ended) =>
+            {
+                sync.SyncData();
+                Assert.True(Until(() => ended() >= 1 && begun() >= 2, 10f));
+            });
         }
 
         [Fact]
