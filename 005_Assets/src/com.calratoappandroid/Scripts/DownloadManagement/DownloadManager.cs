@@ -452,6 +452,7 @@ namespace CalraTo.DownloadManagement
             if (m_ActualDownloadingFile != null && m_ActualDownloadingFile.HttpRequest != httpRequest)
             {
                 // Stopped (paused) while under way and another download started since: that one is current now.
+                (httpRequest.DownloadHandler as ToFileDownloadHandler)?.Dispose();
                 return;
             }
             m_ActualTask = null;
