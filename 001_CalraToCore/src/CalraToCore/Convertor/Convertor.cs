@@ -46,9 +46,8 @@ namespace CalraTo.PresentationConvertor
 
 
                         var slides = presentation.Slides;
-                        var newPresentation = presentation;
-                        newPresentation.SlidesCount = presentation.Slides.Count;
-                        newPresentation.Slides = null;
+                        presentation.SlidesCount = presentation.Slides.Count;
+                        presentation.Slides = null;
 
                         var serializationSettings = new JsonSerializerSettings()
                         {
@@ -59,7 +58,7 @@ namespace CalraTo.PresentationConvertor
                         using (var sw = new StreamWriter(Path.Combine(folderPath, "NewPresentation.json")))
                         {
                             string pJson = string.Empty;
-                            await Task.Run(() => pJson = JsonConvert.SerializeObject(newPresentation, serializationSettings));
+                            await Task.Run(() => pJson = JsonConvert.SerializeObject(presentation, serializationSettings));
 
                             await sw.WriteAsync(pJson);
                         }
