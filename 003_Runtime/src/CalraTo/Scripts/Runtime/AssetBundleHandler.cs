@@ -9,7 +9,7 @@ namespace CalraTo.AR.AssetBundles
 
         private IAssetBundleImporter m_AssetBundleImporter = new BaseAssetBundleImporter();
 
-        private AssetBundle m_LoadedAssetBundlePrefab;
+        private AssetBundle m_LoadedAssetBundle;
 
         public AssetBundleInfo LoadedAssetBundleInfo { get; private set; }
         private GameObject m_LoadedAssetBundleGameObject;
@@ -56,23 +56,23 @@ namespace CalraTo.AR.AssetBundles
 
                 LoadedAssetBundleInfo = data;
 
-                m_LoadedAssetBundlePrefab = bundle;
+                m_LoadedAssetBundle = bundle;
                 AssetBundleLoaded?.Invoke(this, false);
             }
             else
             {
                 Debug.LogErrorFormat("<color=red>AssetBundle (name: {0}, path: {1}) is empty.</color>", assetBundleName, assetBundlePath);
-                m_LoadedAssetBundlePrefab = null;
+                m_LoadedAssetBundle = null;
                 AssetBundleLoaded?.Invoke(this, true);
             }
         }
 
         public GameObject InstantiateAssetBundle(Vector3 position, Quaternion rotation)
         {
-            if (m_LoadedAssetBundlePrefab != null)
+            if (m_LoadedAssetBundle != null)
             {
                 if (m_LoadedAssetBundleGameObject == null)
-                    m_LoadedAssetBundleGameObject = m_LoadedAssetBundlePrefab.LoadAsset<GameObject>(LoadedAssetBundleInfo.AssetBundleName);
+                    m_LoadedAssetBundleGameObject = m_LoadedAssetBundle.LoadAsset<GameObject>(LoadedAssetBundleInfo.AssetBundleName);
 
                 m_InstantiatedBundle = Instantiate(m_LoadedAssetBundleGameObject);
                 m_InstantiatedBundle.transform.parent = transform;
@@ -111,7 +111,7 @@ namespace CalraTo.AR.AssetBundles
 
         public string GetAssetBundleName()
         {
-            return m_LoadedAssetBundlePrefab?.name;
+            return m_LoadedAssetBundle?.name;
         }
 
         public void DestroyAssetBundleInstance()
@@ -129,10 +129,10 @@ namespace CalraTo.AR.AssetBundles
 
             try
             {
-                if (m_LoadedAssetBundlePrefab != null)
+                if (m_LoadedAssetBundle != null)
                 {
-                    m_AssetBundleImporter.UnloadAssetBundle(m_LoadedAssetBundlePrefab);
-                    m_LoadedAssetBundlePrefab = null;
+                    m_AssetBundleImporter.UnloadAssetBundle(m_LoadedAssetBundle);
+                    m_LoadedAssetBundle = null;
                     m_LoadedAssetBundleGameObject = null;
                     LoadedAssetBundleInfo = null;
                 }

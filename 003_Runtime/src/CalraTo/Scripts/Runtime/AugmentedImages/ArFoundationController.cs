@@ -29,7 +29,7 @@ namespace CalraTo.AR.Tracker
         ARSession m_ArSession;
 
         //State Handling
-        private ArViewerManager m_GameManager;
+        private ArViewerManager m_ArViewerManager;
 
         private CalraToArState m_CurrentAppState;
 
@@ -47,7 +47,7 @@ namespace CalraTo.AR.Tracker
 
         private void Awake()
         {
-            m_GameManager = ArViewerManager.Instance;
+            m_ArViewerManager = ArViewerManager.Instance;
             m_RaycastManager = GetComponent<ARRaycastManager>();
             m_PlaneManager = GetComponent<ARPlaneManager>();
             m_PointCloudManager = GetComponent<ARPointCloudManager>();
@@ -57,7 +57,7 @@ namespace CalraTo.AR.Tracker
 
         void Update()
         {
-            m_CurrentAppState = m_GameManager.State;
+            m_CurrentAppState = m_ArViewerManager.State;
 
             if (m_CurrentAppState == CalraToArState.SurfaceSearching)
                 SurfaceSearchingCycle();
@@ -84,8 +84,8 @@ namespace CalraTo.AR.Tracker
             if (m_RaycastManager.Raycast(touchPosition, s_Hits, TrackableType.PlaneWithinPolygon))
             {
                 var hitPose = s_Hits[0].pose;
-                var hitTrackable = m_PlaneManager.trackables.TryGetTrackable(s_Hits[0].trackableId, out ARPlane hit);
-                PlaceAssetBundle(hitPose, hit);
+                m_PlaneManager.trackables.TryGetTrackable(s_Hits[0].trackableId, out ARPlane hitTrackable);
+                PlaceAssetBundle(hitPose, hitTrackable);
             }
         }
 
@@ -146,8 +146,8 @@ namespace CalraTo.AR.Tracker
 
         void SetPointCloudActive(bool value)
         {
-            foreach (var plane in m_PointCloudManager.trackables)
-                plane.gameObject.SetActive(value);
+            foreach (var pointCloud in m_PointCloudManager.trackables)
+                pointCloud.gameObject.SetActive(value);
         }
 
         void OnPlanesChanged(ARPlanesChangedEventArgs obj)
