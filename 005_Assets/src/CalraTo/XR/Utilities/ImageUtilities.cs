@@ -20,11 +20,11 @@ namespace CalraTo.XR.Utilities
                 return null;
             }
 
-            var pngr = FileHelper.CreatePngReader(fileInfo.FullName);
+            var pngReader = FileHelper.CreatePngReader(fileInfo.FullName);
 
-            pngr.ReadSkippingAllRows();
-            var vcnt = pngr.GetChunksList().GetChunks();
-            foreach (var chunk in vcnt)
+            pngReader.ReadSkippingAllRows();
+            var chunks = pngReader.GetChunksList().GetChunks();
+            foreach (var chunk in chunks)
             {
                 if (ChunkHelper.IsText(chunk))
                 {
