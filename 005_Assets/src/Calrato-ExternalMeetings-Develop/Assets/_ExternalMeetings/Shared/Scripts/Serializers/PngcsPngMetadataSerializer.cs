@@ -27,8 +27,8 @@ namespace CalraTo.Serializers
 
             for (int row = 0; row < reader.ImgInfo.Rows; row++)
             {
-                var l1 = reader.ReadRowInt(row);
-                writer.WriteRow(l1, row);
+                var imageLine = reader.ReadRowInt(row);
+                writer.WriteRow(imageLine, row);
             }
 
             writer.End();
