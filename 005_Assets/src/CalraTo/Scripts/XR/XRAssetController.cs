@@ -38,9 +38,9 @@ namespace CalraTo.XR
             m_CalraToFileManager = Dependencies<ICalraToFileManager>();
         }
 
-        private XRAssetType GetXrType(CalraToFileController m_CalraToFile)
+        private XRAssetType GetXrType(CalraToFileController file)
         {
-            switch (m_CalraToFile.FileModel.XrFileType)
+            switch (file.FileModel.XrFileType)
             {
                 case CalraToFileType.AR:
                     return XRAssetType.AR;
