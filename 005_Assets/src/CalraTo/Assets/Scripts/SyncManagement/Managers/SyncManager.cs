@@ -155,16 +155,16 @@ namespace CalraTo.SyncManagement
 
 		private async Task SyncTaskAsync(int miliseconds)
 		{
-			var tf = new TaskFactory(m_CancellationToken);
+			var factory = new TaskFactory(m_CancellationToken);
 			while (true)
 			{
-				if (m_IsCanceling || tf.CancellationToken.IsCancellationRequested)
+				if (m_IsCanceling || factory.CancellationToken.IsCancellationRequested)
 				{
 					break;
 				}
 				
 				await SyncAsync();
-				await tf.StartNew(() => tf.CancellationToken.WaitHandle.WaitOne(miliseconds));
+				await factory.StartNew(() => factory.CancellationToken.WaitHandle.WaitOne(miliseconds));
 			}
 		}
 
