@@ -768,8 +768,7 @@ namespace CalraTo.Api
             {
                 if (controller != null)
                 {
-                    var meetings = await controller.GetCrmMeetingsAsync(args);
-                    return meetings;
+                    return await controller.GetCrmMeetingsAsync(args);
                 }
                 else
                 {
@@ -831,9 +830,7 @@ namespace CalraTo.Api
                 if (!response.ErrorOccurred)
                 {
                     string responseText = response.Text;
-                    var data = await Task.Run(() => JsonConvert.DeserializeObject<OAuthDataModel>(responseText));
-
-                    return data;
+                    return await Task.Run(() => JsonConvert.DeserializeObject<OAuthDataModel>(responseText));
                 }
                 else
                 {
@@ -857,9 +854,7 @@ namespace CalraTo.Api
                 if (!response.ErrorOccurred)
                 {
                     string responseText = response.Text;
-                    var data = await Task.Run(() => JsonConvert.DeserializeObject<OAuthDataModel>(responseText));
-
-                    return data;
+                    return await Task.Run(() => JsonConvert.DeserializeObject<OAuthDataModel>(responseText));
                 }
                 else
                 {
@@ -879,9 +874,7 @@ namespace CalraTo.Api
                 else
                 {
                     string responseText = response.Text;
-                    var data = await Task.Run(() => JsonConvert.DeserializeObject<UserInfoModel>(responseText));
-
-                    return data;
+                    return await Task.Run(() => JsonConvert.DeserializeObject<UserInfoModel>(responseText));
                 }
             }
         }
@@ -901,22 +894,16 @@ namespace CalraTo.Api
                 {
                     if (response.StatusCode == 400)
                     {
-                        var serverResponse = JsonConvert.DeserializeObject<ChangePasswordServerResponseModel>(response.Text);
-
-                        return serverResponse;
+                        return JsonConvert.DeserializeObject<ChangePasswordServerResponseModel>(response.Text);
                     }
 
                     try
                     {
-                        var serverResponse = JsonConvert.DeserializeObject<ChangePasswordServerResponseModel>(response.Text);
-
-                        return serverResponse;
+                        return JsonConvert.DeserializeObject<ChangePasswordServerResponseModel>(response.Text);
                     }
                     catch (Exception ex)
                     {
-                        var serverResponse = new ChangePasswordServerResponseModel() { IsSuccess = false, Message = ex.Message };
-
-                        return serverResponse;
+                        return new ChangePasswordServerResponseModel() { IsSuccess = false, Message = ex.Message };
                     }
                 }
 
