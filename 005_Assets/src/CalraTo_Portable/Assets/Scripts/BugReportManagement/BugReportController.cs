@@ -98,7 +98,7 @@ namespace CalraTo.BugReportManagement
             List<ClientLogEntry> listLogs = new List<ClientLogEntry>();
             for (int i = 0; i < logsDb.Count; i++)
             {
-                ClientLogEntry clientLogs = new ClientLogEntry
+                ClientLogEntry logEntry = new ClientLogEntry
                 {
                     EventDate = logsDb[i].EventDate,
                     IdAccount = logsDb[i].AccountId,
@@ -106,16 +106,15 @@ namespace CalraTo.BugReportManagement
                     Message = logsDb[i].Message,
                     StackTrace = logsDb[i].StackTrace,
                 };
-                listLogs.Add(clientLogs);
+                listLogs.Add(logEntry);
             }
 
-            ClientLog appLog = new ClientLog()
+            return new ClientLog()
             {
                 IdDevice = CalraToApp.AppSettings.Device.ID ?? 0,
                 Items = listLogs,
                 Version = Application.version
             };
-            return appLog;
         }
     }
 }
