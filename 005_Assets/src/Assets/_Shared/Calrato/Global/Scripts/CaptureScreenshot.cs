@@ -136,8 +136,7 @@ public class CaptureScreenshot : MonoBehaviour
     /// <returns>Returns Screenshot object</returns>
     public Texture2D TakeScreenshot(List<Camera> cameras)
     {
-        Rect rect = ScreenArea;
-        return TakeScreenshot(cameras, rect);
+        return TakeScreenshot(cameras, ScreenArea);
     }
 
     /// <summary>
