@@ -60,8 +60,7 @@ namespace CalraTo.MeetingsManagement.Views
 	            m_Title.text = m_Meeting.Title;
             }
 
-            var iULanguage = m_UserManager.ActiveUser.LanguageIso;
-            var cultureInfo = new CultureInfo(iULanguage);
+            var cultureInfo = new CultureInfo(m_UserManager.ActiveUser.LanguageIso);
             var monthName = m_Meeting.StartLocal.ToString("MMMM", cultureInfo);
             var month = monthName.Length > 3 ? monthName.Substring(0, 3) : monthName;
             m_DayAndMonth.text = m_Meeting.StartLocal.Day + " " + month;
