@@ -76,10 +76,9 @@ namespace CalraTo.MeetingsManagement.Statistics
         public void ClosePresentationStatistics(int furtherMostVisitedSlide, float currentSlideDuration,
             float presentationDuration)
         {
-            var slide = furtherMostVisitedSlide;
             ViewerData.MeetingStatisticManager.CreatePresentationStatictic(
                 PresentationStatisticsActionsEnum.CloseOrLeaveSlide,
-                m_PathManager.SelectedPresentationId, m_PathManager.SelectedPresentationVersion, slide,
+                m_PathManager.SelectedPresentationId, m_PathManager.SelectedPresentationVersion, furtherMostVisitedSlide,
                 Mathf.RoundToInt(currentSlideDuration),
                 Mathf.RoundToInt(presentationDuration));
 
@@ -280,7 +279,7 @@ namespace CalraTo.MeetingsManagement.Statistics
 	        data = new Dictionary<string, string>();
             var newList = new List<PresentationMeeting>();
 
-            foreach (var item in PresentationMeetings as IEnumerable)
+            foreach (var item in PresentationMeetings)
             {
 	            if (item is PresentationMeeting meeting)
 	            {
