@@ -29,7 +29,7 @@ namespace CalraTo.Utils
                     a = byte.Parse(hex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
                 }
 
-                newCcolor = new Color((float)r / 255f, (float)g / 255f, (float)b / 255f, (float)a / 255f);
+                newCcolor = new Color(r / 255f, g / 255f, b / 255f, a / 255f);
             }
 
             return newCcolor;
