@@ -91,9 +91,7 @@ namespace CalraTo.Api
 
             string jsonBugReportData = await Task.Run(() => JsonConvert.SerializeObject(reportData));
 
-            string addBugReportRequestUrl = ADD_BUG_REPORT;
-
-            using (HttpResponse response = await m_HttpService.DoRequestAsync(new PostRequest(addBugReportRequestUrl, jsonBugReportData, m_UserManager.ActiveUser.AccessToken)))
+            using (HttpResponse response = await m_HttpService.DoRequestAsync(new PostRequest(ADD_BUG_REPORT, jsonBugReportData, m_UserManager.ActiveUser.AccessToken)))
             {
                 if (!response.ErrorOccurred)
                 {
