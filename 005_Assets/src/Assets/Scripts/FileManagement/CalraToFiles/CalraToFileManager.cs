@@ -918,20 +918,18 @@ namespace CalraTo.FileManagement.CalraToFiles
 
         private void CreatePresentationMeeting(CalraToFileController file, DateTimeOffset startTime)
         {
-            var endTime = DateTimeOffset.Now;
-            var start = startTime;
-            var end = endTime;
+            var end = DateTimeOffset.Now;
 
             var presentationMeeting = new PresentationMeeting()
             {
                 IdContentMetadata = file.FileModel.Id,
                 ContentVersion = file.FileModel.Version,
                 FileName = file.FileModel.Name,
-                Start = start,
-                StartLocal = start.LocalDateTime,
+                Start = startTime,
+                StartLocal = startTime.LocalDateTime,
                 End = end,
                 EndLocal = end.LocalDateTime,
-                DurationInSeconds = (int)(end - start).TotalSeconds,
+                DurationInSeconds = (int)(end - startTime).TotalSeconds,
                 DictionaryData = null,
                 Location = m_LocationController.CanGetLocation() ? m_LocationController.GetLocationDto() : null,
                 IDDevice = CalraToApp.AppSettings.Device.ID ?? -1,
