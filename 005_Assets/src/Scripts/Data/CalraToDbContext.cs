@@ -276,13 +276,13 @@ namespace CalraTo.Data
         public async Task DeletOldLogsAsync(int daysOld)
         {
             string query = $"delete from CalraToLogs where EventDate < datetime('now','-{daysOld} day')";
-            var selectCmd = Connection.CreateCommand(query);
+            var deleteCmd = Connection.CreateCommand(query);
             
             int deletedLogs = await Task.Run(() =>
             {
                 lock (m_ThreadLock)
                 {
-                    return selectCmd.ExecuteNonQuery();
+                    return deleteCmd.ExecuteNonQuery();
                 }
             });
             Debug.Log($"DB - Deleted {deletedLogs} logs");
@@ -384,7 +384,7 @@ namespace CalraTo.Data
         {
             string query = $"select * from Meetings where idOwner={idOwner} and StartLocal >= '{start.ToString("yyyy-MM-dd")}' and EndLocal <= '{stop.ToString("yyyy-MM-dd")}%'";
             var selectCmd = Connection.CreateCommand(query);
-            var jobResult = new List<Meeting>();
+            var meetings = new List<Meeting>();
 
             var dbMeetings = await Task.Run(() =>
             {
@@ -396,16 +396,16 @@ namespace CalraTo.Data
             
             foreach (Meeting dbMeeting in dbMeetings)
             {
-                jobResult.Add(await PopulateDbMeetingWithDataFromTables(dbMeeting));
+                meetings.Add(await PopulateDbMeetingWithDataFromTables(dbMeeting));
             }
-            return jobResult;
+            return meetings;
         }
 
         public async Task<List<Meeting>> GetMeetingsAsync(int idOwner, int top, int skip)
         {
             string query = $"select * from Meetings where idOwner={idOwner} order by StartLocal desc limit {top} offset {skip}";
             var selectCmd = Connection.CreateCommand(query);
-            var jobResult = new List<Meeting>();
+            var meetings = new List<Meeting>();
 
             var dbMeetings = await Task.Run(() =>
             {
@@ -417,16 +417,16 @@ namespace CalraTo.Data
 
             foreach (var dbMeeting in dbMeetings)
             {
-                jobResult.Add(await PopulateDbMeetingWithDataFromTables(dbMeeting));
+                meetings.Add(await PopulateDbMeetingWithDataFromTables(dbMeeting));
             }
-            return jobResult;
+            return meetings;
         }
         
         public async Task<List<Meeting>> GetPlannedMeetingsAsync(int idOwner, int top, int skip)
         {
             string query = $"select m.LocalDbId, m.Synced, m.etag, m.Id, m.Title, m.Description, m.NextSteps, m.Results,m.StartLocal,m.EndLocal, m.IdOwner,m.Start,m.End,m.CrmEventId,m.SalesForceEventId from Meetings as m LEFT JOIN CrmExportTable as crm ON m.LocalDbId = crm.MeetingLocalDbId where idOwner={idOwner} and crm.Completed=0 and m.StartLocal > '{DateTime.Today.ToDbFormat()}' order by StartLocal asc limit {top} offset {skip}";
             var selectCmd = Connection.CreateCommand(query);
-            var jobResult = new List<Meeting>();
+            var meetings = new List<Meeting>();
 
             var dbMeetings = await Task.Run(() =>
             {
@@ -438,16 +438,16 @@ namespace CalraTo.Data
 
             foreach (var dbMeeting in dbMeetings)
             {
-                jobResult.Add(await PopulateDbMeetingWithDataFromTables(dbMeeting));
+                meetings.Add(await PopulateDbMeetingWithDataFromTables(dbMeeting));
             }
-            return jobResult;
+            return meetings;
         }
 
         public async Task<List<Meeting>> GetHistoryMeetingsAsync(int idOwner, int top, int skip)
         {
             string query = $"select m.LocalDbId, m.Synced, m.etag, m.Id, m.Title, m.Description, m.NextSteps, m.Results,m.StartLocal,m.EndLocal, m.IdOwner,m.Start,m.End,m.CrmEventId,m.SalesForceEventId from Meetings as m LEFT JOIN CrmExportTable as crm ON m.LocalDbId = crm.MeetingLocalDbId where idOwner={idOwner} and crm.Completed=1 order by StartLocal desc limit {top} offset {skip}";
             var selectCmd = Connection.CreateCommand(query);
-            var jobResult = new List<Meeting>();
+            var meetings = new List<Meeting>();
 
             var dbMeetings = await Task.Run(() =>
             {
@@ -459,9 +459,9 @@ namespace CalraTo.Data
 
             foreach (var dbMeeting in dbMeetings)
             {
-                jobResult.Add(await PopulateDbMeetingWithDataFromTables(dbMeeting));
+                meetings.Add(await PopulateDbMeetingWithDataFromTables(dbMeeting));
             }
-            return jobResult;
+            return meetings;
         }
         
         public async Task ChceckPlannedMeetingsAndDeleteOld(int idOwner, List<Meeting> newPlannedMeetings)
@@ -533,7 +533,7 @@ namespace CalraTo.Data
 
         public async Task<List<Meeting>> GetUnsyncedMeetingsAsync(int ownerId)
         {
-            var jobResult = new List<Meeting>();
+            var meetings = new List<Meeting>();
             string query = $"select * from Meetings where Synced=0 and IdOwner={ownerId}";
             var selectCmd = Connection.CreateCommand(query);
 
@@ -547,9 +547,9 @@ namespace CalraTo.Data
             
             foreach (Meeting dbMeeting in dbMeetings)
             {
-                jobResult.Add(await PopulateDbMeetingWithDataFromTables(dbMeeting));
+                meetings.Add(await PopulateDbMeetingWithDataFromTables(dbMeeting));
             }
-            return jobResult;
+            return meetings;
         }
         
         public async Task<Meeting> GetMeetingAsync(int idOwner, DateTime startLocalTime)
@@ -581,8 +581,8 @@ namespace CalraTo.Data
                 dbMeeting.PresentationMeetings.Add(pm);
             }
 
-            var SalesforceExport = await GetTableAsync<SalesforceExport>();
-            dbMeeting.SalesforceExport = SalesforceExport.Where(x => x.MeetingLocalDbId == dbMeeting.LocalDbId).FirstOrDefault();
+            var salesforceExport = await GetTableAsync<SalesforceExport>();
+            dbMeeting.SalesforceExport = salesforceExport.Where(x => x.MeetingLocalDbId == dbMeeting.LocalDbId).FirstOrDefault();
 
             var crmExport = await GetTableAsync<CrmExportTable>();
             dbMeeting.CrmExport = crmExport.Where(x => x.MeetingLocalDbId == dbMeeting.LocalDbId).FirstOrDefault().ToCrmExport();
@@ -593,10 +593,10 @@ namespace CalraTo.Data
             return dbMeeting;
         }
 
-        public async Task<Meeting> GetCrmMeetingAsync(int idOwner, string CrmEventId)
+        public async Task<Meeting> GetCrmMeetingAsync(int idOwner, string crmEventId)
         {
             string query = $"select * from Meetings where idOwner = {idOwner} and CrmEventId = ?";
-            var selectCmd = Connection.CreateCommand(query, CrmEventId);
+            var selectCmd = Connection.CreateCommand(query, crmEventId);
             List<Meeting> dbMeetings = null;
             
             await Task.Run(() =>
@@ -730,13 +730,13 @@ namespace CalraTo.Data
         public async Task<int> DeleteMeetingBackup(int id)
         {
             string query = $"delete from MeetingBackup where LocalDbId={id}";
-            var selectCmd = Connection.CreateCommand(query);
+            var deleteCmd = Connection.CreateCommand(query);
             
             return await Task.Run(() =>
             {
                 lock (m_ThreadLock)
                 {
-                    return selectCmd.ExecuteNonQuery();
+                    return deleteCmd.ExecuteNonQuery();
                 }
             });
         }
@@ -744,13 +744,13 @@ namespace CalraTo.Data
         public async Task<int> DeleteMeetingBackup(long startTime)
         {
             string query = $"delete from MeetingBackup where Start={startTime}";
-            var selectCmd = Connection.CreateCommand(query);
+            var deleteCmd = Connection.CreateCommand(query);
             
             return await Task.Run(() =>
             {
                 lock (m_ThreadLock)
                 {
-                    return selectCmd.ExecuteNonQuery();
+                    return deleteCmd.ExecuteNonQuery();
                 }
             });
         }
@@ -862,13 +862,13 @@ namespace CalraTo.Data
 
                         // delete pm
                         string query = $"delete from PresentationMeetings where LocalDbId={dbPresentationMeetingToDelete.LocalDbId}";
-                        var selectCmd = Connection.CreateCommand(query);
+                        var deleteCmd = Connection.CreateCommand(query);
 
                         await Task.Run(() =>
                         {
                             lock (m_ThreadLock)
                             {
-                                selectCmd.ExecuteNonQuery();
+                                deleteCmd.ExecuteNonQuery();
                             }
                         });
                     }
@@ -947,13 +947,13 @@ namespace CalraTo.Data
 
                         // delete pm
                         query = $"delete from PresentationMeetings where LocalDbId={pm.LocalDbId}";
-                        var selectCmd2 = Connection.CreateCommand(query);
+                        var deleteCmd = Connection.CreateCommand(query);
 
                         await Task.Run(() =>
                         {
                             lock (m_ThreadLock)
                             {
-                                selectCmd2.ExecuteNonQuery();
+                                deleteCmd.ExecuteNonQuery();
                             }
                         });
                     }
@@ -1103,13 +1103,13 @@ namespace CalraTo.Data
         public async Task RefreshRemoteFilesAsync(List<RemoteFile> files, int idOwner)
         {
             string query = $"delete from RemoteFiles where UserId={idOwner}";
-            var selectCmd = Connection.CreateCommand(query);
+            var deleteCmd = Connection.CreateCommand(query);
             
             await Task.Run(() =>
             {
                 lock (m_ThreadLock)
                 {
-                    return selectCmd.ExecuteNonQuery();
+                    return deleteCmd.ExecuteNonQuery();
                 }
             });
 
