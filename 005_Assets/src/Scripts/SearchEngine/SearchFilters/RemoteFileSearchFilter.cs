@@ -90,8 +90,7 @@ namespace CalraTo.SearchEngine.SearchFilters
 
 			if(m_FilteredFiles != null)
 			{
-				List<object> orderedFilteredFilesList = await SortFilteredFiles();
-				return orderedFilteredFilesList;
+				return await SortFilteredFiles();
 			}
 			return null;
 		}
