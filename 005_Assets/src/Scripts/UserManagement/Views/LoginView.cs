@@ -196,14 +196,14 @@ namespace CalraTo.UserManagement.Views {
             await m_UserController.TryLoginRemeberdUserAsync();
         }
 
-        void Handle_UserController_OnUserLoginError(object sender, LoginResponseArgs loggedIn) {
+        void Handle_UserController_OnUserLoginError(object sender, LoginResponseArgs response) {
             m_LoadingObject?.SetActive(false);
-            Debug.LogError("Error while logging user (" + loggedIn.ErrorMessage + ").");
+            Debug.LogError("Error while logging user (" + response.ErrorMessage + ").");
             m_MessageBox.Init(m_LocalizationController.GetLocalizationText("message_login_error"),
-                loggedIn.ErrorMessage);
+                response.ErrorMessage);
         }
 
-        void Handle_UserController_OnUserLoginSuccess(object sender, LoginResponseArgs loggedIn) {
+        void Handle_UserController_OnUserLoginSuccess(object sender, LoginResponseArgs response) {
             m_LoadingObject?.SetActive(false);
         }
 

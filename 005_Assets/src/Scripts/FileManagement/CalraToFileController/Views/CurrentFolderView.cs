@@ -201,11 +201,11 @@ namespace CalraTo.FileManagement.CalraToFiles.Views
         }
       }
 
-      var folders = m_CurrentFolderController.CurrentFolder.Value.FolderModel.Children
+      var files = m_CurrentFolderController.CurrentFolder.Value.FolderModel.Children
         .OrderByDescending(x =>
           x.Model.FileType == CalraToFiles.Enums.FileTypes.Folder)
         .ThenBy(x => x.Model.Name).ToList();
-      m_InstantiateCoroutine = InstantiateFiles(folders);
+      m_InstantiateCoroutine = InstantiateFiles(files);
       StartCoroutine(m_InstantiateCoroutine);
 
       if (m_IsGridLayout)

@@ -553,12 +553,12 @@ namespace CalraTo.MeetingsManagement
 			if (unsyncedMeetings.Count > 0)
 			{	Debug.Log($"Meetingů k odeslání/updatu na server je " + unsyncedMeetings.Count);
 
-				foreach(var e in unsyncedMeetings)
-				{	if(e.etag == null)
-					{	await m_ApiManager.AddMeetingAsync(e);
+				foreach(var meeting in unsyncedMeetings)
+				{	if(meeting.etag == null)
+					{	await m_ApiManager.AddMeetingAsync(meeting);
 					}
 					else
-					{	await m_ApiManager.UpdateMeetingAsync(e);
+					{	await m_ApiManager.UpdateMeetingAsync(meeting);
 					}
 				}
 			}
