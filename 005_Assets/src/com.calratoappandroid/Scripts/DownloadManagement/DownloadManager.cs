@@ -56,7 +56,7 @@ namespace CalraTo.DownloadManagement
                 if (TotalDownloadingSize == 0 && DownloadedSize == 0)
                     return 1f;
 
-                return (float)DownloadedSize / (float)TotalDownloadingSize;
+                return (float)DownloadedSize / TotalDownloadingSize;
             }
         }
 
@@ -467,8 +467,7 @@ namespace CalraTo.DownloadManagement
                 return;
             }
 
-            var handler = httpRequest.DownloadHandler as ToFileDownloadHandler;
-            handler?.Dispose();
+            (httpRequest.DownloadHandler as ToFileDownloadHandler)?.Dispose();
             result.Request.downloadHandler.Dispose();
             result.Request.Dispose();
             result?.Dispose();

@@ -114,7 +114,7 @@ namespace CalraTo.App
 			webViewController?.Dispose();
 
 			IHttpService httpService = DependencyInjectionService.GetService<IHttpService>();
-			((IDisposable)httpService)?.Dispose();
+			httpService?.Dispose();
 		}
 
 		public async Task Clear()

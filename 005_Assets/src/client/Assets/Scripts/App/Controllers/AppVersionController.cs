@@ -35,7 +35,7 @@ namespace CalraTo.App.Controllers
 					// compare versions
 					var isCompatible = lastSavedVersion >= lastCompatibleVersion;
 
-					var notCompatible = Convert.ToString(isCompatible ? "" : "not ");
+					var notCompatible = isCompatible ? "" : "not ";
 
 					Debug.Log($"Last saved version ({lastAppVersionFile.Version}) is {notCompatible}compatible with this version of app");
 
