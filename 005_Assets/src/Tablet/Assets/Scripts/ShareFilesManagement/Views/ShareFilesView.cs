@@ -197,17 +197,17 @@ namespace CalraTo.ShareFilesManagement.Views
 
         public int[] GetSelectedRemoteFilesIds()
         {
-            List<int> selectedFiles = new List<int>();
+            List<int> selectedIds = new List<int>();
 
             for (int i = 0; i < m_RemoteFileViews.Count; i++)
             {
                 if (m_RemoteFileViews[i].IsSelected())
                 {
-                    selectedFiles.Add(m_RemoteFileViews[i].GetRemoteFile().Id);
+                    selectedIds.Add(m_RemoteFileViews[i].GetRemoteFile().Id);
                 }
             }
 
-            return selectedFiles.ToArray();
+            return selectedIds.ToArray();
         }
 
         public RemoteFile[] GetSelectedRemoteFiles()
