@@ -7,10 +7,10 @@ public abstract class EasingFunction : IEasingFunction
     #region Public Methods
 
     public EasingModeEnum EasingMode { 
-        get { return _easingType; }
+        get { return _easingMode; }
         set {
-            _easingType = value;
-            switch(_easingType)
+            _easingMode = value;
+            switch(_easingMode)
             {
                 case EasingModeEnum.In:
                     SelectedEasingType = new EaseDelegate(EaseIn);
@@ -62,7 +62,7 @@ public abstract class EasingFunction : IEasingFunction
     #endregion
 
     #region Private Fields
-    private EasingModeEnum _easingType = EasingModeEnum.Out;
+    private EasingModeEnum _easingMode = EasingModeEnum.Out;
     #endregion
 
     private delegate float EaseDelegate(float t, float b, float c, float d);
@@ -105,18 +105,18 @@ class CircularEase : EasingFunction
 
     public override float EaseIn(float t, float b, float c, float d)
     {
-        return -c * ((float)Mathf.Sqrt(1 - (t /= d) * t) - 1) + b;
+        return -c * (Mathf.Sqrt(1 - (t /= d) * t) - 1) + b;
     }
 
     public override float EaseOut(float t, float b, float c, float d)
     {
-        return c * (float)Mathf.Sqrt(1 - (t = t / d - 1) * t) + b;
+        return c * Mathf.Sqrt(1 - (t = t / d - 1) * t) + b;
     }
 
     public override float EaseInOut(float t, float b, float c, float d)
     {
-        if ((t /= d / 2) < 1) return -c / 2 * ((float)Mathf.Sqrt(1 - t * t) - 1) + b;
-        return c / 2 * ((float)Mathf.Sqrt(1 - (t -= 2) * t) + 1) + b;
+        if ((t /= d / 2) < 1) return -c / 2 * (Mathf.Sqrt(1 - t * t) - 1) + b;
+        return c / 2 * (Mathf.Sqrt(1 - (t -= 2) * t) + 1) + b;
     }
 }
 
@@ -172,8 +172,8 @@ public class ElasticEase : EasingFunction
 
 public class ExponentialEase : EasingFunction
 {
-    public ExponentialEase(EasingModeEnum easingType) {
-        EasingMode = easingType;
+    public ExponentialEase(EasingModeEnum easingMode) {
+        EasingMode = easingMode;
     }
     public override float EaseIn(float t, float b, float c, float d)
     {
@@ -283,9 +283,9 @@ public static class EasingFunctionFactory
         return easingFunction;
     }
 
-    public static string EasingTypeToITweenEaseType(EasingTypeEnum easingFunction, EasingModeEnum easingType)
+    public static string EasingTypeToITweenEaseType(EasingTypeEnum easingType, EasingModeEnum easingMode)
     {
-        if (easingFunction == EasingTypeEnum.Linear) return "linear";
-        return "ease" + easingType.ToString().ToLower() + easingFunction.ToString().ToLower();
+        if (easingType == EasingTypeEnum.Linear) return "linear";
+        return "ease" + easingMode.ToString().ToLower() + easingType.ToString().ToLower();
     }
 }
