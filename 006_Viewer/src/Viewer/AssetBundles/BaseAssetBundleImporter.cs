@@ -45,8 +45,8 @@ namespace CalraTo.Viewer.AssetBundles
             }
             if (string.IsNullOrEmpty(assetBundleName))
             {
-                var t = loadedAssetBundle.GetAllAssetNames();
-                assetBundleName = t.FirstOrDefault(x => x.EndsWith(".prefab"));
+                var assetNames = loadedAssetBundle.GetAllAssetNames();
+                assetBundleName = assetNames.FirstOrDefault(x => x.EndsWith(".prefab"));
             }
             if (!string.IsNullOrEmpty(assetBundleName))
             {
@@ -57,12 +57,12 @@ namespace CalraTo.Viewer.AssetBundles
                 GameObject go = await loadedAssetBundle.LoadAssetAsync<GameObject>(assetBundleName) as GameObject;
                 if (go == null)
                 {
-                    string ab_back = assetBundleName;
-                    var t = loadedAssetBundle.GetAllAssetNames();
-                    assetBundleName = t.FirstOrDefault(x => x.EndsWith(".prefab"));
+                    string requestedAssetBundleName = assetBundleName;
+                    var assetNames = loadedAssetBundle.GetAllAssetNames();
+                    assetBundleName = assetNames.FirstOrDefault(x => x.EndsWith(".prefab"));
                     if (!string.IsNullOrEmpty(assetBundleName))
                     {
-                        Debug.LogError("Can not load asset bundle (name: " + ab_back + "), loading asset: " + assetBundleName);
+                        Debug.LogError("Can not load asset bundle (name: " + requestedAssetBundleName + "), loading asset: " + assetBundleName);
                         go = await loadedAssetBundle.LoadAssetAsync<GameObject>(assetBundleName) as GameObject;
                     }
                 }
@@ -109,8 +109,7 @@ namespace CalraTo.Viewer.AssetBundles
 
             try
             {
-                AssetBundle loadedAssetBundle = DownloadHandlerAssetBundle.GetContent(uwr);
-                return loadedAssetBundle;
+                return DownloadHandlerAssetBundle.GetContent(uwr);
             }
             catch (Exception)
             {
