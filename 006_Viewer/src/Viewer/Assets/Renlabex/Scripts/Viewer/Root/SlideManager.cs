@@ -239,7 +239,7 @@ namespace CalraTo.Viewer.Managers
                     CanvasScaler slideCanvasScaler = m_SlideCavas.transform.GetComponent<CanvasScaler>();
                     slideCanvasScaler.referenceResolution = new Vector2(Presentation.Width, Presentation.Height);
                     float _canvasRatio = (float)Screen.width / (float)Screen.height;
-                    float _referenceResolutionRatio = (float)Presentation.Width / Presentation.Height;
+                    float _referenceResolutionRatio = Presentation.Width / Presentation.Height;
                     slideCanvasScaler.matchWidthOrHeight = _canvasRatio > _referenceResolutionRatio ? 1 : 0;
 
                     for (int i = 1; i <= Presentation.SlidesCount; i++)
@@ -426,11 +426,11 @@ namespace CalraTo.Viewer.Managers
                 /// </summary>
                 private void MapAnimations(GameObject objSlide,Slide slide)
                 {
-                    foreach (Shape link in slide.Shapes)
+                    foreach (Shape shape in slide.Shapes)
                     {
                         try
                         {
-                            AddAnimations(slide, link.PShape.AnimationEffects, link.gameObject, link, slide.gameObject);
+                            AddAnimations(slide, shape.PShape.AnimationEffects, shape.gameObject, shape, slide.gameObject);
                         }
                         catch (Exception e)
                         {
@@ -846,8 +846,7 @@ namespace CalraTo.Viewer.Managers
                 /// </summary>
                 public bool GetIsSlidePrepared(int slideID)
                 {
-					GameObject go;
-                    return m_SlideGOs.ContainsKey(slideID) && (go = m_SlideGOs[slideID]).GetComponent<Slide>().IsPrepared;
+                    return m_SlideGOs.ContainsKey(slideID) && m_SlideGOs[slideID].GetComponent<Slide>().IsPrepared;
                 }
 
             #endregion
@@ -868,21 +867,21 @@ namespace CalraTo.Viewer.Managers
                         {
                             if (m_SlideGOs.ContainsKey(i))
                             {
-                                GameObject before = m_SlideGOs[i];
-                                Slide component = before.GetComponent<Slide>();
+                                GameObject slideObject = m_SlideGOs[i];
+                                Slide component = slideObject.GetComponent<Slide>();
 
                                 component.IsPrepared = false;
                                 component.SaveHistory();
 
-                                var slideAssets = before.transform.GetComponentsInChildren<SlideAsset>(true);
+                                var slideAssets = slideObject.transform.GetComponentsInChildren<SlideAsset>(true);
                                 for(var j = 0 ; j < slideAssets.Length ; ++j)
                                     Singleton<PoolingSystem<SlideAsset>>.Instance.ReturnToPool(slideAssets[j]);
 
-                                for (int j = 0; j < before.transform.childCount; j++)
-                                    UnityEngine.Object.Destroy(before.transform.GetChild(j).gameObject);
+                                for (int j = 0; j < slideObject.transform.childCount; j++)
+                                    UnityEngine.Object.Destroy(slideObject.transform.GetChild(j).gameObject);
 
 								component.Deinitialize();
-								before.gameObject.SetActive(false);
+								slideObject.gameObject.SetActive(false);
                             }
                         }
                     }
