@@ -26,7 +26,7 @@ namespace CalraTo.Viewer.Views
             m_RectTransform = GetComponent<RectTransform>();
 
             var slideSize = Singleton<PresentationControlsBehaviour>.Instance.SlideManager.SlideSize;
-            float cameraRatio = (float)slideSize.x / slideSize.y;
+            float cameraRatio = slideSize.x / slideSize.y;
             cellSize = new Vector2(Screen.width * 0.15f, (Screen.width * 0.15f) / cameraRatio);
 
             m_GridLayoutGroup.padding = new RectOffset(15, 15, 15, 15);
