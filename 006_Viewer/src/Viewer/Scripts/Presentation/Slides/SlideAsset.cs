@@ -88,12 +88,12 @@ namespace CalraTo.Viewer.Presentation.Slides
 
         private void ClearBehaviours()
         {
-            var InputDataBindingObject = this.GetComponent<InputDataBindingObject>();
+            var inputDataBindingObject = this.GetComponent<InputDataBindingObject>();
             try
             {
-                if (InputDataBindingObject != null)
+                if (inputDataBindingObject != null)
                 {
-                    Destroy(InputDataBindingObject);
+                    Destroy(inputDataBindingObject);
                 }
             }
             catch { }

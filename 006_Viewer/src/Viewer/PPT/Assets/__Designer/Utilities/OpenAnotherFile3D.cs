@@ -78,9 +78,9 @@ namespace CalraTo.Utilities
                 bool hasPresentation = false;
                 string openPath = null;
                 // Find the presentation's path for open
-                for (int quality1 = 1; quality1 >= 0; quality1--)
+                for (int qualityIndex = 1; qualityIndex >= 0; qualityIndex--)
                 {
-                    string presentationPath = Path.Combine(Path.Combine(Path.Combine(presentationsPath, folder), id.ToString()), version.ToString() + "_" + quality1.ToString());
+                    string presentationPath = Path.Combine(Path.Combine(Path.Combine(presentationsPath, folder), id.ToString()), version.ToString() + "_" + qualityIndex.ToString());
                     Debug.LogWarning(presentationPath);
                     if (Directory.Exists(presentationPath))
                     {

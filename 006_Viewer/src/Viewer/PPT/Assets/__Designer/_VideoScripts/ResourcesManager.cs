@@ -12,8 +12,8 @@ namespace CalraTo.Viewer.Utils
 		{
 			m_Prefabs = new Dictionary<string, GameObject>();
 
-			GameObject[] loader = Resources.LoadAll<GameObject>("Prefabs");
-			foreach (GameObject go in loader)
+			GameObject[] prefabs = Resources.LoadAll<GameObject>("Prefabs");
+			foreach (GameObject go in prefabs)
 			{
 				if (!m_Prefabs.ContainsKey(go.name))
 				{

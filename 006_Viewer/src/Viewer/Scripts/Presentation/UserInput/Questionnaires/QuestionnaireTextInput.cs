@@ -81,14 +81,14 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
 
         private void AddTextInput(GameObject owner, Rect rectangle, int fontSize, string emptyContent)
         {
-            GameObject InputPrefab = Singleton<ResourcesManager>.Instance.GetPrefab("QuestionnaireInputField");
-            if (InputPrefab == null)
+            GameObject inputPrefab = Singleton<ResourcesManager>.Instance.GetPrefab("QuestionnaireInputField");
+            if (inputPrefab == null)
             {
                 Debug.LogError("Cannot load input field prefab.");
                 return;
             }
 
-            GameObject input = UnityEngine.Object.Instantiate(InputPrefab);
+            GameObject input = UnityEngine.Object.Instantiate(inputPrefab);
             var inputTransform = input.GetComponent<RectTransform>();
             inputTransform.SetParent(owner.transform);
 
