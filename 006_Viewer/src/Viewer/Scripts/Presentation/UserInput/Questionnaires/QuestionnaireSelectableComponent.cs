@@ -17,13 +17,13 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
             : base(shapeBehaviour)
         {
             IsSelected = false;
-            String csIsSelected;
-            if (shapeBehaviour.Properties.TryGetValue("IsSelected", out csIsSelected))
+            String isSelectedText;
+            if (shapeBehaviour.Properties.TryGetValue("IsSelected", out isSelectedText))
             {
-                bool csbIsSelected;
-                if (bool.TryParse(csIsSelected, out csbIsSelected))
+                bool isSelected;
+                if (bool.TryParse(isSelectedText, out isSelected))
                 {
-                    IsSelected = csbIsSelected;
+                    IsSelected = isSelected;
                 }
             }
 

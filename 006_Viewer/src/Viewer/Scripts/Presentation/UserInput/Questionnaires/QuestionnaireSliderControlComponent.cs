@@ -25,43 +25,43 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
             Actual = 0;
             Step = 1;
 
-            float glMin;
-            String csMin;
-            if (shapeBehaviour.Properties.TryGetValue("Min", out csMin))
+            float min;
+            String minText;
+            if (shapeBehaviour.Properties.TryGetValue("Min", out minText))
             {
-                if (float.TryParse(csMin, NumberStyles.Float, CultureInfo.InvariantCulture, out glMin))
+                if (float.TryParse(minText, NumberStyles.Float, CultureInfo.InvariantCulture, out min))
                 {
-                    Min = glMin;
+                    Min = min;
                 }
             }
 
-            float glMax;
-            String csMax;
-            if (shapeBehaviour.Properties.TryGetValue("Max", out csMax))
+            float max;
+            String maxText;
+            if (shapeBehaviour.Properties.TryGetValue("Max", out maxText))
             {
-                if (float.TryParse(csMax, NumberStyles.Float, CultureInfo.InvariantCulture, out glMax))
+                if (float.TryParse(maxText, NumberStyles.Float, CultureInfo.InvariantCulture, out max))
                 {
-                    Max = glMax;
+                    Max = max;
                 }
             }
 
-            float glActual;
-            String csActual;
-            if (shapeBehaviour.Properties.TryGetValue("Actual", out csActual))
+            float actual;
+            String actualText;
+            if (shapeBehaviour.Properties.TryGetValue("Actual", out actualText))
             {
-                if (float.TryParse(csActual, NumberStyles.Float, CultureInfo.InvariantCulture, out glActual))
+                if (float.TryParse(actualText, NumberStyles.Float, CultureInfo.InvariantCulture, out actual))
                 {
-                    Actual = glActual;
+                    Actual = actual;
                 }
             }
 
-            float glStep;
-            String csStep;
-            if (shapeBehaviour.Properties.TryGetValue("Step", out csStep))
+            float step;
+            String stepText;
+            if (shapeBehaviour.Properties.TryGetValue("Step", out stepText))
             {
-                if (float.TryParse(csStep, NumberStyles.Float, CultureInfo.InvariantCulture, out glStep))
+                if (float.TryParse(stepText, NumberStyles.Float, CultureInfo.InvariantCulture, out step))
                 {
-                    Step = glStep;
+                    Step = step;
                 }
             }
         }

@@ -21,28 +21,28 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
             FontSize = 18;
             Color = Color.black;
 
-            int glFontSize;
-            String CsFontSize;
-            if(shapeBehaviour.Properties.TryGetValue("FontSize", out CsFontSize))
+            int fontSize;
+            String fontSizeText;
+            if(shapeBehaviour.Properties.TryGetValue("FontSize", out fontSizeText))
             {
-                if(int.TryParse(CsFontSize, out glFontSize))
+                if(int.TryParse(fontSizeText, out fontSize))
                 {
-                    FontSize = glFontSize;
+                    FontSize = fontSize;
                 }
             }
 
             Color = Color.black;
-            String csColor;
-            if(shapeBehaviour.Properties.TryGetValue("Color", out csColor))
+            String colorText;
+            if(shapeBehaviour.Properties.TryGetValue("Color", out colorText))
             {
-                Color = ColorUtils.Parse(csColor);
+                Color = ColorUtils.Parse(colorText);
             }
 
             Placeholder = "";
-            String csPlaceholder;
-            if (shapeBehaviour.Properties.TryGetValue("Placeholder", out csPlaceholder))
+            String placeholder;
+            if (shapeBehaviour.Properties.TryGetValue("Placeholder", out placeholder))
             {
-                Placeholder = csPlaceholder;
+                Placeholder = placeholder;
             }
         }
     }
