@@ -25,29 +25,29 @@ namespace CalraTo.Viewer.Managers
         {
             get
             {
-                float assetPorgress = 0;
-                float slideProgress = 0;
+                float presentationWeight = 0;
+                float assetBundleWeight = 0;
                 if (ViewerData.AssetBundlesSize == 0)
                 {
-                    assetPorgress = 1;
-                    slideProgress = 0;
+                    presentationWeight = 1;
+                    assetBundleWeight = 0;
                 }
                 else if (ViewerData.PresentationSize == 0)
                 {
-                    assetPorgress = 0;
-                    slideProgress = 1;
+                    presentationWeight = 0;
+                    assetBundleWeight = 1;
                 }
                 else
                 {
                     float assetBundlesSize = ((float)ViewerData.AssetBundlesSize / 1024);
                     float presentationSize = ((float)ViewerData.PresentationSize / 1024);
                     float totalSize = assetBundlesSize + presentationSize;
-                    assetPorgress = presentationSize / totalSize;
-                    slideProgress = assetBundlesSize / totalSize;
+                    presentationWeight = presentationSize / totalSize;
+                    assetBundleWeight = assetBundlesSize / totalSize;
                 }
 
-                float localizationProgress = m_AtlasProgress * ATLAS_PROGRESS_WEIGHT + m_SlidesInfoProgress * SLIDES_INFO_PROGRESS_WEIGHT;
-                return Mathf.Clamp01(m_BuildSchemeProgress * BUILD_SCHEME_PROGRESS_WEIGHT + (localizationProgress * assetPorgress + m_AssetBundleProgress * slideProgress) * PRESENTATION_LOAD_WEIGHT);
+                float presentationProgress = m_AtlasProgress * ATLAS_PROGRESS_WEIGHT + m_SlidesInfoProgress * SLIDES_INFO_PROGRESS_WEIGHT;
+                return Mathf.Clamp01(m_BuildSchemeProgress * BUILD_SCHEME_PROGRESS_WEIGHT + (presentationProgress * presentationWeight + m_AssetBundleProgress * assetBundleWeight) * PRESENTATION_LOAD_WEIGHT);
             }
         }
 
