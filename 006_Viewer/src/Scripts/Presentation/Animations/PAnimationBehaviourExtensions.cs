@@ -72,13 +72,13 @@ namespace CalraTo.Viewer.Presentation.Animations
             }
 
             Utilities.VMLToBezier vMLToBezier = new Utilities.VMLToBezier();
-            System.Collections.Generic.List<Utilities.Bezier> bezierPoints= vMLToBezier.GetBeziersFromVML(pMotionPoints);
-            if (bezierPoints == null || bezierPoints.Count == 0)
+            System.Collections.Generic.List<Utilities.Bezier> beziers= vMLToBezier.GetBeziersFromVML(pMotionPoints);
+            if (beziers == null || beziers.Count == 0)
                 return;
-            Utilities.Bezier bezierPoint = bezierPoints[0];
+            Utilities.Bezier bezier = beziers[0];
             GenerateBeziers line = new GenerateBeziers();
 
-            if (!line.CreateCurve(bezierPoint.Points))
+            if (!line.CreateCurve(bezier.Points))
             {
                 Debug.LogError(objSlide.name);
                 return;

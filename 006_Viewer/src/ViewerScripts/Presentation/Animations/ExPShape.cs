@@ -112,9 +112,8 @@ namespace CalraTo.Viewer.Presentation.Animations
             {
                 case PHyperlink.HyperLinkTypeEnum.Slide:
 
-                    int slideIndex = hyperlink.SlideNumber;
                     BehaviourGoToSlide goToSlide = shape.gameObject.AddComponent<BehaviourGoToSlide>();
-                    goToSlide.SlideIndex = slideIndex;
+                    goToSlide.SlideIndex = hyperlink.SlideNumber;
 
                     break;
                 case PHyperlink.HyperLinkTypeEnum.Web:

@@ -24,11 +24,10 @@ namespace CalraTo.Viewer.Presentation.Animations
             {
                 case AnimEffect.msoAnimEffectFly:
                     behaviour = AddDefaultBehaviour<BehaviourFly>(objShape, shapeAnimation);
-                    BehaviourFly move = (BehaviourFly)behaviour.BehaviourAnimation;
+                    BehaviourFly fly = (BehaviourFly)behaviour.BehaviourAnimation;
 
-                    EnDirection direction = shapeAnimation.EffectParameters != null ? (EnDirection)shapeAnimation.EffectParameters.Direction : move.Direction;
-                    float distance = BehaviourFlyUtils.ComputeDistance(direction, shape);
-                    move.Distance = distance;
+                    EnDirection direction = shapeAnimation.EffectParameters != null ? (EnDirection)shapeAnimation.EffectParameters.Direction : fly.Direction;
+                    fly.Distance = BehaviourFlyUtils.ComputeDistance(direction, shape);
                     break;
                 case AnimEffect.msoAnimEffectFlashBulb:
                     behaviour = AddDefaultBehaviourNoExit<BehaviourFlashBulb>(objShape, shapeAnimation);
@@ -100,10 +99,10 @@ namespace CalraTo.Viewer.Presentation.Animations
             
             if (shapeAnimation.AnimationBehaviours != null && shapeAnimation.AnimationBehaviours.Count > 0)
             {
-                PAnimationBehavior bhv = shapeAnimation.AnimationBehaviours[0];
-                if (bhv.Type == PAnimationBehavior.PAnimType.msoAnimTypeMotion)
+                PAnimationBehavior animationBehaviour = shapeAnimation.AnimationBehaviours[0];
+                if (animationBehaviour.Type == PAnimationBehavior.PAnimType.msoAnimTypeMotion)
                     behaviour = AddDefaultBehaviourNoExit<BehaviourFollowPath>(objShape, shapeAnimation);
-                bhv.MapToAnimationBehaviours(shape, objShape, objSlide, shapeAnimation, behaviour, slideSize);
+                animationBehaviour.MapToAnimationBehaviours(shape, objShape, objSlide, shapeAnimation, behaviour, slideSize);
             }
 
             if (behaviour != null)
@@ -167,8 +166,7 @@ namespace CalraTo.Viewer.Presentation.Animations
                 return;
             }
 
-            var x_y = new Vector2(shape.PShape.Center.X, -shape.PShape.Center.Y);
-            Vector3 center = new Vector3(x_y.x, x_y.y, 0);
+            Vector3 center = new Vector3(shape.PShape.Center.X, -shape.PShape.Center.Y, 0);
 
             if (behaviourAnimation.HasAnimationComponent<BehaviourRotate>())
             {
@@ -190,11 +188,11 @@ namespace CalraTo.Viewer.Presentation.Animations
             {
                 behaviourAnimation.EasingType = EasingTypeEnum.Elastic;
                 behaviourAnimation.EasingMode = EasingModeEnum.Out;
-                var ease = behaviourAnimation.GetEasingFunctions();
-                for (var index = 0; index < ease.Count; index++)
+                var easingFunctions = behaviourAnimation.GetEasingFunctions();
+                for (var index = 0; index < easingFunctions.Count; index++)
                 {
-                    if (ease[index] is ElasticEase)
-                        (ease[index] as ElasticEase).Intensity = defaultBehaviourAnimation.Timing.BounceEndIntensity;
+                    if (easingFunctions[index] is ElasticEase)
+                        (easingFunctions[index] as ElasticEase).Intensity = defaultBehaviourAnimation.Timing.BounceEndIntensity;
                 }
 
             }
@@ -231,17 +229,17 @@ namespace CalraTo.Viewer.Presentation.Animations
                 return null;
 
             BehaviourMedia behaviourMedia = null;
-            DefaultBehaviourAnimation DBA = null;
+            DefaultBehaviourAnimation defaultBehaviourAnimation = null;
 
 
             switch (shape.MediaFormat.MediaType)
             {
                 case PMediaFormat.MediaTypeEnum.ppMediaTypeSound:
                     Debug.LogError("SOUND");
-                    DBA = AddDefaultBehaviour<BehaviourMediaPlay>(objShape, animation);
+                    defaultBehaviourAnimation = AddDefaultBehaviour<BehaviourMediaPlay>(objShape, animation);
                     break;
                 case PMediaFormat.MediaTypeEnum.ppMediaTypeMovie:
-                    DBA = AddDefaultBehaviour<BehaviourMediaPlay>(objShape, animation);
+                    defaultBehaviourAnimation = AddDefaultBehaviour<BehaviourMediaPlay>(objShape, animation);
                     break;
                 case PMediaFormat.MediaTypeEnum.ppMediaTypeMixed:
                     break;
@@ -255,11 +253,11 @@ namespace CalraTo.Viewer.Presentation.Animations
                     break;
             }
 
-            behaviourMedia = DBA?.BehaviourAnimation as BehaviourMedia;
+            behaviourMedia = defaultBehaviourAnimation?.BehaviourAnimation as BehaviourMedia;
             if (behaviourMedia != null)
                 behaviourMedia.LoadMedia(Path.Combine(Common.CurrentMediaPath, shape.MediaFormat.MediaName), shape.MediaFormat.MediaName, false);
 
-            return DBA;
+            return defaultBehaviourAnimation;
         }
     }
 }
