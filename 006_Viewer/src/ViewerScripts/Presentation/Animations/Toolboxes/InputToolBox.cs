@@ -10,20 +10,20 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
         private bool _useDefualt = false;
         public bool Lock;
         private ToolBoxManager m_ToolBoxManager;
-        private ToolBoxManager tb { get => m_ToolBoxManager ?? (m_ToolBoxManager = ToolBoxManager.Instance); set => m_ToolBoxManager = value; }
+        private ToolBoxManager Manager { get => m_ToolBoxManager ?? (m_ToolBoxManager = ToolBoxManager.Instance); set => m_ToolBoxManager = value; }
 
         public ToolBox DefaultToolBox;
 
         private void Start()
         {
-            tb = ToolBoxManager.Instance;
+            Manager = ToolBoxManager.Instance;
         }
 
         public override void Hover(bool isOver)
         {
             if (!UseDefaultToolBox())
             {
-                tb.CurrentToolbox.Hover(isOver);
+                Manager.CurrentToolbox.Hover(isOver);
             }
             else
             {
@@ -35,12 +35,12 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
         {
             if (isDown)
             {
-                tb.RaiseOnPressDown();
+                Manager.RaiseOnPressDown();
             }
 
             if (!UseDefaultToolBox())
             {
-                tb.CurrentToolbox.Press(isDown);
+                Manager.CurrentToolbox.Press(isDown);
             }
             else
             {
@@ -52,7 +52,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
         {
             if (!UseDefaultToolBox())
             {
-                tb.CurrentToolbox.Select(selected);
+                Manager.CurrentToolbox.Select(selected);
             }
             else
             {
@@ -67,13 +67,13 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
 
         public override void Click(bool autoClick)
         {
-            if (tb == null)
+            if (Manager == null)
             {
-                tb = ToolBoxManager.Instance;
+                Manager = ToolBoxManager.Instance;
             }
             if (!UseDefaultToolBox())
             {
-                tb.CurrentToolbox?.Click(autoClick);
+                Manager.CurrentToolbox?.Click(autoClick);
             }
             else
             {
@@ -85,7 +85,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
         {
             if (!UseDefaultToolBox())
             {
-                tb.CurrentToolbox.DoubleClick();
+                Manager.CurrentToolbox.DoubleClick();
             }
             else
             {
@@ -97,7 +97,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
         {
             if (!UseDefaultToolBox())
             {
-                tb.CurrentToolbox.Drag(delta);
+                Manager.CurrentToolbox.Drag(delta);
             }
             else
             {
@@ -109,7 +109,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
         {
             if (!UseDefaultToolBox())
             {
-                tb.CurrentToolbox.Drop(go);
+                Manager.CurrentToolbox.Drop(go);
             }
             else
             {
@@ -121,7 +121,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
         {
             if (!UseDefaultToolBox())
             {
-                tb.CurrentToolbox.Input(text);
+                Manager.CurrentToolbox.Input(text);
             }
             else
             {
@@ -133,7 +133,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
         {
             if (!UseDefaultToolBox())
             {
-                tb.CurrentToolbox.Tooltip(show);
+                Manager.CurrentToolbox.Tooltip(show);
             }
             else
             {
@@ -145,7 +145,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
         {
             if (!UseDefaultToolBox())
             {
-                tb.CurrentToolbox.Scroll(delta);
+                Manager.CurrentToolbox.Scroll(delta);
             }
             else
             {
@@ -157,7 +157,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
         {
             if (!UseDefaultToolBox())
             {
-                tb.CurrentToolbox.Key(key);
+                Manager.CurrentToolbox.Key(key);
             }
             else
             {
@@ -169,7 +169,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
         {
             if (DefaultToolBox == null) return false;
 
-            if (tb.CurrentToolbox.GetType() == typeof(DefaultToolBox))
+            if (Manager.CurrentToolbox.GetType() == typeof(DefaultToolBox))
                 return true;
             else if(Lock)
                 return true;
@@ -180,7 +180,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Toolboxes
         public void Clear()
         {
             DefaultToolBox = null;
-            tb = null;
+            Manager = null;
         }
     }
 }
