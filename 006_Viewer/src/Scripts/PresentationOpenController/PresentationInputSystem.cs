@@ -43,11 +43,11 @@ namespace CalraTo.Viewer.Systems
         {
             bool? isDoubleTouch = false;
 
-            var lastMouseHit1 = TargetCamera?.LastMouseHit;
-            GameObject go = lastMouseHit1 != null ? lastMouseHit1.Value.collider?.gameObject : null;
+            var lastTargetHit = TargetCamera?.LastMouseHit;
+            GameObject go = lastTargetHit != null ? lastTargetHit.Value.collider?.gameObject : null;
 
-            var lastMouseHit = UICamera?.LastMouseHit ?? null;
-            bool ignoreByUI = lastMouseHit != null ? lastMouseHit.Value.gameObject?.layer == LayerMask.NameToLayer("UI") : false;
+            var lastUIHit = UICamera?.LastMouseHit ?? null;
+            bool ignoreByUI = lastUIHit != null ? lastUIHit.Value.gameObject?.layer == LayerMask.NameToLayer("UI") : false;
 
             if (!ignoreByUI)
             {
