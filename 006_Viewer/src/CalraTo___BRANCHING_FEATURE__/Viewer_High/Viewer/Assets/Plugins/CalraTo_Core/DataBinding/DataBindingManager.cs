@@ -90,14 +90,14 @@ namespace CalraTo.DataBinding
 			}
 
 			//Create binding item
-			BindingItem m_BindingItem = null;
+			BindingItem bindingItem = null;
 			if (!m_BindingItems.ContainsKey(obj.Key))
 			{
 				if (DEBUG)
 					Debug.Log(String.Format("DataObjectsManager.CreateBindingItem({0})", obj.Key));
 
-				m_BindingItem = new BindingItem(obj.Key);
-				m_BindingItems.Add(obj.Key, m_BindingItem);
+				bindingItem = new BindingItem(obj.Key);
+				m_BindingItems.Add(obj.Key, bindingItem);
 
 				if (obj.SetDefaultValueToSource)
 				{
@@ -112,11 +112,11 @@ namespace CalraTo.DataBinding
 				if (DEBUG)
 					Debug.Log(String.Format("DataObjectsManager.UseExistingBindingItem({0})", obj.Key));
 
-				m_BindingItem = m_BindingItems[obj.Key];
-				obj.SetValue(m_BindingItem, new ValueChangeEventArgs(obj.Key, m_BindingItems[obj.Key].Value));
+				bindingItem = m_BindingItems[obj.Key];
+				obj.SetValue(bindingItem, new ValueChangeEventArgs(obj.Key, m_BindingItems[obj.Key].Value));
 			}
 
-			m_BindingItem.ValueChanged += obj.SetValue;
+			bindingItem.ValueChanged += obj.SetValue;
 		}
 
 		/// <summary>
