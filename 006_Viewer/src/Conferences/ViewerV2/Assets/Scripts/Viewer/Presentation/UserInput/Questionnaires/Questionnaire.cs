@@ -92,7 +92,7 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
                     {
                         if (inputValidationComponentObject != null)
                         {
-                            var result = ((IValidate)inputValidationComponentObject).Validate();
+                            var result = inputValidationComponentObject.Validate();
 
                             if (result != null)
                             {
@@ -174,25 +174,25 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
 
                             if (controlBehaviour is QuestionnaireRadioButton)
                             {
-                                QuestionnaireRadioButton checkbox = (QuestionnaireRadioButton)controlBehaviour;
-                                checkbox.Index = index;
+                                QuestionnaireRadioButton radioButton = (QuestionnaireRadioButton)controlBehaviour;
+                                radioButton.Index = index;
 
-                                foreach (var component2 in questionnaireControlComponent.Value)
+                                foreach (var otherComponent in questionnaireControlComponent.Value)
                                 {
-                                    if (component2 != component)
-                                        checkbox.Others.Add(component2.Shape.gameObject);
+                                    if (otherComponent != component)
+                                        radioButton.Others.Add(otherComponent.Shape.gameObject);
                                 }
                             }
 
                             if (controlBehaviour is QuestionnaireSlider)
                             {
                                 var slider = (QuestionnaireSlider)controlBehaviour;
-                                foreach (var component2 in questionnaireControlComponent.Value)
+                                foreach (var otherComponent in questionnaireControlComponent.Value)
                                 {
-                                    if (component2 != component && component2.Type == SuperPowerXML.Model.BehaviourType.SLIDERPOINT)
+                                    if (otherComponent != component && otherComponent.Type == SuperPowerXML.Model.BehaviourType.SLIDERPOINT)
                                     {
-                                        slider.Point = component2.Shape;
-                                        component2.Shape.BoxCollider.enabled = false;
+                                        slider.Point = otherComponent.Shape;
+                                        otherComponent.Shape.BoxCollider.enabled = false;
                                     }  
                                 }
                             }

@@ -16,10 +16,10 @@ namespace CalraTo.Viewer.Presentation.UserInput.Questionnaires
 
         public QuestionnaireInputValidationComponent(PShapeBehaviour shapeBehaviour) : base(shapeBehaviour)
         {
-            string er = null;
-            if (shapeBehaviour.Properties.TryGetValue("ErrorMessage", out er))
+            string errorMessage = null;
+            if (shapeBehaviour.Properties.TryGetValue("ErrorMessage", out errorMessage))
             {
-                ErrorMessage = er;
+                ErrorMessage = errorMessage;
             }
         }
 
