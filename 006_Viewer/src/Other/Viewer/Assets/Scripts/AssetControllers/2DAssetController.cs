@@ -326,8 +326,7 @@ namespace CalraTo.Viewer.AssetControllers
 				material.name = $"2DMaterial_{textureName}";
 			}
 
-			var atlas = new Atlas { ID = atlasData.Texture, Texture = texture, Material = material, Size = atlasData.Size };
-			return atlas;
+			return new Atlas { ID = atlasData.Texture, Texture = texture, Material = material, Size = atlasData.Size };
 		}
 
 
@@ -681,8 +680,7 @@ namespace CalraTo.Viewer.AssetControllers
 		{
 			get
 			{
-				var textures = (m_Atlases != null ? m_Atlases.Count : 0) + (m_Backgrounds != null ? m_Backgrounds.Count : 0);
-				return textures;
+				return (m_Atlases != null ? m_Atlases.Count : 0) + (m_Backgrounds != null ? m_Backgrounds.Count : 0);
 			}
 		}
 
@@ -690,8 +688,7 @@ namespace CalraTo.Viewer.AssetControllers
 		{
 			get
 			{
-				var canLoad = LoadedTexturesCount < MaxLoadedTextures;
-				return canLoad;
+				return LoadedTexturesCount < MaxLoadedTextures;
 			}
 		}
 
@@ -742,13 +739,13 @@ namespace CalraTo.Viewer.AssetControllers
 		
 		public bool IsBackgroundAtlasFree(string atlasKey)
 		{
-		    var sm = Singleton<PresentationControlsBehaviour>.Instance.SlideManager;
-			var slideID = sm.ActualSlideID;
+		    var slideManager = Singleton<PresentationControlsBehaviour>.Instance.SlideManager;
+			var slideID = slideManager.ActualSlideID;
 			var texture = m_Backgrounds[atlasKey].Texture;
 
 			for (var i = slideID - 2; i <= slideID + 2; i++)
 			{
-			    var slide = sm.GetSlide(i);
+			    var slide = slideManager.GetSlide(i);
 			    if (slide == null || slide.Background == null)
 				{
 					continue;
@@ -771,8 +768,8 @@ namespace CalraTo.Viewer.AssetControllers
 		
 		public bool IsAtlasFree(string atlasKey)
 		{
-		    var sm = Singleton<PresentationControlsBehaviour>.Instance.SlideManager;
-			var slideID = sm.ActualSlideID;
+		    var slideManager = Singleton<PresentationControlsBehaviour>.Instance.SlideManager;
+			var slideID = slideManager.ActualSlideID;
 			
 			var data = m_AtlasDatas.FirstOrDefault(x => x.Texture == m_Atlases[atlasKey].ID);
 			if (data != null && data.FromResources)
@@ -784,7 +781,7 @@ namespace CalraTo.Viewer.AssetControllers
 
 			for (var i = slideID - 2; i <= slideID + 2; i++)
 			{
-				var slide = sm.GetSlide(i);
+				var slide = slideManager.GetSlide(i);
 				if (slide == null || slide.Shapes == null)
 				{
 					continue;
