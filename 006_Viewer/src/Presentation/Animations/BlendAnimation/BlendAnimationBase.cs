@@ -150,15 +150,15 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
 
         }
 
-        private void SetBlendTextureCoordinates(AtlasInfo uiAtlasSprite, float atlasWidth, float atlasHeight)
+        private void SetBlendTextureCoordinates(AtlasInfo atlasInfo, float atlasWidth, float atlasHeight)
         {
-            var pivot = uiAtlasSprite.Info.Position;
-            var size = uiAtlasSprite.Info.Size;
+            var pivot = atlasInfo.Info.Position;
+            var size = atlasInfo.Info.Size;
             _uvOld = new Vector2[4];
-            _uvOld[0] = new Vector2((float)pivot.x / atlasWidth, (atlasHeight - pivot.y) / atlasHeight); // left, top
-            _uvOld[1] = new Vector2((float)(pivot.x + size.x) / atlasWidth, (atlasHeight - pivot.y) / atlasHeight);// right , top
-            _uvOld[2] = new Vector2((float)pivot.x / atlasWidth, (atlasHeight - (pivot.y + size.y)) / atlasHeight); // left, bottom
-            _uvOld[3] = new Vector2((float)(pivot.x + size.x) / atlasWidth, (atlasHeight - (pivot.y + size.y)) / atlasHeight);
+            _uvOld[0] = new Vector2(pivot.x / atlasWidth, (atlasHeight - pivot.y) / atlasHeight); // left, top
+            _uvOld[1] = new Vector2((pivot.x + size.x) / atlasWidth, (atlasHeight - pivot.y) / atlasHeight);// right , top
+            _uvOld[2] = new Vector2(pivot.x / atlasWidth, (atlasHeight - (pivot.y + size.y)) / atlasHeight); // left, bottom
+            _uvOld[3] = new Vector2((pivot.x + size.x) / atlasWidth, (atlasHeight - (pivot.y + size.y)) / atlasHeight);
 
             _uvOld = ModifyBlendCoordinates(_uvOld);
 
@@ -326,7 +326,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
             return FlipVerticaly(coordinates);
         }
 
-        Vector2 RotatePointAround(Vector2 vector1, Vector2 center, float angle)
+        Vector2 RotatePointAround(Vector2 point, Vector2 center, float angle)
         {
             Matrix4x4 rotationMatrix;
 
@@ -337,7 +337,7 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
             rotationMatrix.m11 = Mathf.Cos(angle);         // [1,1]
 
 
-            Vector3 newVect = new Vector4(vector1.x, vector1.y, 0f);
+            Vector3 newVect = new Vector4(point.x, point.y, 0f);
             Vector3 newCenter = new Vector4(center.x, center.y, 0f);
             newVect -= newCenter;    //move to new center
             newVect = rotationMatrix.MultiplyVector(newVect);
