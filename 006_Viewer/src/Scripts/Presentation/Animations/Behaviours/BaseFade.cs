@@ -13,17 +13,17 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
             {
                 if (_components == null)
                 {
-                    T[] tc = Target.GetComponentsInChildren<T>(true);
-                    if (tc != null && tc.Length != 0)
+                    T[] childComponents = Target.GetComponentsInChildren<T>(true);
+                    if (childComponents != null && childComponents.Length != 0)
                     {
                         _components = new List<T>();
                         _components.AddRange(Target.GetComponents<T>());
 
-                        for (int i = 0; i < tc.Length; i++)
+                        for (int i = 0; i < childComponents.Length; i++)
                         {
-                            if (HasProperty(tc[i]))
+                            if (HasProperty(childComponents[i]))
                             {
-                                _components.Add(tc[i]);
+                                _components.Add(childComponents[i]);
                             }
                         }
                     }
