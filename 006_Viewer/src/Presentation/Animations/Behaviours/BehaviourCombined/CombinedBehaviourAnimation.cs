@@ -205,15 +205,15 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
             return behaviourAnimation;
         }
 
-        public void UnifyProperties(BehaviourAnimation ba)
+        public void UnifyProperties(BehaviourAnimation behaviourAnimation)
         {
-            ba.EffectDuration = EffectDuration;
-            ba.EasingMode = EasingMode; 
-            ba.Trigger = Triggers.None;
-            ba.DestroyScript = DestroyScript;
-            ba.EasingType = EasingType;
-            ba.Disable = Disable;
-			ba.Reverse = Reverse;
+            behaviourAnimation.EffectDuration = EffectDuration;
+            behaviourAnimation.EasingMode = EasingMode; 
+            behaviourAnimation.Trigger = Triggers.None;
+            behaviourAnimation.DestroyScript = DestroyScript;
+            behaviourAnimation.EasingType = EasingType;
+            behaviourAnimation.Disable = Disable;
+			behaviourAnimation.Reverse = Reverse;
 		}
 
         public bool HasAnimationComponent<T>() where T : BehaviourAnimation
@@ -285,12 +285,12 @@ namespace CalraTo.Viewer.Presentation.Animations.Behaviours
 
         public override List<IEasingFunction> GetEasingFunctions()
         {
-            List<IEasingFunction> func = new List<IEasingFunction>();
+            List<IEasingFunction> easingFunctions = new List<IEasingFunction>();
             foreach (var item in UsedAnimations.Values)
             {
-                func.AddRange(item.GetEasingFunctions());
+                easingFunctions.AddRange(item.GetEasingFunctions());
             }
-            return func;
+            return easingFunctions;
         }
     }
 }
