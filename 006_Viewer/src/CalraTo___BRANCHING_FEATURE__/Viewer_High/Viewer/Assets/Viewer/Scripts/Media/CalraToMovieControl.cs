@@ -85,11 +85,11 @@ namespace CalraTo.Presentation.Media
 
         private void Handle_SlideManager_OnTransitionCompleted(object sender, EventArgs e)
         {
-            var slideCom = GetComponent<Shape>();
+            var shape = GetComponent<Shape>();
 
-            if (slideCom != null)
+            if (shape != null)
             {
-                if (slideCom.Slide.ID == Singleton<PresentationControlsBehaviour>.Instance.SlideManager.ActualSlideID)
+                if (shape.Slide.ID == Singleton<PresentationControlsBehaviour>.Instance.SlideManager.ActualSlideID)
                 {
                     Load();
                 }
