@@ -5,7 +5,7 @@ namespace SuperPowerXML.Model
     /// </summary>
     public class PImage
     {
-        private string relativePath;
+        private string relativePathInPPT;
 
         private string name;
 
@@ -20,11 +20,11 @@ namespace SuperPowerXML.Model
         {
             get
             {
-                return relativePath;
+                return relativePathInPPT;
             }
             set
             {
-                relativePath = value;
+                relativePathInPPT = value;
             }
         }
 
