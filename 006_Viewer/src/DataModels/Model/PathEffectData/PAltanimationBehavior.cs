@@ -4,8 +4,8 @@ namespace SuperPowerXML.Model
 {
     public static class PathEffectRange
     {
-        public static int FirstAnimation = 86;
-        public static int LastAnimation = 149;
+        public static int FirstAnimation = (int)AnimEffect.msoAnimEffectPathCircle;
+        public static int LastAnimation = (int)AnimEffect.msoAnimEffectPathRight;
     }
 
     public class PAnimationBehavior
