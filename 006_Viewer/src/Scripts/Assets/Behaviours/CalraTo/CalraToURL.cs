@@ -20,15 +20,13 @@ public class CalraToURL : MonoBehaviour {
 		// URL PARAMETERS
 		foreach (var item in Regex.Matches(url, urlParametersPattern))
         {
-			CalraToUrlParameter result = new CalraToUrlParameter(item.ToString());
-			list.Add(result);
+			list.Add(new CalraToUrlParameter(item.ToString()));
 		}
 
 		// URL GROUP PARAMETERS
 		foreach (var item in Regex.Matches(url, urlGroupParametersPattern)) 
 		{
-			CalraToUrlGroupParameter result = new CalraToUrlGroupParameter(item.ToString());
-			list.Add(result);
+			list.Add(new CalraToUrlGroupParameter(item.ToString()));
 		}
 
 		return list;
