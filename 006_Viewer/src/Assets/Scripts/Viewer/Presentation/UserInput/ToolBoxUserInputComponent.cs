@@ -61,11 +61,11 @@ namespace CalraTo.Viewer.Presentation.UserInput
         {
         }
 
-        void PunchScale(Shape s)
+        void PunchScale(Shape shape)
         {
         }
 
-        void DragShape(Shape s)
+        void DragShape(Shape shape)
         {
         }
     }
