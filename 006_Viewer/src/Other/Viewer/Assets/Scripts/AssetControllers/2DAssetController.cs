@@ -245,7 +245,7 @@ namespace CalraTo.Viewer.AssetControllers
 					var denominator = m_AtlasDatas.Count - 1 < MAX_LOADED_ATLASES ? m_AtlasDatas.Count - 1 : MAX_LOADED_ATLASES;
 					denominator += resourcesAtlasesCount;
 					denominator = m_Atlases.Count < denominator ? denominator : m_Atlases.Count;
-					Progress = (float)m_Atlases.Count / (float)denominator;
+					Progress = (float)m_Atlases.Count / denominator;
 				}
 			}
 			catch (Exception ex)
