@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-namespace CalraTo.Assets.Viewer.CalraTo_Viewer_2._0.Scripts.Utils
+namespace CalraTo.Viewer.Utils
 {
     /// <summary>
     /// Classe que resetea la memoria automaticamente en problemas de Low memory
